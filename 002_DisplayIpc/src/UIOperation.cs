@@ -1,0 +1,58 @@
+namespace DisplayIpc
+{
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Enum value for the UIOperationMessage.UIOperation
+    /// </summary>
+    public enum UIOperation
+    {
+        /// <summary>
+        /// Activate the microphone
+        /// </summary>
+        [EnumMember(Value = "activate")]
+        Activate,
+
+        /// <summary>
+        /// Microphone is listening
+        /// </summary>
+        [EnumMember(Value = "listening")]
+        Listening,
+
+        /// <summary>
+        /// Deactivate the microphone
+        /// </summary>
+        [EnumMember(Value = "deactivate")]
+        Deactivate,
+
+        /// <summary>
+        /// Accessibility Mode has been enabled
+        /// </summary>
+        [EnumMember(Value = "enabled")]
+        Enabled,
+
+        /// <summary>
+        /// Accessibility Mode has been disabled
+        /// </summary>
+        [EnumMember(Value = "disabled")]
+        Disabled,
+
+        /// <summary>
+        /// Show AIR Message in the UI
+        /// </summary>
+        [EnumMember(Value = "show_ai_message")]
+        ShowAIMessage,
+
+        /// <summary>
+        /// Show user message in the UI
+        /// </summary>
+        [EnumMember(Value = "show_user_message")]
+        ShowUserMessage,
+
+        /// <summary>
+        /// Show error message in the UI
+        /// </summary>
+        [EnumMember(Value = "show_error_message")]
+        ShowErrorMessage,
+    }
+}

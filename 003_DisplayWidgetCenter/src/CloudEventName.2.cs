@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+
+namespace DisplayWidgetCenter
+{
+    /// <summary>
+    /// Both strings start empty rather than null.
+    /// </summary>
+    static class CloudEventName
+    {
+        public static string CloudEventModelName = "";
+        public static string CloudEventSeriese = "";
+    }
+
+    public static class HardwareDetctor
+    {
+        /// <summary>
+        /// Returns true as soon as any enclosure matches. No enclosures, no chassis types or a
+        /// failed query all give false.
+        /// </summary>
+        public static bool IsLaptop()
+        {
+            try
+            {
+                using (var searcher = new System.Management.ManagementObjectSearcher("SELECT ChassisTypes FROM Win32_SystemEnclosure"))
+                {
+                    // 檢查所有的 ChassisTypes 是否為筆電類型
+                    foreach (var obj in searcher.Get().OfType<System.Management.ManagementObject>())
+                    {
+                        // A missing property value is null. The cast lets it through, and the
+                        // check below skips it.
+                        var chassisTypes = (ushort[])obj["ChassisTypes"];
+
+                        if (chassisTypes != null && chassisTypes.Length > 0)
+                        {
+                            // 筆電類型: 9 (Laptop), 10 (Notebook), 21 (Convertible), 31 (2-in-1 Device)
+                            ushort chassisType = chassisTypes[0]; // 第一個設備的類型
+
+                            // Only the first chassis type of each enclosure is tested. Later
+                            // entries in the array are ignored.
+                            switch (chassisType)
+                            {
+                                case 4:
+                                case 9:  // Laptop
+                                case 10: // Notebook
+                                case 21: // Convertible
+                                case 31: // 2-in-1 Device
+                                    return true;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // A WMI failure is written to the console, not Serilog, and reported as not a
+                // laptop.
+                Console.WriteLine("WMI 查詢錯誤: " + ex.Message);
+                return false;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,789 @@
+using DisplayWidgetCenter.AIGameVisual;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
+using Serilog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using Image = System.Drawing.Image;
+using static System.Net.Mime.MediaTypeNames;
+using static DsUtils;
+using System.Windows.Media.TextFormatting;
+using System.Collections;
+using System.Windows.Media.Effects;
+using System.Net.NetworkInformation;
+
+
+namespace DisplayWidgetCenter
+{
+    public partial class GameVisualPage : BasePage
+    {
+        /// <summary>
+        /// Only looks up and logs the monitor handles registered for modelName; no settings are
+        /// written here. The returned list may be empty.
+        /// </summary>
+        private IList<IntPtr> SyncModeSettingsToTheSameModel(string modelName)
+        {
+            IList<IntPtr> retVal = DeviceInfo.GetIntPtrsByModelName(modelName);
+            Log.Information("[DisplayWidgetCenter::SyncModeSettingsToTheSameModel] modelName: " + modelName);
+            foreach (IntPtr item in retVal)
+            {
+                Log.Information("[DisplayWidgetCenter::SyncModeSettingsToTheSameModel] Ptr: " + item.ToString());
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// True only when modelName maps to more than one handle, i.e. at least one other monitor
+        /// of the same model is connected. An empty map returns false at once.
+        /// </summary>
+        private bool CheckModeSyncSupportStatus(string modelName)
+        {
+            if (DeviceInfo.ModelNameToIntPtrs.Count == 0)
+            {
+                return false;
+            }
+
+            foreach (var item in DeviceInfo.ModelNameToIntPtrs)
+            {
+                Log.Information("[DisplayWidgetCenter::IsSupportModeSync] ModelName: " + item.Key);
+                if (item.Key == modelName && item.Value.Count > 1)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Copies the current page's settings to every other monitor in allModelPtrList. It is
+        /// meant to run on a thread-pool thread, as ModeSync_Checked queues it, because each write
+        /// is followed by a sleep.
+        /// </summary>
+        private void SyncUserModeSettings()
+        {
+            // Nothing to do when sync is off or no same-model handles were found;
+            // ModeSync_Unchecked clears the list, which also ends further syncs.
+            if (!isModeSyncEnable || allModelPtrList.Count == 0)
+            {
+                return;
+            }
+
+            uint buf = 0;
+            bool retVal = false;
+            int delayTime = 200;
+
+            foreach (IntPtr item in allModelPtrList)
+            {
+                // The current monitor is the source of the values, so it is skipped.
+                if (item != hMonitor)
+                {
+                    Action action = new Action((() =>
+                    {
+                // The display mode is written first and followed by a longer 1 s pause, so every
+                // per-setting write below reaches the target after its mode change.
+                retVal = vcpAPI.SetDisplayMode(item, CurrentSettings.PresentMode, DeviceStatus.Series, DisplayVariables.IsSRGBCalibration);
+                        Thread.Sleep(1000);
+
+                if (DeviceStatus.Series == ProductLine.ProArt)
+                {
+                    uint Mode = 0;
+                    // PresentMode values of 256 and above carry the mode in the high byte, so
+                    // 0x0A03 gives (0x0A03 & 0xFF00) >> 8 = 0x0A = 10. Values below 256 are used
+                    // unchanged.
+                    if (CurrentSettings.PresentMode >= 256)
+                    {
+                        Mode = ((CurrentSettings.PresentMode & 0xFF00) >> 8);
+                    }
+                    else
+                    {
+                        Mode = CurrentSettings.PresentMode;
+                    }
+
+                    // In these calibrated ProArt modes only sharpness, RGB gains, input range,
+                    // black level signal and white backlight level are copied, and unlike the
+                    // other branch no control's IsEnabled is consulted.
+                    if (Mode == (uint)DisplayWidgetCenter.CalibratedMode.PROART_BROADCAST || Mode == (uint)DisplayWidgetCenter.CalibratedMode.PROART_SDR2020 ||
+                    Mode == (uint)DisplayWidgetCenter.CalibratedMode.PROART_P3 || Mode == (uint)DisplayWidgetCenter.CalibratedMode.PROART_REC709 ||
+                    Mode == (uint)DisplayWidgetCenter.CalibratedMode.PROART_DICOM || Mode == (uint)DisplayWidgetCenter.CalibratedMode.PROART_HDR10)
+                    {
+                        retVal = vcpAPI.SetSharpness(item, (uint)ProArtSharpnessSlider.Value);
+                        Thread.Sleep(delayTime);
+
+                        retVal = vcpAPI.SetRedGain(item, (uint)ProArtColorRSlider.Value);
+                        Thread.Sleep(delayTime);
+
+                        retVal = vcpAPI.SetGreenGain(item, (uint)ProArtColorGSlider.Value);
+                        Thread.Sleep(delayTime);
+
+                        retVal = vcpAPI.SetBlueGain(item, (uint)ProArtColorBSlider.Value);
+                        Thread.Sleep(delayTime);
+
+                        retVal = vcpAPI.SetProArtInputRange(item, buf);
+                        Thread.Sleep(delayTime);
+
+                        retVal = vcpAPI.SetBlackLevelSignal(item, (uint)ProArtSignalSlider.Value);
+
+                        // Index 0 and any other index, including -1 for no selection, give
+                        // BackLight100; only index 1 gives BackLight0.
+                        switch (ProArtBacklightCombo.SelectedIndex)
+                        {
+                            case 0:
+                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight100;
+                                break;
+                            case 1:
+                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight0;
+                                break;
+                            default:
+                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight100;
+                                break;
+                        }
+
+                        retVal = vcpAPI.SetBacklightLevelWhite(item, buf);
+                    }
+                    else
+                    {
+                        // A zero blue-filter value is never sent, so a target's existing filter
+                        // level is left as it is when the source is at zero.
+                        if (((uint)ProArtBlueFilterSlider.Value != 0) && ProArtBlueFilterSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetBlueLightFilter(item, (uint)ProArtBlueFilterSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtSharpnessSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetSharpness(item, (uint)ProArtSharpnessSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtODSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetOverDrive(item, (uint)ProArtODSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        // Index -1 or any index beyond 4 falls back to ExtremeBlack.
+                        switch (ProArtInputRangeCombo.SelectedIndex)
+                        {
+                            case 0:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeBlack;
+                                break;
+                            case 1:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.Highlight;
+                                break;
+                            case 2:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.DarkDetails;
+                                break;
+                            case 3:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.AllDetail;
+                                break;
+                            case 4:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeWhite;
+                                break;
+                            default:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeBlack;
+                                break;
+                        }
+
+                        if (ProArtInputRangeCombo.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetProArtInputRange(item, buf);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        // Brightness is written whatever the slider's enabled state, unlike the
+                        // gated settings around it.
+                        retVal = vcpAPI.SetBrightness(item, (uint)ProArtBrightnessSlider.Value);
+                        Thread.Sleep(delayTime);
+
+                        if (ProArtContrastSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetContrast(item, (uint)ProArtContrastSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtSaturationSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetSaturation(item, (uint)ProArtSaturationSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtHueSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetHue(item, (uint)ProArtHueSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        // Index-to-code tables map the combo's item order to raw preset codes, so
+                        // reordering the combo's items changes which preset is sent. Codes are
+                        // computed even when the combo is disabled, but only sent when it is
+                        // enabled.
+                        switch (ProArtColorTempCombo.SelectedIndex)
+                        {
+                            case 0:
+                                buf = 4;
+                                break;
+                            case 1:
+                                buf = 14;
+                                break;
+                            case 2:
+                                buf = 5;
+                                break;
+                            case 3:
+                                buf = 6;
+                                break;
+                            case 4:
+                                buf = 8;
+                                break;
+                            case 5:
+                                buf = 15;
+                                break;
+                            case 6:
+                                buf = 17;
+                                break;
+                            default:
+                                buf = 2;
+                                break;
+                        }
+
+                        if (ProArtColorTempCombo.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetColorPreset(item, buf);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        // Unknown or missing selection falls back to gamma 2.2.
+                        switch (ProArtGammaCombo.SelectedIndex)
+                        {
+                            case 0:
+                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma1_8;
+                                break;
+                            case 1:
+                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2;
+                                break;
+                            case 2:
+                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2_2;
+                                break;
+                            case 3:
+                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2_4;
+                                break;
+                            case 4:
+                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2_6;
+                                break;
+                            default:
+                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2_2;
+                                break;
+                        }
+                        if (ProArtGammaCombo.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetGamma(item, buf);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        // Gains, offsets, black level and backlight follow the preset and gamma
+                        // writes, so they are the last colour values the target receives.
+                        if (ProArtColorRSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetRedGain(item, (uint)ProArtColorRSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtColorGSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetGreenGain(item, (uint)ProArtColorGSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtColorBSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetBlueGain(item, (uint)ProArtColorBSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtOffsetRSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetRedOffset(item, (uint)ProArtOffsetRSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtOffsetGSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetGreenOffset(item, (uint)ProArtOffsetGSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtOffsetBSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetBlueOffset(item, (uint)ProArtOffsetBSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        if (ProArtSignalSlider.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetBlackLevelSignal(item, (uint)ProArtSignalSlider.Value);
+                            Thread.Sleep(delayTime);
+                        }
+
+                        switch (ProArtBacklightCombo.SelectedIndex)
+                        {
+                            case 0:
+                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight100;
+                                break;
+                            case 1:
+                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight0;
+                                break;
+                            default:
+                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight100;
+                                break;
+                        }
+
+                        if (ProArtBacklightCombo.IsEnabled)
+                        {
+                            retVal = vcpAPI.SetBacklightLevelWhite(item, buf);
+                        }
+                    }
+                }
+                else
+                {
+                    // Truth table: HDR off with power saving on copies only brightness and
+                    // contrast. HDR off with power saving off, or HDR on with power saving on,
+                    // takes the full branch below. HDR on with power saving off writes nothing
+                    // here beyond the display mode.
+                    if ((!DisplayVariables.IsEnableHDR) || (DisplayVariables.IsPowerSavingMode))
+                            {
+                                if (!DisplayVariables.IsEnableHDR && DisplayVariables.IsPowerSavingMode)
+                                {
+                                    retVal = vcpAPI.SetBrightness(item, (uint)BrightnessSlider.Value);
+                                    Thread.Sleep(delayTime);
+
+                            retVal = vcpAPI.SetContrast(item, (uint)ContrastSlider.Value);
+                                }
+                                else
+                                {
+                            if ((uint)BlueFilterSlider.Value != 0 && BlueFilterSlider.IsEnabled)
+                            {
+                                retVal = vcpAPI.SetBlueLightFilter(item, (uint)BlueFilterSlider.Value);
+                                Thread.Sleep(delayTime);
+                            }
+
+                            retVal = vcpAPI.SetBrightness(item, (uint)BrightnessSlider.Value);
+                            Thread.Sleep(delayTime);
+
+                            if (ContrastSlider.IsEnabled)
+                            {
+                                retVal = vcpAPI.SetContrast(item, (uint)ContrastSlider.Value);
+                                Thread.Sleep(delayTime);
+                            }
+
+                            if (ODSlider.IsEnabled)
+                            {
+                                retVal = vcpAPI.SetOverDrive(item, (uint)ODSlider.Value);
+                                Thread.Sleep(delayTime);
+                            }
+
+                            if (ShadowBoostDynamicCB.IsEnabled)
+                            {
+                                retVal = vcpAPI.SetShadowBoost(item, GetShadowBoostUIValue());
+                                Thread.Sleep(delayTime);
+                            }
+
+                            if (SaturationSlider.IsEnabled)
+                            {
+                                retVal = vcpAPI.SetSaturation(item, (uint)SaturationSlider.Value);
+                                Thread.Sleep(delayTime);
+                            }
+
+                            if (HueSlider.IsEnabled)
+                            {
+                                retVal = vcpAPI.SetHue(item, (uint)HueSlider.Value);
+                                Thread.Sleep(delayTime);
+                            }
+
+                            // ASCR is sent as 1 or 0 from CurrentSettings.ASCR; IsNewVCP selects
+                            // which command form vcpAPI uses.
+                            if (ASCRCB_STD.IsEnabled)
+                            {
+                                if (CurrentSettings.ASCR)
+                                {
+                                    retVal = vcpAPI.SetASCR(item, 1, DisplayVariables.IsNewVCP);
+                                }
+                                else
+                                {
+                                    retVal = vcpAPI.SetASCR(item, 0, DisplayVariables.IsNewVCP);
+                                }
+
+                                Thread.Sleep(delayTime);
+                            }
+
+                            //Color Temp For VG monitors
+                            if (DeviceStatus.Series == ProductLine.Gaming)
+                            {
+                                // ToUpper makes the check case-insensitive, and "VG" may appear
+                                // anywhere in the device name. VG-named gaming models share the
+                                // 4-entry ColorTempCombo table with non-gaming models, while other
+                                // gaming models use the 8-entry GamingColorTempCombo table.
+                                if (DeviceStatus.DeviceName.ToUpper().Contains("VG"))
+                                {
+                                    switch (ColorTempCombo.SelectedIndex)
+                                    {
+                                        case 0:
+                                            buf = 8;
+                                            break;
+                                        case 1:
+                                            buf = 6;
+                                            break;
+                                        case 2:
+                                            buf = 5;
+                                            break;
+                                        case 3:
+                                            buf = 11;
+                                            break;
+                                        default:
+                                            buf = 6;
+                                            break;
+                                    }
+
+                                    if (ColorTempCombo.IsEnabled)
+                                    {
+                                        retVal = vcpAPI.SetColorPreset(item, buf);
+                                        Thread.Sleep(delayTime);
+                                    }
+                                }
+                                else
+                                {
+
+                                    switch (GamingColorTempCombo.SelectedIndex)
+                                    {
+                                        case 0:
+                                            buf = 3;
+                                            break;
+                                        case 1:
+                                            buf = 4;
+                                            break;
+                                        case 2:
+                                            buf = 5;
+                                            break;
+                                        case 3:
+                                            buf = 6;
+                                            break;
+                                        case 4:
+                                            buf = 7;
+                                            break;
+                                        case 5:
+                                            buf = 8;
+                                            break;
+                                        case 6:
+                                            buf = 9;
+                                            break;
+                                        case 7:
+                                            buf = 11;
+                                            break;
+                                    }
+
+                                    if (GamingColorTempCombo.IsEnabled)
+                                    {
+                                        retVal = vcpAPI.SetColorPreset(item, buf);
+                                        Thread.Sleep(delayTime);
+                                    }
+                                }
+
+                            }
+                            else
+                            {
+                                switch (ColorTempCombo.SelectedIndex)
+                                {
+                                    case 0:
+                                        buf = 8;
+                                        break;
+                                    case 1:
+                                        buf = 6;
+                                        break;
+                                    case 2:
+                                        buf = 5;
+                                        break;
+                                    case 3:
+                                        buf = 11;
+                                        break;
+                                }
+
+                                if (ColorTempCombo.IsEnabled)
+                                {
+                                    retVal = vcpAPI.SetColorPreset(item, buf);
+                                    Thread.Sleep(delayTime);
+                                }
+                            }
+
+                            if (ColorTempCombo.SelectedIndex == 11 || GamingColorTempCombo.SelectedIndex == 11)
+                            {
+                                Thread.Sleep(200);
+                                retVal = vcpAPI.SetRedGain(item, (uint)ColorRSlider.Value);
+                                Thread.Sleep(delayTime);
+
+                                retVal = vcpAPI.SetGreenGain(item, (uint)ColorGSlider.Value);
+                                Thread.Sleep(delayTime);
+
+                                retVal = vcpAPI.SetBlueGain(item, (uint)ColorBSlider.Value);
+                            }
+
+                        }
+                    }
+                }
+                    }));
+                    // Reading the WPF sliders and combos needs the dispatcher thread, so each
+                    // monitor's whole write sequence runs inside Invoke, and its sleeps run on the
+                    // UI thread too. Invoke is synchronous, so monitors are written one after
+                    // another, never in parallel.
+                    this.Dispatcher.Invoke(action);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The model name is cleaned with Utils.ExtractAndCleanString before lookup, so it must
+        /// match the keys in DeviceInfo's model map. The sync is queued on the thread pool so this
+        /// handler returns without waiting for the writes.
+        /// </summary>
+        private void ModeSync_Checked(object sender, RoutedEventArgs e)
+        {
+            isModeSyncEnable = true;
+            allModelPtrList.Clear();
+
+            allModelPtrList = new List<IntPtr>(SyncModeSettingsToTheSameModel(Utils.ExtractAndCleanString(DeviceStatus.DeviceName)));
+
+            if (DeviceStatus.Series == ProductLine.MainStream)
+            {
+                mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.EyeCare, 0, 0, "", "", true);
+            }
+
+            if (allModelPtrList.Count > 0)
+            {
+                Log.Information("[DisplayWidgetCenter::ModeSync_Checked] Sync ModeSettings to Others");
+                ThreadPool.QueueUserWorkItem(new WaitCallback((state) =>
+                {
+                    SyncUserModeSettings();
+                }));
+            }
+            // The usage event is sent even when no other monitor of the model was found.
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Mode Sync", "ON", "", 1);
+        }
+
+        private void ModeSync_Unchecked(object sender, RoutedEventArgs e)
+        {
+            isModeSyncEnable = false;
+            allModelPtrList.Clear();
+            if (DeviceStatus.Series == ProductLine.MainStream)
+            {
+                mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.EyeCare, 0, 0, "", "", false);
+            }
+
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Mode Sync", "OFF", "", 1);
+        }
+
+        /// <summary>
+        /// Does nothing until StartAutoPivotForCurrentPortableDevice has created the manager.
+        /// </summary>
+        public void SetAutoPivotStatus(bool isEnable)
+        {
+            if (autoRotationManager == null)
+            {
+                return;
+            }
+            autoRotationManager.SetAutoPivotStartStop(isEnable);
+        }
+
+        /// <summary>
+        /// Finds the screen index of the current monitor in RotateList by friendly name and serial
+        /// number. With no match, or a null DeviceName, the index stays 0 and the first screen is
+        /// used.
+        /// </summary>
+        private void StartAutoPivotForCurrentPortableDevice()
+        {
+            // A negative SelectDevice means no device is selected, so there is nothing to rotate.
+            if (mainWindow.SelectDevice < 0)
+            {
+                return;
+            }
+
+            int curDevIndexForMonitorInfo = 0;
+            if (DeviceStatus.DeviceName != null)
+            {
+                foreach (var item in MainWindow.PresentMonitor.RotateList)
+                {
+                    // Empty friendly names are skipped so an empty DeviceName cannot match. The
+                    // serial number separates monitors that share a friendly name.
+                    if ((DeviceStatus.DeviceName == item.DeviceFriendName) && item.DeviceFriendName != "" && MainWindow.PresentMonitor.serialnumber == item.SeriesNumber)
+                    {
+                        curDevIndexForMonitorInfo = item.DeviceIndex;
+                        break;
+                    }
+                }
+            }
+
+            // The index comes from RotateList, so it is bounds-checked against the live screen
+            // list before indexing Screen.AllScreens.
+            if (curDevIndexForMonitorInfo >= 0 && curDevIndexForMonitorInfo < Screen.AllScreens.Length)
+            {
+                // The manager and its procedure are created once; later calls only resync device
+                // parameters.
+                if (autoRotationManager == null)
+                {
+                    autoRotationManager = new AutoRotationManager();
+                    autoRotationManager.SetAutoPivotProcedure();
+                }
+                autoRotationManager.SyncDeviceParameters(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceName, MainWindow.PresentMonitor.serialnumber, Screen.AllScreens, Screen.AllScreens[curDevIndexForMonitorInfo], MainWindow.PresentMonitor.RotateList, DisplayManager.IsAllDualDisplayExist);
+                SetAutoPivotStatus(true);
+            }
+        }
+
+        /* Thread - PowerSaving Status */
+        private void HDR_PowerMode_CheckStatus_Procedure()
+        {
+            // Each call attaches another Tick handler, so this must run only once per timer, or
+            // the check fires several times per minute.
+            _powerSavingTimer.Interval = TimeSpan.FromMinutes(1);
+            _powerSavingTimer.Tick += new EventHandler(PowerSaving_CheckStatus);
+        }
+
+        /// <summary>
+        /// Portable-series monitors never start or stop the power-saving timer. Auto pivot is
+        /// toggled only when RotationCombo index 4 is selected. The combo is read through
+        /// Dispatcher.Invoke, so this can be called from any thread.
+        /// </summary>
+        public void SetAllAutoCheckStartStop(bool isEnable)
+        {
+            if (isEnable)
+            {
+                if (DeviceStatus.Series != ProductLine.Portable)
+                {
+                    _powerSavingTimer.Start();
+                }
+                Action action = new Action((() =>
+                {
+                    if (RotationCombo.SelectedIndex == 4)
+                        SetAutoPivotStatus(true);
+                }));
+                this.Dispatcher.Invoke(action);
+            }
+            else
+            {
+                if (DeviceStatus.Series != ProductLine.Portable)
+                {
+                    _powerSavingTimer.Stop();
+                }
+                Action action = new Action((() =>
+                {
+                    if (RotationCombo.SelectedIndex == 4)
+                        SetAutoPivotStatus(false);
+                }));
+                this.Dispatcher.Invoke(action);
+            }
+        }
+
+        private void PowerSaving_CheckStatus(object sender, EventArgs e)
+        {
+            try
+            {
+                // Polling runs only while the main window is in the Normal state, not when
+                // minimized or maximized.
+                if (mainWindow.WindowState == WindowState.Normal)
+                {
+                    // The monitor read runs on the thread pool so the tick handler returns at
+                    // once. The surrounding catch only covers queueing, not exceptions thrown
+                    // inside the queued work.
+                    ThreadPool.QueueUserWorkItem(new WaitCallback((state) =>
+                    {
+                        /*only check PowerSaving cause HDR is being check by OnWindowsHDRChanged event*/
+                        CheckPowerSavingOnly();
+                    }));
+                }
+            }
+            catch
+            { }
+        }
+
+        /// <summary>
+        /// HDR changes are ignored unless the monitor reports native HDR; errors from the check are
+        /// logged, not rethrown.
+        /// </summary>
+        private void OnWindowsHDRChanged(object sender, EventArgs e)
+        {
+            if (!DisplayVariables.IsHDRNative)
+            {
+                return;
+            }
+
+            ThreadPool.QueueUserWorkItem(new WaitCallback((state) =>
+            {
+                try
+                {
+                    CheckHDRPowerSavingStatus();
+                }
+                catch (System.Exception ex)
+                {
+                    Log.Error("[DisplayWidgetCenter::OnWindowsHDRChanged] " + ex.ToString());
+                }
+            }));
+        }
+
+        private void CheckPowerSavingOnly()
+        {
+            // The monitor is read only while all three loading indicators are hidden.
+            if (Loading.Visibility == Visibility.Hidden && STDLoading.Visibility == Visibility.Hidden && ProArtLoading.Visibility == Visibility.Hidden)
+            {
+                uint cmd = 0;
+                uint msk = 0;
+                var success = vcpAPI.GetPowerSaving(hMonitor, ref cmd, ref msk, DisplayVariables.IsNewVCP);
+                bool check = (cmd == (uint)PowerSaving.On);
+                // CheckPowerSaving runs only when the state differs from the stored one, so an
+                // unchanged state does no work each minute.
+                if (check != DisplayVariables.IsPowerSavingMode)
+                {
+                    DisplayVariables.IsPowerSavingMode = check;
+                    CheckPowerSaving(DisplayVariables.IsPowerSavingMode);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns false for monitors without native HDR. For non-ProArt series, an HDR-on report
+        /// from Windows is overridden to false when GetAdvanceHDRMode() returns 0; ProArt monitors
+        /// keep the Windows report.
+        /// </summary>
+        private bool GetSystemHDRStatus()
+        {
+            bool isNativeHDR = false;
+            if (DisplayVariables.IsHDRNative)
+            {
+                isNativeHDR = getHDRInfo.CheckDeviceHDRStatus(DeviceStatus.DeviceName);
+            }
+            else
+            {
+                return isNativeHDR;
+            }
+
+            if (isNativeHDR == true)
+            {
+                if (DeviceStatus.Series != ProductLine.ProArt)
+                {
+                    if (GetAdvanceHDRMode() == 0)
+                    {
+                        isNativeHDR = false;
+                        Log.Information("[DisplayWidgetCenter::CheckHDRPowerStatus] Windows HDR API is Wrong !!");
+                    }
+                }
+            }
+            return isNativeHDR;
+        }
+    }
+}
