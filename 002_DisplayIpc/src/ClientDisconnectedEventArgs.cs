@@ -9,6 +9,7 @@ namespace DisplayIpc
     public sealed class ClientDisconnectedEventArgs : EventArgs
     {
         public string ClientId { get; set; }
+        public string ConnectionId { get; set; }
         public DateTime Timestamp { get; set; }
 
         public ClientDisconnectedEventArgs()

@@ -9,6 +9,7 @@ namespace DisplayIpc
     public sealed class MessageReceivedEventArgs<T> : EventArgs
     {
         public T Message { get; set; }
+        public string ConnectionId { get; set; }
         public DateTime Timestamp { get; }
         public Guid MessageId { get; } // Unique identifier for the message
 
