@@ -167,6 +167,26 @@ namespace DisplayWidget.AIGameVisual
             _engineProcess.Start();
             return true;
         }
+        public bool InitFromProgramFile(int threads)
+        {
+            if (_isDisposed)
+                throw new ObjectDisposedException("AIGameVisual is disposed");
+            if (_engineProcess != null)
+            {
+                _engineProcess.Kill();
+                _engineProcess = null;
+            }
+
+            // Engine installed under Program Files (x86), where AIEngineManager looks first.
+            string programFileFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "BRIVERIA", "AIEngine");
+            _engineProcess = new Process();
+            _engineProcess.StartInfo.FileName = Path.Combine(programFileFolder, "AIEngine.exe");
+            _engineProcess.StartInfo.WorkingDirectory = programFileFolder;
+            _engineProcess.StartInfo.Arguments = "-config ModelConfig.cfg -i " + (_isDebug ? "-log " : "") + (_isSavePicture ? "-save " : "") + $"-threads {threads} ";
+            _engineProcess.StartInfo.UseShellExecute = true;
+            _engineProcess.Start();
+            return true;
+        }
         /// <summary>
         /// Safe to call twice; the engine is stopped before the pipe server.
         /// </summary>
