@@ -149,7 +149,7 @@ namespace DisplayIpc
         {
             eventArgs.ConnectionId = ((IPipeServer)sender).ServerId;
             OnClientDisconnected(eventArgs);
-            StopNamedPipeServer(eventArgs.ClientId);
+            StopNamedPipeServer(eventArgs.ConnectionId);
         }
 
         /// <summary>Handles when a message is received from a client.</summary>
