@@ -1,0 +1,56 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+using DisplayWidgetCenter.CalibrationReport;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace DisplayWidgetCenter.Tests.CalibrationReport
+{
+    public class ReportDataTests
+    {
+        private static string Json(string name, [CallerFilePath] string here = "")
+        {
+            return File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), name));
+        }
+
+        [Fact]
+        public void ValidReportPassesEveryCheck()
+        {
+            var report = new ReportData(Json("report_valid.json"));
+
+            Assert.True(report.sRGBGamutCheck);
+            Assert.Equal(6504, report.sRGB_ColorTemperature);
+            // SDR_GRAY_0 is D65 white: Robertson's method gives 6502 K.
+            Assert.Equal(6502, report.SDR_ColorTemperature);
+            Assert.Equal(2.2M, report.SDR_Gamma);
+            Assert.Equal(32, report.GreyMeasureData.Count);
+            Assert.Equal(-1, report.DeltaEList[2]);
+            Assert.True(report.isVaildData);
+        }
+
+        [Fact]
+        public void EmptyLastGreyMeasurementFailsTheTemperatureCheck()
+        {
+            var report = new ReportData(Json("report_empty_measurement.json"));
+
+            Assert.Equal(0, report.sRGB_ColorTemperature);
+            Assert.False(report.ColorTemperatureCheck);
+            Assert.True(report.sRGBGamutCheck && report.GammaCheck);
+            Assert.False(report.isVaildData);
+        }
+
+        [Fact]
+        public void NarrowSrgbGamutFailsTheCoverageCheck()
+        {
+            // Green pulled towards white: the measured triangle covers less of sRGB.
+            var json = JObject.Parse(Json("report_valid.json"));
+            json["srgb_color_15_x"] = 30.0;
+            json["srgb_color_15_z"] = 20.0;
+
+            var report = new ReportData(json.ToString());
+
+            Assert.False(report.sRGBGamutCheck);
+            Assert.False(report.isVaildData);
+        }
+    }
+}
