@@ -1,5 +1,4 @@
-using DisplayWidgetCenter.AISwitchHelper;
-using DisplayWidgetCenter.CenterSetting;
+using static DisplayWidgetCenter.AISwitchHelper;
 using MdXaml;
 using Serilog;
 using System;

@@ -1,4 +1,3 @@
-using DisplayWidget.Tools;
 using Newtonsoft.Json;
 using Serilog;
 using System;

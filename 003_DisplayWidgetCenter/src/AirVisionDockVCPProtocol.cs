@@ -1,5 +1,3 @@
-using DisplayController.AirVisionDock.Models;
-using DisplayController.UI;
 using Serilog;
 using System;
 using System.Threading;

@@ -1,7 +1,3 @@
-using DisplayWidgetCenter.Converter;
-using DisplayWidgetCenter.Handler;
-using DisplayWidgetCenter.Models;
-using DisplayWidgetCenter.SDKIPC;
 using H.Formatters;
 using H.Pipes;
 using H.Pipes.Args;

@@ -15,9 +15,7 @@ using System.Security.Cryptography;
 using Newtonsoft.Json.Serialization;
 using System.Windows.Media.Animation;
 using System.Threading;
-using Windows.Media.Capture;
 using System.Windows;
-using Windows.Globalization.NumberFormatting;
 using static DisplayWidgetCenter.VCPAPI;
 
 

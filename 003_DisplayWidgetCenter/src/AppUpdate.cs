@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml;
 using DisplayWidgetCenter.Security;
@@ -460,6 +461,145 @@ namespace DisplayWidgetCenter
             {
                 File.Delete(DisplayWidgetCenterSetupPath);
             }
+        }
+
+        // Merged from AppUpdate.3.cs (older copy, left out of the build): ApplicationSettings still calls the synchronous check.
+        /// <summary>
+        /// 執行簡易比對版號的動作
+        /// </summary>
+        public bool CheckXmlVersion()
+        {
+            Version version = null;
+
+            try
+            {
+                string appVerion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
+                CurrentVersion = appVerion;
+
+                string[] result = appVerion.Split('.');
+                string appVersionString = null;
+                if(result[0]!=null )
+                {
+                    appVersionString = result[0];
+                }
+
+                for (int i = 1; i < result.Length; i++)
+                {
+                    appVersionString += result[i];
+                }
+
+                int appVersion = Convert.ToInt32(appVersionString);
+                Log.Information("[DisplayWidgetCenter::CheckXmlVersion] Current Version: "+CurrentVersion.ToString());
+                Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] appVersion = " + appVersion.ToString());
+
+                using (XmlTextReader reader = new XmlTextReader(xmlUrl))
+                {
+                    reader.DtdProcessing = DtdProcessing.Ignore;
+                    reader.XmlResolver = null;
+                    reader.MoveToContent();
+
+                    if (reader.NodeType == XmlNodeType.Element && reader.Name == "DisplayWidgetCenter")
+                    {
+                        string elementName = "";
+                        while (reader.Read())
+                        {
+                            if (reader.NodeType == XmlNodeType.Element)
+                            {
+                                elementName = reader.Name;
+                            }
+                            else if (reader.NodeType == XmlNodeType.Text && reader.HasValue)
+                            {
+                                switch (elementName)
+                                {
+                                    case "versionName":
+                                        try
+                                        {
+                                            version = new Version(reader.Value);
+                                            UpdateVersion = version.ToString();
+                                            Log.Information("[DisplayWidgetCenter::CheckXmlVersion] versionName: " + version.ToString());
+                                        }
+                                        catch (Exception e)
+                                        {
+                                            Log.Error("[DisplayWidgetCenter::CheckXmlVersion] Error parsing versionName: " + reader.Value + ", Error: " + e.Message);
+                                        }
+                                        break;
+
+                                    case "versionCode":
+                                        versionCode = reader.Value;
+                                        Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] versionCode: " + versionCode.ToString());
+                                        try
+                                        {
+                                            int checkCode = Convert.ToInt32(versionCode);
+                                            if (checkCode > appVersion)
+                                            {
+                                                HaveNewVersion = true;
+                                            }
+                                            else
+                                            {
+                                                HaveNewVersion = false;
+                                            }
+                                        }
+                                        catch(Exception e)
+                                        {
+                                            Log.Error("[DisplayWidgetCenter::CheckXmlVersion] Error parsing versionCode: " + versionCode + ", Error: " + e.Message);
+                                        }
+                                        break;
+
+                                    case "versionNote":
+                                        versionNote = reader.Value;
+                                        Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] versionNote: " + versionNote);
+                                        break;
+
+                                    case "sizeBytes":
+                                        versionSize = reader.Value;
+                                        Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] sizeBytes: " + versionSize.ToString());
+                                        break;
+
+                                    case "downloadLink":
+                                        downloadUrl = reader.Value;
+                                        DUrl = downloadUrl;
+                                        Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] downloadUrl: " + downloadUrl.ToString());
+                                        break;
+
+                                    case "downloadLinkGlobal":
+                                        downloadUrl = reader.Value;
+                                        DUrl = downloadUrl;
+                                        Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] downloadLinkGlobal: " + downloadUrl.ToString());
+                                        break;
+
+                                    case "downloadLinkChina":
+                                        downloadUrl = reader.Value;
+                                        ChinaDUrl = downloadUrl;
+                                        Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] downloadLinkChina: " + downloadUrl.ToString());
+                                        break;
+
+                                    case "downloadLinkZip":
+                                        downloadUrl = reader.Value;
+                                        ZipUrl = downloadUrl;
+                                        Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] downloadLinkZip: " + downloadUrl.ToString());
+                                        break;
+
+                                    case "updateLevel":
+                                        versionLevel = reader.Value;
+                                        Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] versionContent: " + versionLevel);
+                                        break;
+                                }
+                            } // textNode
+                        } // while
+                    }
+                    else
+                    {
+                        Log.Information("[DisplayWidgetCenter::CheckXmlVersion] NodeType & Name Not Match");
+                    } // if(nodeType) else
+                }
+            }
+            catch (Exception ex)
+            {
+                HaveNewVersion = false;
+                Log.Error("[DisplayWidgetCenter::CheckXmlVersion] Check Version Fail: " + ex.Message);
+            }
+
+            return HaveNewVersion;
         }
     }
 }

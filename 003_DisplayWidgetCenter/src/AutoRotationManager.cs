@@ -11,7 +11,6 @@ using H.Pipes.Args;
 using Serilog;
 using H.Pipes;
 using WPFLocalizeExtension.Engine;
-using WPFLocalizeExtension.Extensions;
 
 namespace DisplayWidgetCenter
 {

@@ -1,4 +1,3 @@
-using LanguageDyDictionary;
 using System.Windows;
 using System.Windows.Controls;
 

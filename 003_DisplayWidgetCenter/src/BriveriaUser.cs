@@ -1,4 +1,5 @@
 using Serilog;
+using DisplayWidgetCenter.CalibrationReport;
 
 namespace DisplayWidgetCenter
 {

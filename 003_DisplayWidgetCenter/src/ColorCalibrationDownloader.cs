@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Xml;
 using System.Xml.Linq;
-using DisplayWidgetCenter.MonitorService;
 using Microsoft.Win32;
 using Serilog;
 

@@ -3,7 +3,6 @@ using Serilog.Core;
 using System;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
-using static DisplayWidgetCenter.ViewModels.ColorCalibrationPageVM;
 
 namespace DisplayWidgetCenter
 {

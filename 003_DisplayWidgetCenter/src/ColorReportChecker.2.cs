@@ -1,5 +1,4 @@
 using DisplayWidgetCenter.CalibrationReport;
-using DisplayWidgetCenter.CalibrationReport.ReportContent;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using DisplayWidgetCenter.ViewModels;
 using Serilog;
 using System;
 using System.Windows.Media.Imaging;

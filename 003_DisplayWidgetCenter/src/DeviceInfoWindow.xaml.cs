@@ -1,5 +1,3 @@
-using AirVisionDevice.Core;
-using AirVisionDevice.Services;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

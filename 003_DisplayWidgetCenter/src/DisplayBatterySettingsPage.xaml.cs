@@ -4,15 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using static DisplayWidget.CommonFun;
-using static DisplayWidgetCenter.SharedResource;
-using static DisplayWidgetCenter.DdcciHelper;
-using static DisplayWidgetCenter.LogHelper;
-using static DisplayWidgetCenter.SystemPowerHelper;
-using static DisplayWidgetCenter.DimingBacklight;
 
 using DisplayIpc;
-using DisplayWidget.Models;
 
 namespace DisplayWidgetCenter
 {

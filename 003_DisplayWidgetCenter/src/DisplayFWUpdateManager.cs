@@ -1,4 +1,3 @@
-using DisplayWidget.FW;
 using H.Pipes;
 using Serilog;
 using System;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using DisplayIpc;
-using WPFLocalizeExtension.Attributes;
 using WPFLocalizeExtension.Engine;
 
 namespace DisplayWidgetCenter

@@ -1,6 +1,4 @@
-using DisplayWidgetCenter.CapabilityManager;
 using DisplayWidgetCenter;
-using DisplayWidgetCenter.VCP_API;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -61,12 +59,12 @@ namespace DisplayWidgetCenter
                 DeviceInfo.NewFWVersion.Clear();
                 DeviceInfo.NewMCUVersion.Clear();
 
-                var capabilityDatas = new List<CapabilityManager.CapabilityManager>();
+                var capabilityDatas = new List<CapabilityManager>();
                 var displayFWInformations = new List<DisplayFWUpdateManager>();
                 var FWUpdateSettings = DisplayFWUpdateManager.LoadFWUpdateSettings();
 
                 capabilityDatas.Clear();
-                capabilityDatas = CapabilityManager.CapabilityManager.LoadCapabilityData();
+                capabilityDatas = CapabilityManager.LoadCapabilityData();
 
                 // Read once, so every device in this pass is compared against the same day.
                 DateTime dateNow = DateTime.Now.Date;
@@ -114,7 +112,7 @@ namespace DisplayWidgetCenter
 
                             if (isFoundData)
                             {
-                                var currentVersion = CapabilityManager.CapabilityManager.GetFWVersionFromList(capabilityDatas, displayFWUpdateManager.ModelName, displayFWUpdateManager.SeriesNumber);
+                                var currentVersion = CapabilityManager.GetFWVersionFromList(capabilityDatas, displayFWUpdateManager.ModelName, displayFWUpdateManager.SeriesNumber);
 
                                 // A cached record is reused only if both versions parse as
                                 // integers, the cached new version is strictly greater, and the
@@ -204,12 +202,12 @@ namespace DisplayWidgetCenter
                 String newVersion = null;
                 Boolean isNewFW = false;
 
-                var capabilityDatas = new List<CapabilityManager.CapabilityManager>();
+                var capabilityDatas = new List<CapabilityManager>();
                 var displayFWInformations = new List<DisplayFWUpdateManager>();
                 var FWUpdateSettings = DisplayFWUpdateManager.LoadFWUpdateSettings();
 
                 capabilityDatas.Clear();
-                capabilityDatas = CapabilityManager.CapabilityManager.LoadCapabilityData();
+                capabilityDatas = CapabilityManager.LoadCapabilityData();
 
                 DateTime dateNow = DateTime.Now.Date;
 
@@ -237,7 +235,7 @@ namespace DisplayWidgetCenter
 
                     if (isFoundData)
                     {
-                        var currentVersion = CapabilityManager.CapabilityManager.GetFWVersionFromList(
+                        var currentVersion = CapabilityManager.GetFWVersionFromList(
                             capabilityDatas,
                             displayFWUpdateManager.ModelName,
                             displayFWUpdateManager.SeriesNumber
@@ -309,12 +307,12 @@ namespace DisplayWidgetCenter
                 string newMCUVersion = null;
                 bool isNewFW = false;
 
-                var capabilityDatas = new List<CapabilityManager.CapabilityManager>();
+                var capabilityDatas = new List<CapabilityManager>();
                 var displayFWInformations = new List<DisplayFWUpdateManager>();
                 var FWUpdateSettings = DisplayFWUpdateManager.LoadFWUpdateSettings();
 
                 capabilityDatas.Clear();
-                capabilityDatas = CapabilityManager.CapabilityManager.LoadCapabilityData();
+                capabilityDatas = CapabilityManager.LoadCapabilityData();
 
                 DateTime dateNow = DateTime.Now.Date;
 
@@ -429,14 +427,14 @@ namespace DisplayWidgetCenter
                 String findUrl = null;
                 String mcuFWVersion = "";
 
-                var capabilityDatas = new List<CapabilityManager.CapabilityManager>();
+                var capabilityDatas = new List<CapabilityManager>();
 
                 capabilityDatas.Clear();
-                capabilityDatas = CapabilityManager.CapabilityManager.LoadCapabilityData();
+                capabilityDatas = CapabilityManager.LoadCapabilityData();
 
                 var displayFWUpdateManager = new DisplayFWUpdateManager();
 
-                var fwVersion = CapabilityManager.CapabilityManager.GetFWVersionFromList(capabilityDatas, modelName, serialNumber);
+                var fwVersion = CapabilityManager.GetFWVersionFromList(capabilityDatas, modelName, serialNumber);
 
                 // Model names containing "mca" (any case) skip the capability version. They use
                 // the trailing digits of HIDDeviceVariables.FWVersion instead, so "V1.23" gives

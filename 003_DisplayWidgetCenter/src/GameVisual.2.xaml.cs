@@ -10,10 +10,8 @@ using Newtonsoft.Json.Schema;
 using Newtonsoft.Json;
 using System.Data.Common;
 using System.Security.RightsManagement;
-using System.Printing;
 using System.Windows.Interop;
 using Microsoft.Win32;
-using static DisplayWidgetCenter.TriggerWindow;
 using System.Net.NetworkInformation;
 using System.CodeDom;
 

@@ -10,8 +10,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Windows.Win32;
-using Windows.Win32.Graphics.Gdi;
 
 namespace DisplayWidgetCenter
 {

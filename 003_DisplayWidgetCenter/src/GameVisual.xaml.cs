@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using System.ServiceModel;
-using IPCService;
-using IPCServiceProArt;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

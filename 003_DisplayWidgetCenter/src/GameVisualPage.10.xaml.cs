@@ -11,7 +11,6 @@ using System.Windows.Markup;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using System.Linq;
-using gclib = DisplayIpc.gclib;
 using System.Windows.Ink;
 
 namespace DisplayWidgetCenter

@@ -1,34 +1,26 @@
 using System;
 using H.Pipes;
-using H.Pipes.AccessControl;
 using System.Diagnostics;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DisplayMateOLEDPQv3_3;
 using System.Linq;
-using static DisplayWidgetCenter.WindowsAPI;
 using CommunityToolkit.Mvvm.Input;
 using System.Threading;
-using WindowsDesktop;
 using System.Diagnostics.Eventing.Reader;
 using System.Windows.Threading;
 using Newtonsoft.Json;
-using static DisplayIpc.DisplayIpcProtocol;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using System.Windows.Interop;
-using static DisplayWidgetCenter.DisplayCast.DisplayInfo;
 using WPFLocalizeExtension.Engine;
 using Serilog;
 using HidLibrary;
 using System.Windows.Automation;
-using DisplayWidgetCenter.AICoreTrackerIpc;
-using DisplayWidgetCenter.AIGameVisual;
-using DisplayWidgetCenter.Properties;
+using DisplayWidget.AIGameVisual;
 using Point = System.Windows.Point;
 
 #pragma warning disable 162

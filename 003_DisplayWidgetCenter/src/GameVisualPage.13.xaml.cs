@@ -1,12 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using DisplayWidgetCenter.Common;
-using DisplayWidgetCenter.CustomControl;
-using DisplayWidgetCenter.CustomizedSpline;
-using DisplayWidgetCenter.Custom_API;
-using DisplayWidgetCenter.Model;
-using DisplayWidgetCenter.TailoredUI;
-using DisplayWidgetCenter.UnifiedConfig;
-using DisplayWidgetCenter.Utility;
 using System;
 using System.IO.Pipes;
 using System.Linq;

@@ -1,4 +1,3 @@
-using DisplayClassLibrary;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.ComponentModel;

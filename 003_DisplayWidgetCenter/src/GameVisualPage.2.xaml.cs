@@ -780,5 +780,152 @@ namespace DisplayWidgetCenter
         {
             return vcpAPI.SetCaliCtrlOControlMode(ptr, 0x0101); // PC mode
         }
+
+        // Merged from GameVisualPage.6.xaml.cs (older piece, left out of the build): callers in GameVisualPage.cs and Page.xaml.cs.
+        public void GetSetFrameRateBoostGroup(bool isEnable)
+        {
+            if (isEnable == true)
+            {
+                // Enabling frame rate boost disables and hides the ASCR controls. Disabling frame
+                // rate boost does not make them visible again.
+                SetASCRGroup(false);
+                ASCRLabel.Visibility = Visibility.Hidden;
+                ASCRCB_STD.Visibility = Visibility.Hidden;
+                ASCRStatus.Visibility = Visibility.Hidden;
+                FrameRateBoostLabel.IsEnabled = true;
+                FrameRateBoostCB.IsEnabled = true;
+            }
+            else
+            {
+                FrameRateBoostLabel.IsEnabled = false;
+                FrameRateBoostCB.IsEnabled = false;
+            }
+        }
+
+        /// <summary>
+        /// Enables or locks colour temperature. On disable the combo shows either the current
+        /// setting or a default index, then is greyed with #5e5e5e.
+        /// </summary>
+        public void SetColorTempGroup(bool isEnable)
+        {
+            if (DeviceStatus.Series == ProductLine.ProArt) //ProArt
+            {
+                if (isEnable == true)
+                {
+                    ProArtColorTempLabel.IsEnabled = true;
+                    ProArtColorTempCombo.IsEnabled = true;
+                    // The foreground is set for each theme because the disable path paints it
+                    // #5e5e5e. A theme other than these three keeps whatever colour it had.
+                    if (DeviceStatus.DeviceTheme == ThemeStyle.Light)
+                    {
+                        ProArtColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
+                    }
+                    else if (DeviceStatus.DeviceTheme == ThemeStyle.Standard)
+                    {
+                        ProArtColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#000000"));
+                    }
+                    else if (DeviceStatus.DeviceTheme == ThemeStyle.ProArt)
+                    {
+                        ProArtColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ebebeb"));
+                    }
+                }
+                else
+                {
+                    ProArtColorTempLabel.IsEnabled = false;
+                    if (DisplayVariables.IsPowerSavingMode || DisplayVariables.IsEnableHDR)
+                    {
+                        // Under power saving or HDR the locked combo mirrors the current colour
+                        // temperature setting; otherwise it falls back to index 2.
+                        ProArtColorTempCombo.SelectedIndex = (int)CurrentSettings.ColorTemp;
+                    }
+                    else
+                    {
+                        ProArtColorTempCombo.SelectedIndex = 2;
+                    }
+                    ProArtColorTempCombo.IsEnabled = false;
+                    ProArtColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#5e5e5e"));
+                }
+            }
+            else //Standard
+            {
+                if (isEnable == true)
+                {
+                    if (DeviceStatus.Series == ProductLine.Rog)
+                    {
+                        // ROG models whose name contains "VG", in any letter case, use
+                        // ColorTempCombo; other ROG models use GamingColorTempCombo. Only one of
+                        // the two combos is enabled at a time.
+                        if (DeviceStatus.DeviceName.ToUpper().Contains("VG"))
+                        {
+                            GamingColorTempCombo.IsEnabled = false;
+                            ColorTempCombo.IsEnabled = true;
+                        }
+                        else
+                        {
+                            GamingColorTempCombo.IsEnabled = true;
+                            ColorTempCombo.IsEnabled = false;
+                        }
+                        ColorTempLabel.IsEnabled = true;
+                    }
+                    else
+                    {
+                        GamingColorTempCombo.IsEnabled = false;
+                        ColorTempCombo.IsEnabled = true;
+                        ColorTempLabel.IsEnabled = true;
+                    }
+                    if (DeviceStatus.DeviceTheme == ThemeStyle.Light)
+                    {
+                        GamingColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
+                        ColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
+                    }
+                    else if (DeviceStatus.DeviceTheme == ThemeStyle.Standard)
+                    {
+                        GamingColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#000000"));
+                        ColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#000000"));
+                    }
+                    else if (DeviceStatus.DeviceTheme == ThemeStyle.ProArt)
+                    {
+                        GamingColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ebebeb"));
+                        ColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ebebeb"));
+                    }
+                }
+                else
+                {
+                    ColorTempLabel.IsEnabled = false;
+                    // Both combos get the same index, whichever one is in use. Under power saving
+                    // or HDR it mirrors the current colour temperature; otherwise it is index 2.
+                    if (DisplayVariables.IsPowerSavingMode || DisplayVariables.IsEnableHDR)
+                    {
+                        GamingColorTempCombo.SelectedIndex = (int)CurrentSettings.ColorTemp;
+                        ColorTempCombo.SelectedIndex = (int)CurrentSettings.ColorTemp;
+                    }
+                    else
+                    {
+                        GamingColorTempCombo.SelectedIndex = 2;
+                        ColorTempCombo.SelectedIndex = 2;
+                    }
+                    // Only the combo picked for this model by the same name test is disabled and
+                    // greyed here; the other one's state is left unchanged.
+                    if (DeviceStatus.Series == ProductLine.Rog)
+                    {
+                        if (DeviceStatus.DeviceName.ToUpper().Contains("VG"))
+                        {
+                            ColorTempCombo.IsEnabled = false;
+                            ColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#5e5e5e"));
+                        }
+                        else
+                        {
+                            GamingColorTempCombo.IsEnabled = false;
+                            GamingColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#5e5e5e"));
+                        }
+                    }
+                    else
+                    {
+                        ColorTempCombo.IsEnabled = false;
+                        ColorTempCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#5e5e5e"));
+                    }
+                }
+            }
+        }
     }
 }

@@ -9,8 +9,7 @@ using Newtonsoft.Json;
 using System.Windows.Threading;
 using HidLibrary;
 using System.Net.NetworkInformation;
-using DisplayWidgetCenter.AIGameVisual;
-using Windows.UI.WebUI;
+using DisplayWidget.AIGameVisual;
 
 namespace DisplayWidgetCenter
 {

@@ -1,20 +1,8 @@
-using DisplayConnectModule;
-using DisplayMcckCore;
-using DisplayWidgetCenter.MVVM.Model.API.AIGamingAPI;
-using DisplayWidgetCenter.MVVM.Model.API.AIGamingAPI.Entity;
-using DisplayWidgetCenter.MVVM.Model.Service;
-using DisplayWidgetCenter.MVVM.Model.Utils;
-using DisplayWidgetCenter.MVVM.View;
-using DisplayWidgetCenter.MVVM.View.Controls;
-using DisplayWidgetCenter.MVVM.View.Dialog;
-using DisplayWidgetCenter.MVVM.View.Dialog.ColorPicker;
-using DisplayWidgetCenter.Properties;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using static DisplayConnectModule.DisplayHelper;
 using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace DisplayWidgetCenter

@@ -8,8 +8,6 @@ using Microsoft.Win32;
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json.Linq;
 using System.Threading;
-using static DisplayWidgetCenter.CAPI;
-using static DisplayWidgetCenter.CommSetting;
 
 namespace DisplayWidgetCenter
 {

@@ -1,4 +1,4 @@
-using DisplayWidgetCenter.AIGameVisual;
+using DisplayWidget.AIGameVisual;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Serilog;
@@ -16,7 +16,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Image = System.Drawing.Image;
 using static System.Net.Mime.MediaTypeNames;
-using static DsUtils;
 using System.Windows.Media.TextFormatting;
 using System.Collections;
 using System.Windows.Media.Effects;

@@ -1,4 +1,4 @@
-using AIGameVisual;
+using DisplayWidget.AIGameVisual;
 using DisplayWidgetCenter;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -11,20 +11,10 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using static DisplayWidgetCenter.vcpAPI;
 using System.Windows.Threading; 
 using System.Windows.Interop;
-using static DisplayWidgetCenter.UIElements.CheckBoxWithTeachingTip;
 using System.Windows.Documents;
-using DisplayWidgetCenter.Page;
-using DisplayWidgetCenter.Page.BlackLightController;
-using DisplayWidgetCenter.CalibrationHandler;
-using DisplayWidgetCenter.UIPages;
-using Ipc;
-using DisplayPerformanceMode;
-using DisplayWidgetCenter.UIElements;
 using CommunityToolkit.Mvvm.ComponentModel;
-using static DisplayWidgetCenter.BackUpData;
 
 namespace DisplayWidgetCenter
 {

@@ -9,13 +9,8 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Serilog;
-using static DisplayWidgetCenter.VCPDefaultValues;
-using DWC_ModeSetting;
-using DWC_Settings;
-using PresetFile;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using DWC_FeatureSettings;
 
 namespace DisplayWidgetCenter
 {

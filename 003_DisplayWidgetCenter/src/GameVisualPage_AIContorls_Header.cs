@@ -1,7 +1,5 @@
 using DisplayIpc;
 using DisplayWidget.AIGameVisual;
-using MonitorAPILib;
-using MonitorInfoCLR;
 using Serilog;
 using System;
 using System.Threading;

@@ -1,4 +1,3 @@
-using DDCStructures;
 using Serilog;
 using System;
 using System.Collections.Generic;

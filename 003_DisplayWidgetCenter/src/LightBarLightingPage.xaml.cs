@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using DisplayIPCService;
 using DisplayIpc;
 using H.Pipes;
 using ScreenLightBar;

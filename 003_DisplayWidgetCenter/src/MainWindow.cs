@@ -1,9 +1,5 @@
 #nullable disable
-using DisplayWidgetCenter.DDCCI;
-using DisplayWidgetCenter.DDCCI.Device;
 using DisplayWidgetCenter.GameAssistSettings;
-using DisplayWidgetCenter.VirtualScreen;
-using DisplayWidgetCenter.D3DManager;
 using Microsoft.Win32;
 using MonitorInfoCLRAPI;
 using System;

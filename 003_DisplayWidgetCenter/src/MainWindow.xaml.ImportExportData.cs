@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ServiceModel;
 using Serilog;
-using DDCHelper;
 using System.IO;
 using System.IO.Pipes;
 using static DisplayWidgetCenter.LanguageManager;

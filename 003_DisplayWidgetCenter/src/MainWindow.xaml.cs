@@ -1,8 +1,4 @@
-using DisplayWidgetCenter.DDCCI;
-using DisplayWidgetCenter.DDCCI.Device;
 using DisplayWidgetCenter.GameAssistSettings;
-using DisplayWidgetCenter.VirtualScreen;
-using DisplayWidgetCenter.D3DManager;
 using MonitorInfoCLRAPI;
 using Serilog;
 using System;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Interop;
-using DisplayWidgetCenter.Classes;
 using DisplayIpc;
 using DisplayWidgetCenter;
 

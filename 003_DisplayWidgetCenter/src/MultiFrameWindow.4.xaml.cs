@@ -1,6 +1,3 @@
-using DisplayWidgetCenter.ViewModels;
-using DisplayWidgetCenter.ViewModels.Classes;
-using DisplayWidgetCenter.ViewModels.Interfaces;
 using System;
 using System.Drawing;
 using System.Security.Cryptography;

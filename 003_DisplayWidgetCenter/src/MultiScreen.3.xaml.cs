@@ -7,7 +7,6 @@ using System.Windows.Input;
 using DisplayWidgetCenter.CalibrationReport;
 using System.Windows.Media.Imaging;
 using MultiFrameContainer = System.Collections.Generic.Dictionary<string, int>;
-using static DisplayWidgetCenter.Properties.Resources;
 using System.Collections.Generic;
 using Point = System.Windows.Point;
 using Serilog;

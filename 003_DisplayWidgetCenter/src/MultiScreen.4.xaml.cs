@@ -1,4 +1,3 @@
-using DisplayWidgetCenter.Meta;
 using Serilog;
 using System;
 using System.Diagnostics;

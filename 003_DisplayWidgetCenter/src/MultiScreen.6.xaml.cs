@@ -3,9 +3,6 @@ namespace DisplayWidgetCenter
     using Serilog;
     using System;
     using System.Windows.Controls;
-    using static DisplayIPC.HotKeySetting;
-    using static DisplayIPC.VCPAPI_CLR;
-    using static DisplayWidgetCenter.ROGPipeProxy;
     using static DisplayWidgetCenter.AppEventManager;
 
     /// <summary>

@@ -1,5 +1,3 @@
-using BriveriaScreenXpert.AppEventTrack;
-using DisplayWidget.OSDControl;
 using HidLibrary;
 using Newtonsoft.Json.Linq;
 using SharpDX.DirectInput;

@@ -1,4 +1,3 @@
-using DisplayWidgetCenter.I18n;
 using System;
 using System.Globalization;
 using H.Formatters;

@@ -1,6 +1,5 @@
 using H.Pipes.Args;
 using IWshRuntimeLibrary;
-using JWTool;
 using Newtonsoft.Json;
 using Serilog;
 using System;

@@ -9,7 +9,6 @@ using Serilog;
 using Serilog.Debugging;
 using System.Drawing;
 using System.Linq;
-using static DisplayWidgetCenter.GameVisualParameters_LG;
 using System.Runtime.Remoting.Contexts;
 
 namespace DisplayWidgetCenter

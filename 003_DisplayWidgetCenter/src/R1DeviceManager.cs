@@ -1,8 +1,8 @@
+using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DisplayWidgetSharedDataTypes.DataTypes;
 
 namespace DisplayWidgetCenter
 {

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using DisplayIpc;
 using H.Pipes;
 using H.Pipes.Args;
-using H.Pipes.Events;
 using Serilog;
 
 namespace DisplayWidgetCenter

@@ -1,5 +1,3 @@
-using DisplayWidgetCenter.DisplayIPC;
-using DisplayWidgetCenter.ErrorHandling;
 using Newtonsoft.Json;
 using Serilog;
 using System;

@@ -46,4 +46,29 @@ namespace IWshRuntimeLibrary
         [return: MarshalAs(UnmanagedType.IDispatch)]
         object CreateShortcut([MarshalAs(UnmanagedType.BStr), In] string PathLink);
     }
+
+    /// <summary>
+    /// WshShell object (CLSID 72C24DD5-D70A-438B-8A42-98424B88AFB8), seen through IWshShell
+    /// </summary>
+    [ComImport]
+    [Guid("F935DC21-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface WshShell : IWshShell
+    {
+    }
+
+    /// <summary>
+    /// Shortcut (.lnk) returned by IWshShell.CreateShortcut
+    /// </summary>
+    [ComImport]
+    [Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface IWshShortcut
+    {
+        /// <summary>
+        /// Property
+        /// </summary>
+        [DispId(1004)]
+        string TargetPath { get; set; }
+    }
 }

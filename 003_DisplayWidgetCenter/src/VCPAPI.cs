@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Interop;
-using static DisplayWidgetCenter.DDCCIBase;
 using static DisplayWidgetCenter.VCPAPI;
 
 namespace DisplayWidgetCenter
@@ -3032,5 +3031,65 @@ namespace DisplayWidgetCenter
             Overclocking = 64,
             IncreaseBrightness = 512,
         }
+
+        // Merged from VCPAPI.3.cs (older copy, left out of the build): members its callers still use.
+        public bool SetLanguage(IntPtr hMonitor, uint dwNewValue)
+        {
+            return SetVCPFeatureInternal(hMonitor, 0xCC, dwNewValue);
+        }
+
+        public bool GetLanguage(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0xCC, ref currentValue, ref maxValue);
+        }
+
+        public bool GetRed(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0x16, ref currentValue, ref maxValue);
+        }
+
+        public bool GetGreen(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0x18, ref currentValue, ref maxValue);
+        }
+
+        public bool GetBlue(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0x1A, ref currentValue, ref maxValue);
+        }
+
+        public bool GetInputSelect(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0x60, ref currentValue, ref maxValue);
+        }
+
+        public bool GetBacklight(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0x6B, ref currentValue, ref maxValue);
+        }
+
+        public bool GetBlackLevelRed(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0x6C, ref currentValue, ref maxValue);
+        }
+
+        public bool GetBlackLevelGreen(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0x6E, ref currentValue, ref maxValue);
+        }
+
+        public bool GetBlackLevelBlue(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            return GetVCPFeatureInternal(hMonitor, 0x70, ref currentValue, ref maxValue);
+        }
+
+        // Merged from VCPAPI.4.cs (older copy, left out of the build).
+        public bool GetColorTemp(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
+        {
+            bool result = false;
+            result = GetVCPFeatureInternal(hMonitor, 0x14, ref currentValue, ref maxValue);
+            return result;
+        }
+
     }
 }

@@ -1,6 +1,5 @@
+using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using MonitorInfoCLR;
-using R1Bridge.Native;
 using Serilog;
 using System;
 using System.Collections.ObjectModel;

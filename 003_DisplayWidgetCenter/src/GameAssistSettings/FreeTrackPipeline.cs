@@ -1,6 +1,5 @@
 using HidLibrary;
 using Newtonsoft.Json;
-using R1Bridge.Native;
 using Serilog;
 using System;
 using System.Runtime.InteropServices;

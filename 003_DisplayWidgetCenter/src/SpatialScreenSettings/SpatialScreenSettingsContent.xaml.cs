@@ -21,9 +21,7 @@ using Control = System.Windows.Controls.Control;
 using Image = System.Windows.Controls.Image;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using DisplayBooster.Device.VCPHandler;
 using ScreenPurifyButton = System.Windows.Controls.Button;
-using SlewLib;
 using System.Runtime;
 
 namespace DisplayWidgetCenter.SpatialScreenSettings

@@ -1,6 +1,4 @@
 using DisplayIpc;
-using DisplayWidgetCenter.Common;
-using DisplayWidgetCenter.DeviceDetectionSupervisor;
 using DisplayWidgetCenter.VirtualScreenSettings;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -21,7 +19,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using WPFLocalizeExtension.Engine;
-using static DisplayWidgetCenter.Common.CommonPathProvider;
 using System.Windows.Media.Media3D;
 namespace DisplayWidgetCenter.SpatialScreenSettings
 {

@@ -1,5 +1,4 @@
 using DisplayWidgetCenter.CustomComponent;
-using DisplayWidgetCenter.Helper;
 using Serilog;
 using System;
 using System.ComponentModel;

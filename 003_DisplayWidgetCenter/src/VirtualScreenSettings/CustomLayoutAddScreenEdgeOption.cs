@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 
 namespace DisplayWidgetCenter.VirtualScreenSettings

@@ -1,3 +1,5 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace DisplayWidgetCenter.VirtualScreenSettings
 {
     // Mutable workspace for the fixed-size performance widget.

@@ -1,6 +1,4 @@
 using DisplayIpc;
-using DisplayWidgetCenter.Common;
-using DisplayWidgetCenter.LINK;
 using Newtonsoft.Json;
 using System;
 using System.IO;

@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -13,8 +14,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using CommunityToolkit.Mvvm.Input;
-using DisplayWidgetCenter.Appsettings;
-using DisplayWidgetCenter.PopupManager;
 using DisplayWidgetCenter.Pages.VirtualScreenSettings.Language;
 using Microsoft.Win32;
 using Newtonsoft.Json;
