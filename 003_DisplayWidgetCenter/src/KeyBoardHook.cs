@@ -100,7 +100,8 @@ namespace DisplayWidgetCenter
 
         public void HotKeyStart()
         {
-            IsHotKeyHookStart = Install();
+            IsHotKeyHookStart = true;
+            Install();
         }
 
         public void HotKeyStop()
@@ -111,7 +112,8 @@ namespace DisplayWidgetCenter
 
         public void Start()
         {
-            IsKVMHookStart = Install();
+            IsKVMHookStart = true;
+            Install();
         }
 
         public void Stop()
@@ -120,11 +122,11 @@ namespace DisplayWidgetCenter
             Uninstall();
         }
 
-        private bool Install()
+        private void Install()
         {
             if (hookHandle != IntPtr.Zero)
             {
-                return true;
+                return;
             }
 
             try
@@ -138,8 +140,6 @@ namespace DisplayWidgetCenter
             {
                 Log.Error("[DisplayWidgetCenter::KeyBoardHook.Install] Error: " + ex.ToString());
             }
-
-            return hookHandle != IntPtr.Zero;
         }
 
         private void Uninstall()
