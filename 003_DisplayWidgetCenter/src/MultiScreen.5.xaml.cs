@@ -111,7 +111,7 @@ namespace DisplayWidgetCenter
                 && this.ShiftCB.IsChecked == true
                 && this.LeftCB.IsChecked == true)
             {
-                this.keyBoardHook.CodeGroup = ValtaTroPBPx3Left2Right1;
+                this.keyBoardHook.CodeGroup = (uint)KVMKeyGroup.KEYBOARD_KEY_GROUP_Shift_Left;
                 Serilog.Log.Debug("[DisplayWidgetCenter::SetKVMKeyGroup] Shift + Left !  keyBoardHook.CodeGroup: " + this.keyBoardHook.CodeGroup.ToString());
                 this.SwitchHotkeyLabel.Content = "Switch Hotkey：Shift + Left ";
             }
