@@ -25,14 +25,18 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
         private const uint BrightnessCode = 0x10;
         private readonly VCPAPI vcpAPI = new VCPAPI();
 
-        /// <summary>One monitor answering brightness and the EZ OSD code; returns its physical handle.</summary>
+        /// <summary>One monitor (HMONITOR 1, the one under the cursor) answering brightness and the EZ OSD code; returns its physical handle.</summary>
         private static IntPtr OpenMonitor()
         {
             StubSetMonitorCount(1);
             StubSetCapabilities(0, "(vcp(10 12 EB))");
             StubSetVCPFeature(0, BrightnessCode, 50, 100);
             StubSetVCPFeature(0, EzOsdCode, 99, 99);
-            return new DisplayManager().GetTargetDisplayPhysicalMonitorsArray()[0].hPhysicalMonitor;
+            uint count = 0;
+            DDCMethods.GetNumberOfPhysicalMonitorsFromHMONITOR((IntPtr)1, ref count);
+            var monitors = new DDCStructures.PHYSICAL_MONITOR[count];
+            DDCMethods.GetPhysicalMonitorsFromHMONITOR((IntPtr)1, count, monitors);
+            return monitors[0].hPhysicalMonitor;
         }
 
         private uint ReadVcp(IntPtr monitor, uint code)
@@ -129,7 +133,7 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
             }
         }
 
-        [Fact]
+        [WindowsOnlyFact("HotKeyClass builds a DisplayManager, whose DisplayFWUpdateManager holds a WPF window; Mono cannot load WPF.")]
         public void HotKeys_AreSavedAndLoadedBack()
         {
             HotKeyClass brightness = SaveBrightnessHotKey().Single(h => h.HotKeyId == HotKeyGroup.Brightness);
@@ -138,11 +142,7 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
             Assert.Equal((0x42, "Ctrl + Alt + B"), (brightness.PlusKeyCode, brightness.PlusKeySetString));
         }
 
-        /// <summary>
-        /// HotKeyClass turns the hook's key code into a WPF Key with KeyInterop, which Mono's
-        /// WindowsBase does not implement, so this runs on Windows only.
-        /// </summary>
-        [WindowsOnlyFact]
+        [WindowsOnlyFact("As above, and KeyInterop, which Mono's WindowsBase does not implement.")]
         public void HotKeys_PressedCombinationSetsItsVcpValueAndOthersDoNothing()
         {
             IntPtr monitor = OpenMonitor();
@@ -166,7 +166,7 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
             }
         }
 
-        [Fact]
+        [WindowsOnlyFact("Gamepad holds a HotKeyPage (WPF) and a DisplayManager; Mono cannot load WPF.")]
         public void Gamepad_ButtonsBecomeTheirEzOsdSteps()
         {
             IntPtr monitor = OpenMonitor();
@@ -188,7 +188,8 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
                 polling.Wait(2000);
             }
         }
-            [Fact]
+
+        [Fact]
         public void Schedule_TriggerIsSetForItsMinuteAndNeverForOneBegun()
         {
             var trigger = new TimerTrigger();
@@ -210,14 +211,14 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
         }
     }
 
-    /// <summary>A fact skipped where Mono runs the tests.</summary>
+    /// <summary>A fact skipped, with its reason, where Mono runs the tests.</summary>
     public sealed class WindowsOnlyFactAttribute : FactAttribute
     {
-        public WindowsOnlyFactAttribute()
+        public WindowsOnlyFactAttribute(string reason)
         {
             if (Type.GetType("Mono.Runtime") != null)
             {
-                Skip = "Needs WPF's KeyInterop, which Mono lacks.";
+                Skip = reason;
             }
         }
     }
