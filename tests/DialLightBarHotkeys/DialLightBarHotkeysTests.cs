@@ -1,6 +1,6 @@
 // Jobs 10-12: the MCA02 dial (HidLibrary stand-in), hotkeys and gamepad (SharpDX stand-in) driving the
-// monitor over DDC/CI (dxva2 stand-in, the monitor found under the cursor through the user32
-// stand-in), the light bar (ScreenLightBar stand-in) and its schedule.
+// monitor over DDC/CI (dxva2 stand-in), and the light bar schedule. The hotkey and gamepad paths find
+// the monitor under the cursor through user32, so they run on Windows only.
 using System;
 using System.Linq;
 using System.Reflection;
