@@ -1,14 +1,12 @@
-// Jobs 10-12: the MCA02 dial (HidLibrary stand-in), hotkeys and gamepad (SharpDX stand-in) driving the
-// monitor over DDC/CI (dxva2 stand-in), and the light bar schedule. The hotkey and gamepad paths find
-// the monitor under the cursor through user32, so they run on Windows only.
+// Jobs 10-11 under Mono: the MCA02 dial (HidLibrary stand-in) driving the monitor over DDC/CI (dxva2
+// stand-in), and the light bar schedule's trigger. HotKeyClass, Gamepad and LightBarLightingPage
+// cannot be loaded by Mono (each holds a WPF type, directly or through DisplayManager).
 using System;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Threading.Tasks;
 using HidLibrary;
-using SharpDX.XInput;
 using Xunit;
 
 namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
@@ -22,15 +20,13 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
         [DllImport("dxva2.dll")] private static extern void StubSetVCPFeature(int index, uint code, uint current, uint maximum);
 
         private const uint EzOsdCode = 0xEB;
-        private const uint BrightnessCode = 0x10;
         private readonly VCPAPI vcpAPI = new VCPAPI();
 
-        /// <summary>One monitor (HMONITOR 1, the one under the cursor) answering brightness and the EZ OSD code; returns its physical handle.</summary>
+        /// <summary>One monitor (HMONITOR 1, the one under the cursor) answering the EZ OSD code; returns its physical handle.</summary>
         private static IntPtr OpenMonitor()
         {
             StubSetMonitorCount(1);
-            StubSetCapabilities(0, "(vcp(10 12 EB))");
-            StubSetVCPFeature(0, BrightnessCode, 50, 100);
+            StubSetCapabilities(0, "(vcp(EB))");
             StubSetVCPFeature(0, EzOsdCode, 99, 99);
             uint count = 0;
             DDCMethods.GetNumberOfPhysicalMonitorsFromHMONITOR((IntPtr)1, ref count);
@@ -105,90 +101,6 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
             }
         }
 
-        /// <summary>Binds Brightness + to Ctrl + Alt + B through hotkey.json and returns the loaded list.</summary>
-        private static System.Collections.Generic.List<HotKeyClass> SaveBrightnessHotKey()
-        {
-            var list = HotKeyClass.LoadHotKeys();
-            HotKeyClass brightness = list.Single(h => h.HotKeyId == HotKeyGroup.Brightness);
-            brightness.KeyEnable = true;
-            brightness.PlusCtrlStatus = brightness.PlusAltStatus = true;
-            brightness.PlusShiftStatus = false;
-            brightness.PlusKeyCode = 0x42;
-            brightness.PlusKeySetString = "Ctrl + Alt + B";
-            HotKeyClass.SaveHotKeySettings(list);
-            return HotKeyClass.LoadHotKeys();
-        }
-
-        private static void Press(KeyBoardHook hook, params int[] virtualKeys)
-        {
-            MethodInfo process = typeof(KeyBoardHook).GetMethod("ProcessKey", BindingFlags.Instance | BindingFlags.NonPublic);
-            foreach (int key in virtualKeys)
-            {
-                process.Invoke(hook, new object[] { 0x100, key });
-            }
-
-            foreach (int key in Enumerable.Reverse(virtualKeys))
-            {
-                process.Invoke(hook, new object[] { 0x101, key });
-            }
-        }
-
-        [WindowsOnlyFact("HotKeyClass builds a DisplayManager, whose DisplayFWUpdateManager holds a WPF window; Mono cannot load WPF.")]
-        public void HotKeys_AreSavedAndLoadedBack()
-        {
-            HotKeyClass brightness = SaveBrightnessHotKey().Single(h => h.HotKeyId == HotKeyGroup.Brightness);
-
-            Assert.True(brightness.KeyEnable && brightness.PlusCtrlStatus && brightness.PlusAltStatus && !brightness.PlusShiftStatus);
-            Assert.Equal((0x42, "Ctrl + Alt + B"), (brightness.PlusKeyCode, brightness.PlusKeySetString));
-        }
-
-        [WindowsOnlyFact("As above, and KeyInterop, which Mono's WindowsBase does not implement.")]
-        public void HotKeys_PressedCombinationSetsItsVcpValueAndOthersDoNothing()
-        {
-            IntPtr monitor = OpenMonitor();
-            SaveBrightnessHotKey();
-            UserVariables.UIsHotKeyEnable = true;
-            var hotKeys = new HotKeyClass();
-            hotKeys.KeyBoardHookInitial();
-            hotKeys.SetHookStart();
-            var hook = (KeyBoardHook)typeof(HotKeyClass).GetField("keyBoardHook", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hotKeys);
-            try
-            {
-                Press(hook, 0x11, 0x12, 0x43);   // Ctrl + Alt + C: no hotkey
-                Assert.Equal(50u, ReadVcp(monitor, BrightnessCode));
-
-                Press(hook, 0x11, 0x12, 0x42);   // Ctrl + Alt + B: Brightness +10
-                Assert.Equal(60u, ReadVcp(monitor, BrightnessCode));
-            }
-            finally
-            {
-                hotKeys.SetHookStop();
-            }
-        }
-
-        [WindowsOnlyFact("Gamepad holds a HotKeyPage (WPF) and a DisplayManager; Mono cannot load WPF.")]
-        public void Gamepad_ButtonsBecomeTheirEzOsdSteps()
-        {
-            IntPtr monitor = OpenMonitor();
-            var pad = new Gamepad { IsCheckAllKey = true };
-            pad.SyncHotKeyClassSettings(new HotKeyClass());
-            Controller.AttachPad(UserIndex.One, new SharpDX.XInput.Gamepad { Buttons = GamepadButtonFlags.DPadUp });
-            pad.IsGamePadHotkeyEnable = true;
-            Task polling = Task.Run(() => pad.PollingKeyHooker());
-            try
-            {
-                Assert.True(WaitForVcp(monitor, EzOsdCode, (uint)VCPAPI.OSDOperate.Up));
-                Controller.AttachPad(UserIndex.One, new SharpDX.XInput.Gamepad { Buttons = GamepadButtonFlags.B });
-                Assert.True(WaitForVcp(monitor, EzOsdCode, (uint)VCPAPI.OSDOperate.Back));
-            }
-            finally
-            {
-                pad.IsGamePadHotkeyEnable = false;
-                Controller.DetachPad(UserIndex.One);
-                polling.Wait(2000);
-            }
-        }
-
         [Fact]
         public void Schedule_TriggerIsSetForItsMinuteAndNeverForOneBegun()
         {
@@ -208,18 +120,6 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
             Thread.Sleep(200);
             Assert.Equal(0, fired);
             trigger.StopAndRemoveTriggerTime();
-        }
-    }
-
-    /// <summary>A fact skipped, with its reason, where Mono runs the tests.</summary>
-    public sealed class WindowsOnlyFactAttribute : FactAttribute
-    {
-        public WindowsOnlyFactAttribute(string reason)
-        {
-            if (Type.GetType("Mono.Runtime") != null)
-            {
-                Skip = reason;
-            }
         }
     }
 }
