@@ -16,7 +16,6 @@ namespace DisplayWidgetCenter
     /// </summary>
     public partial class HotKeyPage : BasePage
     {
-        private readonly MainWindow mainWindow;
         private readonly HotKeyClass hotKeyClass = new HotKeyClass();
         private readonly Gamepad gamepad;
         private List<HotKeyClass> hotKeyList = new List<HotKeyClass>();
@@ -28,7 +27,6 @@ namespace DisplayWidgetCenter
         public HotKeyPage(MainWindow mainWin) : base()
         {
             InitializeComponent();
-            mainWindow = mainWin;
             hotKeyClass.KeyBoardHookInitial();
             gamepad = new Gamepad();
             gamepad.SyncHotKeyPageSettings(this);
