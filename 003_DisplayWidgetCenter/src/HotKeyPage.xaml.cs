@@ -20,7 +20,6 @@ namespace DisplayWidgetCenter
         private readonly Gamepad gamepad;
         private List<HotKeyClass> hotKeyList = new List<HotKeyClass>();
         private Task gamePadPolling;
-        private bool isSyncingUI;
         public ThemeStyle currentPageTheme = ThemeStyle.NONE;
         public uint currentLanguageCode = 2;
 
@@ -93,12 +92,7 @@ namespace DisplayWidgetCenter
         /// <summary>Called from the gamepad loop when LB + RB + LT + RT turns its control on or off.</summary>
         public void SyncGamePadEnableSettings(bool isEnable)
         {
-            Dispatcher.BeginInvoke((Action)(() =>
-            {
-                isSyncingUI = true;
-                GamePadCB.IsChecked = isEnable;
-                isSyncingUI = false;
-            }));
+            Dispatcher.BeginInvoke((Action)(() => GamePadCB.IsChecked = isEnable));
         }
 
         public void SetThemeStyle()
@@ -132,11 +126,9 @@ namespace DisplayWidgetCenter
         private void LoadHotKeyList()
         {
             hotKeyList = HotKeyClass.LoadHotKeys() ?? new List<HotKeyClass>();
-            isSyncingUI = true;
             HotKeyItems.ItemsSource = hotKeyList;
             HotKeyEnableCB.IsChecked = UserVariables.UIsHotKeyEnable;
             GamePadCB.IsChecked = gamepad.IsCheckAllKey;
-            isSyncingUI = false;
         }
 
         private void SaveAndApply()
@@ -145,31 +137,22 @@ namespace DisplayWidgetCenter
             ApplyHotKeyRuntimeState();
         }
 
-        private void HotKeyEnable_Changed(object sender, RoutedEventArgs e)
+        // Click (not Checked) events: only the user's own clicks change settings, never a refresh
+        // of the boxes from the settings.
+        private void HotKeyEnable_Click(object sender, RoutedEventArgs e)
         {
-            if (isSyncingUI)
-            {
-                return;
-            }
-
             UserVariables.UIsHotKeyEnable = HotKeyEnableCB.IsChecked == true;
             ApplyHotKeyRuntimeState();
         }
 
-        private void GamePad_Changed(object sender, RoutedEventArgs e)
+        private void GamePad_Click(object sender, RoutedEventArgs e)
         {
-            if (!isSyncingUI)
-            {
-                gamepad.IsCheckAllKey = GamePadCB.IsChecked == true;
-            }
+            gamepad.IsCheckAllKey = GamePadCB.IsChecked == true;
         }
 
-        private void HotKeyItem_Changed(object sender, RoutedEventArgs e)
+        private void HotKeyItem_Click(object sender, RoutedEventArgs e)
         {
-            if (!isSyncingUI)
-            {
-                SaveAndApply();
-            }
+            SaveAndApply();
         }
 
         /// <summary>
