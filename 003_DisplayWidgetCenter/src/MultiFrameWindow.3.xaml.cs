@@ -53,56 +53,56 @@ namespace DisplayWidgetCenter
             if (totalMonitorCount < 5)
             {
                 this.MainFrame.Opacity = 1;
-                this.MainFrame.Background = this.BrushDark;
+                this.MainFrame.Background = BrushDark;
                 this.SubMainFrame.Opacity = 1;
-                this.SubMainFrame.Background = this.BrushDark;
+                this.SubMainFrame.Background = BrushDark;
                 this.MainFrame2.Opacity = 1;
-                this.MainFrame2.Background = this.BrushDark;
+                this.MainFrame2.Background = BrushDark;
                 this.SubMainFrame2.Opacity = 1;
-                this.SubMainFrame2.Background = this.BrushDark;
+                this.SubMainFrame2.Background = BrushDark;
                 this.MainFrame3.Opacity = 1;
-                this.MainFrame3.Background = this.BrushDark;
+                this.MainFrame3.Background = BrushDark;
                 this.SubMainFrame3.Opacity = 1;
-                this.SubMainFrame3.Background = this.BrushDark;
+                this.SubMainFrame3.Background = BrushDark;
                 this.MainFrame4.Opacity = 1;
-                this.MainFrame4.Background = this.BrushDark;
+                this.MainFrame4.Background = BrushDark;
                 this.SubMainFrame4.Opacity = 1;
-                this.SubMainFrame4.Background = this.BrushDark;
+                this.SubMainFrame4.Background = BrushDark;
             }
             else
             {
                 this.MainFrameB1.Opacity = 1;
-                this.MainFrameB1.Background = this.BrushDark;
+                this.MainFrameB1.Background = BrushDark;
                 this.SubMainFrameB1.Opacity = 1;
-                this.SubMainFrameB1.Background = this.BrushDark;
+                this.SubMainFrameB1.Background = BrushDark;
                 this.MainFrameB2.Opacity = 1;
-                this.MainFrameB2.Background = this.BrushDark;
+                this.MainFrameB2.Background = BrushDark;
                 this.SubMainFrameB2.Opacity = 1;
-                this.SubMainFrameB2.Background = this.BrushDark;
+                this.SubMainFrameB2.Background = BrushDark;
                 this.MainFrameB3.Opacity = 1;
-                this.MainFrameB3.Background = this.BrushDark;
+                this.MainFrameB3.Background = BrushDark;
                 this.SubMainFrameB3.Opacity = 1;
-                this.SubMainFrameB3.Background = this.BrushDark;
+                this.SubMainFrameB3.Background = BrushDark;
                 this.MainFrameB4.Opacity = 1;
-                this.MainFrameB4.Background = this.BrushDark;
+                this.MainFrameB4.Background = BrushDark;
                 this.SubMainFrameB4.Opacity = 1;
-                this.SubMainFrameB4.Background = this.BrushDark;
+                this.SubMainFrameB4.Background = BrushDark;
                 this.MainFrameB5.Opacity = 1;
-                this.MainFrameB5.Background = this.BrushDark;
+                this.MainFrameB5.Background = BrushDark;
                 this.SubMainFrameB5.Opacity = 1;
-                this.SubMainFrameB5.Background = this.BrushDark;
+                this.SubMainFrameB5.Background = BrushDark;
                 this.MainFrameB6.Opacity = 1;
-                this.MainFrameB6.Background = this.BrushDark;
+                this.MainFrameB6.Background = BrushDark;
                 this.SubMainFrameB6.Opacity = 1;
-                this.SubMainFrameB6.Background = this.BrushDark;
+                this.SubMainFrameB6.Background = BrushDark;
                 this.MainFrameB7.Opacity = 1;
-                this.MainFrameB7.Background = this.BrushDark;
+                this.MainFrameB7.Background = BrushDark;
                 this.SubMainFrameB7.Opacity = 1;
-                this.SubMainFrameB7.Background = this.BrushDark;
+                this.SubMainFrameB7.Background = BrushDark;
                 this.MainFrameB8.Opacity = 1;
-                this.MainFrameB8.Background = this.BrushDark;
+                this.MainFrameB8.Background = BrushDark;
                 this.SubMainFrameB8.Opacity = 1;
-                this.SubMainFrameB8.Background = this.BrushDark;
+                this.SubMainFrameB8.Background = BrushDark;
             }
         }
 

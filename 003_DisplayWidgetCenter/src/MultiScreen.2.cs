@@ -2,7 +2,7 @@ using System;
 
 namespace DisplayWidgetCenter;
 
-public partial class MultiScreen : BasePage, System.Windows.Markup.IComponentConnector
+public partial class MultiScreen : BasePage
 {
 	/// <summary>
 	/// Handles unchecking of a PIPPBPStyle1 to PIPPBPStyle8 box by collapsing the PIPPBPBTN button

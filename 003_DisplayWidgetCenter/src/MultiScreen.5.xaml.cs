@@ -111,7 +111,7 @@ namespace DisplayWidgetCenter
                 && this.ShiftCB.IsChecked == true
                 && this.LeftCB.IsChecked == true)
             {
-                this.keyBoardHook.CodeGroup = ValtaTroPBPx3Left2Right1;
+                this.keyBoardHook.CodeGroup = (uint)KVMKeyGroup.KEYBOARD_KEY_GROUP_Shift_Left;
                 Serilog.Log.Debug("[DisplayWidgetCenter::SetKVMKeyGroup] Shift + Left !  keyBoardHook.CodeGroup: " + this.keyBoardHook.CodeGroup.ToString());
                 this.SwitchHotkeyLabel.Content = "Switch Hotkey：Shift + Left ";
             }
@@ -231,7 +231,7 @@ namespace DisplayWidgetCenter
 
             // Only the icon swap depends on the theme. The selection count above is kept in every
             // theme, so the limit applies everywhere.
-            if ((int)DeviceStatus.BriveriaTemplate == (int)DeviceStatus.DeviceTheme)//BRIVERIA Style
+            if ((int)ThemeStyle.ROG == (int)DeviceStatus.DeviceTheme)//BRIVERIA Style
             {
                 UpdateImageSourceUI(checkBox, imageSource);
             }
@@ -252,7 +252,7 @@ namespace DisplayWidgetCenter
                 selectCount--;
                 // The icon is restored only when the count was actually decremented. A rolled-back
                 // box keeps whatever icon it had.
-                if ((int)DeviceStatus.BriveriaTemplate == (int)DeviceStatus.DeviceTheme)//BRIVERIA Style
+                if ((int)ThemeStyle.ROG == (int)DeviceStatus.DeviceTheme)//BRIVERIA Style
                 {
                     UpdateImageSourceUI(checkBox, imageSource);
                 }                

@@ -282,5 +282,36 @@ namespace DisplayWidgetCenter
             }
 
         }
+            /// <summary>
+        /// Sets the thirteen layout icons (slots 1 to 13) to their enabled ("n") or disabled ("d")
+        /// look. Only the ROG folder holds multi-frame icons (Antigua draws from it too); other
+        /// themes keep the images they have, as in SetPIPPBPImageSource.
+        /// </summary>
+        public void SetMultiFrameImageSource(bool isMultiFrameEnable)
+        {
+            if (DeviceStatus.DeviceTheme != DisplayWidgetCenter.ThemeStyle.ROG && DeviceStatus.DeviceTheme != DisplayWidgetCenter.ThemeStyle.Antigua)
+            {
+                return;
+            }
+            // Icon number of each style box, as SubMultiFrame_Unchecked uses them.
+            string[] icons = { "01", "02", "03", "04", "11", "12", "05", "06", "08", "07", "09", "13", "10" };
+            string state = isMultiFrameEnable ? "n" : "d";
+            MainViewModel model = (MainViewModel)DataContext;
+            for (int i = 0; i < icons.Length; i++)
+            {
+                typeof(MainViewModel).GetProperty("ImageSource" + (i + 1)).SetValue(model, new System.Windows.Media.Imaging.BitmapImage(new Uri(@"../UIContent/ROG/briveria_dwc_rog_mode_style_icon_multi_frame_" + icons[i] + "_" + state + "@3x.png", UriKind.RelativeOrAbsolute)));
+            }
+        }
+
+        /// <summary>
+        /// Restyles the page for DeviceStatus.DeviceTheme: the switch-status methods set each
+        /// section's icons and labels for the theme from the section's current on/off state.
+        /// </summary>
+        public void SetThemeStyle()
+        {
+            SetMultiFrameSwitchStatus(MultiFrameCB.IsChecked == true);
+            SetPIPPBPSwitchStatus(PIPPBPCB.IsChecked == true);
+            SetKVMSwitchStatus(KVMCB.IsChecked == true);
+        }
     }
 }
