@@ -29,28 +29,6 @@ namespace DisplayWidgetCenter
         E_MF_BUTTON_MAX_COUNT = 3,
     }
 
-    // KVM switch hotkey: the modifier keys of KeyBoardHook.CodeGroup, one bit per key
-    // (Ctrl 1, Alt 2, Shift 4, Left 8). DEF (no key) switches the hook off.
-    public enum KVMKeyGroup : uint
-    {
-        KEYBOARD_KEY_GROUP_DEF = 0,
-        KEYBOARD_KEY_GROUP_Ctrl = 1,
-        KEYBOARD_KEY_GROUP_Alt = 2,
-        KEYBOARD_KEY_GROUP_Ctrl_Alt = 3,
-        KEYBOARD_KEY_GROUP_Shift = 4,
-        KEYBOARD_KEY_GROUP_Ctrl_Shift = 5,
-        KEYBOARD_KEY_GROUP_Alt_Shift = 6,
-        KEYBOARD_KEY_GROUP_Ctrl_Alt_Shift = 7,
-        KEYBOARD_KEY_GROUP_Left = 8,
-        KEYBOARD_KEY_GROUP_Ctrl_Left = 9,
-        KEYBOARD_KEY_GROUP_Alt_Left = 10,
-        KEYBOARD_KEY_GROUP_Ctrl_Alt_Left = 11,
-        KEYBOARD_KEY_GROUP_Shift_Left = 12,
-        KEYBOARD_KEY_GROUP_Ctrl_Shift_Left = 13,
-        KEYBOARD_KEY_GROUP_Alt_Shift_Left = 14,
-        KEYBOARD_KEY_GROUP_Ctrl_Alt_Shift_Left = 15,
-    }
-
     // KVM upstream ports as read and written by VCPAPI.Get/SetKVMMode. Unchecking Smart KVM
     // writes 2 (the manual, USB-B side); the hotkey toggles between the two USB upstreams.
     public enum KVMTable
