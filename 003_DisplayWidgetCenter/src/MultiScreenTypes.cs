@@ -1,8 +1,9 @@
 namespace DisplayWidgetCenter
 {
     // Values the MultiScreen page uses by name. Written from their callers:
-    // a PIP/PBP mode is the number of its style box (PIPPBPStyle1..8; PIPPBPApply_Click treats
-    // 1-4 as PIP styles and 5-8 as PBP styles and sends the number to VCPAPI.SetPxPMode).
+    // a PIP/PBP mode is the number of its style box (PIPPBPStyle1..8): PIPPBPApply_Click sends it
+    // to VCPAPI.SetPxPMode (0xF4) and treats 1-4 as PIP and 5-8 as PBP; the page's load maps the
+    // 0xF4 values 1-7 back to PIPPBPStyle1-7; PIPDragManager takes 1-4 as the PIP corners.
     public enum EPIPPBP_Mode : uint
     {
         E_PIPPBP_None = 0,
@@ -29,8 +30,9 @@ namespace DisplayWidgetCenter
         E_MF_BUTTON_MAX_COUNT = 3,
     }
 
-    // KVM upstream ports as read and written by VCPAPI.Get/SetKVMMode. Unchecking Smart KVM
-    // writes 2 (the manual, USB-B side); the hotkey toggles between the two USB upstreams.
+    // KVM upstream ports as read and written by VCPAPI.Get/SetKVMMode (0xF3): 1 is Smart KVM,
+    // 2 and 3 are the two manual upstreams (the page's load unchecks Smart KVM for both, and
+    // unchecking it writes 2); the hotkey toggles between them.
     public enum KVMTable
     {
         USBB = 2,
