@@ -6,7 +6,6 @@ namespace DisplayWidgetCenter
     // 0xF4 values 1-7 back to PIPPBPStyle1-7; PIPDragManager takes 1-4 as the PIP corners.
     public enum EPIPPBP_Mode : uint
     {
-        E_PIPPBP_None = 0,
         E_PIPPBP_PIP = 1,
         E_PIPPBP_PIP_Tri = 2,
         E_PIPPBP_PBP = 3,
