@@ -80,6 +80,11 @@ namespace DisplayWidgetCenter
         public string ScreenMove { get; set; }
         public string PowerDeliveryInput { get; set; }
         public string PowerDeliveryOutput { get; set; }
+        /// <summary>
+        /// The parsed capability of the monitor this record describes, as GetDWCSupportStatus
+        /// handed it in. DisplayManager's daily feature events look features up in it.
+        /// </summary>
+        public Dictionary<string, List<string>> CapabilityDictionary { get; set; }
 
         private VCPAPI vcpAPI = new VCPAPI();
 
@@ -240,7 +245,7 @@ namespace DisplayWidgetCenter
                 // so their order must match the constructor exactly; a swap still compiles.
                 // Entries are appended with no duplicate check, so the same model can appear more
                 // than once.
-                AllCapConfigList.Add(new CapabilityConfigManager(AppVersion, ModelName, Series, SerialNumber, Locale, TimeStamp, Brightness, Contrast, OverDrive, Hue, Saturation, SixAxisSaturationR, SixAxisSaturationG, SixAxisSaturationB, SixAxisSaturationC, SixAxisSaturationM, SixAxisSaturationY, RedGain, GreenGain, BlueGain, RedOffset, GreenOffset, BlueOffset, ASCR, AiVisual, PowerSaving, HDRSettings, DynamicDimming, AutoSourceDetection, Volume, Crosshair, FPSCounter, GamePlusTimer, DisplayAlignment, ColorTemperature, DisplayMode, BlueLightFilter, Rotation, Sharpness, ShadowBoost, ResetModeDefaults, Gamma, InputRange, BlackSignal, BlackBacklight, PixelCleaningReminder, ScreenMove, PowerDeliveryInput, PowerDeliveryOutput));
+                AllCapConfigList.Add(new CapabilityConfigManager(AppVersion, ModelName, Series, SerialNumber, Locale, TimeStamp, Brightness, Contrast, OverDrive, Hue, Saturation, SixAxisSaturationR, SixAxisSaturationG, SixAxisSaturationB, SixAxisSaturationC, SixAxisSaturationM, SixAxisSaturationY, RedGain, GreenGain, BlueGain, RedOffset, GreenOffset, BlueOffset, ASCR, AiVisual, PowerSaving, HDRSettings, DynamicDimming, AutoSourceDetection, Volume, Crosshair, FPSCounter, GamePlusTimer, DisplayAlignment, ColorTemperature, DisplayMode, BlueLightFilter, Rotation, Sharpness, ShadowBoost, ResetModeDefaults, Gamma, InputRange, BlackSignal, BlackBacklight, PixelCleaningReminder, ScreenMove, PowerDeliveryInput, PowerDeliveryOutput) { CapabilityDictionary = _capDictionary });
             }
             catch (Exception e) { Log.Error("[DisplayWidgetCenter::CapabilityConfigGenerator] Error: " + e.ToString()); }
         }

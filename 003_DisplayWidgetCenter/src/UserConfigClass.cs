@@ -88,7 +88,7 @@ namespace DisplayWidgetCenter
             UserVariables.UIsPreviousOrNextMode = userconfig.IsPreviousOrNextMode;
             UserVariables.UIsSettingsChanged = userconfig.IsSettingsChanged;
             UserVariables.UOrientation = userconfig.Orientation;
-            UserVariables.UValtaTroOrientation = userconfig.ValtaTroOrientation;
+            UserVariables.UProArtOrientation = userconfig.ValtaTroOrientation;
             UserVariables.UIsEnableMFrame = userconfig.IsEnableMFrame;
             UserVariables.UIsEnablePIPPBP = userconfig.IsEnablePIPPBP;
 
@@ -154,7 +154,7 @@ namespace DisplayWidgetCenter
                 IsPreviousOrNextMode = UserVariables.UIsPreviousOrNextMode,
                 IsSettingsChanged = UserVariables.UIsSettingsChanged,
                 Orientation = UserVariables.UOrientation,
-                ValtaTroOrientation = UserVariables.UValtaTroOrientation,
+                ValtaTroOrientation = UserVariables.UProArtOrientation,
                 IsEnableMFrame = UserVariables.UIsEnableMFrame,
                 IsEnablePIPPBP = UserVariables.UIsEnablePIPPBP,
                 MFrameValue1 = UserVariables.UMFrameValue1,
