@@ -1920,7 +1920,7 @@ namespace DisplayWidgetCenter
         /// The two paths report differently. New VCP returns the masked bit (2 when on), while
         /// legacy returns the raw value of 0xE1.
         /// </summary>
-        public bool GetASCR(IntPtr hMonitor, ref uint statusValue, bool isNewVCP)
+        public bool GetASCR(IntPtr hMonitor, ref uint statusValue, bool isNewVCP = false)
         {
             if (isNewVCP)
                 return GetToggleSettingsItem(hMonitor, 0xFD, ToggleSettings2.ASCR, ref statusValue);
@@ -2499,7 +2499,7 @@ namespace DisplayWidgetCenter
         /// hardware call. This holds even if the monitor was changed from its own menu since then,
         /// so callers that need a forced write should call ResetPreviousSetMode first.
         /// </summary>
-        public void SetGameVisualByGroup(IntPtr hMonitor, SplendidGroup mode, ProductLine deviceType, bool isSRGBCalibration, bool isSetByAiVisual)
+        public void SetGameVisualByGroup(IntPtr hMonitor, SplendidGroup mode, ProductLine deviceType, bool isSRGBCalibration, bool isSetByAiVisual = false)
         {
             lock (previousSetModeLock)
             {
@@ -2960,6 +2960,42 @@ namespace DisplayWidgetCenter
                     break;
             }
             return mode;
+        }
+
+        /// <summary>
+        /// Values the HDR handlers send. The HDR curve values (CinemaHDR to DisplayHDR600) go to
+        /// SetHDRCurve and match the sub-values of capability code e2; Dolby Vision Software and
+        /// HDR 500 share 8 and are told apart by model family, as CheckAdvanceHDRFromDictionary
+        /// does. The ProArt values are preset modes: the TrueBlack modes are the HDR PQ DCI
+        /// (0x0F00), PQ BT.2020 (0x1000), Dolby Vision (0x1300) and PQ (0x1400) groups, whose low
+        /// byte picks Optimized (0), Clip (1) or Basic (2); the P3 modes are DCI-P3 (10),
+        /// Display P3 (31) and M Model P3 (32), as GetSplendidModeFromTable names them.
+        /// </summary>
+        public enum HDRValue : uint
+        {
+            CinemaHDR = 0x01,
+            GamingHDR = 0x02,
+            ConsoleHDR = 0x03,
+            DisplayHDR400 = 0x04,
+            DolbyVisionBright = 0x05,
+            DolbyVisionDark = 0x06,
+            DolbyVisionGaming = 0x07,
+            DolbyVisionSoftware = 0x08,
+            DisplayHDR500 = 0x08,
+            DisplayHDR600 = 0x09,
+            DCIP3MultiColor = 10,
+            DisplayP3Mode = 31,
+            MModeP3 = 32,
+            TrueBlack400Mode = 0x0F00,
+            TrueBlack400ModeOptimal = 0x0F01,
+            TrueBlack400ModeBasic = 0x0F02,
+            TrueBlack500Mode = 0x1000,
+            TrueBlack500ModeOptimal = 0x1001,
+            TrueBlack500ModeBasic = 0x1002,
+            TrueBlack1000Mode = 0x1300,
+            TrueBlack600Mode = 0x1400,
+            TrueBlack600ModeOptimal = 0x1401,
+            TrueBlack600ModeBasic = 0x1402,
         }
 
         /// <summary>
