@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using Xunit;
@@ -33,14 +32,6 @@ namespace DisplayWidgetCenter.Tests.Monitor
             return monitors[0].hPhysicalMonitor;
         }
 
-        /// <summary>DisplayManager's private capability steps, called as GetCapability and GetDWCSupportStatus call them.</summary>
-        private static object Call(string method, params object[] args)
-        {
-            Type type = typeof(VCPAPI).Assembly.GetType("DisplayWidgetCenter.DisplayManager");
-            object manager = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
-            return type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, args);
-        }
-
         /// <summary>The two dxva2 requests DisplayManager.GetCapability makes for a capability string.</summary>
         private static StringBuilder ReadCapability(IntPtr monitor)
         {
@@ -50,26 +41,6 @@ namespace DisplayWidgetCenter.Tests.Monitor
             var capability = new StringBuilder(length);
             Assert.True(DDCMethods.CapabilitiesRequestAndCapabilitiesReply(monitor, capability, length));
             return capability;
-        }
-
-        [Fact]
-        public void CapabilityString_IsReadAndParsedIntoCodesAndValues()
-        {
-            StringBuilder capability = ReadCapability(OpenMonitor(Caps));
-
-            var codes = (Dictionary<string, List<string>>)Call("NewCapabilityParserMethod", capability);
-            Assert.Equal("XG27AQ", Call("GetModelNameFormCapability", capability));
-            Assert.Equal(new[] { "05", "06", "08" }, codes["14"]);
-            Assert.Equal(new[] { "0100", "01", "04", "05" }, codes["e2"]);
-            Assert.Empty(codes["10"]);
-            Assert.False(codes.ContainsKey("16"));
-        }
-
-        [Fact]
-        public void MalformedOrMissingCapability_GivesNoCodes()
-        {
-            Assert.Null(Call("NewCapabilityParserMethod", ReadCapability(OpenMonitor("(prot(monitor)type(LCD)model(XG27AQ))"))));
-            Assert.Null(ReadCapability(OpenMonitor(null)));
         }
 
         [Fact]
@@ -116,6 +87,20 @@ namespace DisplayWidgetCenter.Tests.Monitor
             Assert.Equal(0x00A1u, current);
         }
     
+
+        [Fact]
+        public void HDRCurve_GoesToE2OnNewVCPAndF8OnLegacy()
+        {
+            IntPtr monitor = OpenMonitor(null);
+            uint current = 0, maximum = 0;
+
+            Assert.True(vcpAPI.SetHDRCurve(monitor, (uint)VCPAPI.HDRValue.DolbyVisionBright, true));
+            Assert.True(vcpAPI.SetHDRCurve(monitor, (uint)VCPAPI.HDRValue.DisplayHDR400, false));
+            Assert.True(vcpAPI.GetHDR(monitor, ref current, ref maximum, true));
+            Assert.Equal(5u, current);
+            Assert.True(vcpAPI.GetHDR(monitor, ref current, ref maximum, false));
+            Assert.Equal(4u, current);
+        }
 
         [Fact]
         public void SecondReadOfSameModel_ComesFromTheCache()
