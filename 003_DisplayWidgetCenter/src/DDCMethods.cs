@@ -35,11 +35,11 @@ namespace DisplayWidgetCenter
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool CapabilitiesRequestAndCapabilitiesReply(IntPtr hMonitor, [MarshalAs(UnmanagedType.LPStr)] StringBuilder pszASCIICapabilitiesString, int dwCapabilitiesStringLengthInCharacters);
 
-        // dxva2: VCP features. pvct is the optional MC_VCP_CODE_TYPE pointer; callers pass 0.
+        // dxva2: VCP features. pvct is the optional MC_VCP_CODE_TYPE pointer.
 
         [DllImport("dxva2.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool GetVCPFeatureAndVCPFeatureReply(IntPtr hMonitor, uint bVCPCode, [MarshalAs(UnmanagedType.SysUInt)] uint pvct, ref uint pdwCurrentValue, ref uint pdwMaximumValue);
+        public static extern bool GetVCPFeatureAndVCPFeatureReply(IntPtr hMonitor, uint bVCPCode, IntPtr pvct, ref uint pdwCurrentValue, ref uint pdwMaximumValue);
 
         [DllImport("dxva2.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]

@@ -202,7 +202,7 @@ namespace DisplayWidgetCenter
                 // delay 20 ms to reduce errors or delays that occur when accessing a lot of VCP codes
                 Thread.Sleep(Set_Time);
 
-                results = DDCMethods.GetVCPFeatureAndVCPFeatureReply(hMonitor, dwVCPCode, 0, ref currentValue, ref maxValue);
+                results = DDCMethods.GetVCPFeatureAndVCPFeatureReply(hMonitor, dwVCPCode, IntPtr.Zero, ref currentValue, ref maxValue);
 
                 var caller = new StackTrace().GetFrame(1).GetMethod().Name;
                 string msg = string.Format("[DisplayWidgetCenter::{4}] Result: {0}, Code: 0x{1:X}, Current: {2}, Max: {3}", results, dwVCPCode, currentValue, maxValue, caller);
