@@ -11,6 +11,14 @@ using Xunit;
 
 namespace DisplayWidgetCenter.Tests.Monitor
 {
+    /// <summary>
+    /// Runs alone: the stand-in's monitor is shared, and the cache test writes under
+    /// CommonApplicationData/BRIVERIA, which the uninstaller tests also create and remove.
+    /// </summary>
+    [CollectionDefinition(nameof(MonitorTests), DisableParallelization = true)]
+    public class MonitorTestsCollection { }
+
+    [Collection(nameof(MonitorTests))]
     public class MonitorTests
     {
         [DllImport("dxva2.dll")] private static extern void StubSetMonitorCount(int count);
@@ -36,8 +44,7 @@ namespace DisplayWidgetCenter.Tests.Monitor
         private static StringBuilder ReadCapability(IntPtr monitor)
         {
             int length = 0;
-            if (!DDCMethods.GetCapabilitiesStringLength(monitor, ref length))
-                return null;
+            Assert.True(DDCMethods.GetCapabilitiesStringLength(monitor, ref length));
             var capability = new StringBuilder(length);
             Assert.True(DDCMethods.CapabilitiesRequestAndCapabilitiesReply(monitor, capability, length));
             return capability;
@@ -86,7 +93,6 @@ namespace DisplayWidgetCenter.Tests.Monitor
             vcpAPI.GetVCPCodeBasic(monitor, 0xFD, ref current, ref maximum);
             Assert.Equal(0x00A1u, current);
         }
-    
 
         [Fact]
         public void HDRCurve_GoesToE2OnNewVCPAndF8OnLegacy()
@@ -105,18 +111,21 @@ namespace DisplayWidgetCenter.Tests.Monitor
         [Fact]
         public void SecondReadOfSameModel_ComesFromTheCache()
         {
-            IntPtr monitor = OpenMonitor(Caps);
-            StubSetVCPFeature(0, 0xFF, 0x0001, 0x0203);
-            uint fwVersion = 0, panel = 0;
-            Assert.True(vcpAPI.GetFWVersion(monitor, ref fwVersion, ref panel));
-            List<CapabilityManager> cache = CapabilityManager.LoadCapabilityData();
-            new CapabilityManager().AddDeviceCapabilityToList(cache, "XG27AQ", fwVersion.ToString(), "M1LMTF000001", ReadCapability(monitor).ToString());
+            // The cache is the program's file under CommonApplicationData; the test leaves it as it found it.
             string cacheFile = Path.Combine(CommonPathProvider.DWCInProgramDataFolderPath, "UserConfig", "CapabilityData.json");
+            string briveria = Path.GetDirectoryName(CommonPathProvider.DWCInProgramDataFolderPath);
+            bool folderExisted = Directory.Exists(briveria);
+            string before = File.Exists(cacheFile) ? File.ReadAllText(cacheFile) : null;
             try
             {
+                IntPtr monitor = OpenMonitor(Caps);
+                StubSetVCPFeature(0, 0xFF, 0x0001, 0x0203);
+                uint fwVersion = 0, panel = 0;
+                Assert.True(vcpAPI.GetFWVersion(monitor, ref fwVersion, ref panel));
+                new CapabilityManager().AddDeviceCapabilityToList(CapabilityManager.LoadCapabilityData(), "XG27AQ", fwVersion.ToString(), "M1LMTF000001", ReadCapability(monitor).ToString());
                 StubSetCapabilities(0, "(prot(monitor)model(XG27AQ)vcp(10))");
-                cache = CapabilityManager.LoadCapabilityData();
 
+                List<CapabilityManager> cache = CapabilityManager.LoadCapabilityData();
                 Assert.True(CapabilityManager.IsModelInCapList(cache, "XG27AQ", "M1LMTF000001"));
                 Assert.Equal(fwVersion.ToString(), CapabilityManager.GetFWVersionFromList(cache, "XG27AQ", "M1LMTF000001"));
                 Assert.Equal(Caps, CapabilityManager.GetCapabilityStringFromList(cache, "XG27AQ", "M1LMTF000001").ToString());
@@ -124,7 +133,9 @@ namespace DisplayWidgetCenter.Tests.Monitor
             }
             finally
             {
-                File.Delete(cacheFile);
+                if (before != null) File.WriteAllText(cacheFile, before);
+                else if (!folderExisted) Directory.Delete(briveria, true);
+                else File.Delete(cacheFile);
             }
         }
     }
