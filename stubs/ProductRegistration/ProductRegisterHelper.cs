@@ -1,10 +1,8 @@
 // Stand-in for the maker's product-registration web service as the program calls it through
-// ProductRegisterHelper. No such service is reachable here, so this one keeps its registrations in
-// memory for the life of the process: a serial number belongs to the customer id that registered
-// it first. Only the calls and fields the program uses are present.
+// ProductRegisterHelper. The service is not rebuilt: this one answers "not registered" to every
+// query and refuses every registration. Only the calls and fields the program uses are present.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 
 namespace DisplayWidgetCenter
@@ -43,61 +41,26 @@ namespace DisplayWidgetCenter
             SN_ERROR = 6,
         }
 
-        private static readonly object registryLock = new object();
-        private static readonly Dictionary<string, (string CustId, Products Product)> registrations = new Dictionary<string, (string, Products)>();
-
+        /// <summary>Nobody owns any serial number here: ProductData is null, the query itself succeeds.</summary>
         public static Task<ProductOwnershipResult> GetProductOwnership(string serialNumber)
         {
-            lock (registryLock)
-            {
-                registrations.TryGetValue(serialNumber ?? "", out var entry);
-                return Task.FromResult(new ProductOwnershipResult { ProductData = entry.Product, StatusCode = 0 });
-            }
+            return Task.FromResult(new ProductOwnershipResult { ProductData = null, StatusCode = 0 });
         }
 
-        /// <summary>
-        /// The products registered by custId; null for an empty customer id.
-        /// </summary>
+        /// <summary>No customer has registered products here; null for an empty customer id.</summary>
         public static Task<List<Products>> GetUserOwnership(string custId)
         {
-            if (string.IsNullOrEmpty(custId))
-            {
-                return Task.FromResult<List<Products>>(null);
-            }
-            lock (registryLock)
-            {
-                return Task.FromResult(registrations.Values.Where(entry => entry.CustId == custId).Select(entry => entry.Product).ToList());
-            }
+            return Task.FromResult(string.IsNullOrEmpty(custId) ? null : new List<Products>());
         }
 
-        /// <summary>
-        /// 1 registered now, 2 registered by another customer, 3 already registered by this one,
-        /// 4 no customer id, 6 no serial number.
-        /// </summary>
+        /// <summary>4 without a customer id, 6 without a serial number, else 9 (service error): nothing is registered.</summary>
         public static Task<int> RegisterProduct(string custId, string serialNumber)
         {
             if (string.IsNullOrEmpty(custId))
             {
                 return Task.FromResult(4);
             }
-            if (string.IsNullOrEmpty(serialNumber))
-            {
-                return Task.FromResult((int)RegisterProductStateCode.SN_ERROR);
-            }
-            lock (registryLock)
-            {
-                if (registrations.TryGetValue(serialNumber, out var entry))
-                {
-                    return Task.FromResult(entry.CustId == custId ? (int)RegisterProductStateCode.PRODUCT_ALREADY_REGIST : 2);
-                }
-                registrations[serialNumber] = (custId, new Products
-                {
-                    serial_no = serialNumber,
-                    register_date = DateTime.Now.ToString("yyyy-MM-dd"),
-                    type = "LCD Monitors",
-                });
-                return Task.FromResult(1);
-            }
+            return Task.FromResult(string.IsNullOrEmpty(serialNumber) ? (int)RegisterProductStateCode.SN_ERROR : 9);
         }
     }
 }
