@@ -1,70 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using Serilog;
 
 namespace DisplayWidgetCenter
 {
     /// <summary>
-    /// Refresh rates of a display, read and changed through user32 EnumDisplaySettings and
+    /// Refresh rates of a display, read and changed through ScreenRotate's EnumDisplaySettings and
     /// ChangeDisplaySettingsEx. deviceName is the GDI name, as Screen.DeviceName gives it.
     /// </summary>
     public static class DisplayRefreshRateHelper
     {
-        private const int ENUM_CURRENT_SETTINGS = -1;
         private const int DM_DISPLAYFREQUENCY = 0x400000;
-        private const int CDS_UPDATEREGISTRY = 0x01;
-        private const int DISP_CHANGE_SUCCESSFUL = 0;
-
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        private struct DEVMODE
-        {
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-            public string dmDeviceName;
-            public short dmSpecVersion;
-            public short dmDriverVersion;
-            public short dmSize;
-            public short dmDriverExtra;
-            public int dmFields;
-            public int dmPositionX;
-            public int dmPositionY;
-            public int dmDisplayOrientation;
-            public int dmDisplayFixedOutput;
-            public short dmColor;
-            public short dmDuplex;
-            public short dmYResolution;
-            public short dmTTOption;
-            public short dmCollate;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-            public string dmFormName;
-            public short dmLogPixels;
-            public int dmBitsPerPel;
-            public int dmPelsWidth;
-            public int dmPelsHeight;
-            public int dmDisplayFlags;
-            public int dmDisplayFrequency;
-            public int dmICMMethod;
-            public int dmICMIntent;
-            public int dmMediaType;
-            public int dmDitherType;
-            public int dmReserved1;
-            public int dmReserved2;
-            public int dmPanningWidth;
-            public int dmPanningHeight;
-        }
-
-        [DllImport("user32.dll", EntryPoint = "EnumDisplaySettingsW", CharSet = CharSet.Unicode)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool EnumDisplaySettings(string lpszDeviceName, int iModeNum, ref DEVMODE lpDevMode);
-
-        [DllImport("user32.dll", EntryPoint = "ChangeDisplaySettingsExW", CharSet = CharSet.Unicode)]
-        private static extern int ChangeDisplaySettingsEx(string lpszDeviceName, ref DEVMODE lpDevMode, IntPtr hwnd, int dwflags, IntPtr lParam);
-
-        private static DEVMODE NewDevMode()
-        {
-            return new DEVMODE { dmSize = (short)Marshal.SizeOf(typeof(DEVMODE)) };
-        }
 
         /// <summary>
         /// The distinct refresh rates the display offers at its current resolution, lowest first,
@@ -74,15 +21,15 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                DEVMODE current = NewDevMode();
-                if (!EnumDisplaySettings(deviceName, ENUM_CURRENT_SETTINGS, ref current))
+                ScreenRotate.DEVMODE current = new ScreenRotate.DEVMODE();
+                if (ScreenRotate.APIWrapper.EnumDisplaySettings(deviceName, ScreenRotate.ENUM_CURRENT_SETTINGS, ref current) == 0)
                 {
                     return null;
                 }
 
                 SortedSet<double> rates = new SortedSet<double>();
-                DEVMODE mode = NewDevMode();
-                for (int i = 0; EnumDisplaySettings(deviceName, i, ref mode); i++)
+                ScreenRotate.DEVMODE mode = new ScreenRotate.DEVMODE();
+                for (int i = 0; ScreenRotate.APIWrapper.EnumDisplaySettings(deviceName, i, ref mode) != 0; i++)
                 {
                     if (mode.dmPelsWidth == current.dmPelsWidth && mode.dmPelsHeight == current.dmPelsHeight && mode.dmDisplayFrequency > 1)
                     {
@@ -103,8 +50,8 @@ namespace DisplayWidgetCenter
         /// </summary>
         public static int GetCurrentRefreshRate(string deviceName)
         {
-            DEVMODE current = NewDevMode();
-            return EnumDisplaySettings(deviceName, ENUM_CURRENT_SETTINGS, ref current) ? current.dmDisplayFrequency : 0;
+            ScreenRotate.DEVMODE current = new ScreenRotate.DEVMODE();
+            return ScreenRotate.APIWrapper.EnumDisplaySettings(deviceName, ScreenRotate.ENUM_CURRENT_SETTINGS, ref current) != 0 ? current.dmDisplayFrequency : 0;
         }
 
         /// <summary>
@@ -113,16 +60,16 @@ namespace DisplayWidgetCenter
         /// </summary>
         public static bool SetRefreshRate(string deviceName, int refreshRate)
         {
-            DEVMODE mode = NewDevMode();
-            if (refreshRate <= 0 || !EnumDisplaySettings(deviceName, ENUM_CURRENT_SETTINGS, ref mode))
+            ScreenRotate.DEVMODE mode = new ScreenRotate.DEVMODE();
+            if (refreshRate <= 0 || ScreenRotate.APIWrapper.EnumDisplaySettings(deviceName, ScreenRotate.ENUM_CURRENT_SETTINGS, ref mode) == 0)
             {
                 return false;
             }
             mode.dmDisplayFrequency = refreshRate;
             mode.dmFields = DM_DISPLAYFREQUENCY;
-            int result = ChangeDisplaySettingsEx(deviceName, ref mode, IntPtr.Zero, CDS_UPDATEREGISTRY, IntPtr.Zero);
+            ScreenRotate.DISP_CHANGE result = ScreenRotate.APIWrapper.ChangeDisplaySettingsEx(deviceName, ref mode, IntPtr.Zero, ScreenRotate.DisplaySettingsFlags.CDS_UPDATEREGISTRY, IntPtr.Zero);
             Log.Information($"[DisplayWidgetCenter::SetRefreshRate] {deviceName} {refreshRate} Hz, Result: {result}");
-            return result == DISP_CHANGE_SUCCESSFUL;
+            return result == ScreenRotate.DISP_CHANGE.Successful;
         }
 
         /// <summary>
