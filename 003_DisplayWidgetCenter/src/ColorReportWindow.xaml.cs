@@ -1,4 +1,5 @@
 using DisplayWidgetCenter.CalibrationReport;
+using DisplayWidgetCenter.CalibrationReport.ReportContent;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -17,6 +17,7 @@ using Brush = System.Windows.Media.Brush;
 using ColorConverter = System.Windows.Media.ColorConverter;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Serilog;
+using DelegateCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
 
 namespace DisplayWidgetCenter
 {
@@ -30,7 +31,8 @@ namespace DisplayWidgetCenter
             CalibrationUpdate,
             SmartVoiceControlUpdate,
             BothFWUpdate,
-            DWCUpdate
+            DWCUpdate,
+            Manual
         }
 
         /// <summary>
@@ -691,7 +693,7 @@ namespace DisplayWidgetCenter
             //USB Device
             if (BRIVERIADialHelper.IsHIDDeviceExist)
             {
-                fWUpdateManager.CheckHIDDeviceNewFWVersion("MCA02", HIDDeviceVariables.SerialNumber);
+                await fWUpdateManager.CheckHIDDeviceNewFWVersionAsync("MCA02", HIDDeviceVariables.SerialNumber);
 
                 splendid = "";
                 // Mode codes 1 to 4 map to the names below. Any other code leaves the mode blank.

@@ -67,7 +67,7 @@ namespace DisplayWidgetCenter
             VM?.SetHDRAndPowerMode(mode, isEnable);
         }
 
-        public void SetPowerSavingUI(Model.Calibration.ProductLine deviceSeries)
+        public void SetPowerSavingUI(ProductLine deviceSeries)
         {
             VM?.SetPowerSavingUI(deviceSeries);
         }

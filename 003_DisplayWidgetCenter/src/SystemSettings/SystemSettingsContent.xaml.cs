@@ -1,4 +1,5 @@
 using DisplayWidgetCenter.CustomComponent;
+using DisplayWidgetCenter.Helper;
 using Serilog;
 using System;
 using System.ComponentModel;

@@ -11,10 +11,11 @@ using CommunityToolkit.Mvvm.Input;
 using Serilog;
 using DisplayWidgetCenter.Pages.SystemSettings.Language;
 using WPFLocalizeExtension.Engine;
-using CompleteWindow = DisplayWidgetCenter.PopUpWindow.CompleteWindow;
 
 namespace DisplayWidgetCenter.SystemSettings
 {
+    // The toolkit command the usings above name; DisplayWidgetCenter.RelayCommand would hide it.
+    using RelayCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
     public class SystemSettingsViewModel : ObservableObject, IAppUpdateCallback
     {
         public DispatcherTimer UpdateTimer { get; } = new DispatcherTimer();
@@ -2354,7 +2355,7 @@ namespace DisplayWidgetCenter.SystemSettings
 
                 if (collectionSucceeded)
                 {
-                    new PopUpWindow.CompleteWindow(true, true, null,
+                    new CompleteWindow(true, true, null,
                         _mainWindow.Height, _mainWindow.Width, "", null)
                     {
                         WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner,
@@ -2363,7 +2364,7 @@ namespace DisplayWidgetCenter.SystemSettings
                 }
                 else if (!string.IsNullOrWhiteSpace(failureReason))
                 {
-                    new PopUpWindow.CompleteWindow(false, false, null,
+                    new CompleteWindow(false, false, null,
                         _mainWindow.Height, _mainWindow.Width, $"Failed to collect logs: {failureReason}", null)
                     {
                         WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner,
