@@ -67,6 +67,16 @@ namespace DisplayWidgetCenter.SystemSettings
         }
 
         /// <summary>
+        /// Reloads the theme and language resources from the page's refreshed settings, as the
+        /// constructor loads them.
+        /// </summary>
+        public void ApplyDeviceContentSettings(DeviceContentSettings dSettings)
+        {
+            LoadThemeResources(dSettings.Theme);
+            LoadLanguageResources(dSettings.Language);
+        }
+
+        /// <summary>
         /// ViewModel 屬性變更處理
         /// </summary>
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)

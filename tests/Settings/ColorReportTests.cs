@@ -1,0 +1,35 @@
+using System.IO;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using DisplayWidgetCenter.CalibrationReport.ReportContent;
+using Xunit;
+
+namespace DisplayWidgetCenter.Tests.Settings
+{
+    public class ColorReportTests
+    {
+        private static HttpResponseMessage Response(string body) =>
+            new HttpResponseMessage { Content = new StringContent(body) };
+
+        [Fact]
+        public async Task FactoryReportJsonBecomesReportData()
+        {
+            string record = File.ReadAllText(Path.Combine(Here(), "..", "CalibrationReport", "report_valid.json"));
+
+            var reports = await FactoryReportHelper.ParsingReportFromResponse(Response("[" + record + "]"));
+
+            Assert.Single(reports);
+            Assert.True(reports[0].isVaildData);
+            Assert.False(string.IsNullOrEmpty(reports[0].SerialNumber));
+        }
+
+        [Fact]
+        public async Task NoRecordForTheSerialGivesNoReport()
+        {
+            Assert.Empty(await FactoryReportHelper.ParsingReportFromResponse(Response("[]")));
+        }
+
+        private static string Here([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
+    }
+}
