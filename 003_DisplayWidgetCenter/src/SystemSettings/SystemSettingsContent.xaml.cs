@@ -1,4 +1,5 @@
 using DisplayWidgetCenter.CustomComponent;
+using DisplayWidgetCenter.Helper;
 using Serilog;
 using System;
 using System.ComponentModel;
@@ -63,6 +64,16 @@ namespace DisplayWidgetCenter.SystemSettings
             // 載入主題資源
             LoadThemeResources(_dsettings.Theme);
             LoadLanguageResources(_dsettings.Language);
+        }
+
+        /// <summary>
+        /// Reloads the theme and language resources from the page's refreshed settings, as the
+        /// constructor loads them.
+        /// </summary>
+        public void ApplyDeviceContentSettings(DeviceContentSettings dSettings)
+        {
+            LoadThemeResources(dSettings.Theme);
+            LoadLanguageResources(dSettings.Language);
         }
 
         /// <summary>
