@@ -294,13 +294,22 @@ namespace DisplayWidgetCenter
                 return;
             }
             // Icon number of each style box, as SubMultiFrame_Unchecked uses them.
-            string[] icons = { "01", "02", "03", "04", "11", "12", "05", "06", "08", "07", "09", "13", "10" };
             string state = isMultiFrameEnable ? "n" : "d";
+            System.Windows.Media.ImageSource Icon(string number) => new System.Windows.Media.Imaging.BitmapImage(new Uri(@"../UIContent/ROG/briveria_dwc_rog_mode_style_icon_multi_frame_" + number + "_" + state + "@3x.png", UriKind.RelativeOrAbsolute));
             MainViewModel model = (MainViewModel)DataContext;
-            for (int i = 0; i < icons.Length; i++)
-            {
-                typeof(MainViewModel).GetProperty("ImageSource" + (i + 1)).SetValue(model, new System.Windows.Media.Imaging.BitmapImage(new Uri(@"../UIContent/ROG/briveria_dwc_rog_mode_style_icon_multi_frame_" + icons[i] + "_" + state + "@3x.png", UriKind.RelativeOrAbsolute)));
-            }
+            model.ImageSource1 = Icon("01");
+            model.ImageSource2 = Icon("02");
+            model.ImageSource3 = Icon("03");
+            model.ImageSource4 = Icon("04");
+            model.ImageSource5 = Icon("11");
+            model.ImageSource6 = Icon("12");
+            model.ImageSource7 = Icon("05");
+            model.ImageSource8 = Icon("06");
+            model.ImageSource9 = Icon("08");
+            model.ImageSource10 = Icon("07");
+            model.ImageSource11 = Icon("09");
+            model.ImageSource12 = Icon("13");
+            model.ImageSource13 = Icon("10");
         }
 
         /// <summary>
