@@ -39,5 +39,10 @@ namespace DisplayIpc
         /// Stop the AI agent
         /// </summary>
         StopAIAgent,
+
+        /// <summary>
+        /// The AI agent's own setting state (health-check "Ready" and "OK" replies)
+        /// </summary>
+        AIAgentSetting,
     }
 }

@@ -54,5 +54,23 @@ namespace DisplayIpc
         /// </summary>
         [EnumMember(Value = "show_error_message")]
         ShowErrorMessage,
+
+        /// <summary>
+        /// Show the bubble window
+        /// </summary>
+        [EnumMember(Value = "bubble_show")]
+        BubbleShow,
+
+        /// <summary>
+        /// Hide the bubble window
+        /// </summary>
+        [EnumMember(Value = "bubble_hide")]
+        BubbleHide,
+
+        /// <summary>
+        /// Show the AI agent's visual (AI Visual) response in the UI
+        /// </summary>
+        [EnumMember(Value = "show_ai_visual_message")]
+        GetAiAgentVisualResponse,
     }
 }

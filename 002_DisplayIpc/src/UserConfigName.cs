@@ -19,5 +19,10 @@ namespace DisplayIpc
         /// Wake Word setting Enabled value (true/false)
         /// </summary>
         EnableWakeWord,
+
+        /// <summary>
+        /// The signed-in user's token (kept out of the log)
+        /// </summary>
+        UserToken,
     }
 }

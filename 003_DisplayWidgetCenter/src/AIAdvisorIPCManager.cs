@@ -455,8 +455,8 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                var commandMsg = new MonitorConfigMessage() { MonitorConfig = msg, CommandType = MonitorConfigMessageType.MonitorConfig };
-                var message = new IPCMessage() { MessageType = MessageType.SendMonitorConfig, Content = commandMsg, Receiver = receiver };
+                var commandMsg = new MonitorConfigMessage() { MonitorConfig = msg, CommandType = MonitorConfigMessageType.Set };
+                var message = new IPCMessage() { MessageType = MessageType.MonitorConfig, Content = commandMsg, Receiver = receiver };
                 SendIPCMessage(message);
             }
             catch (Exception ex)
@@ -469,9 +469,9 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                var configMsg = new UserConfigMessage() { UserConfigName = configName, UserConfigValue = value, UserConfigMessageType = UserConfigMessageType.UserConfig };
+                var configMsg = new UserConfigMessage() { UserConfigName = configName, UserConfigValue = value, UserConfigMessageType = UserConfigMessageType.Set };
                 // The receiver parameter is not used here; the message goes to _clientId.
-                var message = new IPCMessage() { MessageType = MessageType.SendUserConfig, Content = configMsg, Receiver = _clientId };
+                var message = new IPCMessage() { MessageType = MessageType.UserConfig, Content = configMsg, Receiver = _clientId };
                 SendIPCMessage(message);
             }
             catch (Exception ex)
@@ -485,7 +485,7 @@ namespace DisplayWidgetCenter
             try
             {
                 var userMsg = new UserMessage() { Message = value };
-                var message = new IPCMessage() { MessageType = MessageType.SendUserMessage, Content = userMsg, Receiver = receiver };
+                var message = new IPCMessage() { MessageType = MessageType.UserMessage, Content = userMsg, Receiver = receiver };
                 SendIPCMessage(message);
             }
             catch (Exception ex)
@@ -500,7 +500,7 @@ namespace DisplayWidgetCenter
             {
                 var eventMsg = new EventMessage() { EventType = type, EventName = name, EventData = data };
                 // Addressed to _clientId, the sender of the last received message.
-                var message = new IPCMessage() { MessageType = MessageType.SendEvent, Content = eventMsg, Receiver = _clientId };
+                var message = new IPCMessage() { MessageType = MessageType.Event, Content = eventMsg, Receiver = _clientId };
                 SendIPCMessage(message);
             }
             catch (Exception ex)
@@ -516,7 +516,7 @@ namespace DisplayWidgetCenter
                 // The name mapping runs first. A null item throws there, the catch below logs it,
                 // and nothing is sent.
                 var commandMsg = new MonitorCommandMessage() { MonitorCommandType = type, MonitorCommandName = TransferToMonitorCommandNameType(item), MonitorCommandValue = value };
-                var message = new IPCMessage() { MessageType = MessageType.SendMonitorCommand, Content = commandMsg, Receiver = _clientId };
+                var message = new IPCMessage() { MessageType = MessageType.MonitorCommand, Content = commandMsg, Receiver = _clientId };
                 SendIPCMessage(message);
             }
             catch (Exception ex)
@@ -527,7 +527,7 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Matching ignores case, for example "Brightness" or "BRIGHTNESS". Any name not listed
-        /// maps to BRIGHTNESS.
+        /// maps to Brightness.
         /// </summary>
         private static MonitorCommandName TransferToMonitorCommandNameType(string item)
         {
@@ -536,49 +536,49 @@ namespace DisplayWidgetCenter
                 case "displaymode":
                     return MonitorCommandName.DisplayMode;
                 case "brightness":
-                    return MonitorCommandName.BRIGHTNESS;
+                    return MonitorCommandName.Brightness;
                 case "contrast":
-                    return MonitorCommandName.CONTRAST;
+                    return MonitorCommandName.Contrast;
                 case "hue":
-                    return MonitorCommandName.HUE;
+                    return MonitorCommandName.Hue;
                 case "saturation":
-                    return MonitorCommandName.SATURATION;
+                    return MonitorCommandName.Saturation;
                 case "sharpness":
-                    return MonitorCommandName.SHARPNESS;
+                    return MonitorCommandName.Sharpness;
                 case "colortemperature":
-                    return MonitorCommandName.COLORTEMPERATURE;
+                    return MonitorCommandName.ColorTemperature;
                 case "redgain":
-                    return MonitorCommandName.REDGAIN;
+                    return MonitorCommandName.RedGain;
                 case "greengain":
-                    return MonitorCommandName.GREENGAIN;
+                    return MonitorCommandName.GreenGain;
                 case "bluegain":
-                    return MonitorCommandName.BLUEGAIN;
+                    return MonitorCommandName.BlueGain;
                 case "bluelightfilter":
-                    return MonitorCommandName.BLUELIGHTFILTER;
+                    return MonitorCommandName.BlueLightFilter;
                 case "shadowboost":
-                    return MonitorCommandName.SHADOWBOOST;
+                    return MonitorCommandName.ShadowBoost;
                 case "aivisual":
-                    return MonitorCommandName.AIVISUAL;
+                    return MonitorCommandName.AiVisual;
                 case "overdrive":
-                    return MonitorCommandName.OVERDRIVE;
+                    return MonitorCommandName.OverDrive;
                 case "screenmove":
-                    return MonitorCommandName.SCREENMOVE;
+                    return MonitorCommandName.ScreenMove;
                 case "pixelcleaningreminder":
-                    return MonitorCommandName.PIXELCLEANINGREMINDER;
+                    return MonitorCommandName.PixelCleaningReminder;
                 case "hdrsettings":
-                    return MonitorCommandName.HDRSETTINGS;
+                    return MonitorCommandName.HDRSettings;
                 case "dynamicdimming":
-                    return MonitorCommandName.DYNAMICDIMMING;
+                    return MonitorCommandName.DynamicDimming;
                 case "crosshair":
-                    return MonitorCommandName.CROSSHAIR;
+                    return MonitorCommandName.Crosshair;
                 case "fpscounter":
-                    return MonitorCommandName.FPSCOUNTER;
+                    return MonitorCommandName.FPSCounter;
                 case "gameplustimer":
-                    return MonitorCommandName.GAMEPLUSTIMER;
+                    return MonitorCommandName.GamePlusTimer;
                 case "displayalignment":
-                    return MonitorCommandName.DISPLAYALIGNMENT;
+                    return MonitorCommandName.DisplayAlignment;
                 default:
-                    return MonitorCommandName.BRIGHTNESS;
+                    return MonitorCommandName.Brightness;
             }
         }
     }

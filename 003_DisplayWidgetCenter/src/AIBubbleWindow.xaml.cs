@@ -468,7 +468,7 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Set orb display image behavior according to orb status
         /// </summary>
-        public void SetAnalysisBallBehavior(AnalysisUIStatus uiStatus, double speed)
+        public void SetAnalysisBallBehavior(AnalysisUIStatus uiStatus, double speed = 0)
         {
             // A speed of 0 selects frameSpeed. Most cases below then overwrite frameTime with
             // their own value.
@@ -551,6 +551,32 @@ namespace DisplayWidgetCenter
                     Time.Interval = TimeSpan.FromMilliseconds(frameTime);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Brings a bubble that no screen shows back to the primary screen, at 70% of its width
+        /// and 2/3 of its height (the start position AiAdvisorPage uses).
+        /// </summary>
+        public void EnsureWindowInVisibleScreen()
+        {
+            var bounds = new System.Drawing.Rectangle((int)Left, (int)Top, (int)Width, (int)Height);
+            foreach (WinForms.Screen screen in WinForms.Screen.AllScreens)
+            {
+                if (screen.WorkingArea.IntersectsWith(bounds))
+                    return;
+            }
+            System.Drawing.Rectangle area = WinForms.Screen.PrimaryScreen.WorkingArea;
+            Left = area.X + (int)(area.Width * 3.5 / 5);
+            Top = area.Y + (2 * area.Height / 3);
+        }
+
+        /// <summary>
+        /// Takes the current language's strings, as the other windows do.
+        /// </summary>
+        public void SetLanguageAndStringUI()
+        {
+            if (DeviceStatus.DeviceLanguageDictionary != null)
+                Resources.MergedDictionaries.Add(DeviceStatus.DeviceLanguageDictionary);
         }
 
         /// <summary>

@@ -340,7 +340,7 @@ namespace DisplayWidgetCenter
 
         public void ReturnGetVCPError(uint erroeCode, string item)
         {
-            MonitorCommandType type = MonitorCommandType.ResponseFail;
+            MonitorCommandType type = MonitorCommandType.Error;
             // Code 1 is reported as "notsupport" and code 2 as "vcperror". Any other code sends no
             // reply.
             if (erroeCode == 1)
@@ -363,7 +363,7 @@ namespace DisplayWidgetCenter
         {
             // Same mapping as for get errors: 1 is "notsupport", 2 is "vcperror", and other codes
             // send nothing.
-            MonitorCommandType type = MonitorCommandType.ResponseFail;
+            MonitorCommandType type = MonitorCommandType.Error;
             if (erroeCode == 1)
             {
                 SendCommandMessageToIPC(type, "notsupport", item);
@@ -376,17 +376,17 @@ namespace DisplayWidgetCenter
 
         public void SendGeneralDeviceChangedEvent(string data)
         {
-            SendEventToIPC(EventMessageType.General, EventName.DeviceChanged, data);
+            SendEventToIPC(EventMessageType.GeneralEvent, EventName.DeviceChanged, data);
         }
 
         public void SendGeneralStartRecordingEvent(string data)
         {
-            SendEventToIPC(EventMessageType.General, EventName.StartRecording, data);
+            SendEventToIPC(EventMessageType.GeneralEvent, EventName.StartRecording, data);
         }
 
         public void SendGeneralStopRecordingEvent(string data)
         {
-            SendEventToIPC(EventMessageType.General, EventName.StopRecording, data);
+            SendEventToIPC(EventMessageType.GeneralEvent, EventName.StopRecording, data);
             AIBubbleWindow.IsAIAgentProcessing = true;
         }
 
@@ -402,7 +402,7 @@ namespace DisplayWidgetCenter
 
         public void SendInternalErrorEvent(string data)
         {
-            SendEventToIPC(EventMessageType.InternalError, EventName.InternalError, data);
+            SendEventToIPC(EventMessageType.ErrorEvent, EventName.InternalError, data);
         }
 
         public void SendHealthCheckEvent(string data)
@@ -412,7 +412,7 @@ namespace DisplayWidgetCenter
 
         public void SendStopAIAgentEvent(string data)
         {
-            SendEventToIPC(EventMessageType.General, EventName.Stop, data);
+            SendEventToIPC(EventMessageType.GeneralEvent, EventName.StopAIAgent, data);
         }
 
         private void SendMonitorConfigToIPC(string receiver = "AIAgent")
@@ -428,7 +428,7 @@ namespace DisplayWidgetCenter
         {
             // The login ticket is sent only over a trusted connection with a known user. Otherwise
             // an empty ticket is sent.
-            if (configName == DisplayIpc.UserConfigName.Ticket)
+            if (configName == DisplayIpc.UserConfigName.ATicket)
             {
                 // ws mode connect with Pro
                 if (_loginUser != null && aIAdvisorIPCManager.IsTrustedConnectionState == true)
@@ -502,13 +502,13 @@ namespace DisplayWidgetCenter
                             Log.Information("[DisplayWidgetCenter::GetMessageFromIPCManager] UserConfig Name: " + mess.UserConfigName.ToString() + " ,Value: " + mess.UserConfigValue);
                             // A ticket request is answered according to the connection state. A
                             // language request is answered with the current VoiceType field.
-                            if (mess.UserConfigMessageType == UserConfigMessageType.Request && mess.UserConfigName == UserConfigName.Ticket)
+                            if (mess.UserConfigMessageType == UserConfigMessageType.Get && mess.UserConfigName == UserConfigName.ATicket)
                             {
                                 SendUserConfigToIPC(mess.UserConfigName, "", ipcMessageObject.Sender);
                             }
-                            else if (mess.UserConfigMessageType == UserConfigMessageType.Request && mess.UserConfigName == UserConfigName.Language)
+                            else if (mess.UserConfigMessageType == UserConfigMessageType.Get && mess.UserConfigName == UserConfigName.Locale)
                             {
-                                SendLanguageUserConfigToIPC(UserConfigName.Language, VoiceType);
+                                SendLanguageUserConfigToIPC(UserConfigName.Locale, VoiceType);
                             }
                         }
                         break;
@@ -517,7 +517,7 @@ namespace DisplayWidgetCenter
                         {
                             MonitorConfigMessage mess = ipcMessageObject.Content as MonitorConfigMessage;
                             Log.Information("[DisplayWidgetCenter::GetMessageFromIPCManager] MonitorConfigMessage type: " + mess.CommandType.ToString());
-                            if (mess.CommandType == MonitorConfigMessageType.Request)
+                            if (mess.CommandType == MonitorConfigMessageType.Get)
                             {
                                 SendMonitorConfigToIPC();
                             }
@@ -576,13 +576,13 @@ namespace DisplayWidgetCenter
                             Log.Information("[DisplayWidgetCenter::GetMessageFromIPCManager] UIOperationMessage Operation: " + mess.UIOperation.ToString() + " ,Content: " + ipcMessageObject.Content.ToString());
                             switch (mess.UIOperation)
                             {
-                                case UIOperation.Processing:
+                                case UIOperation.Activate:
                                     AiBubble.SetAnalysisBallBehavior(AIBubbleWindow.AnalysisUIStatus.Activate);
                                     break;
-                                case UIOperation.Idle:
+                                case UIOperation.Deactivate:
                                     AiBubble.SetAnalysisBallBehavior(AIBubbleWindow.AnalysisUIStatus.Idle);
                                     break;
-                                case UIOperation.Listen:
+                                case UIOperation.Listening:
                                     AiBubble.SetAnalysisBallBehavior(AIBubbleWindow.AnalysisUIStatus.Listening);
                                     break;
                                 case UIOperation.BubbleShow:
@@ -609,7 +609,7 @@ namespace DisplayWidgetCenter
                                     };
                                     Dispatcher.Invoke(UIAction6);
                                     break;
-                                case UIOperation.GetAiAgentSentenceResponse:
+                                case UIOperation.ShowAIMessage:
                                     Action UIAction3 = () =>
                                     {
                                         AIBubbleWindow.IsAIAgentMessage = true;
@@ -623,7 +623,7 @@ namespace DisplayWidgetCenter
                                     Log.Information("[DisplayWidgetCenter::GetMessageFromIPCManager] ShowUserMessage UIContext: " + mess.UIContext.ToString());
                                     Action UIAction4 = () =>
                                     {
-                                        AiBubble.SetAgentUserText(mess.Parameters, mess.UIContext);
+                                        AiBubble.SetAgentUserText(mess.Parameters);
                                     };
                                     Dispatcher.Invoke(UIAction4);
                                     break;
@@ -651,7 +651,7 @@ namespace DisplayWidgetCenter
                             uint vcpValue = 0;
                             // The value is parsed only for a non-empty Request. Get requests and
                             // empty values send 0.
-                            if (mess.MonitorCommandValue != "" && mess.MonitorCommandType == MonitorCommandType.Request)
+                            if (mess.MonitorCommandValue != "" && mess.MonitorCommandType == MonitorCommandType.Set)
                             {
                                 // A trailing period is dropped before parsing, e.g. "50." becomes
                                 // "50".
@@ -664,7 +664,7 @@ namespace DisplayWidgetCenter
 
                             // Request writes the parsed value (final argument true). Anything else
                             // reads the current value (false) with 0 as a placeholder.
-                            if (mess.MonitorCommandType == MonitorCommandType.Request)
+                            if (mess.MonitorCommandType == MonitorCommandType.Set)
                             {
                                 Log.Information("[DisplayWidgetCenter::GetMessageFromIPCManager] SetVCP: " + capConfigName.ToString() + " to Value: " + mess.MonitorCommandValue.ToString());
                                 AiBubble.SetAnalysisBallBehavior(AIBubbleWindow.AnalysisUIStatus.ScalarUp);
@@ -1159,7 +1159,7 @@ namespace DisplayWidgetCenter
             Log.Information("[DisplayWidgetCenter::CheckUserSelectLanguageAndExecuteAction] Select Lang: " + VoiceType);
             UserVariables.UAiAgentLanguageIndex = LanguageCombo.SelectedIndex;
             // Sent only when _loginUser is non-null. The saved index above is written either way.
-            SendLanguageUserConfigToIPC(UserConfigName.Language, VoiceType);
+            SendLanguageUserConfigToIPC(UserConfigName.Locale, VoiceType);
         }
 
         private void CheckSystemCurrentLanguageAndExecuteAction()
@@ -1220,7 +1220,7 @@ namespace DisplayWidgetCenter
             }
 
             Log.Information("[DisplayWidgetCenter::SetAgentLanguageAuto] Auto Lang: " + VoiceType);
-            SendLanguageUserConfigToIPC(UserConfigName.Language, VoiceType);
+            SendLanguageUserConfigToIPC(UserConfigName.Locale, VoiceType);
         }
     }
 

@@ -215,7 +215,19 @@ namespace DisplayWidgetCenter
             }
         }
 
-        public async Task DownloadSmartVoiceControl(bool isUpdate)
+        /// <summary>
+        /// The program (re)checks the version on the CDN, as CheckVoiceControlStatus awaits it.
+        /// </summary>
+        public async Task<(bool isNewVersionFound, Version? remoteVersion)> CheckRemoteVersionAsync()
+        {
+            bool isNewVersionFound = await Task.Run(() => GetXmlSmartVoiceControlVersion());
+            return (isNewVersionFound, UpdateVersion == null ? null : new Version(UpdateVersion));
+        }
+
+        /// <summary>
+        /// True when the agent's executable stands in place after the download and extraction.
+        /// </summary>
+        public async Task<bool> DownloadSmartVoiceControl(bool isUpdate)
         {
             try
             {
@@ -229,11 +241,14 @@ namespace DisplayWidgetCenter
                         await Task.Delay(1000);
                     }
                     await ExtractZipAsync();
+                    return IsLocalSmartVoiceControlExist();
                 }
+                return false;
             }
             catch (Exception ex)
             {
                 Serilog.Log.Error($"[DisplayWidgetCenter::DownloadSmartVoiceControl] Error: {ex.ToString()}");
+                return false;
             }
         }
 

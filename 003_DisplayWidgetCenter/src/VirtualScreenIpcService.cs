@@ -241,7 +241,7 @@ namespace DisplayWidgetCenter
         {
             return message.MessageType == MessageType.Event
                    && message.Content is EventMessage eventMessage
-                   && eventMessage.EventName == EventName.Register
+                   && eventMessage.EventName == EventName.RegisterClient
                    && IsLegacyAirVisionIpcClient(message.Sender);
         }
 
