@@ -559,15 +559,16 @@ namespace DisplayWidgetCenter
         /// </summary>
         public void EnsureWindowInVisibleScreen()
         {
-            var bounds = new System.Drawing.Rectangle((int)Left, (int)Top, (int)Width, (int)Height);
+            DpiScale dpi = VisualTreeHelper.GetDpi(this);
+            var bounds = new System.Drawing.Rectangle((int)(Left * dpi.DpiScaleX), (int)(Top * dpi.DpiScaleY), (int)(Width * dpi.DpiScaleX), (int)(Height * dpi.DpiScaleY));
             foreach (WinForms.Screen screen in WinForms.Screen.AllScreens)
             {
                 if (screen.WorkingArea.IntersectsWith(bounds))
                     return;
             }
-            System.Drawing.Rectangle area = WinForms.Screen.PrimaryScreen.WorkingArea;
-            Left = area.X + (int)(area.Width * 3.5 / 5);
-            Top = area.Y + (2 * area.Height / 3);
+            Rect area = SystemParameters.WorkArea;
+            Left = area.X + area.Width * 3.5 / 5;
+            Top = area.Y + 2 * area.Height / 3;
         }
 
         /// <summary>

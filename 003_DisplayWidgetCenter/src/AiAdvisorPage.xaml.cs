@@ -909,13 +909,13 @@ namespace DisplayWidgetCenter
             String String3 = DeviceStatus.DeviceLanguageDictionary["Confirm_String"] as String;
 
             OkCancelWindow ShowDownloadWin = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring,
-                settingString, settingString1, isShowCheckBoxMessage: false)
+                settingString, settingString1, false)
             {
                 ButtonOk = { Content = String3 }
             };
             ShowDownloadWin.ShowDialog();
-            // Only a Result of None proceeds to the download path. Any other result returns false.
-            if (ShowDownloadWin.Result == MessageBoxResult.None)
+            // Only OK proceeds to the download path. Any other result returns false.
+            if (ShowDownloadWin.Result == OkCancelWindow.ButtonId.OK)
             {
                 ShowEngineWindow();
                 // Returns true only if the engine file is present on the CDN. The running agent is
