@@ -33,6 +33,11 @@ namespace DisplayWidgetCenter
         /// </summary>
         public bool IsConnected => _isProtocolActive;
 
+        /// <summary>
+        /// Ready for VCP reads and writes: the same as IsConnected, a handle set and activated.
+        /// </summary>
+        public bool IsReady => _isProtocolActive;
+
         public AirVisionDockVCPProtocol()
         {
             _isProtocolActive = false;

@@ -154,7 +154,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         public bool IsCommandReady =>
             HardwarePresent &&
-            Owner == R1SdkOwner.DWC &&
+            Owner == R1SdkOwner.Dwc &&
             Phase == R1LifecyclePhase.Ready &&
             PipeConnected &&
             SdkReady;

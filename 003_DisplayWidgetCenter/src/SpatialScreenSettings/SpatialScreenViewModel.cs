@@ -1236,9 +1236,9 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 OnPropertyChanged(nameof(IsSdkFunctionAvailable));
                 OnPropertyChanged(nameof(IsR1OnlyDeviceLocked));
 
-                // Only release of ownership (None) retries configuration. Unity taking ownership
+                // Only ownership returning to DWC retries configuration. Unity taking ownership
                 // only logs; the page lock comes from the notifications above.
-                if (e.Owner == R1SdkOwner.None)
+                if (e.Owner == R1SdkOwner.Dwc)
                     _ = HandleR1OwnershipRecoveredAsync();
                 else if (e.Owner == R1SdkOwner.Unity)
                     Log.Information("[SpatialScreenViewModel] SDK ownership transferred to Unity — disabling spatial features.");
