@@ -1312,7 +1312,7 @@ namespace DisplayWidgetCenter
 
                 // If the service reports tracking already running, it is stopped, renegotiated and
                 // started once more. A second failure falls through to the error path.
-                if (error == DwcApplicationInterface.API.APIError.NativeHeadTrackingAlreadyRunning)
+                if (error == APIError.NativeHeadTrackingAlreadyRunning)
                 {
                     Serilog.Log.Warning("[R1DeviceManager] Service reports head tracking already running; restarting it once.");
                     await _controller.StopHeadTrackingAsync();
@@ -1330,7 +1330,7 @@ namespace DisplayWidgetCenter
                         _headPose.HeadTrackingFrequencyHz);
                 }
 
-                if (error != DwcApplicationInterface.API.APIError.OK)
+                if (error != APIError.Success)
                 {
                     // Only rollback when the command itself failed.
                     Serilog.Log.Error("[R1DeviceManager] IPC StartHeadTracking failed. Error={Error}", error);

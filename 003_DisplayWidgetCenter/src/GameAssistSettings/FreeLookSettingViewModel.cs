@@ -10,6 +10,9 @@ using System.Windows.Threading;
 
 namespace DisplayWidgetCenter.GameAssistSettings
 {
+    // The toolkit command (NotifyCanExecuteChanged), not the DisplayWidgetCenter.RelayCommand of the enclosing namespace.
+    using RelayCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
+
     /// <summary>
     /// View model for the head-tracking settings page. After loading, each setter saves to settings
     /// and applies the runtime change. While loading, values go straight to the backing fields, so

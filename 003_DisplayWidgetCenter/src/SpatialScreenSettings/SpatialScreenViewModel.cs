@@ -22,6 +22,9 @@ using WPFLocalizeExtension.Engine;
 using System.Windows.Media.Media3D;
 namespace DisplayWidgetCenter.SpatialScreenSettings
 {
+    // The toolkit command (one-argument constructor), not the DisplayWidgetCenter.RelayCommand of the enclosing namespace.
+    using RelayCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
+
     public class SpatialScreenViewModel : ObservableObject
     {
         /// <summary>
