@@ -1,10 +1,8 @@
-using R1;
-using R1.Model;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using VCPAPI;
+using static DisplayWidgetCenter.VCPAPI;
 
 namespace DisplayWidgetCenter
 {

@@ -214,21 +214,6 @@ namespace DisplayWidgetCenter
         ToggleSettings1 = 0xFC,
         ToggleSettings2 = 0xFD,
         GetFWVersion = 0xFF,
-        // Names the older glasses (SDK) protocol uses for codes listed above.
-        VCPVersion = GetVCPVersion,
-        FactoryResetGlasses = FactoryReset,
-        Language = LanguageSelect,
-        IPDAdjust = IPDAdjustment,
-        DepthMode = ThreeDMode,
-        Tilt = ScreenLevelingPitch,
-        OSD = OSDSettings,
-        // MCCS codes: colour temperature request and vertical (refresh) frequency.
-        ColorTemperatureRequest = 0x0C,
-        RefreshRate = 0xAE,
-        // The first commit gives no code for these; they stand in unused manufacturer codes.
-        DecodeLUT = 0xF0,
-        Alert = 0xF1,
-        GraphicsOsdEngineerStatus = 0xF5,
         // Names the dock (DDC) protocol uses. VCPCode_0xNN is code NN; the MCCS ones take their
         // standard code (version, usage time, sharpness, luminance, video gains).
         VCPCode_None = None,

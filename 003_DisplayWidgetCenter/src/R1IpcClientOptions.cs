@@ -6,10 +6,11 @@ namespace DisplayWidgetCenter
     public sealed class R1IpcClientOptions
     {
         /// <summary>
-        /// The settings the program runs with: the SDK service's "R1SDKPipe", an installed
-        /// AirVisionService.exe, and 5 s waits for the pipe and each reply.
+        /// The settings AirVisionR1IPCClientHelper.Instance is built with: the SDK service's
+        /// "R1SDKPipe", an installed AirVisionService.exe, and 5 s waits for the pipe and each
+        /// reply. Read once, when the instance is first used.
         /// </summary>
-        public static R1IpcClientOptions Default => new R1IpcClientOptions();
+        public static R1IpcClientOptions Default { get; set; } = new R1IpcClientOptions();
 
         public string PipeName { get; set; } = "R1SDKPipe";
 
