@@ -1401,13 +1401,13 @@ namespace DisplayWidgetCenter
             // Install paths are the standard folder under the install target plus a legacy folder,
             // which is deleted after a successful update.
             _updater = new GenericFileUpdater(
-                localProductName: "AirVisionService.exe",
-                localInstallFolder: "AirVisionXrealSDK",
-                downloadFileName: "VirtualScreenWithXRealSDK.zip",
-                xmlLink: "https://downloads.vendor.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/AirVisionXrealSDK/XrealSDKWithUnity_version_v2.xml",
-                zipLink: "https://downloads.vendor.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/AirVisionXrealSDK/VirtualScreenWithXRealSDK.zip",
-                installationMode: GenericFileUpdater.InstallationMode.EmbeddedInstaller,
-                postInstallAction: null)
+                "AirVisionService.exe",
+                "AirVisionXrealSDK",
+                "VirtualScreenWithXRealSDK.zip",
+                "https://downloads.vendor.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/AirVisionXrealSDK/XrealSDKWithUnity_version_v2.xml",
+                "https://downloads.vendor.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/AirVisionXrealSDK/VirtualScreenWithXRealSDK.zip",
+                GenericFileUpdater.InstallationMode.EmbeddedInstaller,
+                null)
             {
                 InstallerFileName = "VirtualScreenWithXRealSDKInstaller.msi",
                 InstallTargetDirectory = installTargetDirectory,
