@@ -397,6 +397,11 @@ namespace DisplayWidgetCenter
             {
                 var vcpProtocol = (IAirVisionVCPProtocolHandler)_currentProtocol;
                 await vcpProtocol.SetMonitorHandlerAsync(handler);
+
+                // The handle is what the dock protocol waits for: connecting it here activates
+                // its VCP reads and writes.
+                if (_currentProtocol is IAirVisionConnectableProtocol connectable)
+                    await connectable.ConnectAsync();
             }
             finally
             {

@@ -46,11 +46,14 @@ namespace DisplayWidgetCenter.Tests.GameAssist
 
         public HeadTrackingPipelineTests(GameAssistFixture fixture) => _f = fixture;
 
-        /// <summary>As at start: the saved settings are applied, then the lifecycle negotiates and starts.</summary>
+        /// <summary>
+        /// Settings saved as the page saves them; the window's start applies them (the startup
+        /// coordinator); then the R1 lifecycle negotiates the transport and starts the pipeline.
+        /// </summary>
         private async Task StartAsync(bool freeTrack)
         {
             new GameAssistSettingsModel { AdtUdpOutputEnabled = true, AdtUdpOutputPort = _f.ListenerPort, FreeTrackEnabled = freeTrack }.Save();
-            GameAssistRuntimeSettingsApplier.ApplyOutputSettings(GameAssistSettingsModel.Load(), IMUControlService.Instance);
+            new GameAssistImuStartupCoordinator().Start();
             var (transport, port) = await ImuHeadPosePipeline.Instance.NegotiateTransportAsync();
             Assert.Equal(TransportType.Udp, transport);
             _transportPort = port;
@@ -82,7 +85,7 @@ namespace DisplayWidgetCenter.Tests.GameAssist
         }
 
         [Fact]
-        public async Task PoseFromImuReachesUdpAndFreeTrackOutputs()
+        public async Task SavedOutputsAreAppliedAtStartAndAPoseReachesUdpAndFreeTrack()
         {
             await StartAsync(freeTrack: true);
             try
