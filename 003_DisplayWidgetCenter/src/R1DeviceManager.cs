@@ -1312,7 +1312,7 @@ namespace DisplayWidgetCenter
 
                 // If the service reports tracking already running, it is stopped, renegotiated and
                 // started once more. A second failure falls through to the error path.
-                if (error == DwcApplicationInterface.API.APIError.NativeHeadTrackingAlreadyRunning)
+                if (error == APIError.NativeHeadTrackingAlreadyRunning)
                 {
                     Serilog.Log.Warning("[R1DeviceManager] Service reports head tracking already running; restarting it once.");
                     await _controller.StopHeadTrackingAsync();
@@ -1330,7 +1330,7 @@ namespace DisplayWidgetCenter
                         _headPose.HeadTrackingFrequencyHz);
                 }
 
-                if (error != DwcApplicationInterface.API.APIError.OK)
+                if (error != APIError.Success)
                 {
                     // Only rollback when the command itself failed.
                     Serilog.Log.Error("[R1DeviceManager] IPC StartHeadTracking failed. Error={Error}", error);
@@ -1401,13 +1401,13 @@ namespace DisplayWidgetCenter
             // Install paths are the standard folder under the install target plus a legacy folder,
             // which is deleted after a successful update.
             _updater = new GenericFileUpdater(
-                localProductName: "AirVisionService.exe",
-                localInstallFolder: "AirVisionXrealSDK",
-                downloadFileName: "VirtualScreenWithXRealSDK.zip",
-                xmlLink: "https://downloads.vendor.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/AirVisionXrealSDK/XrealSDKWithUnity_version_v2.xml",
-                zipLink: "https://downloads.vendor.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/AirVisionXrealSDK/VirtualScreenWithXRealSDK.zip",
-                installationMode: GenericFileUpdater.InstallationMode.EmbeddedInstaller,
-                postInstallAction: null)
+                "AirVisionService.exe",
+                "AirVisionXrealSDK",
+                "VirtualScreenWithXRealSDK.zip",
+                "https://downloads.vendor.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/AirVisionXrealSDK/XrealSDKWithUnity_version_v2.xml",
+                "https://downloads.vendor.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/AirVisionXrealSDK/VirtualScreenWithXRealSDK.zip",
+                GenericFileUpdater.InstallationMode.EmbeddedInstaller,
+                null)
             {
                 InstallerFileName = "VirtualScreenWithXRealSDKInstaller.msi",
                 InstallTargetDirectory = installTargetDirectory,
