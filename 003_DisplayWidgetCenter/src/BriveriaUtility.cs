@@ -39,6 +39,12 @@ namespace DisplayWidgetCenter
         // Peripheral
         Peripheral, //!< Gaming peripheral
         Ace, //!< ROG Ace
+
+        // Series names that callers test and that GetProductLine never returns. Each has its own
+        // value: productLine.ToString() is sent as telemetry, so no name may share a value.
+        ROG, Rog, GAME, Game, GamingMonitor, STD, Stand, Entry, NonB, Swan, TUF_Xtreme, CoreShader,
+        // An all-in-one model ("alb" in the name).
+        AllInOne,
     }
 
     // 設備種類
@@ -156,6 +162,17 @@ namespace DisplayWidgetCenter
         ROG = 0,
         Standard = 1,
         ProArt = 2,
+        // Names callers use for the dark (ROG) and light (Standard) looks.
+        Default = ROG,
+        Gaming = ROG,
+        Dark = ROG,
+        RogDark = ROG,
+        Antigua = ROG,
+        Light = Standard,
+        ValtaTro = Standard,
+        // Looks that are tested for but that nothing sets.
+        AORUS = 3,
+        Async = 4,
     }
 
     public enum TooltipPlacement

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 
@@ -278,6 +279,59 @@ namespace DisplayWidgetCenter
             GetResourceDictionary();
 
             return tempMutiLangPath;
+        }
+
+        /// <summary>
+        /// The culture each MutiLang dictionary holds under "__CultureName", English first: it is
+        /// the fallback for a name that matches none.
+        /// </summary>
+        private static readonly string[] SupportedCultureNames =
+        {
+            "en-US", "zh-TW", "fr-FR", "de-DE", "it-IT", "ja-JP", "ko-KR", "pt-PT", "ru-RU", "es-ES",
+            "tr-TR", "zh-CN", "hr-HR", "cs-CZ", "nl-NL", "hu-HU", "pl-PL", "ro-RO", "th-TH", "uk-UA",
+            "vi-VN", "fa-IR", "id-ID",
+        };
+
+        /// <summary>
+        /// Puts dictionary in place of the language dictionary merged before (any dictionary loaded
+        /// from the MutiLang folder), so switching language does not pile dictionaries up. A null
+        /// dictionary leaves the collection as it is.
+        /// </summary>
+        public static void ApplyLanguageDictionary(Collection<ResourceDictionary> mergedDictionaries, ResourceDictionary dictionary)
+        {
+            if (mergedDictionaries == null || dictionary == null)
+                return;
+            foreach (ResourceDictionary old in mergedDictionaries.Where(IsLanguageDictionary).ToList())
+                mergedDictionaries.Remove(old);
+            mergedDictionaries.Add(dictionary);
+        }
+
+        private static bool IsLanguageDictionary(ResourceDictionary dictionary)
+            => dictionary.Source != null && dictionary.Source.OriginalString.IndexOf("MutiLang", StringComparison.OrdinalIgnoreCase) >= 0;
+
+        /// <summary>
+        /// Maps a culture name to one a MutiLang dictionary holds: the same name in any case, else
+        /// the first supported culture of the same language ("fr" or "fr-CA" gives "fr-FR"), else
+        /// English. Chinese picks by script or region: Hant, TW, HK and MO give zh-TW.
+        /// </summary>
+        public static string NormalizeSupportedCultureName(string cultureName)
+        {
+            string name = (cultureName ?? "").Trim().Replace('_', '-');
+            if (name.Length == 0)
+                return SupportedCultureNames[0];
+            string exact = SupportedCultureNames.FirstOrDefault(c => string.Equals(c, name, StringComparison.OrdinalIgnoreCase));
+            if (exact != null)
+                return exact;
+            string[] parts = name.Split('-');
+            string language = parts[0].ToLowerInvariant();
+            if (language == "zh")
+            {
+                bool traditional = parts.Skip(1).Any(p => p.Equals("Hant", StringComparison.OrdinalIgnoreCase)
+                    || p.Equals("TW", StringComparison.OrdinalIgnoreCase) || p.Equals("HK", StringComparison.OrdinalIgnoreCase)
+                    || p.Equals("MO", StringComparison.OrdinalIgnoreCase));
+                return traditional ? "zh-TW" : "zh-CN";
+            }
+            return SupportedCultureNames.FirstOrDefault(c => c.StartsWith(language + "-", StringComparison.Ordinal)) ?? SupportedCultureNames[0];
         }
 
     }

@@ -912,12 +912,12 @@ namespace DisplayWidgetCenter
     public void CallFromPage(
       MainWindow.ControlBehavior sendPage,
       MainWindow.ControlBehavior targetPage,
-      uint uData1,
-      uint uData2,
-      string sData1,
-      string sData2,
-      bool bData1,
-      bool bData2)
+      uint uData1 = 0,
+      uint uData2 = 0,
+      string sData1 = "",
+      string sData2 = "",
+      bool bData1 = false,
+      bool bData2 = false)
     {
       // Only the sender and target pairs below are handled; any other pair returns without effect.
       if (sendPage == MainWindow.ControlBehavior.GameVisual)
