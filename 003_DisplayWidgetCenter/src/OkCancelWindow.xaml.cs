@@ -69,7 +69,7 @@ public partial class OkCancelWindow : Window
     /// height and width are used only by the Standard theme; AORUS and ProArt always fix the popup
     /// at 484×252.
     /// </summary>
-    public OkCancelWindow(double height, double width, WindowId id, string title, string message, bool isImportMode, int countdownSeconds = 0 /* the number of seconds until Cancel is auto-selected. 0 disables the countdown */)
+    public OkCancelWindow(double height, double width, WindowId id, string title, string message, bool isImportMode = false, int countdownSeconds = 0 /* the number of seconds until Cancel is auto-selected. 0 disables the countdown */)
     {
         InitializeComponent();
         // ダイアログとして中央所属
