@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace DisplayWidgetCenter
@@ -96,11 +97,44 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// A monitor whose hardware id names the glasses, by the rule the program uses for glasses
-        /// models (Utils.IsGlassesDevice: "R1" in the name).
+        /// A monitor whose EDID model name is a glasses model, by the rule the program uses for
+        /// glasses (Utils.IsGlassesDevice: "R1" in the name). The EDID is read from the monitor's
+        /// device key, which stays after the monitor is removed; no EDID means not glasses.
         /// </summary>
         public static bool IsGlassesMonitor(IntPtr lParam)
-            => IsMonitor(lParam) && MonitorHardwareId(lParam).ToUpperInvariant().Contains("R1");
+            => IsMonitor(lParam) && GetEdidModelName(lParam).ToUpperInvariant().Contains("R1");
+
+        private static string GetEdidModelName(IntPtr lParam)
+        {
+            string[] parts = GetDeviceName(lParam).Split('#');
+            if (parts.Length < 3)
+                return "";
+            try
+            {
+                using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(
+                    @"SYSTEM\CurrentControlSet\Enum\DISPLAY\" + parts[1] + "\\" + parts[2] + @"\Device Parameters"))
+                {
+                    return key?.GetValue("EDID") is byte[] edid ? EdidModelName(edid) : "";
+                }
+            }
+            catch (Exception ex) when (ex is System.Security.SecurityException || ex is UnauthorizedAccessException || ex is System.IO.IOException)
+            {
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// The monitor name descriptor (tag 0xFC) among the four 18-byte descriptors at byte 54.
+        /// </summary>
+        private static string EdidModelName(byte[] edid)
+        {
+            for (int i = 54; i + 18 <= edid.Length && i <= 108; i += 18)
+            {
+                if (edid[i] == 0 && edid[i + 1] == 0 && edid[i + 2] == 0 && edid[i + 3] == 0xFC)
+                    return Encoding.ASCII.GetString(edid, i + 5, 13).Split('\n')[0].Trim();
+            }
+            return "";
+        }
 
         /// <summary>
         /// The device interface path, or "" for any other broadcast.

@@ -1,0 +1,103 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+using Xunit;
+
+namespace DisplayWidgetCenter.Tests.Start
+{
+    public class DeviceNotificationTests
+    {
+        // A DEV_BROADCAST_DEVICEINTERFACE as Windows hands it to WM_DEVICECHANGE (or a header of another type).
+        private static IntPtr Broadcast(Guid classGuid, string path, int deviceType = 5)
+        {
+            byte[] name = Encoding.Unicode.GetBytes(path + "\0");
+            IntPtr p = Marshal.AllocHGlobal(28 + name.Length);
+            Marshal.WriteInt32(p, 0, 28 + name.Length);
+            Marshal.WriteInt32(p, 4, deviceType);
+            Marshal.WriteInt32(p, 8, 0);
+            Marshal.Copy(classGuid.ToByteArray(), 0, IntPtr.Add(p, 12), 16);
+            Marshal.Copy(name, 0, IntPtr.Add(p, 28), name.Length);
+            return p;
+        }
+
+        // WndProc's branches: a real monitor re-enumerates, a virtual or glasses monitor is told apart,
+        // USB and the MCA02 dial (HID 0B05/1CE0) go their own ways, and other broadcasts match nothing.
+        [Fact]
+        public void BroadcastsAreSortedAsWndProcBranchesExpect()
+        {
+            var monitor = Broadcast(DeviceNotification.GUID_DEVINTERFACE_MONITOR, @"\\?\DISPLAY#AUS27A1#5&2f1a3b&0&UID4352#{e6f07b5f-ee97-4a90-b076-33f57bf4eaa7}");
+            var virtualMonitor = Broadcast(DeviceNotification.GUID_DEVINTERFACE_MONITOR, @"\\?\DISPLAY#Default_Monitor#1&8713bca&0&UID0#{e6f07b5f-ee97-4a90-b076-33f57bf4eaa7}");
+            var dial = Broadcast(DeviceNotification.GUID_DEVINTERFACE_HID, @"\\?\HID#VID_0B05&PID_1CE0&MI_00#7&1&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}");
+            var usb = Broadcast(DeviceNotification.GUID_DEVINTERFACE_USB_DEVICE, @"\\?\USB#VID_0B05&PID_1AC8#123#{a5dcbf10-6530-11d2-901f-00c04fb951ed}");
+            var volume = Broadcast(DeviceNotification.GUID_DEVINTERFACE_MONITOR, "", deviceType: 2);
+            try
+            {
+                Assert.True(DeviceNotification.IsMonitor(monitor));
+                Assert.False(DeviceNotification.IsVirtualMonitor(monitor));
+                Assert.True(DeviceNotification.IsVirtualMonitor(virtualMonitor));
+                // No EDID is recorded for it here, so it is not taken for the glasses.
+                Assert.False(DeviceNotification.IsGlassesMonitor(monitor));
+                Assert.StartsWith(@"\\?\DISPLAY#AUS27A1#", DeviceNotification.GetDeviceName(monitor));
+
+                Assert.False(DeviceNotification.IsMonitor(dial));
+                Assert.False(DeviceNotification.IsUsb(dial));
+                Assert.True(DeviceNotification.IsHidDeviceWithVidPid(dial, "0B05", "1CE0"));
+                Assert.False(DeviceNotification.IsHidDeviceWithVidPid(dial, "0B05", "1AC8"));
+                Assert.True(DeviceNotification.IsUsb(usb));
+                Assert.False(DeviceNotification.IsHidDeviceWithVidPid(usb, "0B05", "1AC8"));
+
+                Assert.False(DeviceNotification.IsMonitor(volume));
+                Assert.Equal("", DeviceNotification.GetDeviceName(volume));
+            }
+            finally
+            {
+                foreach (var p in new[] { monitor, virtualMonitor, dial, usb, volume })
+                    Marshal.FreeHGlobal(p);
+            }
+        }
+    }
+
+    public class SystemPowerGuardTests
+    {
+        // Both WM_POWERBROADCAST and the power callback forward each event, and a wake brings two
+        // resume events: the handlers still run once per sleep, and the resume grace counts down.
+        [Fact]
+        public void OneSleepGivesOneSuspendAndOneResumeThenTheGrace()
+        {
+            int suspended = 0, resumed = 0;
+            Action onSuspend = () => suspended++, onResume = () => resumed++;
+            SystemPowerGuard.Suspended += onSuspend;
+            SystemPowerGuard.Resumed += onResume;
+            try
+            {
+                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMSUSPEND);
+                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMSUSPEND);
+                Assert.True(SystemPowerGuard.IsSuspended);
+                Assert.Equal(1, suspended);
+
+                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMRESUMEAUTOMATIC);
+                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMRESUMESUSPEND);
+                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMRESUMEAUTOMATIC);
+                Assert.False(SystemPowerGuard.IsSuspended);
+                Assert.Equal(1, resumed);
+
+                // MainWindow.ReEnumDeviceList waits Math.Max(3000, what is left of 8000): right after
+                // a resume that is most of the grace; a grace of 0 is already over.
+                int remaining = SystemPowerGuard.ResumeGraceRemainingMs(8000);
+                Assert.InRange(remaining, 6000, 8000);
+                Assert.Equal(0, SystemPowerGuard.ResumeGraceRemainingMs(0));
+
+                // The next sleep is a new one.
+                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMSUSPEND);
+                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMRESUMEAUTOMATIC);
+                Assert.Equal(2, suspended);
+                Assert.Equal(2, resumed);
+            }
+            finally
+            {
+                SystemPowerGuard.Suspended -= onSuspend;
+                SystemPowerGuard.Resumed -= onResume;
+            }
+        }
+    }
+}
