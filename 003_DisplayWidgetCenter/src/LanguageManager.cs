@@ -1,7 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
+using WPFLocalizeExtension.Engine;
 
 namespace DisplayWidgetCenter
 {
@@ -294,8 +296,9 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Puts dictionary in place of the language dictionary merged before (any dictionary loaded
-        /// from the MutiLang folder), so switching language does not pile dictionaries up. A null
-        /// dictionary leaves the collection as it is.
+        /// from the MutiLang folder), so switching language does not pile dictionaries up, and hands
+        /// its culture on to LocalizeDictionary, which the views that read the .resx tables follow.
+        /// A null dictionary leaves both as they are.
         /// </summary>
         public static void ApplyLanguageDictionary(Collection<ResourceDictionary> mergedDictionaries, ResourceDictionary dictionary)
         {
@@ -304,6 +307,8 @@ namespace DisplayWidgetCenter
             foreach (ResourceDictionary old in mergedDictionaries.Where(IsLanguageDictionary).ToList())
                 mergedDictionaries.Remove(old);
             mergedDictionaries.Add(dictionary);
+            string cultureName = dictionary.Contains("__CultureName") ? dictionary["__CultureName"] as string : null;
+            LocalizeDictionary.Instance.Culture = CultureInfo.GetCultureInfo(NormalizeSupportedCultureName(cultureName));
         }
 
         private static bool IsLanguageDictionary(ResourceDictionary dictionary)
