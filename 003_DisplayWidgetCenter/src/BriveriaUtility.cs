@@ -40,9 +40,9 @@ namespace DisplayWidgetCenter
         Peripheral, //!< Gaming peripheral
         Ace, //!< ROG Ace
 
-        // Series names that callers test and that GetProductLine never returns. Each has its own
-        // value: productLine.ToString() is sent as telemetry, so no name may share a value.
-        ROG, Rog, GAME, Game, GamingMonitor, STD, Stand, Entry, NonB, Swan, TUF_Xtreme, CoreShader,
+        // Series that callers test and that GetProductLine never returns. Each has its own value:
+        // productLine.ToString() is sent as telemetry, so no name may share a value.
+        STD, Stand, Entry, NonB, Swan, TUF_Xtreme, CoreShader,
         // An all-in-one model ("alb" in the name).
         AllInOne,
     }

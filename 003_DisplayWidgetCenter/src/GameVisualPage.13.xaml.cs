@@ -794,7 +794,7 @@ namespace DisplayWidgetCenter
                             }
                         }
                     }
-                    else if (currentSeries == ProductLine.ROG)
+                    else if (currentSeries == ProductLine.Gaming)
                     {
                         // ROG reads its HDR setting instead. Readings outside the listed codes are
                         // replaced in the same way by the system HDR state, 1 or 0.

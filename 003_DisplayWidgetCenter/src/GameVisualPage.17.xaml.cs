@@ -334,7 +334,7 @@ namespace DisplayWidgetCenter
 			// Device colour-temperature codes differ per product line and model. Each branch has
 			// its own code-to-index table, and CurrentSettings.ColorTemp stores the combo index,
 			// not the device code.
-			if (DeviceStatus.Series == ProductLine.GAME)
+			if (DeviceStatus.Series == ProductLine.Gaming)
 			{
 				// Models whose name contains "VG" (case-insensitive) use the short four-entry
 				// ColorTempCombo table rather than the gaming one.

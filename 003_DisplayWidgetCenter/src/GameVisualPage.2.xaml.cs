@@ -850,7 +850,7 @@ namespace DisplayWidgetCenter
             {
                 if (isEnable == true)
                 {
-                    if (DeviceStatus.Series == ProductLine.Rog)
+                    if (DeviceStatus.Series == ProductLine.Gaming)
                     {
                         // ROG models whose name contains "VG", in any letter case, use
                         // ColorTempCombo; other ROG models use GamingColorTempCombo. Only one of
@@ -906,7 +906,7 @@ namespace DisplayWidgetCenter
                     }
                     // Only the combo picked for this model by the same name test is disabled and
                     // greyed here; the other one's state is left unchanged.
-                    if (DeviceStatus.Series == ProductLine.Rog)
+                    if (DeviceStatus.Series == ProductLine.Gaming)
                     {
                         if (DeviceStatus.DeviceName.ToUpper().Contains("VG"))
                         {

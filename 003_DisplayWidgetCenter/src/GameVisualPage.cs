@@ -50,7 +50,7 @@ namespace DisplayWidgetCenter
                     LoadOLEDAntiFlicker();
                     LoadAspectControl();
                 }
-                else if (DeviceStatus.Series == ProductLine.Game)
+                else if (DeviceStatus.Series == ProductLine.Gaming)
                 {
                     if (DisplayVariables.IsSupportTripleMode)
                     {
@@ -131,7 +131,7 @@ namespace DisplayWidgetCenter
                         }
 
                     }
-                    else if (DeviceStatus.Series == ProductLine.Game)
+                    else if (DeviceStatus.Series == ProductLine.Gaming)
                     {
                         ResetGameVisualLayout(true);
                         SetAiControlGridLayoutByProductLine();

@@ -248,7 +248,7 @@ namespace DisplayWidgetCenter
             // All four titles were hidden first, so MainStream and Portable devices end up with no
             // title shown above the combos. The Gaming and Preset titles share the same cells, and
             // only one pair is shown at a time.
-            if (DeviceStatus.Series == ProductLine.ROG)
+            if (DeviceStatus.Series == ProductLine.Gaming)
             {
                 GameVisualTitle1.Visibility = Visibility.Visible;
                 GameVisualTitle2.Visibility = Visibility.Visible;
@@ -396,7 +396,7 @@ namespace DisplayWidgetCenter
                 xmlname = DeviceStatus.DeviceLanguageDictionary["NightMode_String"] as string;
                 xmlGameVisualList.Add(xmlname);
             }
-            else if (DeviceStatus.Series == ProductLine.ROG) //Gaming
+            else if (DeviceStatus.Series == ProductLine.Gaming) //Gaming
             {
                 xmlGameVisualList.Clear();
                 // These two ROG entries are fixed text rather than dictionary lookups, so they
@@ -629,7 +629,7 @@ namespace DisplayWidgetCenter
                         break;
                 }
             }
-            else if (DeviceStatus.Series == ProductLine.ROG) //Gaming
+            else if (DeviceStatus.Series == ProductLine.Gaming) //Gaming
             {
                 // The ROG mapping differs from MainStream only for values 4 and 6. Here value 6
                 // selects index 0 (RTS/RPG) and value 4 selects index 7 (the user entry).
@@ -792,7 +792,7 @@ namespace DisplayWidgetCenter
                         break;
                 }
             }
-            else if (DeviceStatus.Series == ProductLine.ROG) //Gaming
+            else if (DeviceStatus.Series == ProductLine.Gaming) //Gaming
             {
                 switch (GVMode)
                 {
