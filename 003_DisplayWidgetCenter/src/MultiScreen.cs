@@ -282,5 +282,45 @@ namespace DisplayWidgetCenter
             }
 
         }
+            /// <summary>
+        /// Sets the thirteen layout icons (slots 1 to 13) to their enabled ("n") or disabled ("d")
+        /// look. Only the ROG folder holds multi-frame icons (Antigua draws from it too); other
+        /// themes keep the images they have, as in SetPIPPBPImageSource.
+        /// </summary>
+        public void SetMultiFrameImageSource(bool isMultiFrameEnable)
+        {
+            if (DeviceStatus.DeviceTheme != DisplayWidgetCenter.ThemeStyle.ROG && DeviceStatus.DeviceTheme != DisplayWidgetCenter.ThemeStyle.Antigua)
+            {
+                return;
+            }
+            // Icon number of each style box, as SubMultiFrame_Unchecked uses them.
+            string state = isMultiFrameEnable ? "n" : "d";
+            System.Windows.Media.ImageSource Icon(string number) => new System.Windows.Media.Imaging.BitmapImage(new Uri(@"../UIContent/ROG/briveria_dwc_rog_mode_style_icon_multi_frame_" + number + "_" + state + "@3x.png", UriKind.RelativeOrAbsolute));
+            MainViewModel model = (MainViewModel)DataContext;
+            model.ImageSource1 = Icon("01");
+            model.ImageSource2 = Icon("02");
+            model.ImageSource3 = Icon("03");
+            model.ImageSource4 = Icon("04");
+            model.ImageSource5 = Icon("11");
+            model.ImageSource6 = Icon("12");
+            model.ImageSource7 = Icon("05");
+            model.ImageSource8 = Icon("06");
+            model.ImageSource9 = Icon("08");
+            model.ImageSource10 = Icon("07");
+            model.ImageSource11 = Icon("09");
+            model.ImageSource12 = Icon("13");
+            model.ImageSource13 = Icon("10");
+        }
+
+        /// <summary>
+        /// Restyles the page for DeviceStatus.DeviceTheme: the switch-status methods set each
+        /// section's icons and labels for the theme from the section's current on/off state.
+        /// </summary>
+        public void SetThemeStyle()
+        {
+            SetMultiFrameSwitchStatus(MultiFrameCB.IsChecked == true);
+            SetPIPPBPSwitchStatus(PIPPBPCB.IsChecked == true);
+            SetKVMSwitchStatus(KVMCB.IsChecked == true);
+        }
     }
 }

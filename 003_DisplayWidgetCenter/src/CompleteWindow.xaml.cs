@@ -1,9 +1,8 @@
-global using DisplayWidgetCenter.PopUpWindow;
 #nullable enable
 using System.Windows;
 using System.Windows.Controls;
 
-namespace DisplayWidgetCenter.PopUpWindow
+namespace DisplayWidgetCenter
 {
     /// <summary>
     /// One-button message popup. isSuccess picks the title: the completed text, or the failed
