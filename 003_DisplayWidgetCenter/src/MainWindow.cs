@@ -1,7 +1,7 @@
 #nullable disable
 using DisplayWidgetCenter.GameAssistSettings;
 using Microsoft.Win32;
-using MonitorInfoCLRAPI;
+using BriveriaDisplayMonitorInfoCLR;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using DisplayWidgetCenter.GameAssistSettings;
-using MonitorInfoCLRAPI;
+using BriveriaDisplayMonitorInfoCLR;
 using Serilog;
 using System;
 using System.CodeDom.Compiler;
