@@ -29,8 +29,18 @@ public partial class OkCancelWindow : Window
     public enum ButtonId
     {
         OK,
-        Cancel
+        Cancel,
+        Ok = OK
     }
+
+    // Other names callers give the OK result; each is the same ButtonId value.
+    public static class Results { public const ButtonId OK = ButtonId.OK, Ok = ButtonId.OK; }
+    public static class ResultValue { public const ButtonId OK = ButtonId.OK; }
+    public static class ResultType { public const ButtonId Ok = ButtonId.OK; }
+    public static class BtnResult { public const ButtonId Ok = ButtonId.OK; }
+    public static class DialogMode { public const ButtonId Ok = ButtonId.OK; }
+    public static class OkCancelWindowResult { public const ButtonId Ok = ButtonId.OK; }
+    public static class ButtonClickId { public const ButtonId ButtonOk = ButtonId.OK; }
 
     /// <summary>
     /// Defaults to Cancel, so a close that goes through neither button reports Cancel.
@@ -59,7 +69,7 @@ public partial class OkCancelWindow : Window
     /// height and width are used only by the Standard theme; AORUS and ProArt always fix the popup
     /// at 484×252.
     /// </summary>
-    public OkCancelWindow(double height, double width, WindowId id, string title, string message, bool isImportMode, int countdownSeconds = 0 /* the number of seconds until Cancel is auto-selected. 0 disables the countdown */)
+    public OkCancelWindow(double height, double width, WindowId id, string title, string message, bool isImportMode = false, int countdownSeconds = 0 /* the number of seconds until Cancel is auto-selected. 0 disables the countdown */)
     {
         InitializeComponent();
         // ダイアログとして中央所属
