@@ -21,6 +21,9 @@ using Serilog;
 
 namespace DisplayWidgetCenter.VirtualScreenSettings
 {
+    // DisplayWidgetCenter.RelayCommand (its own ICommand) would hide the toolkit's RelayCommand used here.
+    using RelayCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
+
     /// <summary>
     /// Backs the virtual screen settings page: mode selection and activation, Work and Game preview
     /// geometry, the two custom layouts and their JSON file, wallpaper choice, per-mode advanced
@@ -2472,7 +2475,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
                 return false;
 
             // Structural order is user-owned for ordinary monitors. Placement alone is authoritative.
-            IReadOnlyList<CustomLayoutRect> savedRects = ToCustomLayoutRects(targetScreens);
+            List<CustomLayoutRect> savedRects = ToCustomLayoutRects(targetScreens);
             // The check uses the anchor built from the current primary screen ratio. The same file
             // is therefore judged against whichever monitor is primary at start.
             if (CustomLayoutGeometry.IsLayoutValid(CustomAnchorRect, savedRects))
@@ -3220,7 +3223,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
                     return;
                 }
 
-                LayoutApplyResult layoutResult = await _runtimeCoordinator.ApplyLayoutForAppliedModeAsync(
+                ModeActivationResult layoutResult = await _runtimeCoordinator.ApplyLayoutForAppliedModeAsync(
                     modeProfileMode,
                     layoutJson,
                     GetPerformanceWidgetPlacement(modeToApply));
