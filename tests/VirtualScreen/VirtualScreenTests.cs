@@ -85,7 +85,10 @@ namespace DisplayWidgetCenter.Tests.VirtualScreen
         private static async Task<ModeRuntimeCoordinator> Activate(ModeProfileMode mode, ModeProfileSnapshot profile, string layout = "{\"Displays\":[]}")
         {
             var coordinator = new ModeRuntimeCoordinator(new VirtualScreenRuntimeCommands());
-            Assert.True((await coordinator.ActivateDifferentModeAsync(new ModeActivationRequest(mode, layout, profile))).Succeeded);
+            var activation = coordinator.ActivateDifferentModeAsync(new ModeActivationRequest(mode, layout, profile));
+            // A reply that isn't matched to its request would leave this waiting.
+            Assert.Same(activation, await Task.WhenAny(activation, Task.Delay(10000)));
+            Assert.True(activation.Result.Succeeded);
             Assert.Equal(mode.ToString(), coordinator.CurrentAppliedMode.ToString());
             return coordinator;
         }
