@@ -122,6 +122,9 @@ namespace DisplayWidgetCenter
         AceUser2 = 49,
         AceUser3 = 50,
 
+        /// <summary>The FPS choice of the AI mode list on Ace: the first Ace FPS mode.</summary>
+        FPSEsports = AceFPS1,
+
         /// <summary>
         /// None is 99, well past the last group (50), so new groups can take 51 to 98 without
         /// touching it.

@@ -28,10 +28,10 @@ namespace DisplayWidgetCenter
 			NonProArt_ImageInnerGrid.Height = 356;
 			// Only the Ace cases turn these four groups back on; every other series ends with them
 			// hidden.
-			SetSixAxisSaturationVisible(visible: false);
-			SetSixAxisHueVisible(visible: false);
-			SetAceColorRichnessVisible(visible: false);
-			SetAceGammaComboVisible(visible: false);
+			SetSixAxisSaturationVisible(show: false);
+			SetSixAxisHueVisible(show: false);
+			SetAceColorRichnessVisible(show: false);
+			SetAceGammaComboVisible(show: false);
 			GammaLabel.Visibility = Visibility.Collapsed;
 			GammaCombo.Visibility = Visibility.Collapsed;
 			TripleModeLabel.Visibility = Visibility.Collapsed;
@@ -133,10 +133,10 @@ namespace DisplayWidgetCenter
 					// Grows the colour panel from the baseline 356 to hold the last row; the B
 					// value at 876 leaves 58 below it.
 					NonProArt_ColorInnerGrid.Height = 934;
-					SetSixAxisSaturationVisible(visible: true);
-					SetSixAxisHueVisible(visible: true);
-					SetAceColorRichnessVisible(visible: true);
-					SetAceGammaComboVisible(visible: true);
+					SetSixAxisSaturationVisible(show: true);
+					SetSixAxisHueVisible(show: true);
+					SetAceColorRichnessVisible(show: true);
+					SetAceGammaComboVisible(show: true);
 					// This is called after the margins and visibility calls above, so whatever it
 					// sets on the same controls wins over them.
 					SetExpandedAceSixAxisLayout();
@@ -327,10 +327,10 @@ namespace DisplayWidgetCenter
 					ColorBSlider.Margin = new Thickness(154.0, 875.0, 0.0, 0.0);
 					ColorBValue.Margin = new Thickness(0.0, 876.0, 24.0, 0.0);
 					NonProArt_ColorInnerGrid.Height = 934;
-					SetSixAxisSaturationVisible(visible: true);
-					SetSixAxisHueVisible(visible: true);
-					SetAceColorRichnessVisible(visible: true);
-					SetAceGammaComboVisible(visible: true);
+					SetSixAxisSaturationVisible(show: true);
+					SetSixAxisHueVisible(show: true);
+					SetAceColorRichnessVisible(show: true);
+					SetAceGammaComboVisible(show: true);
 					SetExpandedAceSixAxisLayout();
 					GameVisualTitle.Content = "GameVisual";
 					ODLabel.Content = DeviceStatus.DeviceLanguageDictionary["OD_String"] as string;
@@ -511,10 +511,10 @@ namespace DisplayWidgetCenter
 					ColorBSlider.Margin = new Thickness(154.0, 875.0, 0.0, 0.0);
 					ColorBValue.Margin = new Thickness(0.0, 876.0, 24.0, 0.0);
 					NonProArt_ColorInnerGrid.Height = 934;
-					SetSixAxisSaturationVisible(visible: true);
-					SetSixAxisHueVisible(visible: true);
-					SetAceColorRichnessVisible(visible: true);
-					SetAceGammaComboVisible(visible: true);
+					SetSixAxisSaturationVisible(show: true);
+					SetSixAxisHueVisible(show: true);
+					SetAceColorRichnessVisible(show: true);
+					SetAceGammaComboVisible(show: true);
 					SetExpandedAceSixAxisLayout();
 					break;
 				case ProductLine.Portable:

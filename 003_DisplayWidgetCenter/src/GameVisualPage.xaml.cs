@@ -175,7 +175,7 @@ namespace DisplayWidgetCenter
         public void PagePreNavigate(IntPtr displayPtr) 
         {
             MainControlGrid.Visibility = Visibility.Visible;
-            SetLoadingStyle(isLoading: false);
+            SetLoadingStyle(isVisible: false);
             SetPresentMonitor(displayPtr);
 
             // IsChecked is a bool?, so an indeterminate (null) AI box counts as unchecked here and

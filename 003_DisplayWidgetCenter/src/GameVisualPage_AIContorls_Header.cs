@@ -83,7 +83,7 @@ namespace DisplayWidgetCenter
 			{
 				Import.Visibility = Visibility.Hidden;
 				Export.Visibility = Visibility.Hidden;
-				SetIntroductionImage(isImage: false);
+				SetIntroductionImage(isVisible: false);
 				ControlGrid.Visibility = Visibility.Hidden;
 				AiControlGrid.Visibility = Visibility.Visible;
 			}
@@ -91,7 +91,7 @@ namespace DisplayWidgetCenter
 			{
 				Import.Visibility = Visibility.Visible;
 				Export.Visibility = Visibility.Visible;
-				SetIntroductionImage(isImage: true);
+				SetIntroductionImage(isVisible: true);
 				ControlGrid.Visibility = Visibility.Visible;
 				AiControlGrid.Visibility = Visibility.Hidden;
 			}
@@ -767,7 +767,7 @@ namespace DisplayWidgetCenter
 					// errorCode is read as it stands after SetVCPFromAiAdvisor returns. Success
 					// replies with 0 and true; the two error cases reply with the status value
 					// itself and false.
-					if (errorCode == ReturnStatus.Normal)
+					if (errorCode == ReturnStatus.NoError)
 					{
 						mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.AiAdvisor, 0u, 0u, item, "", true, true);
 					}

@@ -184,7 +184,7 @@ namespace DisplayWidgetCenter
                 FrameRateBoostCB.Visibility = Visibility.Visible;
                 FrameRateBoostLabel.Margin = new Thickness(24, curY, 0, 0);
                 // Theme 0 uses a wider toggle (52); other themes keep 40.
-                FrameRateBoostCB.Width = DeviceStatus.DeviceTheme == Theme.Light ? 52 : 40;
+                FrameRateBoostCB.Width = DeviceStatus.DeviceTheme == ThemeStyle.Light ? 52 : 40;
                 FrameRateBoostCB.Margin = new Thickness(0, curY + 1, 24, 0);
                 TripleModeLabel.Visibility = Visibility.Hidden;
                 TripleModeSlider.Visibility = Visibility.Hidden;

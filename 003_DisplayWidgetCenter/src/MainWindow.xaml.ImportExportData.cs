@@ -82,6 +82,72 @@ namespace DisplayWidgetCenter
             }
         }
 
+        /// <summary>
+        /// Asks for a file to import. Null when the user cancels (key null) or when the file is not
+        /// an export of this program (key names the message to show).
+        /// </summary>
+        public static string? GetUserSelectFilePath(out string? userSelectedKey)
+        {
+            userSelectedKey = null;
+            string? filePath = GetUserSelectFilePath();
+            if (filePath != null && !IsExportFile(ReadJsonFromFile(filePath)))
+            {
+                Log.Warning("[DisplayWidgetCenter::GetUserSelectFilePath] Not an export file: " + filePath);
+                userSelectedKey = "ImportFileInvalid_String";
+                return null;
+            }
+            return filePath;
+        }
+
+        /// <summary>
+        /// An export is a JSON object naming its model: {"ModelName":..., "vcp":{...}} or the older
+        /// list of settings (ImportExportManager's fields).
+        /// </summary>
+        public static bool IsExportFile(string? json)
+        {
+            try
+            {
+                using JsonDocument document = JsonDocument.Parse(json ?? "");
+                return document.RootElement.ValueKind == JsonValueKind.Object &&
+                       document.RootElement.TryGetProperty("ModelName", out JsonElement model) &&
+                       model.ValueKind == JsonValueKind.String && !string.IsNullOrWhiteSpace(model.GetString());
+            }
+            catch (JsonException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>Raised with the model name when that model's saved profiles change.</summary>
+        public static event Action<string>? ProfileCatalogChanged;
+
+        public static void RaiseProfileCatalogChanged(string modelName)
+        {
+            ProfileCatalogChanged?.Invoke(modelName);
+        }
+
+        /// <summary>
+        /// Keeps an imported file among the model's profiles (ProfileNamesHelper's folder), under
+        /// the file's own name (.dwcp stays .dwcp, anything else becomes .json), replacing a profile
+        /// of that name. Errors are logged only.
+        /// </summary>
+        public static void SaveImportedFileToProgramData(string json, string sourceFilePath, string modelName)
+        {
+            try
+            {
+                string folderPath = ProfileNamesHelper.GetDisplayProfileFolderPath(modelName);
+                Directory.CreateDirectory(folderPath);
+                string extension = string.Equals(Path.GetExtension(sourceFilePath), ".dwcp", StringComparison.OrdinalIgnoreCase) ? ".dwcp" : ".json";
+                string profileName = ProfileNamesHelper.ToSafeFolderName(Path.GetFileNameWithoutExtension(sourceFilePath), "Imported");
+                File.WriteAllText(Path.Combine(folderPath, profileName + extension), json);
+                RaiseProfileCatalogChanged(modelName);
+            }
+            catch (Exception ex)
+            {
+                Log.Error("[DisplayWidgetCenter::SaveImportedFileToProgramData] Error: " + ex.ToString());
+            }
+        }
+
         public static string? ExportJsonToUserSelectFile(string modelName, string mode)
         {
             // Only asks for a destination; nothing is written here. The suggested name joins model

@@ -1,0 +1,17 @@
+namespace DisplayWidgetCenter
+{
+    /// <summary>
+    /// The monitor's OSD language codes (VCP 0xCC, DeviceStatus.DeviceLanguageCode) that pages
+    /// compare against, numbered as LanguageManager loads the dictionaries (6 Japanese, 7 Korean,
+    /// 13 Simplified Chinese).
+    /// </summary>
+    public static class LanguageDictionaryCode
+    {
+        public enum LanguageCode : uint
+        {
+            JAPAN_JA = 6,
+            KOREA_KO = 7,
+            CHINA_ZH = 13,
+        }
+    }
+}
