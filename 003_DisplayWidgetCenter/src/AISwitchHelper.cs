@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.Pipes;
 using System.Text.Json;
 using System.Windows;
+using DisplayWidget.AIGameVisual;
 
 namespace DisplayWidgetCenter
 {
@@ -434,6 +435,48 @@ namespace DisplayWidgetCenter
             }
         }
 
+        #endregion
+
+        #region Inference
+        /// <summary>
+        /// One engine result. Every scene's score goes into both averages; the scene with the
+        /// highest smoothed score switches the mode when it and its score pass its threshold, else
+        /// the below-threshold rule keeps or restores the mode. A result without scenes (no group)
+        /// restores the default mode. Returns the mode now chosen.
+        /// </summary>
+        public SplendidGroup ProcessInference(List<EMA> emaList, AIGameVisualResult result)
+        {
+            if (result?.ClassifierResult == null || result.ClassifierResult.Count == 0)
+            {
+                return NoOverThresholdRawProcess();
+            }
+
+            EMA top = null;
+            double topScore = 0;
+            foreach (EMA ema in emaList)
+            {
+                ImageClassifierResult scene = result.ClassifierResult.Find(r => string.Equals(r.Mode, ema.Name, StringComparison.OrdinalIgnoreCase));
+                double score = scene?.Score ?? 0;
+                GetEMA(ema, score);
+                GetRawEMA(ema, score);
+                if (top == null || ema.CurrentPS > top.CurrentPS)
+                {
+                    top = ema;
+                    topScore = score;
+                }
+            }
+
+            if (top == null)
+            {
+                return previousMode;
+            }
+            if (IsPScoreOverThreshold(top, topScore))
+            {
+                return OverThresholdProcess(top);
+            }
+            BelowThresholdProcess(top);
+            return previousMode;
+        }
         #endregion
 
         #region Set Default Mode
