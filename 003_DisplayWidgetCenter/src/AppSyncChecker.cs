@@ -710,7 +710,7 @@ namespace DisplayWidgetCenter
             if (ShouldSkipModeApply(mode))
                 return;
 
-            vcpAPI.SetGameVisualByGroup(hMonitor, mode, DeviceType, DisplayVariables.IsSRGBCalibration, false);
+            vcpAPI.SetGameVisualByGroup(hMonitor, mode, DeviceType, DisplayVariables.IsSRGBCalibration);
             preMode = mode;
         }
         private void SetGameVisualMode(SplendidGroup mode)
@@ -754,13 +754,13 @@ namespace DisplayWidgetCenter
                             }
 
                             Thread.Sleep(1000);
-                            vcpAPI.SetGameVisualByGroup(hMonitor, mode, DeviceType, DisplayVariables.IsSRGBCalibration, false);
+                            vcpAPI.SetGameVisualByGroup(hMonitor, mode, DeviceType, DisplayVariables.IsSRGBCalibration);
                             break;
                     }
                 }
                 else
                 {
-                    vcpAPI.SetGameVisualByGroup(hMonitor, mode, DeviceType, DisplayVariables.IsSRGBCalibration, false);
+                    vcpAPI.SetGameVisualByGroup(hMonitor, mode, DeviceType, DisplayVariables.IsSRGBCalibration);
                 }
             }
             // Records the requested mode even when only HDR was switched.

@@ -108,7 +108,7 @@ namespace DisplayWidgetCenter
 			{
 				// Older firmware reports the setting directly; only exactly 0x01 counts as on, any
 				// other value reads as off.
-				vcpAPI.GetASCR(hMonitor, ref currentLocal, false);
+				vcpAPI.GetASCR(hMonitor, ref currentLocal);
 				if (currentLocal == 0x01)
 				{
 					isEnable = true;
