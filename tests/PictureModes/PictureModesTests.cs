@@ -1,0 +1,149 @@
+// Picture modes, import/export, AI visual and app sync (issue 7), run against the dxva2 stand-in
+// (stubs/dxva2), which plays the monitor. GameVisualPage, GamePlusPage, EyeCarePage and
+// OLEDSettingsPage are WPF pages and are followed through the code, not run.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using DisplayWidget.AIGameVisual;
+using Xunit;
+
+namespace DisplayWidgetCenter.Tests.PictureModes
+{
+    /// <summary>Shares the stand-in monitor with tests/Monitor, so it runs in that collection.</summary>
+    [Collection("MonitorTests")]
+    public class PictureModesTests
+    {
+        [DllImport("dxva2.dll")] private static extern void StubSetMonitorCount(int count);
+        [DllImport("dxva2.dll")] private static extern void StubSetCapabilities(int index, string caps);
+        [DllImport("dxva2.dll")] private static extern void StubSetVCPFeature(int index, uint code, uint current, uint maximum);
+
+        private const string Caps = "(prot(monitor)type(LCD)model(XG27AQ)vcp(10 12 14 16 18 1A 62 87 8A DC E3 E6 FD)mccs_ver(2.2))";
+
+        private readonly VCPAPI vcpAPI = new VCPAPI();
+
+        /// <summary>Physical monitor handles of the stand-in, as DisplayManager.EnumDisplayDevice takes them.</summary>
+        private static IntPtr[] OpenMonitors(int count)
+        {
+            StubSetMonitorCount(count);
+            for (int i = 0; i < count; i++)
+            {
+                StubSetCapabilities(i, Caps);
+                foreach (uint code in new uint[] { 0x10, 0x12, 0x14, 0xDC })
+                    StubSetVCPFeature(i, code, 1, 100);
+            }
+            uint n = 0;
+            DDCMethods.GetNumberOfPhysicalMonitorsFromHMONITOR((IntPtr)1, ref n);
+            var monitors = new DDCStructures.PHYSICAL_MONITOR[n];
+            DDCMethods.GetPhysicalMonitorsFromHMONITOR((IntPtr)1, n, monitors);
+            return Array.ConvertAll(monitors, m => m.hPhysicalMonitor);
+        }
+
+        private uint Read(IntPtr monitor, uint code)
+        {
+            uint current = 0, maximum = 0;
+            vcpAPI.GetVCPCodeBasic(monitor, code, ref current, ref maximum);
+            return current;
+        }
+
+        [Fact]
+        public void PictureMode_ColourTemperatureAndSlider_ReachTheMonitor()
+        {
+            IntPtr monitor = OpenMonitors(1)[0];
+            VCPAPI.PreviousSetMode = SplendidGroup.None;
+
+            vcpAPI.SetGameVisualByGroup(monitor, SplendidGroup.FPS, ProductLine.Gaming, false);
+            vcpAPI.SetVCPCodeBasic(monitor, 0x14, 0x08);
+            vcpAPI.SetBrightness(monitor, 42);
+
+            Assert.Equal(7u, Read(monitor, 0xDC));
+            Assert.Equal(0x08u, Read(monitor, 0x14));
+            Assert.Equal(42u, Read(monitor, 0x10));
+        }
+
+        /// <summary>
+        /// An export file in the layout GetVCPDataAndModeSettingsAsJson writes (its read loop waits on
+        /// MainWindow, a WPF type, so the export itself is followed through the code) goes back onto
+        /// the monitor and onto a second one, as ImportDestinationWindow's choice does.
+        /// </summary>
+        [Fact]
+        public async Task ExportFile_ImportsOntoThisAndAnotherMonitor_AndOtherFilesAreRefused()
+        {
+            IntPtr[] monitors = OpenMonitors(2);
+            const string json = "{\"ModelName\":\"XG27AQ\",\"vcp\":{\"10\":\"33\",\"12\":\"66\"}}";
+            var manager = new ImportExportManager();
+
+            foreach (IntPtr target in monitors)
+                Assert.True(await manager.ImportVCPSettingsFromDictionary(target, manager.ParseJsonAndGetValues(json, ProductLine.Gaming), ProductLine.Gaming));
+
+            Assert.True(ImportExportDataHelper.IsExportFile(json));
+            Assert.Equal((33u, 66u), (Read(monitors[0], 0x10), Read(monitors[0], 0x12)));
+            Assert.Equal((33u, 66u), (Read(monitors[1], 0x10), Read(monitors[1], 0x12)));
+            Assert.False(ImportExportDataHelper.IsExportFile("{\"vcp\":{\"10\":\"5\"}}"));
+            Assert.False(ImportExportDataHelper.IsExportFile("not json"));
+        }
+
+        [Fact]
+        public async Task SavedProfile_IsAppliedFromDisk_AndAMissingOneIsNot()
+        {
+            IntPtr monitor = OpenMonitors(1)[0];
+            string folder = Path.Combine(Path.GetTempPath(), "PictureModes-" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Night.json"), "{\"ModelName\":\"XG27AQ\",\"vcp\":{\"10\":\"12\",\"12\":\"34\"}}");
+            var helper = new ProfileVCPHelper(null, folder);
+
+            Assert.True(await helper.ApplyProfileFromDiskAsync(monitor, "Night", "XG27AQ", ProductLine.Gaming));
+            Assert.False(await helper.ApplyProfileFromDiskAsync(monitor, "Day", "XG27AQ", ProductLine.Gaming));
+            Assert.Equal((12u, 34u), (Read(monitor, 0x10), Read(monitor, 0x12)));
+            Directory.Delete(folder, true);
+        }
+
+        private static AIGameVisualResult Scene(string mode, double score)
+        {
+            var result = new AIGameVisualResult();
+            if (mode != null)
+                result.ClassifierResult.Add(new ImageClassifierResult { Mode = mode, Score = score });
+            return result;
+        }
+
+        [Fact]
+        public void AiVisual_SwitchesAboveThreshold_KeepsBelow_RestoresDefaultWithoutAGroup()
+        {
+            IntPtr monitor = OpenMonitors(1)[0];
+            VCPAPI.PreviousSetMode = SplendidGroup.None;
+            var ai = new AISwitchHelper();
+            ai.SyncTargetMonitorHandler(monitor);
+            ai.SyncAiModeEnableSettings(new List<AISwitchHelper>
+            {
+                new AISwitchHelper(0, SplendidGroup.FPS, true, false),
+                new AISwitchHelper(1, SplendidGroup.Cinema, true, true),
+            });
+            List<AISwitchHelper.EMA> emaList = ai.InitialEMAListToDefault();
+
+            ai.ProcessInference(emaList, Scene("FPS", 90));            // EMA 54: under 65
+            Assert.Equal(1u, Read(monitor, 0xDC));
+            Assert.Equal(SplendidGroup.FPS, ai.ProcessInference(emaList, Scene("FPS", 90)));   // EMA 75.6
+            Assert.Equal(7u, Read(monitor, 0xDC));
+            ai.ProcessInference(emaList, Scene("FPS", 40));            // below, raw EMA still over 50: stays
+            Assert.Equal(7u, Read(monitor, 0xDC));
+            Assert.Equal(SplendidGroup.Cinema, ai.ProcessInference(emaList, Scene(null, 0)));
+            Assert.Equal(1u, Read(monitor, 0xDC));
+        }
+
+        [Fact]
+        public void AppSyncList_IsSavedAndLoadedPerMonitor()
+        {
+            string file = Path.Combine(CommonPathProvider.DWCInProgramDataFolderPath, "UserConfig", "DisplayAppSync.json");
+            string before = File.Exists(file) ? File.ReadAllText(file) : null;
+            var apps = new List<AppSyncHelper> { new AppSyncHelper(1, "Game", SplendidGroup.FPS, "game.exe", @"C:\Games\game.exe") };
+
+            AppSyncHelper.SaveAppSyncSettings(apps, "XG27AQ", "SN1");
+            List<AppSyncHelper> loaded = AppSyncHelper.LoadAppSync("XG27AQ", "SN1");
+            if (before == null) File.Delete(file); else File.WriteAllText(file, before);
+
+            Assert.Single(loaded);
+            Assert.Equal(("game.exe", SplendidGroup.FPS), (loaded[0].AppExeName, loaded[0].ModeName));
+        }
+    }
+}
