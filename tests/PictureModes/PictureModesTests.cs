@@ -142,8 +142,8 @@ namespace DisplayWidgetCenter.Tests.PictureModes
             List<AppSyncHelper> loaded = AppSyncHelper.LoadAppSync("XG27AQ", "SN1");
             if (before == null) File.Delete(file); else File.WriteAllText(file, before);
 
-            Assert.Single(loaded);
-            Assert.Equal(("game.exe", SplendidGroup.FPS), (loaded[0].AppExeName, loaded[0].ModeName));
+            AppSyncHelper game = loaded.Find(a => a.AppExeName == "game.exe");    // kept in its slot among empty ones
+            Assert.Equal((1, SplendidGroup.FPS), (game.AppSetID, game.ModeName));
         }
     }
 }
