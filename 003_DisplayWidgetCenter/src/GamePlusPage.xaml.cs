@@ -683,7 +683,7 @@ namespace DisplayWidgetCenter
         {
             // Only the ProArt series reacts to the power flag; on every other series the page is
             // left as it is.
-            if (DeviceStatus.Series != DeviceStatus.SeriesType.ProArt)
+            if (DeviceStatus.Series != ProductLine.ProArt)
                 return;
             Action action = new Action(() =>
             {

@@ -283,6 +283,13 @@ namespace DisplayWidgetCenter
                 ELMBSlider.Value = value;
         }
 
+        /// <summary>Restyles the page for the device's theme and records it, as the other pages' SetThemeStyle do.</summary>
+        public void SetThemeStyle()
+        {
+            currentPageTheme = DeviceStatus.DeviceTheme;
+            SetGameVisualStyle();
+        }
+
         public void SetVividPixelGroup(bool isEnable)
         {
             VividPixelLabel.IsEnabled = isEnable;
