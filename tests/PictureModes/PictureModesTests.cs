@@ -11,6 +11,15 @@ using Xunit;
 
 namespace DisplayWidgetCenter.Tests.PictureModes
 {
+    public sealed class WindowsFactAttribute : FactAttribute
+    {
+        public WindowsFactAttribute()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                Skip = "needs Windows Forms screens (DisplayVariables)";
+        }
+    }
+
     /// <summary>Shares the stand-in monitor with tests/Monitor, so it runs in that collection.</summary>
     [Collection("MonitorTests")]
     public class PictureModesTests
@@ -107,7 +116,11 @@ namespace DisplayWidgetCenter.Tests.PictureModes
             return result;
         }
 
-        [Fact]
+        /// <summary>
+        /// Runs on Windows only: the mode writes read DisplayVariables, whose type initializer lists
+        /// the screens through Windows Forms, which under Mono needs an X display.
+        /// </summary>
+        [WindowsFact]
         public void AiVisual_SwitchesAboveThreshold_KeepsBelow_RestoresDefaultWithoutAGroup()
         {
             IntPtr monitor = OpenMonitors(1)[0];
