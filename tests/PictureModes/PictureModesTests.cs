@@ -11,12 +11,12 @@ using Xunit;
 
 namespace DisplayWidgetCenter.Tests.PictureModes
 {
-    public sealed class WindowsFactAttribute : FactAttribute
+    public sealed class ScreensFactAttribute : FactAttribute
     {
-        public WindowsFactAttribute()
+        public ScreensFactAttribute()
         {
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-                Skip = "needs Windows Forms screens (DisplayVariables)";
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT && Environment.GetEnvironmentVariable("DISPLAY") == null)
+                Skip = "needs Windows Forms screens (DisplayVariables): an X display under Mono";
         }
     }
 
@@ -117,10 +117,10 @@ namespace DisplayWidgetCenter.Tests.PictureModes
         }
 
         /// <summary>
-        /// Runs on Windows only: the mode writes read DisplayVariables, whose type initializer lists
-        /// the screens through Windows Forms, which under Mono needs an X display.
+        /// The mode writes read DisplayVariables, whose type initializer lists the screens through
+        /// Windows Forms, which under Mono needs an X display (.ci/run gives it one).
         /// </summary>
-        [WindowsFact]
+        [ScreensFact]
         public void AiVisual_SwitchesAboveThreshold_KeepsBelow_RestoresDefaultWithoutAGroup()
         {
             IntPtr monitor = OpenMonitors(1)[0];
