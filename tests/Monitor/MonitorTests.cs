@@ -5,7 +5,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Text;
 using Xunit;
 
@@ -137,6 +139,24 @@ namespace DisplayWidgetCenter.Tests.Monitor
                 else if (!folderExisted) Directory.Delete(briveria, true);
                 else File.Delete(cacheFile);
             }
+        }
+
+        /// <summary>
+        /// DisplayManager's parser, as GetDWCSupportStatus calls it on the string the monitor gave. Its
+        /// constructor reaches WPF windows, which Mono lacks, so the parser runs on a bare instance.
+        /// </summary>
+        [Fact]
+        public void CapabilityString_ParsesIntoCodesAndValues_MalformedGivesNull()
+        {
+            var displayManager = FormatterServices.GetUninitializedObject(typeof(DisplayManager));
+            MethodInfo parse = typeof(DisplayManager).GetMethod("NewCapabilityParserMethod", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            var codes = (Dictionary<string, List<string>>)parse.Invoke(displayManager, new object[] { ReadCapability(OpenMonitor(Caps)) });
+            Assert.Equal(new[] { "05", "06", "08" }, codes["14"]);
+            Assert.Equal(new[] { "0100", "01", "04", "05" }, codes["e2"]);
+            Assert.Empty(codes["10"]);
+            Assert.False(codes.ContainsKey("01"));     // cmds(...) comes before vcp( and is not a code
+            Assert.Null(parse.Invoke(displayManager, new object[] { new StringBuilder("(prot(monitor)model(XG27AQ))") }));
         }
     }
 }
