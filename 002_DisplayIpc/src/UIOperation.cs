@@ -58,6 +58,8 @@ namespace DisplayIpc
         /// <summary>
         /// Show the bubble window
         /// </summary>
+        // The wire names of the three values below are placeholders in this file's style: the first
+        // commit names the values but not their wire text.
         [EnumMember(Value = "bubble_show")]
         BubbleShow,
 

@@ -577,7 +577,7 @@ namespace DisplayWidgetCenter
         public void SetLanguageAndStringUI()
         {
             if (DeviceStatus.DeviceLanguageDictionary != null)
-                Resources.MergedDictionaries.Add(DeviceStatus.DeviceLanguageDictionary);
+                LanguageManager.ApplyLanguageDictionary(Resources.MergedDictionaries, DeviceStatus.DeviceLanguageDictionary);
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace DisplayWidgetCenter
                         CurrentSettings.BlueFilter = 0;
                         CurrentSettings.Hue = 0;
 
-                        // Inside the GamingMonitor branch the series test is always true, so only
+                        // Inside the Gaming branch the series test is always true, so only
                         // the name decides. Any device name containing "VG" in any case skips the
                         // six-colour saturation and gamma combo loads.
                         if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)

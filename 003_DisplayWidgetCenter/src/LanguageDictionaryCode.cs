@@ -9,9 +9,9 @@ namespace DisplayWidgetCenter
     {
         public enum LanguageCode : uint
         {
-            JAPAN_JA = 6,
-            KOREA_KO = 7,
-            CHINA_ZH = 13,
+            JAPAN_JA = VCPLanguage.jp,
+            KOREA_KO = VCPLanguage.ko,
+            CHINA_ZH = VCPLanguage.zhs,
         }
     }
 }

@@ -13,9 +13,6 @@ namespace DisplayWidgetCenter
     /// </summary>
     public static class SystemPowerGuard
     {
-        public const int PBT_APMSUSPEND = 4;
-        public const int PBT_APMRESUMESUSPEND = 7;
-        public const int PBT_APMRESUMEAUTOMATIC = 18;
         public const int DuplicateResumeWindowMs = 8000;
 
         private static readonly object Gate = new object();
@@ -38,7 +35,7 @@ namespace DisplayWidgetCenter
             lock (Gate)
             {
                 long now = Clock.ElapsedMilliseconds;
-                if (powerEvent == PBT_APMSUSPEND)
+                if (powerEvent == PowerNotificationHelper.PBT_APMSUSPEND)
                 {
                     if (!_isSuspended)
                     {
@@ -46,7 +43,7 @@ namespace DisplayWidgetCenter
                         raise = Suspended;
                     }
                 }
-                else if (powerEvent == PBT_APMRESUMEAUTOMATIC || powerEvent == PBT_APMRESUMESUSPEND)
+                else if (powerEvent == PowerNotificationHelper.PBT_APMRESUMEAUTOMATIC || powerEvent == PowerNotificationHelper.PBT_APMRESUMESUSPEND)
                 {
                     bool repeat = !_isSuspended && _lastResumeMs.HasValue && now - _lastResumeMs.Value < DuplicateResumeWindowMs;
                     if (!repeat)

@@ -70,14 +70,14 @@ namespace DisplayWidgetCenter.Tests.Start
             SystemPowerGuard.Resumed += onResume;
             try
             {
-                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMSUSPEND);
-                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMSUSPEND);
+                SystemPowerGuard.OnPowerBroadcast(PowerNotificationHelper.PBT_APMSUSPEND);
+                SystemPowerGuard.OnPowerBroadcast(PowerNotificationHelper.PBT_APMSUSPEND);
                 Assert.True(SystemPowerGuard.IsSuspended);
                 Assert.Equal(1, suspended);
 
-                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMRESUMEAUTOMATIC);
-                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMRESUMESUSPEND);
-                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMRESUMEAUTOMATIC);
+                SystemPowerGuard.OnPowerBroadcast(PowerNotificationHelper.PBT_APMRESUMEAUTOMATIC);
+                SystemPowerGuard.OnPowerBroadcast(PowerNotificationHelper.PBT_APMRESUMESUSPEND);
+                SystemPowerGuard.OnPowerBroadcast(PowerNotificationHelper.PBT_APMRESUMEAUTOMATIC);
                 Assert.False(SystemPowerGuard.IsSuspended);
                 Assert.Equal(1, resumed);
 
@@ -88,8 +88,8 @@ namespace DisplayWidgetCenter.Tests.Start
                 Assert.Equal(0, SystemPowerGuard.ResumeGraceRemainingMs(0));
 
                 // The next sleep is a new one.
-                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMSUSPEND);
-                SystemPowerGuard.OnPowerBroadcast(SystemPowerGuard.PBT_APMRESUMEAUTOMATIC);
+                SystemPowerGuard.OnPowerBroadcast(PowerNotificationHelper.PBT_APMSUSPEND);
+                SystemPowerGuard.OnPowerBroadcast(PowerNotificationHelper.PBT_APMRESUMEAUTOMATIC);
                 Assert.Equal(2, suspended);
                 Assert.Equal(2, resumed);
             }
