@@ -11,17 +11,16 @@ namespace H.Pipes
 {
     public class PipeClient<T> : IDisposable
     {
+        private readonly string pipeName;
         private readonly IFormatter formatter;
         private PipeConnection<T> connection;
         private volatile bool isConnecting;
 
         public PipeClient(string pipeName, IFormatter formatter = null)
         {
-            PipeName = pipeName ?? throw new ArgumentNullException(nameof(pipeName));
+            this.pipeName = pipeName ?? throw new ArgumentNullException(nameof(pipeName));
             this.formatter = formatter ?? new BinaryFormatter();
         }
-
-        public string PipeName { get; }
 
         /// <summary>Kept for callers that switch it off; this stand-in reconnects only when ConnectAsync is called again.</summary>
         public bool AutoReconnect { get; set; } = true;
@@ -44,7 +43,7 @@ namespace H.Pipes
             }
 
             isConnecting = true;
-            var stream = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            var stream = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
             try
             {
                 // Short connect attempts, so cancellation is honoured even where the platform's
@@ -74,7 +73,7 @@ namespace H.Pipes
                 throw;
             }
 
-            var newConnection = new PipeConnection<T>(PipeName, stream, formatter);
+            var newConnection = new PipeConnection<T>(pipeName, stream, formatter);
             newConnection.MessageReceived += (sender, e) => MessageReceived?.Invoke(this, e);
             newConnection.ExceptionOccurred += (sender, e) => ExceptionOccurred?.Invoke(this, e);
             newConnection.Disconnected += (sender, e) => Disconnected?.Invoke(this, e);
@@ -89,7 +88,7 @@ namespace H.Pipes
             PipeConnection<T> current = connection;
             if (current == null || !current.IsConnected)
             {
-                throw new InvalidOperationException("The pipe client '" + PipeName + "' is not connected.");
+                throw new InvalidOperationException("The pipe client '" + pipeName + "' is not connected.");
             }
 
             await current.WriteAsync(value, cancellationToken).ConfigureAwait(false);

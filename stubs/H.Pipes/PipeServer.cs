@@ -1,5 +1,7 @@
 // Stand-in for H.Pipes' PipeServer<T>: accepts any number of clients on a named pipe over
-// System.IO.Pipes and exchanges messages of type T with them.
+// System.IO.Pipes and raises the messages of type T they send. The program itself starts no
+// PipeServer<T>: it serves the tests' service peer (tests/Glasses/R1ServicePeer.cs), which answers
+// through each message's connection.
 using System;
 using System.Collections.Generic;
 using System.IO.Pipes;
@@ -13,46 +15,22 @@ namespace H.Pipes
 {
     public class PipeServer<T> : IDisposable
     {
+        private readonly string pipeName;
         private readonly IFormatter formatter;
         private readonly List<PipeConnection<T>> clients = new List<PipeConnection<T>>();
         private readonly CancellationTokenSource stopping = new CancellationTokenSource();
 
         public PipeServer(string pipeName, IFormatter formatter = null)
         {
-            PipeName = pipeName ?? throw new ArgumentNullException(nameof(pipeName));
+            this.pipeName = pipeName ?? throw new ArgumentNullException(nameof(pipeName));
             this.formatter = formatter ?? new BinaryFormatter();
         }
 
-        public string PipeName { get; }
-
-        public bool IsStarted { get; private set; }
-
-        /// <summary>A snapshot of the clients connected now.</summary>
-        public IReadOnlyCollection<PipeConnection<T>> ConnectedClients
-        {
-            get
-            {
-                lock (clients)
-                {
-                    return clients.Where(c => c.IsConnected).ToList();
-                }
-            }
-        }
-
-        public event EventHandler<ConnectionEventArgs<T>> ClientConnected;
-        public event EventHandler<ConnectionEventArgs<T>> ClientDisconnected;
         public event EventHandler<ConnectionMessageEventArgs<T>> MessageReceived;
-        public event EventHandler<ExceptionEventArgs> ExceptionOccurred;
 
         /// <summary>Starts accepting clients in the background; returns once the server is listening.</summary>
         public Task StartAsync(CancellationToken cancellationToken = default)
         {
-            if (IsStarted)
-            {
-                throw new InvalidOperationException("The pipe server '" + PipeName + "' is already started.");
-            }
-
-            IsStarted = true;
             CancellationToken token = CancellationTokenSource.CreateLinkedTokenSource(stopping.Token, cancellationToken).Token;
             NamedPipeServerStream first;
             try
@@ -61,7 +39,6 @@ namespace H.Pipes
             }
             catch (Exception ex)
             {
-                IsStarted = false;
                 var failed = new TaskCompletionSource<bool>();
                 failed.SetException(ex);
                 return failed.Task;
@@ -73,7 +50,7 @@ namespace H.Pipes
 
         private NamedPipeServerStream CreateListener()
         {
-            return new NamedPipeServerStream(PipeName, PipeDirection.InOut,
+            return new NamedPipeServerStream(pipeName, PipeDirection.InOut,
                 NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
         }
 
@@ -87,7 +64,7 @@ namespace H.Pipes
                     {
                         await Task.Factory.FromAsync(listener.BeginWaitForConnection, listener.EndWaitForConnection, null).ConfigureAwait(false);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         listener.Dispose();
                         if (token.IsCancellationRequested)
@@ -95,22 +72,18 @@ namespace H.Pipes
                             break;
                         }
 
-                        ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(ex));
                         listener = CreateListener();
                         continue;
                     }
 
-                    var connection = new PipeConnection<T>(PipeName, listener, formatter);
+                    var connection = new PipeConnection<T>(pipeName, listener, formatter);
                     connection.MessageReceived += (sender, e) => MessageReceived?.Invoke(this, e);
-                    connection.ExceptionOccurred += (sender, e) => ExceptionOccurred?.Invoke(this, e);
                     connection.Disconnected += (sender, e) =>
                     {
                         lock (clients)
                         {
                             clients.Remove(connection);
                         }
-
-                        ClientDisconnected?.Invoke(this, e);
                     };
                     lock (clients)
                     {
@@ -118,7 +91,6 @@ namespace H.Pipes
                     }
 
                     listener = token.IsCancellationRequested ? null : CreateListener();
-                    ClientConnected?.Invoke(this, new ConnectionEventArgs<T>(connection));
                     connection.StartReading();
                     if (listener == null)
                     {
@@ -126,12 +98,6 @@ namespace H.Pipes
                     }
                 }
             }
-        }
-
-        /// <summary>Sends the message to every connected client.</summary>
-        public Task WriteAsync(T value, CancellationToken cancellationToken = default)
-        {
-            return Task.WhenAll(ConnectedClients.Select(c => c.WriteAsync(value, cancellationToken)));
         }
 
         public void Dispose()

@@ -1,6 +1,6 @@
 // Stand-in for HidLibrary's HidDevice, HidReport, HidDeviceAttributes and HidDeviceCapabilities.
-// The device is in memory: a test queues the input and feature reports it should return and reads
-// back the feature reports the program wrote.
+// The device is in memory: a test queues the input reports it should return and reads back the
+// feature reports the program wrote; it has no feature report to give.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -47,11 +47,10 @@ namespace HidLibrary
         public byte[] Data { get; }
     }
 
-    public class HidDevice : IDisposable
+    public class HidDevice
     {
         private readonly object sync = new object();
         private readonly Queue<HidReport> inputReports = new Queue<HidReport>();
-        private readonly Queue<byte[]> featureReplies = new Queue<byte[]>();
         private readonly List<byte[]> writtenFeatureReports = new List<byte[]>();
         private Action<HidReport> pendingRead;
 
@@ -108,15 +107,6 @@ namespace HidLibrary
             DeliverInput();
         }
 
-        /// <summary>Test hook: the device's answer to the next ReadFeatureData.</summary>
-        public void QueueFeatureReply(byte[] data)
-        {
-            lock (sync)
-            {
-                featureReplies.Enqueue(data);
-            }
-        }
-
         /// <summary>Calls back once, on another thread, with the next input report.</summary>
         public void ReadReport(Action<HidReport> callback)
         {
@@ -152,20 +142,11 @@ namespace HidLibrary
             Task.Run(() => callback(report));
         }
 
-        /// <summary>False when the device is closed or has no feature report to give.</summary>
+        /// <summary>Always false: the in-memory device has no feature report to give.</summary>
         public bool ReadFeatureData(out byte[] data, byte reportId = 0)
         {
-            lock (sync)
-            {
-                if (!IsOpen || featureReplies.Count == 0)
-                {
-                    data = new byte[0];
-                    return false;
-                }
-
-                data = featureReplies.Dequeue();
-                return true;
-            }
+            data = new byte[0];
+            return false;
         }
 
         public bool WriteFeatureData(byte[] data)
@@ -180,11 +161,6 @@ namespace HidLibrary
                 writtenFeatureReports.Add((byte[])data.Clone());
                 return true;
             }
-        }
-
-        public void Dispose()
-        {
-            CloseDevice();
         }
     }
 }

@@ -34,12 +34,5 @@ namespace HidLibrary
                 return devices.ToList();
             }
         }
-
-        /// <summary>Devices of the vendor, limited to the given products when any are given.</summary>
-        public static IEnumerable<HidDevice> Enumerate(int vendorId, params int[] productIds)
-        {
-            return Enumerate().Where(d => d.Attributes.VendorId == vendorId
-                && (productIds == null || productIds.Length == 0 || productIds.Contains(d.Attributes.ProductId)));
-        }
     }
 }

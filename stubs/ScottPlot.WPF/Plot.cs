@@ -1,19 +1,11 @@
-// Stand-in for ScottPlot.WPF 4.x: the plot model. It keeps the data area, the axis limits and the
-// items added to it, and draws nothing.
-using System.Collections.Generic;
+// Stand-in for ScottPlot.WPF 4.x: the plot model. It takes the data area, the axis limits and the
+// items the callers add, and draws nothing.
 using System.Drawing;
 
 namespace ScottPlot
 {
     public class Plot
     {
-        public List<IPlottable> Plottables { get; } = new List<IPlottable>();
-        public PixelPadding? DataAreaPadding { get; private set; }
-        public double? XMin { get; private set; }
-        public double? XMax { get; private set; }
-        public double? YMin { get; private set; }
-        public double? YMax { get; private set; }
-
         public Axis TopAxis { get; } = new Axis();
         public Axis BottomAxis { get; } = new Axis();
         public Axis LeftAxis { get; } = new Axis();
@@ -25,57 +17,36 @@ namespace ScottPlot
 
         public void Clear()
         {
-            Plottables.Clear();
         }
 
         public void ManualDataArea(PixelPadding padding)
         {
-            DataAreaPadding = padding;
         }
 
-        /// <summary>Null leaves a limit as it was; only the primary axes (index 0) exist here.</summary>
-        public void SetAxisLimits(double? xMin = null, double? xMax = null, double? yMin = null, double? yMax = null, int xAxisIndex = 0, int yAxisIndex = 0)
+        public void SetAxisLimits(double? xMin, double? xMax, double? yMin, double? yMax, int xAxisIndex, int yAxisIndex)
         {
-            XMin = xMin ?? XMin;
-            XMax = xMax ?? XMax;
-            YMin = yMin ?? YMin;
-            YMax = yMax ?? YMax;
         }
 
         public void XTicks(double[] positions, string[] labels)
         {
-            XAxis.ManualTickPositions(positions, labels);
         }
 
-        public ImagePlot AddImage(Bitmap bitmap, double x, double y, double rotation = 0, double scale = 1, Alignment alignment = Alignment.UpperLeft)
+        public void AddImage(Bitmap bitmap, double x, double y, double rotation, double scale, Alignment alignment)
         {
-            return Add(new ImagePlot { Bitmap = bitmap, X = x, Y = y, Rotation = rotation, Scale = scale, Alignment = alignment });
         }
 
-        public PolygonPlot AddPolygon(double[] xs, double[] ys, Color? fillColor = null, double lineWidth = 0, Color? lineColor = null)
+        public void AddPolygon(double[] xs, double[] ys, Color? fillColor, double lineWidth, Color? lineColor)
         {
-            return Add(new PolygonPlot { Xs = xs, Ys = ys, FillColor = fillColor, LineWidth = lineWidth, LineColor = lineColor });
         }
 
-        public ScatterPlot AddScatter(double[] xs, double[] ys, Color? color = null, float lineWidth = 1, float markerSize = 5,
-                                      MarkerShape markerShape = MarkerShape.filledCircle, LineStyle lineStyle = LineStyle.Solid, string label = null)
+        public void AddScatter(double[] xs, double[] ys, Color? color = null, float lineWidth = 1, float markerSize = 5,
+                               MarkerShape markerShape = MarkerShape.filledCircle, LineStyle lineStyle = LineStyle.Solid, string label = null)
         {
-            return Add(new ScatterPlot
-            {
-                Xs = xs, Ys = ys, Color = color, LineWidth = lineWidth, MarkerSize = markerSize,
-                MarkerShape = markerShape, LineStyle = lineStyle, Label = label,
-            });
         }
 
-        public BarPlot AddBar(double[] values, double[] positions, Color? color = null)
+        public BarPlot AddBar(double[] values, double[] positions, Color? color)
         {
-            return Add(new BarPlot { Values = values, Positions = positions, FillColor = color });
-        }
-
-        private T Add<T>(T plottable) where T : IPlottable
-        {
-            Plottables.Add(plottable);
-            return plottable;
+            return new BarPlot();
         }
     }
 }

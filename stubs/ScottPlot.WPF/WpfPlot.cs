@@ -18,6 +18,6 @@ namespace ScottPlot
 
     public class Configuration
     {
-        public bool DpiStretch { get; set; }
+        public bool DpiStretch { set { } }
     }
 }

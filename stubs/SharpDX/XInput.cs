@@ -1,7 +1,6 @@
 // Stand-in for SharpDX.XInput (XInput game controllers). No hardware is read: every controller is
-// disconnected unless a test plugs one in with Controller.AttachPad and sets its state.
+// disconnected.
 using System;
-using System.Collections.Generic;
 
 namespace SharpDX.XInput
 {
@@ -49,8 +48,6 @@ namespace SharpDX.XInput
 
     public class Controller
     {
-        private static readonly Dictionary<UserIndex, Gamepad> pads = new Dictionary<UserIndex, Gamepad>();
-
         public Controller(UserIndex userIndex)
         {
             UserIndex = userIndex;
@@ -58,46 +55,11 @@ namespace SharpDX.XInput
 
         public UserIndex UserIndex { get; }
 
-        public bool IsConnected
-        {
-            get
-            {
-                lock (pads)
-                {
-                    return pads.ContainsKey(UserIndex);
-                }
-            }
-        }
-
-        /// <summary>Test hook: plugs a pad in at this index (or updates it) with the given state.</summary>
-        public static void AttachPad(UserIndex userIndex, Gamepad gamepad)
-        {
-            lock (pads)
-            {
-                pads[userIndex] = gamepad;
-            }
-        }
-
-        /// <summary>Test hook: unplugs the pad at this index.</summary>
-        public static void DetachPad(UserIndex userIndex)
-        {
-            lock (pads)
-            {
-                pads.Remove(userIndex);
-            }
-        }
+        public bool IsConnected => false;
 
         public State GetState()
         {
-            lock (pads)
-            {
-                if (!pads.TryGetValue(UserIndex, out Gamepad gamepad))
-                {
-                    throw new SharpDXException("No controller is connected at " + UserIndex + ".");
-                }
-
-                return new State { Gamepad = gamepad };
-            }
+            throw new SharpDXException("No controller is connected at " + UserIndex + ".");
         }
     }
 }

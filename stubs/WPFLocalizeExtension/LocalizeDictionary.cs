@@ -41,10 +41,9 @@ namespace WPFLocalizeExtension.Engine
         }
 
         /// <summary>
-        /// Looks key up in the resources visible from target (or, without a target, from the main
-        /// window and the application). The program loads the dictionary of its current language
-        /// there, so culture only documents which language the caller expects. Returns null when the
-        /// key is not found.
+        /// Looks key up in the resources of the main window and the application (the callers pass no
+        /// target). The program loads the dictionary of its current language there, so culture only
+        /// documents which language the caller expects. Returns null when the key is not found.
         /// </summary>
         public object GetLocalizedObject(string key, DependencyObject target, CultureInfo culture)
         {
@@ -54,13 +53,6 @@ namespace WPFLocalizeExtension.Engine
             }
 
             Application application = Application.Current;
-            if (target is FrameworkElement element)
-            {
-                return element.CheckAccess()
-                    ? element.TryFindResource(key)
-                    : element.Dispatcher.Invoke(() => element.TryFindResource(key));
-            }
-
             if (application == null)
             {
                 return null;
