@@ -2,6 +2,7 @@
 // No sign-in service is reached here; nothing signs in for real.
 using System;
 using System.Security.Cryptography;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using Xunit;
 
@@ -13,6 +14,8 @@ namespace DisplayWidgetCenter.Tests.Account
     [Collection(nameof(AccountTests))]
     public class AccountTests
     {
+        private const string Key = @"SOFTWARE\BRIVERIA\DisplayWidgetCenter";
+
         static AccountTests()
         {
             // .NET Framework maps this name to its AES provider (StringCipher asks for it); Mono does not.
@@ -22,12 +25,12 @@ namespace DisplayWidgetCenter.Tests.Account
         [Fact]
         public void SignedInUser_IsStoredEncryptedAndReadBack()
         {
-            try
+            using (new RegistryScope(Registry.LocalMachine, Key))
             {
                 RegistryHelper.Ticket = "ticket-1";
                 RegistryHelper.RefreshToken = "refresh-1";
                 RegistryHelper.CustId = "cus-1";
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\BRIVERIA\DisplayWidgetCenter"))
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Key))
                 {
                     Assert.NotEqual("ticket-1", key.GetValue("ticket"));
                 }
@@ -35,28 +38,27 @@ namespace DisplayWidgetCenter.Tests.Account
                 Assert.Equal("refresh-1", RegistryHelper.RefreshToken);
                 Assert.Equal("cus-1", RegistryHelper.CustId);
             }
-            finally
-            {
-                RegistryHelper.Ticket = RegistryHelper.RefreshToken = RegistryHelper.CustId = "";
-            }
-            Assert.Equal("", RegistryHelper.Ticket);
         }
 
         [Fact]
         public void SignIn_WithNoServiceReached_LeavesNoUser()
         {
-            RegistryHelper.UserName = "";
-            Assert.False(BriveriaAccountHelper.GetCusId("ticket-1"));
-            Assert.Equal("", RegistryHelper.UserName);
-            // A failed check is not "Ticket Expired", so MainWindow does not log the user out.
-            Assert.Equal("", BriveriaAccountHelper.CheckTicket("ticket-1"));
+            using (new RegistryScope(Registry.LocalMachine, Key))
+            {
+                RegistryHelper.UserName = "";
+                Assert.False(BriveriaAccountHelper.GetCusId("ticket-1"));
+                Assert.Equal("", RegistryHelper.UserName);
+                // A failed check is not "Ticket Expired", so MainWindow does not log the user out.
+                Assert.Equal("", BriveriaAccountHelper.CheckTicket("ticket-1"));
+            }
         }
 
+        // Outside the CN time zone the check stops there; inside it, Google unreachable and no
+        // WinHTTP redirect here also give false: no CN evidence is never China, in any zone.
         [Fact]
-        public void GeoLocation_OutsideChinaTimeZone_TakesGlobalBranch()
+        public async Task GeoLocation_WithoutCNEvidence_IsNotChina()
         {
-            Assert.DoesNotContain("China Standard Time", TimeZoneInfo.Local.Id);
-            Assert.False(GeoLocationChecker.CheckIsLocatedCN().Result);
+            Assert.False(await GeoLocationChecker.CheckIsLocatedCN());
         }
     }
 }

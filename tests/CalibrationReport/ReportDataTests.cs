@@ -1,5 +1,3 @@
-using System.IO;
-using System.Runtime.CompilerServices;
 using DisplayWidgetCenter.CalibrationReport;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -8,10 +6,7 @@ namespace DisplayWidgetCenter.Tests.CalibrationReport
 {
     public class ReportDataTests
     {
-        private static string Json(string name, [CallerFilePath] string here = "")
-        {
-            return File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), name));
-        }
+        private static string Json(string name) => TestData.Read("CalibrationReport/" + name);
 
         [Fact]
         public void ValidReportPassesEveryCheck()
@@ -31,7 +26,13 @@ namespace DisplayWidgetCenter.Tests.CalibrationReport
         [Fact]
         public void EmptyLastGreyMeasurementFailsTheTemperatureCheck()
         {
-            var report = new ReportData(Json("report_empty_measurement.json"));
+            // The last grey step was not measured: empty values, and no last colour temperature.
+            var json = JObject.Parse(Json("report_valid.json"));
+            foreach (string axis in new[] { "x", "y", "z" })
+                json["srgb_gray_31_" + axis] = "";
+            json["srgb_cct"] = json["srgb_cct"].ToString().Substring(0, json["srgb_cct"].ToString().LastIndexOf(',') + 1);
+
+            var report = new ReportData(json.ToString());
 
             Assert.Equal(0, report.sRGB_ColorTemperature);
             Assert.False(report.ColorTemperatureCheck);

@@ -1,17 +1,19 @@
 using System;
 using System.Configuration.Install;
 using System.IO;
+using DisplayWidgetCenter.Tests.Monitor;
 using Xunit;
 
 namespace DisplayWidgetCenter.Tests.CustomActionUninstaller
 {
     // Uninstall also cleans <CommonApplicationData>/BRIVERIA/DisplayWidgetCenter (C:\ProgramData on
-    // Windows, /usr/share under Mono). The tests run it only where no BRIVERIA folder exists there,
-    // so no real data is ever removed, and they delete only what they created.
+    // Windows, /usr/share under Mono). The tests fail where a BRIVERIA folder exists there, so no
+    // real data is ever removed, and they delete what they created. The tests that write there
+    // run in the same collection and leave no folder behind.
+    [Collection(StandInMonitor.Collection)]
     public class CustomUninstallerTests
     {
-        static readonly string Briveria = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BRIVERIA");
+        static readonly string Briveria = ProgramDataScope.Briveria;
 
         // The host's part: the Windows Installer passes [TARGETDIR] as the "targetdir" parameter.
         static void RunUninstall(params string[] args) =>
@@ -20,7 +22,7 @@ namespace DisplayWidgetCenter.Tests.CustomActionUninstaller
         [Fact]
         public void TargetDirLosesOnlyTheListedFolders()
         {
-            if (Directory.Exists(Briveria)) return;
+            Assert.False(Directory.Exists(Briveria), "uninstall would remove the real " + Briveria);
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             try
             {
@@ -42,12 +44,11 @@ namespace DisplayWidgetCenter.Tests.CustomActionUninstaller
         [Fact]
         public void WithoutTargetDirProgramDataPassStillRuns()
         {
-            if (Directory.Exists(Briveria)) return;
+            Assert.False(Directory.Exists(Briveria), "uninstall would remove the real " + Briveria);
             string product = Path.Combine(Briveria, "DisplayWidgetCenter");
-            try
+            using (new ProgramDataScope())
             {
-                try { Directory.CreateDirectory(Path.Combine(product, "Config")); }
-                catch (UnauthorizedAccessException) { return; }
+                Directory.CreateDirectory(Path.Combine(product, "Config"));
                 Directory.CreateDirectory(Path.Combine(product, "Keep"));
 
                 RunUninstall();
@@ -55,7 +56,6 @@ namespace DisplayWidgetCenter.Tests.CustomActionUninstaller
                 Assert.False(Directory.Exists(Path.Combine(product, "Config")));
                 Assert.True(Directory.Exists(Path.Combine(product, "Keep")));
             }
-            finally { if (Directory.Exists(Briveria)) Directory.Delete(Briveria, true); }
         }
     }
 }

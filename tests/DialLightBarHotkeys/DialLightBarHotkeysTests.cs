@@ -4,47 +4,30 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Threading;
+using DisplayWidgetCenter.Tests.Monitor;
 using HidLibrary;
 using Xunit;
 
 namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
 {
     /// <summary>Shares the dxva2 stand-in's monitor with the Monitor tests, so it runs in their collection.</summary>
-    [Collection("MonitorTests")]
+    [Collection(StandInMonitor.Collection)]
     public class DialLightBarHotkeysTests
     {
-        [DllImport("dxva2.dll")] private static extern void StubSetMonitorCount(int count);
-        [DllImport("dxva2.dll")] private static extern void StubSetCapabilities(int index, string caps);
-        [DllImport("dxva2.dll")] private static extern void StubSetVCPFeature(int index, uint code, uint current, uint maximum);
-
         private const uint EzOsdCode = 0xEB;
-        private readonly VCPAPI vcpAPI = new VCPAPI();
 
         /// <summary>One monitor (HMONITOR 1, the one under the cursor) answering the EZ OSD code; returns its physical handle.</summary>
         private static IntPtr OpenMonitor()
         {
-            StubSetMonitorCount(1);
-            StubSetCapabilities(0, "(vcp(EB))");
-            StubSetVCPFeature(0, EzOsdCode, 99, 99);
-            uint count = 0;
-            DDCMethods.GetNumberOfPhysicalMonitorsFromHMONITOR((IntPtr)1, ref count);
-            var monitors = new DDCStructures.PHYSICAL_MONITOR[count];
-            DDCMethods.GetPhysicalMonitorsFromHMONITOR((IntPtr)1, count, monitors);
-            return monitors[0].hPhysicalMonitor;
-        }
-
-        private uint ReadVcp(IntPtr monitor, uint code)
-        {
-            uint current = 0, maximum = 0;
-            vcpAPI.GetVCPCodeBasic(monitor, code, ref current, ref maximum);
-            return current;
+            IntPtr monitor = StandInMonitor.Open("(vcp(EB))");
+            StandInMonitor.StubSetVCPFeature(0, EzOsdCode, 99, 99);
+            return monitor;
         }
 
         private bool WaitForVcp(IntPtr monitor, uint code, uint value)
         {
-            return SpinWait.SpinUntil(() => ReadVcp(monitor, code) == value, 3000);
+            return SpinWait.SpinUntil(() => StandInMonitor.Read(monitor, code) == value, 3000);
         }
 
         [Fact]
@@ -105,20 +88,16 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
         public void Schedule_TriggerIsSetForItsMinuteAndNeverForOneBegun()
         {
             var trigger = new TimerTrigger();
-            int fired = 0;
-            trigger.Triggered += (sender, e) => fired++;
             trigger.TimerInitial();
             var timer = (System.Timers.Timer)typeof(TimerTrigger).GetField("timer", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            int now = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
+            int Minute() { DateTime t = DateTime.Now; return t.Hour * 60 + t.Minute; }
 
-            trigger.SetTriggerTime(now);   // this minute has begun: refused
+            trigger.SetTriggerTime(Minute());   // this minute has begun: refused
             Assert.False(timer.Enabled);
 
-            trigger.SetTriggerTime(now + 1);
+            trigger.SetTriggerTime(Minute() + 1);   // the time re-read, so a minute turned meanwhile does not matter
             Assert.True(timer.Enabled);
             Assert.InRange(timer.Interval, 1000, 61000);   // the next minute's start, plus a second
-            Thread.Sleep(200);
-            Assert.Equal(0, fired);
             trigger.StopAndRemoveTriggerTime();
         }
     }

@@ -36,7 +36,21 @@ namespace DisplayWidgetCenter.Tests.GameAssist
 
         public int ListenerPort => ((IPEndPoint)Listener.Client.LocalEndPoint).Port;
 
-        public void Dispose() => Listener.Dispose();
+        /// <summary>Drops what an earlier test left on the listener.</summary>
+        public void Drain()
+        {
+            while (Listener.Available > 0)
+            {
+                IPEndPoint from = null;
+                Listener.Receive(ref from);
+            }
+        }
+
+        public void Dispose()
+        {
+            Listener.Dispose();
+            Directory.Delete(Folder, true);
+        }
     }
 
     public class HeadTrackingPipelineTests : IClassFixture<GameAssistFixture>
@@ -44,7 +58,11 @@ namespace DisplayWidgetCenter.Tests.GameAssist
         private readonly GameAssistFixture _f;
         private int _transportPort;
 
-        public HeadTrackingPipelineTests(GameAssistFixture fixture) => _f = fixture;
+        public HeadTrackingPipelineTests(GameAssistFixture fixture)
+        {
+            _f = fixture;
+            _f.Drain();
+        }
 
         /// <summary>
         /// Settings saved as the page saves them; the window's start applies them (the startup

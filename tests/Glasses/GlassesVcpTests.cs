@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DisplayWidgetCenter;
+using DisplayWidgetCenter.Tests.Monitor;
 using Xunit;
 
 namespace DisplayWidgetCenter.Tests.Glasses
@@ -18,10 +19,9 @@ namespace DisplayWidgetCenter.Tests.Glasses
         {
             var devices = AirVisionDeviceManager.Instance;
 
-            // Dock: DDC/CI through VCPAPI to the monitor the dxva2 stand-in plays.
-            var monitors = new DDCStructures.PHYSICAL_MONITOR[1];
-            Assert.True(DDCMethods.GetPhysicalMonitorsFromHMONITOR(new IntPtr(1), 1, monitors));
-            var handle = monitors[0].hPhysicalMonitor;
+            // Dock: DDC/CI through VCPAPI to the monitor the dxva2 stand-in plays (a fresh one: its
+            // collection runs apart from the stand-in monitor's, which runs alone).
+            var handle = StandInMonitor.Open(null);
             Assert.True(await devices.ConfigureAsync(AirVisionDeviceType.AirVision_DockWithR1));
             await devices.SetVcpMonitorHandlerAsync(handle);
             await devices.SetValueCMD(AirVisionVCPCode.Brightness, 7);

@@ -21,7 +21,7 @@ namespace DisplayWidgetCenter.Tests.ICCProfileInstaller
         {
             var psi = new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false };
             psi.EnvironmentVariables["TMPDIR"] = dir;
-            using (var p = Process.Start(psi)) { p.WaitForExit(); Assert.Equal(0, p.ExitCode); }
+            using (var p = Process.Start(psi)) { Assert.True(p.WaitForExit(60000)); Assert.Equal(0, p.ExitCode); }
         }
 
         string Install()

@@ -3,27 +3,18 @@
 // (PIPPBPApply_Click, non-ProArt branch) is taken here with the values the page builds, through
 // the same VCPAPI calls, in the same order.
 using System;
-using System.Runtime.InteropServices;
+using DisplayWidgetCenter.Tests.Monitor;
 using Xunit;
 
 namespace DisplayWidgetCenter.Tests.MultiFrame
 {
-    [Collection("MonitorTests")]   // shares the stand-in monitor with tests/Monitor: run alone
+    [Collection(StandInMonitor.Collection)]   // shares the stand-in monitor with tests/Monitor: run alone
     public class PipPbpTests
     {
-        [DllImport("dxva2.dll")] private static extern void StubSetMonitorCount(int count);
-        [DllImport("dxva2.dll")] private static extern void StubSetCapabilities(int index, string caps);
-
         [Fact]
         public void PbpStyleWithSubInput_WritesSourcesThenModeToTheMonitor()
         {
-            StubSetMonitorCount(1);
-            StubSetCapabilities(0, "(prot(monitor)type(LCD)vcp(10 F3 F4 F5 F6)mccs_ver(2.2))");
-            uint count = 0;
-            Assert.True(DDCMethods.GetNumberOfPhysicalMonitorsFromHMONITOR((IntPtr)1, ref count));
-            var monitors = new DDCStructures.PHYSICAL_MONITOR[count];
-            Assert.True(DDCMethods.GetPhysicalMonitorsFromHMONITOR((IntPtr)1, count, monitors));
-            IntPtr monitor = monitors[0].hPhysicalMonitor;
+            IntPtr monitor = StandInMonitor.Open("(prot(monitor)type(LCD)vcp(10 F3 F4 F5 F6)mccs_ver(2.2))");
             var vcpAPI = new VCPAPI();
 
             // Style box 5 (PBP) with main input 0x11 and sub-input 0x0F: 0xF5 packs sub << 8 | main.

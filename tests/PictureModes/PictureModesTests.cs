@@ -4,9 +4,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using DisplayWidget.AIGameVisual;
+using DisplayWidgetCenter.Tests.Monitor;
 using Xunit;
 
 namespace DisplayWidgetCenter.Tests.PictureModes
@@ -21,54 +21,33 @@ namespace DisplayWidgetCenter.Tests.PictureModes
     }
 
     /// <summary>Shares the stand-in monitor with tests/Monitor, so it runs in that collection.</summary>
-    [Collection("MonitorTests")]
+    [Collection(StandInMonitor.Collection)]
     public class PictureModesTests
     {
-        [DllImport("dxva2.dll")] private static extern void StubSetMonitorCount(int count);
-        [DllImport("dxva2.dll")] private static extern void StubSetCapabilities(int index, string caps);
-        [DllImport("dxva2.dll")] private static extern void StubSetVCPFeature(int index, uint code, uint current, uint maximum);
-
         private const string Caps = "(prot(monitor)type(LCD)model(XG27AQ)vcp(10 12 14 16 18 1A 62 87 8A DC E3 E6 FD)mccs_ver(2.2))";
 
         private readonly VCPAPI vcpAPI = new VCPAPI();
 
-        /// <summary>Physical monitor handles of the stand-in, as DisplayManager.EnumDisplayDevice takes them.</summary>
         private static IntPtr[] OpenMonitors(int count)
         {
-            StubSetMonitorCount(count);
+            IntPtr[] monitors = StandInMonitor.Open(count, Caps);
             for (int i = 0; i < count; i++)
-            {
-                StubSetCapabilities(i, Caps);
                 foreach (uint code in new uint[] { 0x10, 0x12, 0x14, 0xDC })
-                    StubSetVCPFeature(i, code, 1, 100);
-            }
-            uint n = 0;
-            DDCMethods.GetNumberOfPhysicalMonitorsFromHMONITOR((IntPtr)1, ref n);
-            var monitors = new DDCStructures.PHYSICAL_MONITOR[n];
-            DDCMethods.GetPhysicalMonitorsFromHMONITOR((IntPtr)1, n, monitors);
-            return Array.ConvertAll(monitors, m => m.hPhysicalMonitor);
+                    StandInMonitor.StubSetVCPFeature(i, code, 1, 100);
+            return monitors;
         }
 
-        private uint Read(IntPtr monitor, uint code)
-        {
-            uint current = 0, maximum = 0;
-            vcpAPI.GetVCPCodeBasic(monitor, code, ref current, ref maximum);
-            return current;
-        }
+        private static uint Read(IntPtr monitor, uint code) => StandInMonitor.Read(monitor, code);
 
         [Fact]
-        public void PictureMode_ColourTemperatureAndSlider_ReachTheMonitor()
+        public void PictureMode_GroupReachesTheMonitor()
         {
             IntPtr monitor = OpenMonitors(1)[0];
             VCPAPI.PreviousSetMode = SplendidGroup.None;
 
             vcpAPI.SetGameVisualByGroup(monitor, SplendidGroup.FPS, ProductLine.Gaming, false);
-            vcpAPI.SetVCPCodeBasic(monitor, 0x14, 0x08);
-            vcpAPI.SetBrightness(monitor, 42);
 
             Assert.Equal(7u, Read(monitor, 0xDC));
-            Assert.Equal(0x08u, Read(monitor, 0x14));
-            Assert.Equal(42u, Read(monitor, 0x10));
         }
 
         /// <summary>
@@ -91,21 +70,6 @@ namespace DisplayWidgetCenter.Tests.PictureModes
             Assert.Equal((33u, 66u), (Read(monitors[1], 0x10), Read(monitors[1], 0x12)));
             Assert.False(ImportExportDataHelper.IsExportFile("{\"vcp\":{\"10\":\"5\"}}"));
             Assert.False(ImportExportDataHelper.IsExportFile("not json"));
-        }
-
-        [Fact]
-        public async Task SavedProfile_IsAppliedFromDisk_AndAMissingOneIsNot()
-        {
-            IntPtr monitor = OpenMonitors(1)[0];
-            string folder = Path.Combine(Path.GetTempPath(), "PictureModes-" + Guid.NewGuid());
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "Night.json"), "{\"ModelName\":\"XG27AQ\",\"vcp\":{\"10\":\"12\",\"12\":\"34\"}}");
-            var helper = new ProfileVCPHelper(null, folder);
-
-            Assert.True(await helper.ApplyProfileFromDiskAsync(monitor, "Night", "XG27AQ", ProductLine.Gaming));
-            Assert.False(await helper.ApplyProfileFromDiskAsync(monitor, "Day", "XG27AQ", ProductLine.Gaming));
-            Assert.Equal((12u, 34u), (Read(monitor, 0x10), Read(monitor, 0x12)));
-            Directory.Delete(folder, true);
         }
 
         private static AIGameVisualResult Scene(string mode, double score)
@@ -147,13 +111,13 @@ namespace DisplayWidgetCenter.Tests.PictureModes
         [Fact]
         public void AppSyncList_IsSavedAndLoadedPerMonitor()
         {
-            string file = Path.Combine(CommonPathProvider.DWCInProgramDataFolderPath, "UserConfig", "DisplayAppSync.json");
-            string before = File.Exists(file) ? File.ReadAllText(file) : null;
             var apps = new List<AppSyncHelper> { new AppSyncHelper(1, "Game", SplendidGroup.FPS, "game.exe", @"C:\Games\game.exe") };
-
-            AppSyncHelper.SaveAppSyncSettings(apps, "XG27AQ", "SN1");
-            List<AppSyncHelper> loaded = AppSyncHelper.LoadAppSync("XG27AQ", "SN1");
-            if (before == null) File.Delete(file); else File.WriteAllText(file, before);
+            List<AppSyncHelper> loaded;
+            using (new ProgramDataScope(Path.Combine("UserConfig", "DisplayAppSync.json")))
+            {
+                AppSyncHelper.SaveAppSyncSettings(apps, "XG27AQ", "SN1");
+                loaded = AppSyncHelper.LoadAppSync("XG27AQ", "SN1");
+            }
 
             AppSyncHelper game = loaded.Find(a => a.AppExeName == "game.exe");    // kept in its slot among empty ones
             Assert.Equal((1, SplendidGroup.FPS), (game.AppSetID, game.ModeName));

@@ -15,12 +15,14 @@ namespace DisplayWidgetCenter.Tests.Settings
         public void AutoLaunchOnWritesTheHiddenStartEntryAndOffRemovesIt()
         {
             var manager = new AutoLaunchManager();
+            using (new RegistryScope(Registry.CurrentUser, AutoLaunchManager.RunKeyPath))
+            {
+                manager.SetMeAutoStart(true);
+                Assert.EndsWith("\" hide", (string)RunEntry());
 
-            manager.SetMeAutoStart(true);
-            Assert.EndsWith("\" hide", (string)RunEntry());
-
-            manager.SetMeAutoStart(false);
-            Assert.Null(RunEntry());
+                manager.SetMeAutoStart(false);
+                Assert.Null(RunEntry());
+            }
         }
     }
 }

@@ -4,6 +4,8 @@ using Xunit;
 
 namespace DisplayWidgetCenter.Tests.Settings
 {
+    /// <summary>Writes under HKLM\SOFTWARE\BRIVERIA, as the Account tests do: runs in their collection, alone.</summary>
+    [Collection(nameof(Account.AccountTests))]
     public class ColorCalibrationTests
     {
         private const string InstallKey = @"SOFTWARE\BRIVERIA\BriveriaProArtCalibration";
@@ -13,6 +15,7 @@ namespace DisplayWidgetCenter.Tests.Settings
         {
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
+            using (new RegistryScope(Registry.LocalMachine, InstallKey))
             try
             {
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(InstallKey))
@@ -26,7 +29,6 @@ namespace DisplayWidgetCenter.Tests.Settings
             }
             finally
             {
-                Registry.LocalMachine.DeleteSubKeyTree(InstallKey, false);
                 Directory.Delete(folder, true);
             }
         }

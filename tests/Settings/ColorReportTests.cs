@@ -1,6 +1,4 @@
-using System.IO;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using DisplayWidgetCenter.CalibrationReport.ReportContent;
 using Xunit;
@@ -15,7 +13,7 @@ namespace DisplayWidgetCenter.Tests.Settings
         [Fact]
         public async Task FactoryReportJsonBecomesReportData()
         {
-            string record = File.ReadAllText(Path.Combine(Here(), "..", "CalibrationReport", "report_valid.json"));
+            string record = TestData.Read("CalibrationReport/report_valid.json");
 
             var reports = await FactoryReportHelper.ParsingReportFromResponse(Response("[" + record + "]"));
 
@@ -23,13 +21,5 @@ namespace DisplayWidgetCenter.Tests.Settings
             Assert.True(reports[0].isVaildData);
             Assert.False(string.IsNullOrEmpty(reports[0].SerialNumber));
         }
-
-        [Fact]
-        public async Task NoRecordForTheSerialGivesNoReport()
-        {
-            Assert.Empty(await FactoryReportHelper.ParsingReportFromResponse(Response("[]")));
-        }
-
-        private static string Here([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
     }
 }

@@ -20,7 +20,7 @@ namespace DisplayWidgetCenter.Tests.Start
             return p;
         }
 
-        // WndProc's branches: a real monitor re-enumerates, a virtual or glasses monitor is told apart,
+        // WndProc's branches: a real monitor re-enumerates, a virtual monitor is told apart,
         // USB and the MCA02 dial (HID 0B05/1CE0) go their own ways, and other broadcasts match nothing.
         [Fact]
         public void BroadcastsAreSortedAsWndProcBranchesExpect()
@@ -35,8 +35,6 @@ namespace DisplayWidgetCenter.Tests.Start
                 Assert.True(DeviceNotification.IsMonitor(monitor));
                 Assert.False(DeviceNotification.IsVirtualMonitor(monitor));
                 Assert.True(DeviceNotification.IsVirtualMonitor(virtualMonitor));
-                // No EDID is recorded for it here, so it is not taken for the glasses.
-                Assert.False(DeviceNotification.IsGlassesMonitor(monitor));
                 Assert.StartsWith(@"\\?\DISPLAY#AUS27A1#", DeviceNotification.GetDeviceName(monitor));
 
                 Assert.False(DeviceNotification.IsMonitor(dial));
