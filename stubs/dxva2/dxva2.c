@@ -37,7 +37,7 @@ typedef struct {
 } Monitor;
 
 static Monitor monitors[MAX_MONITORS];
-static int monitor_count = 1;
+static int monitor_count = 0;
 
 static Monitor *from_handle(void *h)
 {
@@ -169,9 +169,4 @@ void StubSetVCPFeature(int index, DWORD code, DWORD current, DWORD maximum)
         return;
     monitors[index].current[code] = current;
     monitors[index].maximum[code] = maximum;
-}
-
-__attribute__((constructor)) static void start(void)
-{
-    StubSetMonitorCount(1);
 }
