@@ -46,8 +46,6 @@ namespace DisplayWidgetCenter
         private const int WM_SYSKEYDOWN = 0x0104;
         private const int WM_SYSKEYUP = 0x0105;
 
-        private delegate IntPtr LowLevelKeyboardProc(int nCode, IntPtr wParam, IntPtr lParam);
-
         [StructLayout(LayoutKind.Sequential)]
         private struct KBDLLHOOKSTRUCT
         {
@@ -58,20 +56,8 @@ namespace DisplayWidgetCenter
             public IntPtr dwExtraInfo;
         }
 
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern IntPtr SetWindowsHookEx(int idHook, LowLevelKeyboardProc lpfn, IntPtr hMod, uint dwThreadId);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool UnhookWindowsHookEx(IntPtr hhk);
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-        private static extern IntPtr GetModuleHandle(string lpModuleName);
-
         // Kept in a field so the delegate handed to user32 is not collected while hooked.
-        private readonly LowLevelKeyboardProc hookProc;
+        private readonly WindowController.LowLevelHookProc hookProc;
         private IntPtr hookHandle = IntPtr.Zero;
         private bool isLeftPressed;
 
@@ -133,7 +119,7 @@ namespace DisplayWidgetCenter
             {
                 using (ProcessModule module = Process.GetCurrentProcess().MainModule)
                 {
-                    hookHandle = SetWindowsHookEx(WH_KEYBOARD_LL, hookProc, GetModuleHandle(module.ModuleName), 0);
+                    hookHandle = WindowController.SetWindowsHookEx(WH_KEYBOARD_LL, hookProc, WindowController.GetModuleHandle(module.ModuleName), 0);
                 }
             }
             catch (Exception ex)
@@ -152,7 +138,7 @@ namespace DisplayWidgetCenter
 
             try
             {
-                UnhookWindowsHookEx(hookHandle);
+                WindowController.UnhookWindowsHookEx(hookHandle);
             }
             catch (Exception ex)
             {
@@ -171,7 +157,7 @@ namespace DisplayWidgetCenter
                 ProcessKey((int)wParam, data.vkCode);
             }
 
-            return CallNextHookEx(hookHandle, nCode, wParam, lParam);
+            return WindowController.CallNextHookEx(hookHandle, nCode, wParam, lParam);
         }
 
         /// <summary>

@@ -21,8 +21,6 @@ namespace DisplayWidgetCenter
         private const int WM_RBUTTONUP = 0x0205;
         private const int WM_MOUSEWHEEL = 0x020A;
 
-        private delegate IntPtr LowLevelMouseProc(int nCode, IntPtr wParam, IntPtr lParam);
-
         [StructLayout(LayoutKind.Sequential)]
         private struct MSLLHOOKSTRUCT
         {
@@ -34,20 +32,8 @@ namespace DisplayWidgetCenter
             public IntPtr dwExtraInfo;
         }
 
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern IntPtr SetWindowsHookEx(int idHook, LowLevelMouseProc lpfn, IntPtr hMod, uint dwThreadId);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool UnhookWindowsHookEx(IntPtr hhk);
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-        private static extern IntPtr GetModuleHandle(string lpModuleName);
-
         // Kept in a field so the delegate handed to user32 is not collected while hooked.
-        private readonly LowLevelMouseProc hookProc;
+        private readonly WindowController.LowLevelHookProc hookProc;
         private IntPtr hookHandle = IntPtr.Zero;
 
         public MouseHook()
@@ -75,7 +61,7 @@ namespace DisplayWidgetCenter
             {
                 using (ProcessModule module = Process.GetCurrentProcess().MainModule)
                 {
-                    hookHandle = SetWindowsHookEx(WH_MOUSE_LL, hookProc, GetModuleHandle(module.ModuleName), 0);
+                    hookHandle = WindowController.SetWindowsHookEx(WH_MOUSE_LL, hookProc, WindowController.GetModuleHandle(module.ModuleName), 0);
                 }
             }
             catch (Exception ex)
@@ -93,7 +79,7 @@ namespace DisplayWidgetCenter
 
             try
             {
-                UnhookWindowsHookEx(hookHandle);
+                WindowController.UnhookWindowsHookEx(hookHandle);
             }
             catch (Exception ex)
             {
@@ -113,7 +99,7 @@ namespace DisplayWidgetCenter
                 ProcessMouse((int)wParam, data.x, data.y, data.mouseData);
             }
 
-            return CallNextHookEx(hookHandle, nCode, wParam, lParam);
+            return WindowController.CallNextHookEx(hookHandle, nCode, wParam, lParam);
         }
 
         internal void ProcessMouse(int message, int x, int y, int mouseData)

@@ -6,7 +6,8 @@ using static DisplayWidgetCenter.WindowStructures;
 namespace DisplayWidgetCenter
 {
     /// <summary>
-    /// user32 and kernel32 calls for finding, moving and inspecting other programs' windows.
+    /// user32 and kernel32 calls for finding, moving and inspecting other programs' windows, and
+    /// the low-level hook calls KeyBoardHook and MouseHook install themselves with.
     /// </summary>
     public class WindowController
     {
@@ -14,6 +15,8 @@ namespace DisplayWidgetCenter
         public const uint PROCESS_QUERY_LIMITED_INFORMATION = 0x1000;
 
         public delegate bool EnumWindowsProc(IntPtr hWnd, IntPtr lParam);
+
+        public delegate IntPtr LowLevelHookProc(int nCode, IntPtr wParam, IntPtr lParam);
 
         [DllImport("user32.dll")]
         public static extern IntPtr GetForegroundWindow();
@@ -77,5 +80,17 @@ namespace DisplayWidgetCenter
         [DllImport("kernel32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool CloseHandle(IntPtr hObject);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern IntPtr SetWindowsHookEx(int idHook, LowLevelHookProc lpfn, IntPtr hMod, uint dwThreadId);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern bool UnhookWindowsHookEx(IntPtr hhk);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
+        public static extern IntPtr GetModuleHandle(string lpModuleName);
     }
 }
