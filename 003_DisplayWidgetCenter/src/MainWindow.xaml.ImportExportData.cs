@@ -118,12 +118,12 @@ namespace DisplayWidgetCenter
             }
         }
 
-        /// <summary>Raised with the model name when that model's saved profiles change.</summary>
-        public static event Action<string>? ProfileCatalogChanged;
-
+        /// <summary>
+        /// Called by ProfileNamesHelper when a model's saved profiles change. No part of the program
+        /// shows that list, so there is nobody to tell.
+        /// </summary>
         public static void RaiseProfileCatalogChanged(string modelName)
         {
-            ProfileCatalogChanged?.Invoke(modelName);
         }
 
         /// <summary>
@@ -140,7 +140,6 @@ namespace DisplayWidgetCenter
                 string extension = string.Equals(Path.GetExtension(sourceFilePath), ".dwcp", StringComparison.OrdinalIgnoreCase) ? ".dwcp" : ".json";
                 string profileName = ProfileNamesHelper.ToSafeFolderName(Path.GetFileNameWithoutExtension(sourceFilePath), "Imported");
                 File.WriteAllText(Path.Combine(folderPath, profileName + extension), json);
-                RaiseProfileCatalogChanged(modelName);
             }
             catch (Exception ex)
             {
