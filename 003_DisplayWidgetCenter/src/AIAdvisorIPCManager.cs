@@ -137,7 +137,7 @@ namespace DisplayWidgetCenter
                 using (ExecutableCertificateValidator.LockForExclusiveAccess(svcAppPath))
                 {
                     var validation = ExecutableCertificateValidator.ValidateBriveriaExecutable(svcAppPath, out var certInfo);
-                    if (validation != ExecutableValidationResult.Valid)
+                    if (validation != ExecutableValidationResult.Success)
                     {
                         Log.Warning($"[DisplayWidgetCenter::ExecuteAIAgent] Blocked launch of '{svcAppPath}': {validation}");
                         return;

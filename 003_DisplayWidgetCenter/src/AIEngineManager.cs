@@ -118,7 +118,7 @@ namespace DisplayWidgetCenter
                 using (ExecutableCertificateValidator.LockForExclusiveAccess(AiEnginePath))
                 {
                     var validation = ExecutableCertificateValidator.ValidateBriveriaExecutable(AiEnginePath, out var certInfo);
-                    if (validation != ExecutableValidationResult.Valid)
+                    if (validation != ExecutableValidationResult.Success)
                     {
                         Log.Warning($"[DisplayWidgetCenter::AiEngineInitial] Blocked launch of '{AiEnginePath}': {validation}");
                         return false;

@@ -843,7 +843,7 @@ namespace DisplayWidgetCenter
                         // process launcher. This blocks a swapped/unsigned binary from ever
                         // being invoked; any result other than Valid blocks the launch.
                         Security.ExecutableValidationResult check = Security.ExecutableCertificateValidator.ValidateBriveriaExecutable(servicePath, out _);
-                        if (check != Security.ExecutableValidationResult.Valid)
+                        if (check != Security.ExecutableValidationResult.Success)
                         {
                             Log.Warning($"[DisplayWidgetCenter::ExecuteR1SDKService] Blocked launch of '{servicePath}': {check}");
                             return;

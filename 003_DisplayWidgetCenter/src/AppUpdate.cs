@@ -419,7 +419,7 @@ namespace DisplayWidgetCenter
 
                     // Any result other than Valid blocks the launch, and the reason is only
                     // logged.
-                    if (validationResult != ExecutableValidationResult.Valid)
+                    if (validationResult != ExecutableValidationResult.Success)
                     {
                         Log.Warning($"[DisplayWidgetCenter::InstallDisplayWidgetCenter] Blocked launch of '{SetupPath}': {validationResult}");
                         return;

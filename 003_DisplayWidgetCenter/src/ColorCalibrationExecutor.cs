@@ -113,7 +113,7 @@ namespace DisplayWidgetCenter
                 }
             };
             okCancelWindow.ShowDialog();
-            if(okCancelWindow.Result == OkCancelWindow.ResultType.Ok)
+            if(okCancelWindow.Result == OkCancelWindow.ButtonId.OK)
             {
                 ShowEngineWindow();
                 if(await colorCalibrationDownloader.IsCDNCalibrationToolExist())

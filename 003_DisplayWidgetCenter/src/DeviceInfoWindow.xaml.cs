@@ -1372,7 +1372,7 @@ namespace DisplayWidgetCenter
                 // ShowDialog blocks until the dialog closes, so Result is final when it is read.
                 applyWindow.ShowDialog();
 
-                if (applyWindow.Result == OkCancelWindow.BtnResult.Ok)
+                if (applyWindow.Result == OkCancelWindow.ButtonId.OK)
                 {
                     this.FWUpdateProcess(modelName, newFWVersion, newMCUVersion, upgradeUrl); 
                     // Toggling after a confirm disables a button that started enabled, so the same

@@ -191,7 +191,7 @@ namespace DisplayWidgetCenter
                 // Modal, so the result below is available once the user closes the window.
                 shutdownWindow.ShowDialog();
 
-                if (shutdownWindow.Result == OkCancelWindow.Results.OK)
+                if (shutdownWindow.Result == OkCancelWindow.ButtonId.OK)
                 {
                     return true;
                 }

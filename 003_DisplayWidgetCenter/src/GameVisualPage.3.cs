@@ -806,7 +806,7 @@ namespace DisplayWidgetCenter
             OkCancelWindow AIconfirmWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring, window_String, window_Message, false, 0);
             AIconfirmWindow.ButtonOk.Content = confirm_String;
             AIconfirmWindow.ShowDialog();
-            if (AIconfirmWindow.Result == OkCancelWindow.Results.Ok)
+            if (AIconfirmWindow.Result == OkCancelWindow.ButtonId.OK)
             {
                 AiEngineUpdateProcess(isNewInstall);
                 // This flag is cleared only on OK. Cancelling leaves it unchanged.

@@ -561,7 +561,7 @@ namespace DisplayWidgetCenter
                             out _);
                         // Any result other than Trusted blocks the launch and reports failure. The
                         // extracted files stay in TempFolder.
-                        if (validationResult != ExecutableValidationResult.Trusted)
+                        if (validationResult != ExecutableValidationResult.Success)
                         {
                             Log.Warning($"[{nameof(DisplayWidgetCenter)}::{nameof(RunInstallerAsync)}] Blocked launch of '{installerFullPath}': {validationResult}");
                             return false;

@@ -1073,7 +1073,7 @@ namespace DisplayWidgetCenter
             OkCancelWindow debugWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring, title, warning, false);
             debugWindow.ButtonOk.Content = confirmed;
             debugWindow.ShowDialog();
-            if (debugWindow.Result == OkCancelWindow.DialogMode.Ok)
+            if (debugWindow.Result == OkCancelWindow.ButtonId.OK)
             {
                 return true;
             }

@@ -1295,7 +1295,7 @@ namespace DisplayWidgetCenter
         OkCancelWindow okCancelWindow = new OkCancelWindow(this.Height, this.Width, OkCancelWindow.WindowId.VirtualScreenStopWindow, (string) DeviceStatus.DeviceLanguageDictionary[(object) str], (string) DeviceStatus.DeviceLanguageDictionary[(object) "VirtualScreenStopConfirmation_String"], false, 0);
         // Modal; the prompt flag stays set until the dialog closes.
         okCancelWindow.ShowDialog();
-        if (okCancelWindow.Result != OkCancelWindow.ButtonId.Ok)
+        if (okCancelWindow.Result != OkCancelWindow.ButtonId.OK)
           return false;
 
         // Checked again, because the session can end while the dialog is open.
@@ -1541,7 +1541,7 @@ namespace DisplayWidgetCenter
               }finally{this._isPromptingRegistration=false;}
               // ReEnumDeviceList and shutdown also set Cancel when they close this window, so
               // those closes skip registration.
-              if (this.registerWindow.Result==OkCancelWindow.ButtonId.Ok)
+              if (this.registerWindow.Result==OkCancelWindow.ButtonId.OK)
               {
                 global::Serilog.Log.Information("[DisplayWidgetCenter::PromptUserForProductRegistration] Agree To Register");
                 // If no user is signed in, a login dialog is shown first, and registration happens
@@ -1610,7 +1610,7 @@ namespace DisplayWidgetCenter
               await _tcs.Task;
               global::Serilog.Log.Information("[DisplayWidgetCenter::PromptUserForProductRegistration] MultipleRegister dialog closed, result: "+this.registerWindow.Result.ToString());
               }finally{this._isPromptingRegistration=false;}
-              if (this.registerWindow.Result==OkCancelWindow.ButtonId.Ok)
+              if (this.registerWindow.Result==OkCancelWindow.ButtonId.OK)
               {
                 global::Serilog.Log.Information("[DisplayWidgetCenter::PromptUserForProductRegistration] Agree To Register");
                 if (this._loginUser.LoginUser == "")
@@ -1961,7 +1961,7 @@ namespace DisplayWidgetCenter
         global::Serilog.Log.Information("[DisplayWidgetCenter::CheckPowerSavingInitialStatus] PowerSaving dialog closed, result: " + popup.Result.ToString());
 
         this.pageSystemSettings.SetPresentMonitor(MainWindow.PresentMonitor.ptr);
-        if (popup.Result == OkCancelWindow.ButtonId.Ok)
+        if (popup.Result == OkCancelWindow.ButtonId.OK)
         {
           this.SetNormalMode();
         }

@@ -29,18 +29,8 @@ public partial class OkCancelWindow : Window
     public enum ButtonId
     {
         OK,
-        Cancel,
-        Ok = OK
+        Cancel
     }
-
-    // Other names callers give the OK result; each is the same ButtonId value.
-    public static class Results { public const ButtonId OK = ButtonId.OK, Ok = ButtonId.OK; }
-    public static class ResultValue { public const ButtonId OK = ButtonId.OK; }
-    public static class ResultType { public const ButtonId Ok = ButtonId.OK; }
-    public static class BtnResult { public const ButtonId Ok = ButtonId.OK; }
-    public static class DialogMode { public const ButtonId Ok = ButtonId.OK; }
-    public static class OkCancelWindowResult { public const ButtonId Ok = ButtonId.OK; }
-    public static class ButtonClickId { public const ButtonId ButtonOk = ButtonId.OK; }
 
     /// <summary>
     /// Defaults to Cancel, so a close that goes through neither button reports Cancel.

@@ -1,14 +1,11 @@
 namespace DisplayWidgetCenter.Security
 {
     /// <summary>
-    /// Outcome of ExecutableCertificateValidator. Callers test the passing result under three
-    /// names (Success, Valid, Trusted); they are one value.
+    /// Outcome of ExecutableCertificateValidator; Success is the passing result.
     /// </summary>
     public enum ExecutableValidationResult
     {
         Success = 0,
-        Valid = Success,
-        Trusted = Success,
         FileNotFound,
         SignatureNotFound,
         SignatureNotTrusted,

@@ -393,7 +393,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             okCancelWindow.ButtonOk.Content = confirmString;
             okCancelWindow.ShowDialog();
 
-            if (okCancelWindow.Result == OkCancelWindow.ResultValue.OK)
+            if (okCancelWindow.Result == OkCancelWindow.ButtonId.OK)
             {
                 // 使用者點 OK → 顯示 EngineUpdateWindow
                 ShowEngineWindow(titleString);

@@ -1639,7 +1639,7 @@ namespace DisplayWidgetCenter.SystemSettings
                 // ClosePowerModePopup, writes normal mode.
                 if (!_mainWindow.IsFirstInit)
                 {
-                    if (popup.Result == OkCancelWindow.ButtonId.Ok)
+                    if (popup.Result == OkCancelWindow.ButtonId.OK)
                     {
                         SetPowerSavingModeOnDevice();
                         DisplayVariables.IsPowerSavingMode = true;
@@ -2173,7 +2173,7 @@ namespace DisplayWidgetCenter.SystemSettings
             var resetWindow = new OkCancelWindow(_mainWindow.Height, _mainWindow.Width,
                 OkCancelWindow.WindowId.ApplyWaring, titleStr, contentStr, false, 0);
             resetWindow.ShowDialog();
-            if (resetWindow.Result == OkCancelWindow.ButtonId.Ok)
+            if (resetWindow.Result == OkCancelWindow.ButtonId.OK)
             {
                 IntPtr capturedHandle = _hMonitor;
                 System.Threading.ThreadPool.QueueUserWorkItem(_ => _vcpAPI.SetRestoreFactoryDefaults(capturedHandle));
@@ -2273,7 +2273,7 @@ namespace DisplayWidgetCenter.SystemSettings
             };
             window.ShowDialog();
 
-            if (window.Result != OkCancelWindow.ButtonId.Ok) return false;
+            if (window.Result != OkCancelWindow.ButtonId.OK) return false;
 
             ShowEngineUpdateWindow();
 

@@ -220,7 +220,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             // ShowDialog blocks until the dialog closes, so Result is final when read.
             okCancelWindow.ShowDialog();
 
-            if ( okCancelWindow.Result != OkCancelWindow.OkCancelWindowResult.Ok )
+            if ( okCancelWindow.Result != OkCancelWindow.ButtonId.OK )
             {
                 // 用户未确认
                 return false;
