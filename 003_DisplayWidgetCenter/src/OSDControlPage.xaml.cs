@@ -47,6 +47,8 @@ namespace DisplayWidgetCenter
             // One manager is created per page and reused for every monitor; SyncMonitorPtr
             // retargets it whenever the display changes.
             this.osdControlManager = new OSDControlManager();
+            // The page may be built after the last IntPtrUpdated, so it starts on the present monitor.
+            this.osdControlManager.SyncMonitorPtr(MainWindow.PresentMonitor.ptr);
             // Items are built from the series known at construction. PagePreNavigate and
             // SetLanguageAndStringUI rebuild them when the monitor or the language changes.
             SetComboBoxLanguage();
