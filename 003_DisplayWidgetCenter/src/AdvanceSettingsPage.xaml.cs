@@ -8,7 +8,7 @@ namespace DisplayWidgetCenter
     /// <summary>
     /// Advanced settings tab: the light bar schedule. It owns the runtime LBScheduleManager, which
     /// applies the saved slots (LightBarSchedule.json) through its TimerTrigger and
-    /// MainWindow.CallFromPage, and it lets the user enable and time each slot.
+    /// MainWindow.CallFromPage, and it lets the user enable, time and pick the light bar mode of each slot.
     /// </summary>
     public partial class AdvanceSettingsPage : BasePage
     {
@@ -39,6 +39,8 @@ namespace DisplayWidgetCenter
             InitializeComponent();
             mainWindow = mainWin;
             LoadScheduleList();
+            // The saved slots run from when the page is built; SetDdcTimersEnabled pauses and resumes them.
+            ApplySchedule();
         }
 
         public void PagePreNavigate(IntPtr displayPtr)
