@@ -72,7 +72,7 @@ namespace DisplayWidgetCenter
             AiBubble.ButtonClicked += new AIBubbleWindow.ButtonClickedEventHandler(AiBubble_OnButtonClicked);
 
             // Only configures the 10 s interval and Tick handler. The timer starts in
-            // ResetAIAgent.
+            // AIAgent_Checked and again after each ResetAIAgent.
             HealthCheckProcedure();
             SetComboBoxLanguage();
 
@@ -833,6 +833,14 @@ namespace DisplayWidgetCenter
                         isIPCInitDone = true;
                         InitialIPCServices();
                     }
+                }
+
+                // The health check restarts an agent that stops answering; it may still run from
+                // an uncheck while the visual showed.
+                if (isHealthCheckTimerStart == false)
+                {
+                    healthCheckTimer.Start();
+                    isHealthCheckTimerStart = true;
                 }
             }
             catch (Exception exc)
