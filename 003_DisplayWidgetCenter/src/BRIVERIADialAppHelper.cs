@@ -35,8 +35,8 @@ namespace DisplayWidgetCenter
                 return;
             }
 
-            // A packaged app starts through its application entry under shell:AppsFolder.
-            StartShell("shell:AppsFolder\\" + package.Id.Name + "!App");
+            // A packaged app starts through its entry under shell:AppsFolder: <package family name>!<app id>.
+            StartShell("shell:AppsFolder\\" + package.Id.FamilyName + "!App");
         }
 
         public static void LaunchMicrosoftStore()

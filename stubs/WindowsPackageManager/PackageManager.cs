@@ -23,6 +23,8 @@ namespace Windows.ApplicationModel
     public class PackageId
     {
         public string Name { get; }
+
+        public string FamilyName { get; }
     }
 
     public class Package
