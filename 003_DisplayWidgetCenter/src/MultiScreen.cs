@@ -283,9 +283,11 @@ namespace DisplayWidgetCenter
 
         }
             /// <summary>
-        /// Sets the thirteen layout icons (slots 1 to 13) to their enabled ("n") or disabled ("d")
-        /// look. Only the ROG folder holds multi-frame icons (Antigua draws from it too); other
-        /// themes keep the images they have, as in SetPIPPBPImageSource.
+        /// Sets the thirteen layout icons (slots 1 to 13) to their plain ("n") look, on or off: the
+        /// multi-frame set has only plain and selected ("s") icons, and SetMultiFrameSwitchStatus
+        /// gives the checked styles their "s" icon when on. Only the ROG folder holds multi-frame
+        /// icons (Antigua draws from it too); other themes keep the images they have, as in
+        /// SetPIPPBPImageSource.
         /// </summary>
         public void SetMultiFrameImageSource(bool isMultiFrameEnable)
         {
@@ -294,8 +296,7 @@ namespace DisplayWidgetCenter
                 return;
             }
             // Icon number of each style box, as SubMultiFrame_Unchecked uses them.
-            string state = isMultiFrameEnable ? "n" : "d";
-            System.Windows.Media.ImageSource Icon(string number) => new System.Windows.Media.Imaging.BitmapImage(new Uri(@"../UIContent/ROG/briveria_dwc_rog_mode_style_icon_multi_frame_" + number + "_" + state + "@3x.png", UriKind.RelativeOrAbsolute));
+            System.Windows.Media.ImageSource Icon(string number) => new System.Windows.Media.Imaging.BitmapImage(new Uri(@"../UIContent/ROG/briveria_dwc_rog_mode_style_icon_multi_frame_" + number + "_n@3x.png", UriKind.RelativeOrAbsolute));
             MainViewModel model = (MainViewModel)DataContext;
             model.ImageSource1 = Icon("01");
             model.ImageSource2 = Icon("02");
