@@ -88,6 +88,8 @@ namespace DisplayWidgetCenter
         }
         public void SetLanguageAndStringUI()
         {
+            // The view's labels take their texts from its own copy of the language dictionary.
+            SetThemeStyle();
             VM?.SetLanguageAndStringUI();
         }
         public void SetThemeStyle()
