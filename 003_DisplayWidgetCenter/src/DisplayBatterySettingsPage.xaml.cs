@@ -83,8 +83,7 @@ namespace DisplayWidgetCenter
                 if (!DisplayVariables.IsSupporPriviToBatteryLevel)
                 {
                     // Forcing these off raises the Unchecked handlers. Outside first init, that
-                    // also stores false in UserVariables for power saving and optimised charging.
-                    // StopPowerDelivery_Unchecked does nothing.
+                    // also stores false in UserVariables for all three features.
                     BatteryModeCB.IsChecked = false;
                     OptimizedBatteryChargingCB.IsChecked = false;
                     StopPowerDeliveryCB.IsChecked = false;
@@ -266,10 +265,22 @@ namespace DisplayWidgetCenter
 
         private void StopPowerDelivery_Checked(object sender, RoutedEventArgs e)
         {
+            if (mainWindow.IsFirstInit) return;
+
+            priviToPowerSavingManager.StopPowerDeliveryEnable = true;
+            StopPowerDeliveryCB.IsChecked = true;
+            StopPowerDeliveryCombo.IsEnabled = true;
+            UserVariables.UIsPriviToStopPowerDeliveryEnable = true;
         }
 
         private void StopPowerDelivery_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (mainWindow.IsFirstInit) return;
+
+            priviToPowerSavingManager.StopPowerDeliveryEnable = false;
+            StopPowerDeliveryCB.IsChecked = false;
+            StopPowerDeliveryCombo.IsEnabled = false;
+            UserVariables.UIsPriviToStopPowerDeliveryEnable = false;
         }
 
         private void StopPowerDelivery_SelectionChanged(object sender, SelectionChangedEventArgs e)

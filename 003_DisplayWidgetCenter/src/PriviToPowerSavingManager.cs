@@ -628,6 +628,11 @@ namespace DisplayWidgetCenter
                             ActivateBalancedLaptopBattery();
                         }
 
+                        if (StopPowerDeliveryEnable)
+                        {
+                            ActivateStopPowerDelivery();
+                        }
+
                         if (!isFirstEnableCounter)
                         {
                             checkBatteryCount = 0;
