@@ -44,13 +44,20 @@ namespace DisplayWidgetCenter
             ButtonClose.Visibility = Visibility.Visible;
         }
 
+        /// <summary>
+        /// The downloads report from worker threads, so this and UpdateProgressBarUI run on the
+        /// window's own dispatcher.
+        /// </summary>
         public void SyncProgressBarMaxValue(double value)
         {
-            DownloadProgressBar.Maximum = value > 0 ? value : 100;
-            DownloadProgressBar.Value = 0;
+            Dispatcher.Invoke(() =>
+            {
+                DownloadProgressBar.Maximum = value > 0 ? value : 100;
+                DownloadProgressBar.Value = 0;
+            });
         }
 
-        public void UpdateProgressBarUI(double value) => DownloadProgressBar.Value = value;
+        public void UpdateProgressBarUI(double value) => Dispatcher.Invoke(() => DownloadProgressBar.Value = value);
 
         /// <summary>
         /// true: the downloading text; false: the installing text, once the file is down.
