@@ -232,6 +232,42 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             }
         }
 
+        /// <summary>
+        /// Hands a press on the screen size or IPD slider to the view model's mouse-down command.
+        /// Preview events, because the slider handles the bubbling ones itself.
+        /// </summary>
+        private void Slider_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            ICommand command = sender == ScreenSizeSlider ? spatialScreenViewModel?.ScreenSizeMouseDownCommand
+                : sender == IPDAdjustmentSlider ? spatialScreenViewModel?.IPDAdjustmentMouseDownCommand
+                : null;
+            command?.Execute(e);
+        }
+
+        /// <summary>
+        /// Hands a slider's release to the view model's mouse-up command, which checks the value
+        /// the device took.
+        /// </summary>
+        private void Slider_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            var vm = spatialScreenViewModel;
+            if (vm == null)
+                return;
+
+            ICommand command = sender == ElectrochromicDimmingSlider ? vm.ElectrochromicDimmingMouseUpCommand
+                : sender == BrightnessSlider ? vm.BrightnessMouseUpCommand
+                : sender == TextOptimizationSlider ? vm.TextOptimizationMouseUpCommand
+                : sender == ColorTemperatureSlider ? vm.ColorTemperatureMouseUpCommand
+                : sender == ScreenSizeSlider ? vm.ScreenSizeMouseUpCommand
+                : sender == ScreenDistanceSlider ? vm.ScreenDistanceMouseUpCommand
+                : sender == ScreenLevelingXSlider ? vm.ScreenLevelingXMouseUpCommand
+                : sender == ScreenLevelingYSlider ? vm.ScreenLevelingYMouseUpCommand
+                : sender == ScreenLevelingZSlider ? vm.ScreenLevelingZMouseUpCommand
+                : sender == IPDAdjustmentSlider ? vm.IPDAdjustmentMouseUpCommand
+                : null;
+            command?.Execute(e);
+        }
+
         private void Vm_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(SpatialScreenViewModel.ProgressPercentage))

@@ -11,7 +11,7 @@ namespace DisplayWidgetCenter.Pages.SpatialScreenSettings.Language {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class SpatialScreenString {
+    public class SpatialScreenString {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -25,7 +25,7 @@ namespace DisplayWidgetCenter.Pages.SpatialScreenSettings.Language {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if ((resourceMan == null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("DisplayWidgetCenter.Pages.SpatialScreenSettings.Language.SpatialSc" +
@@ -41,7 +41,7 @@ namespace DisplayWidgetCenter.Pages.SpatialScreenSettings.Language {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -50,345 +50,357 @@ namespace DisplayWidgetCenter.Pages.SpatialScreenSettings.Language {
             }
         }
         
-        internal static string Apply_String {
+        public static string Apply_String {
             get {
                 return ResourceManager.GetString("Apply_String", resourceCulture);
             }
         }
         
-        internal static string AspectControl_String {
+        public static string AspectControl_String {
             get {
                 return ResourceManager.GetString("AspectControl_String", resourceCulture);
             }
         }
         
-        internal static string AudioProtocolDescripte_String {
+        public static string AudioProtocolDescripte_String {
             get {
                 return ResourceManager.GetString("AudioProtocolDescripte_String", resourceCulture);
             }
         }
         
-        internal static string AudioProtocolTitle_String {
+        public static string AudioProtocolTitle_String {
             get {
                 return ResourceManager.GetString("AudioProtocolTitle_String", resourceCulture);
             }
         }
         
-        internal static string AutoTransparancy_String {
+        public static string AutoTransparancy_String {
             get {
                 return ResourceManager.GetString("AutoTransparancy_String", resourceCulture);
             }
         }
         
-        internal static string Brightness_String {
+        public static string Brightness_String {
             get {
                 return ResourceManager.GetString("Brightness_String", resourceCulture);
             }
         }
         
-        internal static string BrightnessDescript_String {
+        public static string BrightnessDescript_String {
             get {
                 return ResourceManager.GetString("BrightnessDescript_String", resourceCulture);
             }
         }
         
-        internal static string ColorTemp_String {
+        public static string ColorTemp_String {
             get {
                 return ResourceManager.GetString("ColorTemp_String", resourceCulture);
             }
         }
         
-        internal static string ColorTemperatureDescript_String {
+        public static string ColorTemperatureDescript_String {
             get {
                 return ResourceManager.GetString("ColorTemperatureDescript_String", resourceCulture);
             }
         }
         
-        internal static string DisabledBy3DModeTooltip_String {
+        public static string DisabledBy3DModeTooltip_String {
             get {
                 return ResourceManager.GetString("DisabledBy3DModeTooltip_String", resourceCulture);
             }
         }
         
-        internal static string DisabledByAspectRatioTooltip_String {
+        public static string DisabledByAspectRatioTooltip_String {
             get {
                 return ResourceManager.GetString("DisabledByAspectRatioTooltip_String", resourceCulture);
             }
         }
         
-        internal static string DisabledBySideViewTooltip_String {
+        public static string DisabledBySideViewTooltip_String {
             get {
                 return ResourceManager.GetString("DisabledBySideViewTooltip_String", resourceCulture);
             }
         }
         
-        internal static string DisabledBySpatialLockFollowTooltip_String {
+        public static string DisabledBySpatialLockFollowTooltip_String {
             get {
                 return ResourceManager.GetString("DisabledBySpatialLockFollowTooltip_String", resourceCulture);
             }
         }
         
-        internal static string DisabledByStabilizerTooltip_String {
+        public static string DisabledByStabilizerTooltip_String {
             get {
                 return ResourceManager.GetString("DisabledByStabilizerTooltip_String", resourceCulture);
             }
         }
         
-        internal static string ElectrochromicDimming_String {
+        public static string ElectrochromicDimming_String {
             get {
                 return ResourceManager.GetString("ElectrochromicDimming_String", resourceCulture);
             }
         }
         
-        internal static string ElectrochromicDimmingDescript_String {
+        public static string ElectrochromicDimmingDescript_String {
             get {
                 return ResourceManager.GetString("ElectrochromicDimmingDescript_String", resourceCulture);
             }
         }
         
-        internal static string Enhanced_String {
+        public static string Enhanced_String {
             get {
                 return ResourceManager.GetString("Enhanced_String", resourceCulture);
             }
         }
         
-        internal static string Extreme_String {
+        public static string Extreme_String {
             get {
                 return ResourceManager.GetString("Extreme_String", resourceCulture);
             }
         }
         
-        internal static string FrameRateBoostDescripte_String {
+        public static string FrameRateBoostDescripte_String {
             get {
                 return ResourceManager.GetString("FrameRateBoostDescripte_String", resourceCulture);
             }
         }
         
-        internal static string FrameRateBoostTitle_String {
+        public static string FrameRateBoostTitle_String {
             get {
                 return ResourceManager.GetString("FrameRateBoostTitle_String", resourceCulture);
             }
         }
         
-        internal static string FullSBS_String {
+        public static string FullSBS_String {
             get {
                 return ResourceManager.GetString("FullSBS_String", resourceCulture);
             }
         }
         
-        internal static string Gaming_String {
+        public static string Gaming_String {
             get {
                 return ResourceManager.GetString("Gaming_String", resourceCulture);
             }
         }
         
-        internal static string HalfSBS_String {
+        public static string HalfSBS_String {
             get {
                 return ResourceManager.GetString("HalfSBS_String", resourceCulture);
             }
         }
         
-        internal static string IncreaseBrightness_String {
+        public static string IncreaseBrightness_String {
             get {
                 return ResourceManager.GetString("IncreaseBrightness_String", resourceCulture);
             }
         }
         
-        internal static string IncreaseBrightnessDescript_String {
+        public static string IncreaseBrightnessDescript_String {
             get {
                 return ResourceManager.GetString("IncreaseBrightnessDescript_String", resourceCulture);
             }
         }
         
-        internal static string InstallXRealSDK_String {
+        public static string InstallXRealSDK_String {
             get {
                 return ResourceManager.GetString("InstallXRealSDK_String", resourceCulture);
             }
         }
         
-        internal static string InstallXRealSDKMessage_String {
+        public static string InstallXRealSDKMessage_String {
             get {
                 return ResourceManager.GetString("InstallXRealSDKMessage_String", resourceCulture);
             }
         }
         
-        internal static string Instant3D_String {
+        public static string Instant3D_String {
             get {
                 return ResourceManager.GetString("Instant3D_String", resourceCulture);
             }
         }
         
-        internal static string InstantTransparent_String {
+        public static string InstantTransparent_String {
             get {
                 return ResourceManager.GetString("InstantTransparent_String", resourceCulture);
             }
         }
         
-        internal static string IPDAdjustment_String {
+        public static string IPDAdjustment_String {
             get {
                 return ResourceManager.GetString("IPDAdjustment_String", resourceCulture);
             }
         }
         
-        internal static string LeftSide_String {
+        public static string LeftSide_String {
             get {
                 return ResourceManager.GetString("LeftSide_String", resourceCulture);
             }
         }
         
-        internal static string Natural_String {
+        public static string Natural_String {
             get {
                 return ResourceManager.GetString("Natural_String", resourceCulture);
             }
         }
         
-        internal static string OFF_String {
+        public static string OFF_String {
             get {
                 return ResourceManager.GetString("OFF_String", resourceCulture);
             }
         }
         
-        internal static string OverclockingDescripte_String {
+        public static string OverclockingDescripte_String {
             get {
                 return ResourceManager.GetString("OverclockingDescripte_String", resourceCulture);
             }
         }
         
-        internal static string OverclockingTitle_String {
+        public static string OverclockingTitle_String {
             get {
                 return ResourceManager.GetString("OverclockingTitle_String", resourceCulture);
             }
         }
         
-        internal static string RecheckSDKDownloadString {
+        public static string RecheckSDKDownloadString {
             get {
                 return ResourceManager.GetString("RecheckSDKDownloadString", resourceCulture);
             }
         }
         
-        internal static string Reset_String {
+        public static string Reset_String {
             get {
                 return ResourceManager.GetString("Reset_String", resourceCulture);
             }
         }
         
-        internal static string RightSide_String {
+        public static string RightSide_String {
             get {
                 return ResourceManager.GetString("RightSide_String", resourceCulture);
             }
         }
         
-        internal static string ScreenCenter_String {
+        public static string ScreenCenter_String {
             get {
                 return ResourceManager.GetString("ScreenCenter_String", resourceCulture);
             }
         }
         
-        internal static string ScreenDistance_String {
+        public static string ScreenDistance_String {
             get {
                 return ResourceManager.GetString("ScreenDistance_String", resourceCulture);
             }
         }
         
-        internal static string ScreenLeveling_String {
+        public static string ScreenLeveling_String {
             get {
                 return ResourceManager.GetString("ScreenLeveling_String", resourceCulture);
             }
         }
         
-        internal static string ScreenLevelingX_String {
+        public static string ScreenLevelingX_String {
             get {
                 return ResourceManager.GetString("ScreenLevelingX_String", resourceCulture);
             }
         }
         
-        internal static string ScreenLevelingY_String {
+        public static string ScreenLevelingY_String {
             get {
                 return ResourceManager.GetString("ScreenLevelingY_String", resourceCulture);
             }
         }
         
-        internal static string ScreenLevelingZ_String {
+        public static string ScreenLevelingZ_String {
             get {
                 return ResourceManager.GetString("ScreenLevelingZ_String", resourceCulture);
             }
         }
         
-        internal static string ScreenSize_String {
+        public static string ScreenSize_String {
             get {
                 return ResourceManager.GetString("ScreenSize_String", resourceCulture);
             }
         }
         
-        internal static string SideView_String {
+        public static string SideView_String {
             get {
                 return ResourceManager.GetString("SideView_String", resourceCulture);
             }
         }
         
-        internal static string Soft_String {
+        public static string Soft_String {
             get {
                 return ResourceManager.GetString("Soft_String", resourceCulture);
             }
         }
         
-        internal static string SpatialLock_String {
+        public static string SpatialLock_String {
             get {
                 return ResourceManager.GetString("SpatialLock_String", resourceCulture);
             }
         }
         
-        internal static string SpatialScreen_String {
+        public static string SpatialScreen_String {
             get {
                 return ResourceManager.GetString("SpatialScreen_String", resourceCulture);
             }
         }
         
-        internal static string Stabilizer_String {
+        public static string Stabilizer_String {
             get {
                 return ResourceManager.GetString("Stabilizer_String", resourceCulture);
             }
         }
         
-        internal static string TextOptimization_String {
+        public static string TextOptimization_String {
             get {
                 return ResourceManager.GetString("TextOptimization_String", resourceCulture);
             }
         }
         
-        internal static string TextOptimizationDescript_String {
+        public static string TextOptimizationDescript_String {
             get {
                 return ResourceManager.GetString("TextOptimizationDescript_String", resourceCulture);
             }
         }
         
-        internal static string ThreeD_String {
+        public static string ThreeD_String {
             get {
                 return ResourceManager.GetString("ThreeD_String", resourceCulture);
             }
         }
         
-        internal static string ThreeDEffect_String {
+        public static string ThreeDEffect_String {
             get {
                 return ResourceManager.GetString("ThreeDEffect_String", resourceCulture);
             }
         }
         
-        internal static string UpdateVersion_String {
+        public static string UpdateVersion_String {
             get {
                 return ResourceManager.GetString("UpdateVersion_String", resourceCulture);
             }
         }
         
-        internal static string UpdateXRealSDKMessage_String {
+        public static string UpdateXRealSDKMessage_String {
             get {
                 return ResourceManager.GetString("UpdateXRealSDKMessage_String", resourceCulture);
             }
         }
         
-        internal static string Visual_String {
+        public static string Visual_String {
             get {
                 return ResourceManager.GetString("Visual_String", resourceCulture);
+            }
+        }
+        
+        public static string VolumeDown_String {
+            get {
+                return ResourceManager.GetString("VolumeDown_String", resourceCulture);
+            }
+        }
+        
+        public static string VolumeUp_String {
+            get {
+                return ResourceManager.GetString("VolumeUp_String", resourceCulture);
             }
         }
     }
