@@ -128,6 +128,12 @@ namespace DisplayWidgetCenter.Pages.VirtualScreenSettings.Language {
             }
         }
         
+        public static string Delete_String {
+            get {
+                return ResourceManager.GetString("Delete_String", resourceCulture);
+            }
+        }
+        
         public static string Done_String {
             get {
                 return ResourceManager.GetString("Done_String", resourceCulture);
