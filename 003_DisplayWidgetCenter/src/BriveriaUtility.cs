@@ -42,7 +42,7 @@ namespace DisplayWidgetCenter
 
         // Series that callers test and that GetProductLine never returns. Each has its own value:
         // productLine.ToString() is sent as telemetry, so no name may share a value.
-        STD, Stand, Entry, NonB, Swan, TUF_Xtreme, CoreShader,
+        STD, Stand, Entry, NonB, TUF_Xtreme, CoreShader,
         // An all-in-one model ("alb" in the name).
         AllInOne,
     }

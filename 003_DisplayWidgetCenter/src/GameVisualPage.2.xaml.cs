@@ -357,7 +357,7 @@ namespace DisplayWidgetCenter
 
 
             // Reset comboBoxItem for the DefaultmodeCombo
-            if (DeviceStatus.Series == ProductLine.Swan)
+            if (DeviceStatus.Series == ProductLine.Gaming)
             {
                 // The mode list depends on the product line, and MainStream and Portable share one
                 // list. Any other line leaves DefaultModeCombo with an empty list. No earlier
@@ -480,7 +480,7 @@ namespace DisplayWidgetCenter
                 // The AI setup runs once per series kind. It marks itself ready first, then builds
                 // the engine updater, loads the user AI settings and restarts the engine, in that
                 // order.
-                if ((DeviceStatus.Series == ProductLine.Swan || DeviceStatus.Series == ProductLine.Ace) && (isAIModeEnable && !isAiVisualSetReady))
+                if ((DeviceStatus.Series == ProductLine.Gaming || DeviceStatus.Series == ProductLine.Ace) && (isAIModeEnable && !isAiVisualSetReady))
                 {
                     isAiVisualSetReady = true;
                     isAiVisualSetReadyForAce = aceSeriesLocal;
@@ -510,13 +510,13 @@ namespace DisplayWidgetCenter
                         mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.AppSync, 12u, 0, "SetAiVisualOnOff", "", true);
                     }
                 }
-                else if (DeviceStatus.Series != ProductLine.Swan && MainWindow.IspageAppSyncInitial)
+                else if (DeviceStatus.Series != ProductLine.Gaming && MainWindow.IspageAppSyncInitial)
                 {
                     mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.AppSync, 13u, 0, "SetAiVisualOnOff", "", true);
                 }
                 // When the setup already ran for this series kind, a later call only re-enables
                 // the Ai button.
-                if ((DeviceStatus.Series == ProductLine.Swan || DeviceStatus.Series == ProductLine.Ace) && (isAIModeEnable && isAiVisualSetReady))
+                if ((DeviceStatus.Series == ProductLine.Gaming || DeviceStatus.Series == ProductLine.Ace) && (isAIModeEnable && isAiVisualSetReady))
                 {
                     Ai.IsEnabled = true;
                 }

@@ -682,8 +682,9 @@ namespace DisplayWidgetCenter
 
             InitialModeSettings(modeSettings);
             // The result of the file load replaces modeSettings, so everything below uses the
-            // file's product line, model name and display mode.
+            // file's model name, the product line that name gives and the file's display mode.
             modeSettings = ImportExportDataHelper.LoadUserModeSettingsFromFile(filePath);
+            modeSettings.ProductLine = Utils.GetProductLine(modeSettings.ModelName);
 
             string jsonString = ImportExportDataHelper.ReadJsonFromFile(filePath);
 
@@ -695,6 +696,8 @@ namespace DisplayWidgetCenter
             if (importDictionary != null)
             {
                 isNewTypeJson = true;
+                // The newer layout holds only ModelName and vcp; its mode is the parsed DC/E3 value.
+                modeSettings.DisplayMode = importDisplayMode;
             }
 
             if (modeSettings.ProductLine == ProductLine.Ace) // Import Ace Series File
