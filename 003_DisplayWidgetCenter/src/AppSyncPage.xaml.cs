@@ -1,17 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using DisplayWidget.AIGameVisual;
+using Microsoft.Win32;
 using Serilog;
 
 namespace DisplayWidgetCenter
 {
     /// <summary>
-    /// App sync and AI visual. The page lists the programs of the app sync list; behind it it owns
+    /// App sync and AI visual. The page lists the programs of the app sync list, where a program is
+    /// added (its exe), given a picture mode or a saved profile, and removed; behind it it owns
     /// AppSyncChecker's timer (foreground program → picture mode or saved profile), creates the AI
     /// engine (AIEngineManager), asks it for a result every second while AI visual is on and passes
     /// each result to AISwitchHelper, which switches the mode, and shows AiScoreWindow. GameVisualPage
@@ -40,6 +45,10 @@ namespace DisplayWidgetCenter
         private AiScoreWindow aiScoreWindow;
         private bool isDdcTimersEnabled = true;
 
+        /// <summary>What a listed program can take: a picture mode (None for none) or a saved profile ("" for none).</summary>
+        public List<SplendidGroup> Modes { get; } = Enum.GetValues(typeof(SplendidGroup)).Cast<SplendidGroup>().Distinct().ToList();
+        public List<string> ProfileNames { get; private set; } = new List<string>();
+
         public AppSyncPage(MainWindow mainWindow)
         {
             InitializeComponent();
@@ -51,6 +60,9 @@ namespace DisplayWidgetCenter
             aiCaptureTimer.Tick += AiCaptureTimer_Tick;
             SetLanguageAndStringUI();
             SetThemeStyle();
+            // App sync follows the foreground program from the start, not only once its tab is opened.
+            if (UserVariables.UIsEnableAppSync)
+                PagePreNavigate(MainWindow.PresentMonitor.ptr);
         }
 
         /// <summary>Points the checker and the AI switch at the monitor now shown.</summary>
@@ -64,10 +76,61 @@ namespace DisplayWidgetCenter
         public void PagePreNavigate(IntPtr ptr)
         {
             appSyncList = AppSyncHelper.LoadAppSync(Utils.ExtractAndCleanString(DeviceStatus.DeviceName), MainWindow.PresentMonitor.serialnumber) ?? new List<AppSyncHelper>();
-            AppList.ItemsSource = appSyncList;
+            ShowAppList();
             SyncHandler(ptr);
             isCheckByTweaker = UserVariables.UIsEnableAppSync;
             SetDdcTimersEnabled(isDdcTimersEnabled);
+        }
+
+        /// <summary>Lists the filled slots (slot 0 is the fixed "None" row) and the model's saved profiles.</summary>
+        private void ShowAppList()
+        {
+            ProfileNames = new[] { "" }.Concat(ProfileNamesHelper.LoadProfileNames(Utils.ExtractAndCleanString(DeviceStatus.DeviceName))).ToList();
+            AppList.ItemsSource = appSyncList.Where(app => app != null && app.AppSetID > 0 && !string.IsNullOrEmpty(app.AppExeName)).ToList();
+        }
+
+        /// <summary>Saves the list for this monitor and hands it to the checker.</summary>
+        private void SaveAppList()
+        {
+            AppSyncHelper.SaveAppSyncSettings(appSyncList, Utils.ExtractAndCleanString(DeviceStatus.DeviceName), MainWindow.PresentMonitor.serialnumber);
+            SyncHandler(MainWindow.PresentMonitor.ptr);
+        }
+
+        /// <summary>Takes a program's exe into the first free slot, with no mode or profile yet.</summary>
+        private void AddApp_Click(object sender, RoutedEventArgs e)
+        {
+            AppSyncHelper slot = appSyncList.FirstOrDefault(app => app != null && app.AppSetID > 0 && string.IsNullOrEmpty(app.AppExeName));
+            if (slot == null)
+                return;
+            var openFileDialog = new OpenFileDialog { Filter = "Programs (*.exe)|*.exe" };
+            if (openFileDialog.ShowDialog() != true)
+                return;
+
+            // The checker matches the foreground program by its file name without extension.
+            string description = FileVersionInfo.GetVersionInfo(openFileDialog.FileName).FileDescription;
+            slot.AppExeName = Path.GetFileNameWithoutExtension(openFileDialog.FileName);
+            slot.AppExePath = openFileDialog.FileName;
+            slot.AppName = string.IsNullOrWhiteSpace(description) ? slot.AppExeName : description;
+            SaveAppList();
+            ShowAppList();
+        }
+
+        private void RemoveApp_Click(object sender, RoutedEventArgs e)
+        {
+            if (!(AppList.SelectedItem is AppSyncHelper app))
+                return;
+
+            app.AppName = app.AppExeName = app.AppExePath = app.SavedProfileName = "";
+            app.ModeName = SplendidGroup.None;
+            SaveAppList();
+            ShowAppList();
+        }
+
+        /// <summary>A row's mode or profile was changed by the user (the binding has already set it).</summary>
+        private void AppSetting_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            if (e.RemovedItems.Count > 0 && e.AddedItems.Count > 0)
+                SaveAppList();
         }
 
         /// <summary>
@@ -154,7 +217,7 @@ namespace DisplayWidgetCenter
             bool isReady = aiEngineManager.AiEngineInitial(Dispatcher);
             if (isReady)
             {
-                aiEngineManager.SetCaptureMonitorIndex(MainWindow.PresentMonitor.indexInAllDisplay, MainWindow.PresentMonitor.devicename);
+                aiEngineManager.SetCaptureMonitorIndex(DisplayVariables.ScreenIdx, DisplayVariables.ScreenInfo?.DeviceName);
                 aiEngineManager.GameVisualEngine.OnInflurence += GameVisualEngine_OnInflurence;
                 aiEngineManager.GameVisualEngine.PropertyChanged += GameVisualEngine_PropertyChanged;
             }
@@ -239,6 +302,8 @@ namespace DisplayWidgetCenter
         public void SetLanguageAndStringUI()
         {
             AppSyncTitle.Content = DeviceStatus.DeviceLanguageDictionary?["AppSync_String"] as string;
+            AddApp.Content = DeviceStatus.DeviceLanguageDictionary?["ChooseApp_String"] as string;
+            RemoveApp.Content = DeviceStatus.DeviceLanguageDictionary?["Remove_String"] as string;
         }
 
         public void SetThemeStyle()
