@@ -60,8 +60,9 @@ namespace DisplayWidgetCenter
             aiCaptureTimer.Tick += AiCaptureTimer_Tick;
             SetLanguageAndStringUI();
             SetThemeStyle();
-            // App sync follows the foreground program from the start, not only once its tab is opened.
-            if (UserVariables.UIsEnableAppSync)
+            // App sync follows the present monitor's foreground program from the start, not only
+            // once its tab is opened.
+            if (UserVariables.UIsEnableAppSync && MainWindow.PresentMonitor.ptr != IntPtr.Zero)
                 PagePreNavigate(MainWindow.PresentMonitor.ptr);
         }
 
