@@ -2200,9 +2200,18 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
+                    // Clearing a list makes its bound combo box write -1: keep the selections, and
+                    // send nothing to the device while they are put back.
+                    int sideView = SideViewModeIndex, threeD = ThreeDModeIndex, threeDEffect = ThreeDEffectIndex;
+                    bool wasInitializing = _isInitializing;
+                    _isInitializing = true;
                     PopulateSideViewOptions();
                     PopulateThreeDOptions();
                     PopulateThreeDEffectOptions();
+                    SideViewModeIndex = sideView;
+                    ThreeDModeIndex = threeD;
+                    ThreeDEffectIndex = threeDEffect;
+                    _isInitializing = wasInitializing;
                     // Refresh disabled tooltips for current language
                     RefreshDisabledTooltips();
                 });
