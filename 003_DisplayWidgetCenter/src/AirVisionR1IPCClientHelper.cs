@@ -841,7 +841,8 @@ namespace DisplayWidgetCenter
                     {
                         // Verify the on-disk AirVisionService.exe before handing it to the
                         // process launcher. This blocks a swapped/unsigned binary from ever
-                        // being invoked; any result other than Valid blocks the launch.
+                        // being invoked; any result other than ExecutableValidationResult.Success
+                        // blocks the launch.
                         Security.ExecutableValidationResult check = Security.ExecutableCertificateValidator.ValidateBriveriaExecutable(servicePath, out _);
                         if (check != Security.ExecutableValidationResult.Success)
                         {

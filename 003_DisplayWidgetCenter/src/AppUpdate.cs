@@ -417,8 +417,8 @@ namespace DisplayWidgetCenter
                         SetupPath,
                         out _);
 
-                    // Any result other than Valid blocks the launch, and the reason is only
-                    // logged.
+                    // Any result other than ExecutableValidationResult.Success blocks the launch,
+                    // and the reason is only logged.
                     if (validationResult != ExecutableValidationResult.Success)
                     {
                         Log.Warning($"[DisplayWidgetCenter::InstallDisplayWidgetCenter] Blocked launch of '{SetupPath}': {validationResult}");

@@ -31,8 +31,8 @@ namespace DisplayWidgetCenter
             Step2Grid.Visibility = step == 2 ? Visibility.Visible : Visibility.Collapsed;
             Step3Grid.Visibility = step == 3 ? Visibility.Visible : Visibility.Collapsed;
             FailedGrid.Visibility = Visibility.Collapsed;
-            // Only the step without a follow-up (nothing to download) waits for the user.
-            ButtonClose.Visibility = step == 1 ? Visibility.Visible : Visibility.Collapsed;
+            // Steps 1 (nothing to download) and 3 (done) wait for the user; step 2 is in progress.
+            ButtonClose.Visibility = step != 2 ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public void SetFailedMessage(string? message = null)

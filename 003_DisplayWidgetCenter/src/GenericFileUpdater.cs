@@ -559,8 +559,8 @@ namespace DisplayWidgetCenter
                         ExecutableValidationResult validationResult = ExecutableCertificateValidator.ValidateBriveriaExecutable(
                             installerFullPath,
                             out _);
-                        // Any result other than Trusted blocks the launch and reports failure. The
-                        // extracted files stay in TempFolder.
+                        // Any result other than ExecutableValidationResult.Success blocks the launch
+                        // and reports failure. The extracted files stay in TempFolder.
                         if (validationResult != ExecutableValidationResult.Success)
                         {
                             Log.Warning($"[{nameof(DisplayWidgetCenter)}::{nameof(RunInstallerAsync)}] Blocked launch of '{installerFullPath}': {validationResult}");
