@@ -125,21 +125,25 @@ namespace DisplayWidgetCenter
             BatteryModeGrid.Visibility = Visibility.Visible;
             OptimizedBatteryChargingGrid.Visibility = Visibility.Visible;
             BalancedLaptopBatteryGrid.Visibility = Visibility.Visible;
+            StopPowerDeliveryGrid.Visibility = Visibility.Visible;
             DimmingBrightnessGrid.Visibility = Visibility.Visible;
 
             if (DisplayVariables.IsSupporPriviToBatteryLevel)
             {
-                // Rows are stacked inside one cell by top margin: 0, 180, 265, 350. The first row
-                // gets 180 because it also holds the threshold combo. Later rows are 85 apart.
+                // Rows are stacked inside one cell by top margin: 0, 180, 265, 350, 530. The
+                // battery-mode and stop-power-delivery rows get 180 because each also holds a
+                // threshold combo. The other rows are 85 apart.
                 BatteryModeGrid.Margin = new Thickness(-5, 0, 0, 0);
                 OptimizedBatteryChargingGrid.Margin = new Thickness(-5, 180, 0, 0);
                 BalancedLaptopBatteryGrid.Margin = new Thickness(-5, 265, 0, 0);
-                DimmingBrightnessGrid.Margin = new Thickness(-5, 350, 0, 0);
+                StopPowerDeliveryGrid.Margin = new Thickness(-5, 350, 0, 0);
+                DimmingBrightnessGrid.Margin = new Thickness(-5, 530, 0, 0);
             }
             else
             {
                 BatteryModeGrid.Visibility = Visibility.Hidden;
                 OptimizedBatteryChargingGrid.Visibility = Visibility.Hidden;
+                StopPowerDeliveryGrid.Visibility = Visibility.Hidden;
                 // Without battery level support, the balanced-laptop row shows only when
                 // PriviToPDInString is non-empty. A null value also counts as non-empty here.
                 // Dimming moves up to 85 or 0 to fill the gap.
@@ -330,9 +334,14 @@ namespace DisplayWidgetCenter
             StopPowerDeliveryCombo.ItemsSource = comboBoxItem;
 
             // Index 3 is the fourth item, so both combos start at "40 %". This is overwritten by
-            // LoadStatus with the stored index.
+            // LoadStatus with the stored index. Setting it raises the SelectionChanged handlers,
+            // which store 3, so the stored indexes are put back for LoadStatus to read.
+            int autoPowerSavingIndex = UserVariables.UAutoPowerSavingIndex;
+            int stopPowerDeliveryIndex = UserVariables.UStopPowerDeliveryIndex;
             AutoBatteryModeCombo.SelectedIndex = 3;
             StopPowerDeliveryCombo.SelectedIndex = 3;
+            UserVariables.UAutoPowerSavingIndex = autoPowerSavingIndex;
+            UserVariables.UStopPowerDeliveryIndex = stopPowerDeliveryIndex;
         }
 
         /// <summary>

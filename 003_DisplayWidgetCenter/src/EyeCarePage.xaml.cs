@@ -204,7 +204,7 @@ namespace DisplayWidgetCenter
         {
             // Exactly one of the three loading controls can be visible for a given theme, and the
             // other two are always hidden. For a theme other than these three, nothing changes.
-            if (DeviceStatus.DeviceTheme == ThemeStyle.NONE)
+            if (DeviceStatus.DeviceTheme == ThemeStyle.ROG)
             {
                 if (isVisible)
                 {
@@ -265,7 +265,7 @@ namespace DisplayWidgetCenter
             // DeviceStatus, not passed in.
             currentPageTheme = DeviceStatus.DeviceTheme;
 
-            if (DeviceStatus.DeviceTheme == ThemeStyle.NONE)
+            if (DeviceStatus.DeviceTheme == ThemeStyle.ROG)
             {
                 EyeCareLabel.FontFamily = new FontFamily("SegoeUI");
                 EyeCareLabel.FontWeight = FontWeights.Bold;
@@ -287,9 +287,9 @@ namespace DisplayWidgetCenter
                 this.ColorImageBorder.Visibility = Visibility.Hidden;
                 this.RestImageBorder.Visibility = Visibility.Hidden;
 
-                // With no theme, the item spans the full 968 width and the icon column is hidden.
-                // With a theme, the 84-wide icon column plus the 884-wide item at left margin 84
-                // add up to the same 968.
+                // In ROG, the item spans the full 968 width and the icon column is hidden. In
+                // Standard and ProArt, the 84-wide icon column plus the 884-wide item at left margin
+                // 84 add up to the same 968.
                 this.BLFItemBorder.Width = 968;
                 this.ColorItemBorder.Width = 968;
                 this.RestItemBorder.Width = 968;
@@ -330,8 +330,7 @@ namespace DisplayWidgetCenter
                 ColorYValue.Margin = new Thickness(0, 150, 24, 0);
                 ColorBValue.Margin = new Thickness(0, 210, 24, 0);
 
-                // The grid images are shown only in the untethemed style; both named themes hide
-                // them.
+                // The grid images are shown only in the ROG style; Standard and ProArt hide them.
                 BLFGrid1.Visibility = Visibility.Visible;
                 BLFGrid2.Visibility = Visibility.Visible;
                 ColorGrid1.Visibility = Visibility.Visible;
