@@ -176,16 +176,16 @@ namespace DisplayWidgetCenter
                             SubMainFrame.Opacity = 0.9;
                             SubMainFrame.Background = BrushGray;
                             // Thickness is (left, top, right, bottom), so only left and top move
-                            // the page panel. In 1~4 mode the sub-tiles sit in one row at top 112,
-                            // with left offsets 0, 133, 267 and 402 for slots 0 to 3, roughly 133
-                            // to 135 apart.
+                            // the page panel. In 1~4 mode the page opens at top 112, below the row
+                            // of tiles and their sub-tiles, with left offsets 0, 133, 267 and 402
+                            // for slots 0 to 3, roughly 133 to 135 apart.
                             FramePageBorder.Margin = new Thickness(0, 112, 0, 0);
                         }
                         else // 5~8대 모드
                         {
                             SubMainFrameB1.Opacity = 0.9;
                             SubMainFrameB1.Background = BrushGray;
-                            // In 5~8 mode the first row of sub-tiles is at top 2 instead of 112.
+                            // In 5~8 mode the page for the first row opens above it, at top 2.
                             // Left offsets are 0, 133, 265 and 400, which differ slightly from the
                             // 1~4 layout for slots 2 and 3.
                             FramePageBorder.Margin = new Thickness(0, 2, 0, 0);

@@ -286,15 +286,10 @@ namespace DisplayWidgetCenter
         /// Sets the thirteen layout icons (slots 1 to 13) to their plain ("n") look, on or off: the
         /// multi-frame set has only plain and selected ("s") icons, and SetMultiFrameSwitchStatus
         /// gives the checked styles their "s" icon when on. Only the ROG folder holds multi-frame
-        /// icons (Antigua draws from it too); other themes keep the images they have, as in
-        /// SetPIPPBPImageSource.
+        /// icons, so every theme draws from it (Antigua does so for its other icons too).
         /// </summary>
         public void SetMultiFrameImageSource(bool isMultiFrameEnable)
         {
-            if (DeviceStatus.DeviceTheme != DisplayWidgetCenter.ThemeStyle.ROG && DeviceStatus.DeviceTheme != DisplayWidgetCenter.ThemeStyle.Antigua)
-            {
-                return;
-            }
             // Icon number of each style box, as SubMultiFrame_Unchecked uses them.
             System.Windows.Media.ImageSource Icon(string number) => new System.Windows.Media.Imaging.BitmapImage(new Uri(@"../UIContent/ROG/briveria_dwc_rog_mode_style_icon_multi_frame_" + number + "_n@3x.png", UriKind.RelativeOrAbsolute));
             MainViewModel model = (MainViewModel)DataContext;
