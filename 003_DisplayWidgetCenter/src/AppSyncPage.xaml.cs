@@ -60,8 +60,8 @@ namespace DisplayWidgetCenter
             aiCaptureTimer.Tick += AiCaptureTimer_Tick;
             SetLanguageAndStringUI();
             SetThemeStyle();
-            // App sync follows the present monitor's foreground program from the start, not only
-            // once its tab is opened.
+            // With app sync on and a monitor present, that monitor's list is loaded and the checker
+            // started as the page is built.
             if (UserVariables.UIsEnableAppSync && MainWindow.PresentMonitor.ptr != IntPtr.Zero)
                 PagePreNavigate(MainWindow.PresentMonitor.ptr);
         }
@@ -80,7 +80,7 @@ namespace DisplayWidgetCenter
             ShowAppList();
             SyncHandler(ptr);
             isCheckByTweaker = UserVariables.UIsEnableAppSync;
-            SetDdcTimersEnabled(isDdcTimersEnabled);
+            StartOrStopTimers();
         }
 
         /// <summary>Lists the filled slots (slot 0 is the fixed "None" row) and the model's saved profiles.</summary>
@@ -196,7 +196,7 @@ namespace DisplayWidgetCenter
             }
             isCheckByAiEngine = true;
             aiSwitchHelper.ResetPreviousMode();
-            SetDdcTimersEnabled(isDdcTimersEnabled);
+            StartOrStopTimers();
             SetAIScoreWindow(UserVariables.UIsAIScoreWindowShow);
         }
 
@@ -289,12 +289,24 @@ namespace DisplayWidgetCenter
         public void SetDdcTimersEnabled(bool isEnable)
         {
             isDdcTimersEnabled = isEnable;
-            if (isEnable && isCheckByTweaker)
+            // MainWindow resumes polling here as a re-enumeration ends, having cleared
+            // isCheckByTweaker, and the monitor may have changed (a resume's grace tick can also
+            // come mid-way). So with app sync on, every resume loads the present monitor's list
+            // and carries on for that monitor.
+            if (isEnable && UserVariables.UIsEnableAppSync && MainWindow.PresentMonitor.ptr != IntPtr.Zero)
+                PagePreNavigate(MainWindow.PresentMonitor.ptr);
+            else
+                StartOrStopTimers();
+        }
+
+        private void StartOrStopTimers()
+        {
+            if (isDdcTimersEnabled && isCheckByTweaker)
                 appSyncChecker.AppSyncTimerStart();
             else
                 appSyncChecker.AppSyncTimerStop();
 
-            if (isEnable && isCheckByAiEngine)
+            if (isDdcTimersEnabled && isCheckByAiEngine)
                 aiCaptureTimer.Start();
             else
                 aiCaptureTimer.Stop();

@@ -119,8 +119,8 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Called by ProfileNamesHelper when a model's saved profiles change. No part of the program
-        /// shows that list, so there is nobody to tell.
+        /// Called by ProfileNamesHelper when a model's saved profiles change. AppSyncPage shows the
+        /// names, but reloads them each time its tab opens, so there is nobody to tell.
         /// </summary>
         public static void RaiseProfileCatalogChanged(string modelName)
         {

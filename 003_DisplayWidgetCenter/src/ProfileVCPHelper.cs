@@ -14,6 +14,7 @@ namespace DisplayWidgetCenter
     public class ProfileVCPHelper
     {
         private readonly ImportExportManager importExportManager;
+        private readonly VCPAPI vcpAPI = new VCPAPI();
         private readonly string profileFolderPath;
 
         /// <summary>
@@ -28,7 +29,10 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// False when the profile file is missing, is not an export, holds none of the line's codes
-        /// or a write fails; true once every value is written.
+        /// or a write fails; true once every value is written. As import does, the file's picture
+        /// mode goes on first and is given 3 s to settle, so the values land in that mode; that
+        /// leaves most of AppSyncChecker's 20 s apply timeout to the values. A file without a mode
+        /// leaves the monitor's.
         /// </summary>
         public async Task<bool> ApplyProfileFromDiskAsync(IntPtr hMonitor, string profileName, string modelName, ProductLine productLine)
         {
@@ -51,6 +55,17 @@ namespace DisplayWidgetCenter
                 if (values == null || values.Count == 0)
                 {
                     return false;
+                }
+
+                // The import below skips the mode code (0xDC, 0xE3 on ProArt), so the file's mode,
+                // which the profile code list keeps, is written here first.
+                if (values.TryGetValue(productLine == ProductLine.ProArt ? "E3" : "DC", out string mode))
+                {
+                    if (!vcpAPI.SetDisplayMode(hMonitor, Convert.ToUInt32(mode), productLine, DisplayVariables.IsSRGBCalibration))
+                    {
+                        return false;
+                    }
+                    await Task.Delay(3000);
                 }
                 return await importExportManager.ImportVCPSettingsFromDictionary(hMonitor, values, productLine);
             }

@@ -108,6 +108,30 @@ namespace DisplayWidgetCenter.Tests.PictureModes
             Assert.Equal(1u, Read(monitor, 0xDC));
         }
 
+        /// <summary>
+        /// A program's saved profile (issue 29) brings its own mode: the import skips 0xDC, so
+        /// ProfileVCPHelper sets the file's mode (Racing, 5) first. The mode write reads
+        /// DisplayVariables, hence the X display.
+        /// </summary>
+        [ScreensFact]
+        public async Task SavedProfile_PutsTheMonitorInItsModeWithItsValues()
+        {
+            IntPtr monitor = OpenMonitors(1)[0];    // mode 1, brightness 1
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "Race.json"), "{\"ModelName\":\"XG27AQ\",\"vcp\":{\"DC\":\"5\",\"10\":\"30\"}}");
+                Assert.True(await new ProfileVCPHelper(null, folder).ApplyProfileFromDiskAsync(monitor, "Race", "XG27AQ", ProductLine.Gaming));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+
+            Assert.Equal((5u, 30u), (Read(monitor, 0xDC), Read(monitor, 0x10)));
+        }
+
         [Fact]
         public void AppSyncList_IsSavedAndLoadedPerMonitor()
         {
