@@ -369,6 +369,11 @@ namespace DisplayWidgetCenter
             AceGammaLabel.Margin = new Thickness(24, curYAce, 0, 0);
             AceGammaCombo.Margin = new Thickness(140, curYAce - 2, 0, 0);
 
+            // This row is the gamma here: the Gaming colour card's GammaCombo (row 382, shown on
+            // non-VG Ace) would lie on the Sat M row above, so it is hidden.
+            GammaLabel.Visibility = Visibility.Hidden;
+            GammaCombo.Visibility = Visibility.Hidden;
+
             curYAce = 930.0;
             // Color Temp uses left 24 and a 2px combo lift here, while the other two layouts use
             // 23.5 and 1.8.
