@@ -1767,8 +1767,8 @@ namespace DisplayWidgetCenter
                     if (senderRect.Name.ToLower().Contains("bottomrightsizegrip"))
                     {
                         // Bottom-right grip: the height is kept at 0.6390 of the width, the ratio
-                        // of the default 1300 by 830 size. A width of 1300 gives a height of about
-                        // 830.7.
+                        // of the default 1280 by 818 size. A width of 1280 gives a height of about
+                        // 817.9.
                         width += 5;
                         if (width > 0)
                         {

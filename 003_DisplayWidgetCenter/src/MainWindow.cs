@@ -889,8 +889,8 @@ namespace DisplayWidgetCenter
     private void ReSizeMainWindow()
     {
       // Shrinks the window by a factor tied to display scaling. Both sides get the same factor, so
-      // the 640:409 ratio is kept. Example: scaling 1.5 divides by 1.3, giving about 492×315;
-      // scaling 2.0 or more divides by 1.2, giving about 533×341.
+      // the 1280:818 ratio is kept. Example: scaling 1.5 divides by 1.3, giving about 985×629;
+      // scaling 2.0 or more divides by 1.2, giving about 1067×682.
       if (!GetDisplayScaling.IsReScalerWindowSize())
         return;
       if (GetDisplayScaling.ScalingValue >= 2.0)
@@ -2353,8 +2353,8 @@ namespace DisplayWidgetCenter
     }
 
     /// <summary>
-    /// Resizes from a corner grip while keeping the ratio at 640/409 ≈ 1.5648. The Viewbox with
-    /// Stretch Fill therefore scales the fixed 640×409 content without distortion. The opposite
+    /// Resizes from a corner grip while keeping the ratio at 1280/818 ≈ 1.5648. The Viewbox with
+    /// Stretch Fill therefore scales the fixed 1280×818 content without distortion. The opposite
     /// corner stays in place.
     /// </summary>
     private void Resizeing_Form(object sender, MouseEventArgs e)

@@ -239,10 +239,10 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Keeps the 640:409 aspect ratio. The dragged corner sets the width (the height for the
+        /// Keeps the 1280:818 aspect ratio. The dragged corner sets the width (the height for the
         /// top-right grip) and the other side is derived. Left-side grips move Left so the right
         /// edge stays put, and top-left also moves Top so the bottom edge stays. Example:
-        /// bottom-right at x = 795 gives 800 × about 511.
+        /// bottom-right at x = 1275 gives 1280 × about 818.
         /// </summary>
         private void Resizeing_Form(object sender, System.Windows.Input.MouseEventArgs e)
         {
@@ -307,7 +307,7 @@ namespace DisplayWidgetCenter
             }
         }
         /// <summary>
-        /// 640 / 409 ≈ 1.56479, the designed window size in the XAML.
+        /// 1280 / 818 ≈ 1.56479, the designed window size in the XAML.
         /// </summary>
         private double aspectRatio = 1.56479217603912;
         #endregion
