@@ -288,6 +288,24 @@ namespace DisplayWidgetCenter
         {
             currentPageTheme = DeviceStatus.DeviceTheme;
             SetGameVisualStyle();
+
+            // While Ai is checked PagePreNavigate skips LoadStatus, so the Gaming mode bar gets its
+            // AI layout back here over the plain margins above; the grid keeps the width its HDR
+            // icons gave it.
+            if (DeviceStatus.Series == ProductLine.Gaming && Ai.IsChecked == true)
+            {
+                double width = ScrollViewer_Grid.Width;
+                ResetGameVisualLayout(true);
+                ScrollViewer_Grid.Width = width;
+            }
+
+            // In the Gaming and Standard themes SetSliderBarPosition lays the Gaming colour card
+            // over Ace's expanded layout, so Ace ends with that layout here, as
+            // SetLanguageAndStringUI does.
+            if (DeviceStatus.Series == ProductLine.Ace)
+            {
+                SetExpandedAceSixAxisLayout();
+            }
         }
 
         public void SetVividPixelGroup(bool isEnable)
