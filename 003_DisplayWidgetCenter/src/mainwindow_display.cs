@@ -487,8 +487,8 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Shrinks the window when IsReScalerWindowSize says so. From 2 upward the divisor is fixed
-        /// at 1.2, turning 640 × 409 into about 533 × 341. Below 2 the divisor is ScalingValue −
-        /// 0.2; for example, 1.5 gives 1.3 and about 492 × 315.
+        /// at 1.2, turning 1280 × 818 into about 1067 × 682. Below 2 the divisor is ScalingValue −
+        /// 0.2; for example, 1.5 gives 1.3 and about 985 × 629.
         /// </summary>
         private void ReSizeMainWindow()
         {
