@@ -57,6 +57,24 @@ namespace DisplayWidgetCenter.GameAssistSettings
         public IntPtr IsRunning;
         public IntPtr Start;
         public IntPtr Stop;
+
+        /// <summary>
+        /// The table for one output: ctx is its GCHandle, and the delegates stay referenced by
+        /// the output while the pipeline holds the table.
+        /// </summary>
+        public static AdtOutputVTable Create(GCHandle handle, AdtOutputUpdateDelegate update, AdtOutputIsRunningDelegate isRunning,
+            AdtOutputVoidDelegate start, AdtOutputVoidDelegate stop)
+        {
+            return new AdtOutputVTable
+            {
+                Size = Marshal.SizeOf(typeof(AdtOutputVTable)),
+                Ctx = GCHandle.ToIntPtr(handle),
+                Update = Marshal.GetFunctionPointerForDelegate(update),
+                IsRunning = Marshal.GetFunctionPointerForDelegate(isRunning),
+                Start = Marshal.GetFunctionPointerForDelegate(start),
+                Stop = Marshal.GetFunctionPointerForDelegate(stop)
+            };
+        }
     }
 
     /// <summary>

@@ -283,15 +283,7 @@ namespace DisplayWidgetCenter.GameAssistSettings
 
         public AdtOutputVTable FillVTable()
         {
-            return new AdtOutputVTable
-            {
-                Size = Marshal.SizeOf(typeof(AdtOutputVTable)),
-                Ctx = GCHandle.ToIntPtr(_handle),
-                Update = Marshal.GetFunctionPointerForDelegate(_updateDelegate),
-                IsRunning = Marshal.GetFunctionPointerForDelegate(_isRunningDelegate),
-                Start = Marshal.GetFunctionPointerForDelegate(_startDelegate),
-                Stop = Marshal.GetFunctionPointerForDelegate(_stopDelegate)
-            };
+            return AdtOutputVTable.Create(_handle, _updateDelegate, _isRunningDelegate, _startDelegate, _stopDelegate);
         }
 
         private static void StaticUpdate(IntPtr ctx, IntPtr rawPtr, IntPtr processedPtr)
