@@ -19,6 +19,9 @@ namespace DisplayIpc
 
         private const int BufferSize = 2048;
 
+        // Keeps partial UTF-8 sequences between read chunks. Reads are sequential, so one is enough.
+        private readonly Decoder _utf8Decoder = Encoding.UTF8.GetDecoder();
+
         /// <summary>
         /// Constructor for the PipeClient class.
         /// </summary>
@@ -177,9 +180,11 @@ namespace DisplayIpc
             if (bytesRead > 0)
             {
                 Info info = (Info)result.AsyncState;
-                // Each chunk is decoded separately, so a multi-byte UTF-8 character split across
-                // chunk edges is mangled.
-                info.StringBuilder.Append(Encoding.UTF8.GetString(info.Buffer, 0, bytesRead));
+                // The decoder carries a multi-byte UTF-8 character split across chunk edges over
+                // to the next chunk.
+                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(bytesRead)];
+                int charCount = _utf8Decoder.GetChars(info.Buffer, 0, bytesRead, chars, 0);
+                info.StringBuilder.Append(chars, 0, charCount);
                 // A message longer than BufferSize arrives in several chunks that are accumulated
                 // in the same Info. Example: 5000 bytes arrives as 2048 + 2048 + 904.
                 if (!_pipeClient.IsMessageComplete)
@@ -193,6 +198,7 @@ namespace DisplayIpc
                     OnMessageReceived(message);
                     // Each message gets a fresh Info, so its text is never prepended to the next
                     // message.
+                    _utf8Decoder.Reset();
                     BeginRead(new Info());
                 }
             }
