@@ -19,6 +19,7 @@ namespace DisplayIpc
         private string _clientId; // Will be set when client registers
         private bool _isStopping;
         private readonly object _lockingObject = new object();
+        private readonly Decoder _decoder = Encoding.UTF8.GetDecoder();
 
         // Static dictionary shared across all pipe server instances
         private static readonly Dictionary<string, string> _clientNames = new Dictionary<string, string>();
@@ -207,21 +208,40 @@ namespace DisplayIpc
         {
             // Zero bytes means the client has gone. That leads to the disconnect event and
             // disposal of this instance.
-            int bytesRead = _pipeServer.EndRead(result);
+            int bytesRead;
+            try
+            {
+                bytesRead = _pipeServer.EndRead(result);
+            }
+            catch (Exception) when (_isStopping)
+            {
+                return;
+            }
             if (bytesRead > 0)
             {
                 Info info = (Info)result.AsyncState;
-                info.StringBuilder.Append(Encoding.UTF8.GetString(info.Buffer, 0, bytesRead));
+                bool flush = _pipeServer.IsMessageComplete;
+                char[] chars = new char[_decoder.GetCharCount(info.Buffer, 0, bytesRead, flush)];
+                _decoder.GetChars(info.Buffer, 0, bytesRead, chars, 0, flush);
+                info.StringBuilder.Append(chars);
                 if (!_pipeServer.IsMessageComplete)
                 {
                     BeginRead(info);
                 }
                 else
                 {
-                    // Trailing NUL characters are trimmed before parsing. A parse error throws
-                    // here and ends the read loop.
-                    IPCMessage message = IPCMessage.FromJsonString(info.StringBuilder.ToString().TrimEnd('\0'));
-                    OnMessageReceived(message);
+                    // Trailing NUL characters are trimmed before parsing. A parse error is logged
+                    // and ends the read loop.
+                    try
+                    {
+                        IPCMessage message = IPCMessage.FromJsonString(info.StringBuilder.ToString().TrimEnd('\0'));
+                        OnMessageReceived(message);
+                    }
+                    catch (JsonException e)
+                    {
+                        Log.Error($"[DisplayIpc::{nameof(InternalPipeServer)}::{nameof(EndReadCallBack)}] Invalid message: {e.Message}");
+                        return;
+                    }
                     BeginRead(new Info());
                 }
             }
@@ -272,7 +292,7 @@ namespace DisplayIpc
                         if (data.RootElement.TryGetProperty("ClientId", out var clientIdProperty))
                         {
                             // Check for duplicate registration
-                            if (_clientNames.ContainsKey(clientIdProperty.GetString()))
+                            if (!TryAddClientName(clientIdProperty.GetString()))
                             {
                                 Log.Warning($"[DisplayIpc::{nameof(InternalPipeServer)}::{nameof(OnMessageReceived)}] Client {clientIdProperty.GetString()} is already registered.");
                                 // Send error message back to the client
@@ -298,8 +318,6 @@ namespace DisplayIpc
                             }
 
                             _clientId = clientIdProperty.GetString();
-                            // Maps the client ID to the ID of the instance that owns it.
-                            _clientNames[_clientId] = _Id;
                         }
                     }
                     finally
@@ -310,6 +328,20 @@ namespace DisplayIpc
             }
 
             MessageReceivedEvent?.Invoke(this, new MessageReceivedEventArgs<IPCMessage>(message));
+        }
+
+        private bool TryAddClientName(string clientId)
+        {
+            lock (_clientNames)
+            {
+                if (_clientNames.ContainsKey(clientId))
+                {
+                    return false;
+                }
+                // Maps the client ID to the ID of the instance that owns it.
+                _clientNames[clientId] = _Id;
+                return true;
+            }
         }
 
         /// <summary>
@@ -333,10 +365,13 @@ namespace DisplayIpc
             ClientDisconnectedEvent?.Invoke(this, new ClientDisconnectedEventArgs { ClientId = idToLog });
 
             // Clean up registration if this was a registered client
-            if (!string.IsNullOrEmpty(_clientId) && _clientNames.ContainsKey(_clientId))
+            lock (_clientNames)
             {
-                _clientNames.Remove(_clientId);
-                Log.Information($"[DisplayIpc::{nameof(InternalPipeServer)}::{nameof(OnDisconnected)}] Client {_clientId} unregistered");
+                if (!string.IsNullOrEmpty(_clientId) && _clientNames.ContainsKey(_clientId))
+                {
+                    _clientNames.Remove(_clientId);
+                    Log.Information($"[DisplayIpc::{nameof(InternalPipeServer)}::{nameof(OnDisconnected)}] Client {_clientId} unregistered");
+                }
             }
         }
     }
