@@ -34,7 +34,7 @@ namespace DisplayIpc
                 else if (root.TryGetProperty("DisambiguationMessageType", out _))
                     return JsonSerializer.Deserialize<DisambiguationMessage>(root.GetRawText(), options);
                 else
-                    return JsonSerializer.Deserialize<BaseMessage>(root.GetRawText(), options);
+                    return JsonSerializer.Deserialize<BaseMessage>(root.GetRawText(), WithoutConverter(options));
             }
         }
 
@@ -42,7 +42,17 @@ namespace DisplayIpc
         {
             // Serializing with value.GetType() writes the subclass fields. A null value throws
             // here.
-            JsonSerializer.Serialize(writer, value, value.GetType(), options);
+            JsonSerializer.Serialize(writer, value, value.GetType(),
+                value.GetType() == typeof(BaseMessage) ? WithoutConverter(options) : options);
+        }
+
+        private static JsonSerializerOptions WithoutConverter(JsonSerializerOptions options)
+        {
+            JsonSerializerOptions copy = new JsonSerializerOptions(options);
+            for (int i = copy.Converters.Count - 1; i >= 0; i--)
+                if (copy.Converters[i] is BaseMessageConverter)
+                    copy.Converters.RemoveAt(i);
+            return copy;
         }
     }
 
@@ -55,7 +65,9 @@ namespace DisplayIpc
     {
         public static BaseMessage FromJsonString(string jsonString)
         {
-            return JsonSerializer.Deserialize<BaseMessage>(jsonString, GetJsonSerializerOptions());
+            JsonSerializerOptions options = GetJsonSerializerOptions();
+            options.Converters.Add(new BaseMessageConverter());
+            return JsonSerializer.Deserialize<BaseMessage>(jsonString, options);
         }
 
         public override string ToString()
