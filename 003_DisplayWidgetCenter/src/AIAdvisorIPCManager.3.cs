@@ -28,9 +28,9 @@ namespace DisplayWidgetCenter
         {
             //The "SmartVoiceControl" folder exist, it presents this package is BRIVERIASmartVoiceControl
             string fileName = "BRIVERIASmartVoiceControl.exe";
-            // Resolved against the current working directory, not the executable's folder, so the
-            // result depends on where the process was started from.
-            string SmartVoiceControlFolderName = Directory.GetCurrentDirectory() + @"\" + "SmartVoiceControl";
+            // Resolved against the executable's folder, so the result does not depend on where
+            // the process was started from.
+            string SmartVoiceControlFolderName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmartVoiceControl");
             string SmartVoiceControlPath = Path.Combine(SmartVoiceControlFolderName, fileName);
             if (File.Exists(SmartVoiceControlPath))
             {
@@ -48,7 +48,7 @@ namespace DisplayWidgetCenter
             try
             {
                 string executableName = "BRIVERIASmartVoiceControl.exe";
-                string appDirectory = Directory.GetCurrentDirectory() + @"\" + "SmartVoiceControl";
+                string appDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmartVoiceControl");
                 // Build the full path to the executable
                 string fullPath = Path.Combine(appDirectory, executableName);
 
