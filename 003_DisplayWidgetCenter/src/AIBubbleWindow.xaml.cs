@@ -509,12 +509,12 @@ namespace DisplayWidgetCenter
                     break;
                 case AnalysisUIStatus.ScalarUp: //The orb is scaling up
                     isImageSizeChanged = true;
-                    // The trigger frame wraps into 0..71. Example: frameIndex 50 + 30 = 80, which
-                    // becomes 8.
+                    // The trigger frame wraps into 1..71, since frame 0 is never checked. Example:
+                    // frameIndex 50 + 30 = 80, which becomes 8.
                     imageChangeIndex = frameIndex + 30;
                     if (imageChangeIndex >= totalFrames)
                     {
-                        imageChangeIndex = imageChangeIndex - totalFrames;
+                        imageChangeIndex = Math.Max(1, imageChangeIndex - totalFrames);
                     }
                     // Half of frameSpeed, about 34.7 ms per frame, while the orb grows to 116 /
                     // 84.
@@ -535,7 +535,7 @@ namespace DisplayWidgetCenter
                     imageChangeIndex = frameIndex + 40;
                     if (imageChangeIndex >= totalFrames)
                     {
-                        imageChangeIndex = imageChangeIndex - totalFrames;
+                        imageChangeIndex = Math.Max(1, imageChangeIndex - totalFrames);
                     }
                     frameTime = frameSpeed / 20;
                     Time.Interval = TimeSpan.FromMilliseconds(frameTime);
