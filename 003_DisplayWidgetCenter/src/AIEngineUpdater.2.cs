@@ -472,12 +472,13 @@ namespace DisplayWidgetCenter
                 else
                 {
                     Log.Information($"[DisplayWidgetCenter::InstallApplication] Installation failed with exit code: {process.ExitCode}");
-
+                    throw new InvalidOperationException($"Installation failed with exit code: {process.ExitCode}");
                 }
             }
             catch (Exception ex)
             {
                 Log.Error($"[DisplayWidgetCenter::InstallApplication] Error: {ex.ToString()}");
+                throw;
             }
         }
 
