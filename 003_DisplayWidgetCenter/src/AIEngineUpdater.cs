@@ -74,12 +74,19 @@ namespace DisplayWidgetCenter
         {
             // Only the first matching process is killed; any other instance with the same name
             // keeps running.
-            Process[] pname = Process.GetProcessesByName("AIEngine");
-            if( pname.Length == 0 ){
-                Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] No AiEngie Process Exist");
-            } else {
-                Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] Kill AiEngie Process !!");
-                pname[0].Kill();
+            try
+            {
+                Process[] pname = Process.GetProcessesByName("AIEngine");
+                if( pname.Length == 0 ){
+                    Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] No AiEngie Process Exist");
+                } else {
+                    Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] Kill AiEngie Process !!");
+                    pname[0].Kill();
+                }
+            }
+            catch (Exception e)
+            {
+                Log.Error("[DisplayWidgetCenter::KillAiEngineProcess] Error: " + e.ToString());
             }
         }
 
@@ -560,7 +567,7 @@ namespace DisplayWidgetCenter
                 // exact bytes msiexec is about to launch.
                 using (ExecutableCertificateValidator.LockForExclusiveAccess(installerPath))
                 {
-                    // A result other than Success returns before msiexec is started, so a file
+                    // A result other than Success throws before msiexec is started, so a file
                     // that fails validation is never run.
                     var validationResult = ExecutableCertificateValidator.ValidateBriveriaExecutable(
                         installerPath,
@@ -569,7 +576,7 @@ namespace DisplayWidgetCenter
                     if (validationResult != ExecutableValidationResult.Success)
                     {
                         Log.Warning("[DisplayWidgetCenter::InstallEngineProcess] Blocked install of '" + installerPath + "': " + validationResult);
-                        return;
+                        throw new InvalidOperationException("Installer validation failed: " + validationResult);
                     }
 
                     Process process = new Process();
@@ -599,12 +606,14 @@ namespace DisplayWidgetCenter
                     else
                     {
                         Log.Information("[DisplayWidgetCenter::InstallApplication] Installation failed with exit code: " + process.ExitCode);
+                        throw new InvalidOperationException("Installation failed with exit code: " + process.ExitCode);
                     }
                 }
             }
             catch (Exception e)
             {
                 Log.Error("[DisplayWidgetCenter::InstallApplication] Error: " + e.ToString());
+                throw;
             }
         }
 
