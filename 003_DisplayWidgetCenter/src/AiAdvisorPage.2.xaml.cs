@@ -131,7 +131,7 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Only sets the 10 s interval and attaches the handler. Starting and stopping happen in
-        /// ResetAIAgent, SetReEnumWaitProcess, CloseWindow and AIAgent_Unchecked.
+        /// AIAgent_Checked, ResetAIAgent, SetReEnumWaitProcess, CloseWindow and AIAgent_Unchecked.
         /// </summary>
         private void HealthCheckProcedure()
         {
@@ -719,6 +719,12 @@ namespace DisplayWidgetCenter
                     {
                         InitialBubbleWindowPosition();
                     }
+                }
+                if (isHealthCheckTimerStart == false)
+                {
+                    healthCheckTimeout = 0;
+                    healthCheckTimer.Start();
+                    isHealthCheckTimerStart = true;
                 }
                 // A later check only resumes the agent. IPC initialisation runs at most once per
                 // page instance, guarded by isIPCInitDone.
