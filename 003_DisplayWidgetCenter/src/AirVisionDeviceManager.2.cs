@@ -321,12 +321,12 @@ namespace DisplayWidgetCenter
             if (_currentProtocol is IAirVisionConnectableProtocol connectable && !connectable.IsConnected)
                 throw new InvalidOperationException("Device is not connected or protocol not active.");
 
-            // Returns before the value is written. The work item reads _currentProtocol when it
-            // runs, and the task from SetToggleValue is not awaited, so its failures never reach
-            // this caller.
-            ThreadPool.QueueUserWorkItem(state =>
+            // The write runs on a pool thread against the protocol read above, and its failures
+            // reach this caller through the awaited task.
+            IAirVisionDeviceProtocol protocol = _currentProtocol;
+            await Task.Run(() =>
             {
-                _currentProtocol.SetToggleValue(parameter, item, value);
+                return protocol.SetToggleValue(parameter, item, value);
             });
         }
 
