@@ -301,8 +301,8 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Blocks the caller for up to about 5.8 s of waiting. The awaits inside resume on the
-        /// captured context, so calling this from the UI thread can block it indefinitely. On
+        /// Blocks the caller for up to about 5.8 s of waiting. The request runs on the thread pool,
+        /// so its awaits do not need the calling thread's context. On
         /// false, value and maximum keep what was passed in.
         /// </summary>
         public bool SDKGetVCPCommand(byte vcpCode, ref int value, ref int maximum)
@@ -318,7 +318,7 @@ namespace DisplayWidgetCenter
                 };
 
                 // Send Request and Wait for Response
-                string receivedData = Instance.SendCommandAndWaitForReplyAsync(request).Result;
+                string receivedData = Task.Run(() => Instance.SendCommandAndWaitForReplyAsync(request)).Result;
                 R1SDKMessage response = JsonConvert.DeserializeObject<R1SDKMessage>(receivedData);
 
                 maximum = response.MaximumValue;
