@@ -215,7 +215,7 @@ namespace DisplayWidgetCenter
                     }
                 }
 
-                if (getValue == 1)
+                if (getValue != 0)
                 {
                     return true;
                 }
@@ -251,8 +251,8 @@ namespace DisplayWidgetCenter
                         await Task.Delay(50); 
                     }
                     
-                    // success reflects the read step, and each attempt repeats both the read and
-                    // the write.
+                    // success reflects the read step, and each attempt repeats the read and, when
+                    // it succeeds, the write.
                     bool success = this.SetToggleSettingsItem(vcpFeatureCode, item, val);
                     
                     if (success)
@@ -432,7 +432,10 @@ namespace DisplayWidgetCenter
                 statusValue |= (int)item;
             }
 
-            SetVCPCommand(vcpFeatureCode, statusValue);
+            if (result)
+            {
+                SetVCPCommand(vcpFeatureCode, statusValue);
+            }
 
             return result;
         }
