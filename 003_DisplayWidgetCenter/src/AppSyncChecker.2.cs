@@ -316,7 +316,7 @@ namespace DisplayWidgetCenter
                 if (hProcess != IntPtr.Zero)
                 {
                     int bufferSize = 1024;
-                    IntPtr buffer = Marshal.AllocHGlobal(bufferSize);
+                    IntPtr buffer = Marshal.AllocHGlobal(bufferSize * sizeof(char));
                     try
                     {
                         if (WindowController.QueryFullProcessImageName(hProcess, 0, buffer, ref bufferSize))
