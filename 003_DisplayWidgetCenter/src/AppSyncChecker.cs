@@ -438,7 +438,7 @@ namespace DisplayWidgetCenter
                 if (hProcess != IntPtr.Zero)
                 {
                     const int bufferSize = 1024;
-                    IntPtr buffer = Marshal.AllocHGlobal(bufferSize);
+                    IntPtr buffer = Marshal.AllocHGlobal(bufferSize * sizeof(char));
                     try
                     {
                         int size = bufferSize;
