@@ -388,7 +388,7 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Walks the folder recursively. A shortcut is kept only if it targets an existing .exe,
         /// has an icon, and has no installer or uninstaller markers in its description or exe name.
-        /// An exception anywhere below makes AddRange(null) throw, so the whole root returns null.
+        /// A subfolder that returns null is skipped; an exception in this folder itself returns null.
         /// </summary>
         private List<AppItem> GetAppShortcuts(string directory)
         {
@@ -501,7 +501,11 @@ namespace DisplayWidgetCenter
                 // Recursively process subdirectories
                 foreach (string subDir in Directory.GetDirectories(directory))
                 {
-                    appDataList.AddRange(GetAppShortcuts(subDir));
+                    List<AppItem> subList = GetAppShortcuts(subDir);
+                    if (subList != null)
+                    {
+                        appDataList.AddRange(subList);
+                    }
                 }
 
                 return appDataList;
