@@ -129,6 +129,9 @@ namespace DisplayWidgetCenter
                                 }
                             }
                         }
+                        if (XmlVersion != null) {
+                            HaveNewVersion = XmlVersion > new Version(currentVersion);
+                        }
                     } else {
                         Log.Information($"[{nameof(DisplayWidgetCenter)}::{nameof(CheckXmlVersion)}] NodeType & Name Not Match");
                     }
