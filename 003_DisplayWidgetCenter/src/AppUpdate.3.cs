@@ -160,6 +160,11 @@ namespace DisplayWidgetCenter
                                 }
                             } // textNode
                         } // while
+
+                        if (version != null)
+                        {
+                            HaveNewVersion = version > new Version(appVerion);
+                        }
                     }
                     else
                     {
