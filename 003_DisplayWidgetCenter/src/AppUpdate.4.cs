@@ -221,40 +221,56 @@ namespace DisplayWidgetCenter
                 {
                     ThreadPool.QueueUserWorkItem(obj =>
                     {
-                        Stream stream = response.GetResponseStream();
-                        Stream fileStream = new FileStream(save_url, FileMode.Create);
-                        byte[] bArr = new byte[1024];
-                        long downloadSize = 0;
-                        int size = stream.Read(bArr, 0, (int)bArr.Length);
-                        while (size > 0)
+                        try
                         {
-                            fileStream.Write(bArr, 0, size);
-                            downloadSize += size;
-                            SetMsiProgress(downloadSize, totalLength);
-                            size = stream.Read(bArr, 0, (int)bArr.Length);
+                            Stream stream = response.GetResponseStream();
+                            Stream fileStream = new FileStream(save_url, FileMode.Create);
+                            byte[] bArr = new byte[1024];
+                            long downloadSize = 0;
+                            int size = stream.Read(bArr, 0, (int)bArr.Length);
+                            while (size > 0)
+                            {
+                                fileStream.Write(bArr, 0, size);
+                                downloadSize += size;
+                                SetMsiProgress(downloadSize, totalLength);
+                                size = stream.Read(bArr, 0, (int)bArr.Length);
+                            }
+                            stream.Close();
+                            fileStream.Close();
                         }
-                        stream.Close();
-                        fileStream.Close();
+                        catch (Exception e)
+                        {
+                            Log.Error("[DisplayWidgetCenter::DownloadHttpFile] DownloadHttpFile Fail" + e.ToString());
+                        }
                     }, null);
                 }
                 else if (save_url.Contains("setup"))
                 {
                     ThreadPool.QueueUserWorkItem(obj =>
                     {
-                        Stream stream = response.GetResponseStream();
-                        Stream fileStream = new FileStream(save_url, FileMode.Create);
-                        byte[] bArr = new byte[1024];
-                        long downloadSize = 0;
-                        int size = stream.Read(bArr, 0, (int)bArr.Length);
-                        while (size > 0)
+                        try
                         {
-                            fileStream.Write(bArr, 0, size);
-                            downloadSize += size;
-                            SetExeProgress(downloadSize, totalLength);
-                            size = stream.Read(bArr, 0, (int)bArr.Length);
+                            Stream stream = response.GetResponseStream();
+                            Stream fileStream = new FileStream(save_url, FileMode.Create);
+                            byte[] bArr = new byte[1024];
+                            long downloadSize = 0;
+                            int size = stream.Read(bArr, 0, (int)bArr.Length);
+                            while (size > 0)
+                            {
+                                fileStream.Write(bArr, 0, size);
+                                downloadSize += size;
+                                SetExeProgress(downloadSize, totalLength);
+                                size = stream.Read(bArr, 0, (int)bArr.Length);
+                            }
+                            stream.Close();
+                            fileStream.Close();
+                            if (UpdateStatus == (uint)UpdateStep.ExeDownloadDone)
+                                ExtractApp();
                         }
-                        stream.Close();
-                        fileStream.Close();
+                        catch (Exception e)
+                        {
+                            Log.Error("[DisplayWidgetCenter::DownloadHttpFile] DownloadHttpFile Fail" + e.ToString());
+                        }
                     }, null);
                 }
             }
@@ -287,7 +303,6 @@ namespace DisplayWidgetCenter
                 if ((int)((value / maxValue * 100)) == 100)
                 {
                     UpdateStatus = (uint)UpdateStep.ExeDownloadDone;
-                    ExtractApp();
                 }
             }
             catch
