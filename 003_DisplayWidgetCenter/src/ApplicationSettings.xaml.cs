@@ -775,7 +775,7 @@ namespace DisplayWidgetCenter
                 process.Close();
 
                 // Logs are collected only after the tool has exited.
-                CollectAndZipLogs();
+                this.Dispatcher.Invoke(new Action(CollectAndZipLogs));
 
                 Action m = new Action(() =>
                 {
@@ -894,7 +894,11 @@ namespace DisplayWidgetCenter
                 }
                 else
                 {
+                    string movedInfoPath = System.IO.Path.Combine(TempLogFolder, "systemInfo.txt");
+                    if (File.Exists(movedInfoPath))
+                        File.Copy(movedInfoPath, systemInfo, true);
                     Directory.Delete(TempLogFolder, true);
+                    return;
                 }
 
                 // ZipFile.CreateFromDirectory throws if the target file already exists, so an
