@@ -147,7 +147,7 @@ namespace DisplayWidgetCenter
             ScreenRotate.DISPLAY_DEVICE WorkingDevice = new ScreenRotate.DISPLAY_DEVICE();
 
             // Walks every adapter; the last one whose description contains the text wins. If none
-            // matches, WorkingDevice stays a default struct and its name is passed on as is.
+            // matches, WorkingDevice stays a default struct and false is returned.
             for (var ii = 0; ScreenRotate.APIWrapper.EnumDisplayDevices(null, (UInt32)ii, ref device, 0); ii++)
             {
                 Log.Information("[EnumDisplayDevices]: " + ii.ToString() + "   " + device.DeviceName + "  &  " + device.DeviceString);
@@ -156,6 +156,11 @@ namespace DisplayWidgetCenter
                     WorkingDevice = device;
                 }
 
+            }
+            if (string.IsNullOrEmpty(WorkingDevice.DeviceName))
+            {
+                Log.Information("[DisplayWidgetCenter::Rotate_DL] Fail, no matching adapter found");
+                return false;
             }
             device = WorkingDevice;
 
@@ -216,6 +221,11 @@ namespace DisplayWidgetCenter
                     WorkingDevice = device;
                 }
 
+            }
+            if (string.IsNullOrEmpty(WorkingDevice.DeviceName))
+            {
+                Log.Information("[DisplayWidgetCenter::Rotate_Mira] Fail, no matching adapter found");
+                return false;
             }
             device = WorkingDevice;
 
