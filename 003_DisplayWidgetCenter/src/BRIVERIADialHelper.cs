@@ -326,7 +326,17 @@ namespace DisplayWidgetCenter
 
         public void ChangeVibrationType(bool isEnable)
         {
-            SetVibration(isEnable);
+            lock (_lock)
+            {
+                // The feature write needs the handle reopened with no input read pending.
+                bool wasMonitoring = _isMonitoring;
+                PauseMonitoring();
+                SetVibration(isEnable);
+                if (wasMonitoring)
+                {
+                    StartMonitoring();
+                }
+            }
         }
 
         /// <summary>
@@ -698,6 +708,10 @@ namespace DisplayWidgetCenter
                 if (fivewayKeyLeftPressed)
                 {
                     curkey = "fivewayKeyLeftPressed";
+                }
+                if (fivewayKeyEnterRelease)
+                {
+                    curkey = "fivewayKeyEnterReleased";
                 }
                 if (fivewayKeyUpRelease)
                 {
