@@ -274,6 +274,8 @@ namespace DisplayWidgetCenter
                 if (vcpAPI.GetLanguage(_capabilityPtr, ref max, ref present)) break;
             }
 
+            // GetLanguage fills its third argument with the current value, so max holds the
+            // language code here and present the range top.
             switch (max)
             {
                 case 1: language = "zh-TW"; break;
@@ -1267,10 +1269,11 @@ namespace DisplayWidgetCenter
                         if (vcpAPI.GetBlueLightFilter(_capabilityPtr, ref max, ref present)) break;
                     }
 
-                    // Readings above 5 are exported as the number itself. Readings from 0 to 5
-                    // give a list of present + 1 labels; for example, 3 gives "off, level1,
-                    // level2, level3". If key e6 is absent, nothing is read and the result stays
-                    // "na".
+                    // GetBlueLightFilter fills its fourth argument with the maximum, so present
+                    // holds the range top here. A range top above 5 is exported as the number
+                    // itself. A range top from 0 to 5 gives a list of present + 1 labels; for
+                    // example, 3 gives "off, level1, level2, level3". If key e6 is absent, nothing
+                    // is read and the result stays "na".
                     if (present > 5)
                         config = present.ToString();
                     else
@@ -1461,10 +1464,12 @@ namespace DisplayWidgetCenter
                         if (vcpAPI.GetBacklight(_capabilityPtr, ref max, ref present)) break;
                     }
 
-                    // A reading of 2 exports the two named levels; any other reading is exported
-                    // as the number. The reverse conversion instead looks at max: above 2 it gives
-                    // numbers, otherwise the labels normal_level and deep_level.
-                    if (present == 2)
+                    // GetBacklight fills its fourth argument with the maximum, so present holds
+                    // the range top here. A range top of 2 or less exports the two named levels;
+                    // otherwise the range top is exported as the number. The reverse conversion
+                    // also looks at the range top: above 2 it gives numbers, otherwise the labels
+                    // normal_level and deep_level.
+                    if (present <= 2)
                         config = "normal_level, deep_level";
                     else
                         config = present.ToString();
@@ -1638,6 +1643,7 @@ namespace DisplayWidgetCenter
                                     case "dci-p3": intValue = 2815; break;
                                     case "dicom": intValue = 3071; break;
                                     case "rec.709": intValue = 3839; break;
+                                    case "hdr_pq_dci":
                                     case "hdr_pq _dci": intValue = 3840; break;
                                     case "hdr_pq_bt.2020": intValue = 4096; break;
                                     case "hdr_hlg_bt.2100": intValue = 4607; break;
@@ -2135,24 +2141,23 @@ namespace DisplayWidgetCenter
                             case 3: stringValue = "4000k"; break;
                             case 4: stringValue = "5000k"; break;
                             case 5:
-                                // These substring checks use modelName as passed in, without
-                                // ToLower. An upper-case name therefore skips the warm/normal/cool
-                                // labels and gets the Kelvin label. For example, raw 5 with an
-                                // upper-case name gives "6500k".
-                                if (modelName.Contains("vx") || modelName.Contains("vp") || modelName.Contains("vy") || modelName.Contains("vz") || modelName.Contains("vu") || modelName.Contains("va") || modelName.Contains("vt") || modelName.Contains("be") || modelName.Contains("mb") || modelName.Contains("mq") || modelName.Contains("vg"))
+                                // These substring checks lowercase modelName first, so the case
+                                // of the name does not matter. For example, raw 5 with a
+                                // mainstream name gives "warm".
+                                if (modelName.ToLower().Contains("vx") || modelName.ToLower().Contains("vp") || modelName.ToLower().Contains("vy") || modelName.ToLower().Contains("vz") || modelName.ToLower().Contains("vu") || modelName.ToLower().Contains("va") || modelName.ToLower().Contains("vt") || modelName.ToLower().Contains("be") || modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq") || modelName.ToLower().Contains("vg"))
                                     stringValue = "warm";
                                 else
                                     stringValue = "6500k";
                                 break;
                             case 6:
-                                if (modelName.Contains("vx") || modelName.Contains("vp") || modelName.Contains("vy") || modelName.Contains("vz") || modelName.Contains("vu") || modelName.Contains("va") || modelName.Contains("vt") || modelName.Contains("be") || modelName.Contains("mb") || modelName.Contains("mq") || modelName.Contains("vg"))
+                                if (modelName.ToLower().Contains("vx") || modelName.ToLower().Contains("vp") || modelName.ToLower().Contains("vy") || modelName.ToLower().Contains("vz") || modelName.ToLower().Contains("vu") || modelName.ToLower().Contains("va") || modelName.ToLower().Contains("vt") || modelName.ToLower().Contains("be") || modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq") || modelName.ToLower().Contains("vg"))
                                     stringValue = "normal";
                                 else
                                     stringValue = "7500k";
                                 break;
                             case 7: stringValue = "8200k"; break;
                             case 8:
-                                if (modelName.Contains("vx") || modelName.Contains("vp") || modelName.Contains("vy") || modelName.Contains("vz") || modelName.Contains("vu") || modelName.Contains("va") || modelName.Contains("vt") || modelName.Contains("be") || modelName.Contains("mb") || modelName.Contains("mq") || modelName.Contains("vg"))
+                                if (modelName.ToLower().Contains("vx") || modelName.ToLower().Contains("vp") || modelName.ToLower().Contains("vy") || modelName.ToLower().Contains("vz") || modelName.ToLower().Contains("vu") || modelName.ToLower().Contains("va") || modelName.ToLower().Contains("vt") || modelName.ToLower().Contains("be") || modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq") || modelName.ToLower().Contains("vg"))
                                     stringValue = "cool";
                                 else
                                     stringValue = "9300k";
