@@ -40,7 +40,6 @@ namespace DisplayWidgetCenter
                             // entries in the array are ignored.
                             switch (chassisType)
                             {
-                                case 4:
                                 case 9:  // Laptop
                                 case 10: // Notebook
                                 case 21: // Convertible
