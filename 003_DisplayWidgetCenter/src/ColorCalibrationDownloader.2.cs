@@ -323,6 +323,7 @@ namespace DisplayWidgetCenter
             catch (Exception ex)
             {
                 Serilog.Log.Error("[DisplayWidgetCenter::DownloadHttpFileAsync] Error: " + ex.ToString());
+                File.Delete(saveUrl);
             }
         }
 
