@@ -191,9 +191,9 @@ namespace DisplayWidgetCenter
                     reader.DtdProcessing = DtdProcessing.Ignore;
 
                     reader.MoveToContent();
-                    if(reader.NodeType != XmlNodeType.Element || reader.Name != xmlRootElementName)
+                    if(reader.NodeType != XmlNodeType.Element || reader.Name != "Root" || !reader.ReadToDescendant(xmlRootElementName))
                     {
-                        Log.Information($"[{nameof(DisplayWidgetCenter)}::{nameof(GetXmlCaliContrOVersion)}] Invalid XML structure: Root element is not {xmlRootElementName}");
+                        Log.Information($"[{nameof(DisplayWidgetCenter)}::{nameof(GetXmlCaliContrOVersion)}] Invalid XML structure: Element {xmlRootElementName} not found");
                         return false;
                     }
 
@@ -204,6 +204,10 @@ namespace DisplayWidgetCenter
                         if(reader.NodeType == XmlNodeType.Element)
                         {
                             currentElementName = reader.Name;
+                        }
+                        else if(reader.NodeType == XmlNodeType.EndElement && reader.Name == xmlRootElementName)
+                        {
+                            break;
                         }
                         else if(reader.NodeType == XmlNodeType.Text && reader.HasValue)
                         {
@@ -416,6 +420,14 @@ namespace DisplayWidgetCenter
             catch(Exception ex)
             {
                 Log.Error($"[{nameof(DisplayWidgetCenter)}::{nameof(DownloadHttpFileAsync)}] Error: " + ex.ToString());
+                try
+                {
+                    File.Delete(saveUrl);
+                }
+                catch(Exception deleteEx)
+                {
+                    Log.Error($"[{nameof(DisplayWidgetCenter)}::{nameof(DownloadHttpFileAsync)}] Error: " + deleteEx.ToString());
+                }
             }
         }
 
