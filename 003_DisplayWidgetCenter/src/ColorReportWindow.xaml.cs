@@ -48,6 +48,7 @@ namespace DisplayWidgetCenter
 
         private async void GetColorReportFromServer(string series)
         {
+            bool reportLoaded = false;
           
             try
             {
@@ -58,6 +59,7 @@ namespace DisplayWidgetCenter
                     {
                         var reportDataList = await FactoryReportHelper.ParsingReportFromResponse(response);
                         this.CalibrationReportControl.ReportData = reportDataList.FirstOrDefault();
+                        reportLoaded = true;
                     }
                 }
             }
@@ -66,10 +68,17 @@ namespace DisplayWidgetCenter
              
             }
             await WaitReportReady();
-            if (CheckInternet())
+            if (reportLoaded && CheckInternet())
             {
-                SaveColorReportAsPDF();
-                ShowCompleteWindow();
+                try
+                {
+                    SaveColorReportAsPDF();
+                    ShowCompleteWindow();
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
             else
             {
