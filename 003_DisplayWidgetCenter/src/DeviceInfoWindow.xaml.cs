@@ -609,7 +609,7 @@ namespace DisplayWidgetCenter
                     }
                     if (DeviceInfo.NewMCUVersion.Count > 0)
                     {
-                        mcuVersion = DeviceInfo.NewMCUVersion[i];
+                        newmcuVersion = DeviceInfo.NewMCUVersion[i];
                     }
                     if (DeviceInfo.UpgradeUrl.Count > 0)
                     {
@@ -676,6 +676,16 @@ namespace DisplayWidgetCenter
 
                     splendid = "No Support";
                     hdrMode = "No Support";
+                    input = "No Support";
+                    resolution = "No Support";
+                    freq = "No Support";
+                    newfwVersion = "";
+                    mcuVersion = "";
+                    newmcuVersion = "";
+                    upgradeurl = "";
+                    isnewfw = false;
+                    isregistered = RegistrationStatus.Unknow;
+                    registerdate = "";
                 }
                 // M1 always shows blank brightness and firmware, whichever branch ran above.
                 if (DeviceInfo.ModelName[i] == "M1")
@@ -724,6 +734,8 @@ namespace DisplayWidgetCenter
                 newmcuVersion = "";
                 upgradeurl = HIDDeviceVariables.Url;
                 isnewfw = HIDDeviceVariables.IsNewFW;
+                isregistered = RegistrationStatus.Unknow;
+                registerdate = "";
                 // The dial takes the next position after the loop's cards. Spaces are stripped
                 // from its serial number. Resolution, refresh rate, input, brightness and HDR are
                 // passed empty here, not as the "No Support" text set above.
