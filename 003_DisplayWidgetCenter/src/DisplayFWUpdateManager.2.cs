@@ -409,7 +409,7 @@ namespace DisplayWidgetCenter
                 zipFilePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), fileFullName);
                 if (File.Exists(zipFilePath))
                 {
-                    return;
+                    File.Delete(zipFilePath);
                 }
 
                 await Task.Delay(50);
