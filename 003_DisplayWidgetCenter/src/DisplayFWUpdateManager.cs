@@ -301,7 +301,11 @@ namespace DisplayWidgetCenter
                 int currentLowOrder = currentVersion % groupSize;
                 for (int i = windowSize; i > 0; i--)
                 {
-                    candidates.Add((fallbackGroup * groupSize) + currentLowOrder + i);
+                    int fallbackVersion = (fallbackGroup * groupSize) + currentLowOrder + i;
+                    if (fallbackVersion / groupSize == fallbackGroup)
+                    {
+                        candidates.Add(fallbackVersion);
+                    }
                 }
             }
 
@@ -595,7 +599,7 @@ namespace DisplayWidgetCenter
                 zipFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), fileFullName);
                 if (File.Exists(zipFilePath))
                 {
-                    return;
+                    File.Delete(zipFilePath);
                 }
                 await Task.Delay(50);
                 await DownloadHttpFileAsync(http_file_url, zipFilePath);
