@@ -52,6 +52,10 @@ namespace DisplayWidgetCenter
         /// </summary>
         bool isSupportProArtCaliCtrlOControlMode = false;
         /// <summary>
+        /// Physical-monitor handle of the display that GetDWCSupportStatus is currently probing.
+        /// </summary>
+        IntPtr odCheckPtr = IntPtr.Zero;
+        /// <summary>
         /// Physical-monitor count from the last successful GetTargetDisplayPhysicalMonitorsArray
         /// call.
         /// </summary>
@@ -120,6 +124,7 @@ namespace DisplayWidgetCenter
 
             DisplayVariables.AllDisplayRefreshRates.Clear();
             DisplayVariables.BrightnessInNitsStringList.Clear();
+            DisplayVariables.DLMiraList.Clear();
 
             // 99 is the value left when no "m1" display is found; EnumDisplayDevice overwrites it
             // with that display's group index.
@@ -1347,6 +1352,7 @@ namespace DisplayWidgetCenter
 
                 DisplayVariables.IsSRGBCalibration = ChecksRGBTypeFromDictionary(result);
                 DisplayVariables.IsNewCrosshair = CheckCrosshairTypeFromDictionary(result);
+                odCheckPtr = intPtr;
                 DisplayVariables.IsSupportOD = IsSupportODFromDictionary(result);
                 DisplayVariables.IsSupportHue = IsSupportHueFromDictionary(result);
                 // Also sets the four detection and dimming flags as a side effect.
@@ -1418,6 +1424,9 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsSupportOD = false;
             DisplayVariables.IsSupportDynamicShdowBoost = false;
             DisplayVariables.IsSupportNewOLED = false;
+            DisplayVariables.IsSupportKVM = false;
+            DisplayVariables.IsSupportBacklightLevel = false;
+            DisplayVariables.IsSupportMultiP3 = false;
 
             DisplayVariables.IsSupportTaskbarDetection = false;
             DisplayVariables.IsSupportBoundaryDetection = false;
@@ -2721,9 +2730,9 @@ namespace DisplayWidgetCenter
                 else
                 {
                     uint tempMaximumValue = 0, tempCurrentValue = 0;
-                    // The live read goes to MainWindow.PresentMonitor.ptr. A current value of 0,
+                    // The live read goes to the display being probed. A current value of 0,
                     // 254 or 255 counts as unsupported.
-                    vcpAPI.GetOD(MainWindow.PresentMonitor.ptr, ref tempMaximumValue, ref tempCurrentValue);
+                    vcpAPI.GetOD(odCheckPtr, ref tempMaximumValue, ref tempCurrentValue);
 
                     if (tempCurrentValue == 0 || tempCurrentValue == 254 || tempCurrentValue == 255)
                     {
