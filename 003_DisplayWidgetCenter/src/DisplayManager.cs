@@ -166,6 +166,7 @@ namespace DisplayWidgetCenter
                 DisplayVariables.BrightnessInNitsStringList.Clear();
                 DisplayVariables.OSDShortcutList.Clear();
                 DisplayVariables.OSDShortcutStringList.Clear();
+                DisplayVariables.DLMiraList.Clear();
                 DeviceStatus.ARGlassIndex = 99u;
             }
             catch (Exception ex)
@@ -542,7 +543,7 @@ namespace DisplayWidgetCenter
                                             // When the capability model field holds the generic
                                             // name tested here, the EDID model name is used
                                             // instead.
-                                            if (friendName.ToLower() == "proartdisplay")
+                                            if (friendName != null && friendName.ToLower() == "proartdisplay")
                                             {
                                                 friendName = modelName;
                                             }
@@ -866,9 +867,9 @@ namespace DisplayWidgetCenter
                                         SetDWCSupportStatusToDefault();
 
                                         isARDevice = true;
-                                        // This branch takes friendName from modelName, which still
-                                        // holds the group head's name.
-                                        friendName = modelName;
+                                        // This branch takes friendName from the member's own EDID
+                                        // model name.
+                                        friendName = tempEdidModelName;
                                         deviseType = DeviseType.Glasses;
                                         DisplayVariables.IsBriveriaVCP = true;
                                     }
@@ -895,7 +896,7 @@ namespace DisplayWidgetCenter
                                                 friendName = GetModelNameFormCapability(capabilityStr);
                                                 inputSource = GetInputSource(capabilityStr);
 
-                                                if (friendName.ToLower() == "proartdisplay")
+                                                if (friendName == null || friendName.ToLower() == "proartdisplay")
                                                 {
                                                     friendName = tempEdidModelName;
                                                 }
