@@ -200,6 +200,8 @@ namespace DisplayWidgetCenter
             // Clears the Host set by CloneRequest so the framework handler derives it from the
             // request URI.
             request.Headers.Host = null!;
+            // The shared container supplies cookies for each hop, so the copied Cookie header is dropped.
+            request.Headers.Remove("Cookie");
             var response = await SendOwnedAsync(handler, request, token).ConfigureAwait(false);
             // With auto-redirect off at the limit, a redirect comes back as the response and is
             // reported as exceeding the limit.
