@@ -88,8 +88,8 @@ namespace DisplayWidgetCenter
             });
 
             // ValueChanged handlers send to the monitor only while IsLoadAndSet is true. The flag
-            // is cleared while the loader thread is created and started, then set again as soon as
-            // Start returns, without waiting for LoadEyeCareSettings to finish.
+            // is cleared before the loader thread starts and set again by LoadEyeCareSettings once
+            // every control has been filled.
             mainWindow.IsLoadAndSet = false;
 
             // LoadEyeCareSettings runs off the UI thread. Every control it touches is reached
@@ -97,18 +97,18 @@ namespace DisplayWidgetCenter
             // delegate.
             Thread threadLoadEyeCare = new Thread(LoadEyeCareSettings);
             threadLoadEyeCare.Start();
-
-            mainWindow.IsLoadAndSet = true;
         }
 
 
         public void LoadEyeCareSettings()
         {
-            // In sRGB mode none of the Get calls run, so the blue filter slider and the rest
-            // reminder keep whatever they showed before. Only the colour group is disabled.
+            // In sRGB mode only the blue filter and the rest reminder are read. Only the colour
+            // group is disabled.
             if (this.CheckIsSRGBMode() )
             {
                 this.SetColorAugEnable(false);
+                this.GetBlueFilter();
+                this.GetRestReminder();
             }
             else
             {
@@ -131,12 +131,13 @@ namespace DisplayWidgetCenter
                 }
                 else
                 {
-                    // When HDR is off, the blue filter group is re-enabled here even if
-                    // GetBlueFilter disabled it for a 254 reading.
-                    SetBlueFilterGroupUI(true);
+                    // When HDR is off, the blue filter group keeps the state GetBlueFilter gave
+                    // it, disabled for a 254 reading.
+                    SetBlueFilterGroupUI(BlueFilterSlider.IsEnabled);
                 }
 
                 this.SetLoadingStyle(false);
+                mainWindow.IsLoadAndSet = true;
             });
         }
 
@@ -191,8 +192,11 @@ namespace DisplayWidgetCenter
             comboItemStr.Add("55");
             comboItemStr.Add("60");
 
+            bool isLoadAndSet = mainWindow.IsLoadAndSet;
+            mainWindow.IsLoadAndSet = false;
             RestReminderCombo.ItemsSource = comboItemStr;
             RestReminderCombo.SelectedIndex = comboIndex;
+            mainWindow.IsLoadAndSet = isLoadAndSet;
 
         }
 
@@ -1098,7 +1102,7 @@ namespace DisplayWidgetCenter
         {
             // Replacing ItemsSource clears the selection and raises this event with index -1, so
             // that case is ignored here.
-            if (RestReminderCombo.SelectedIndex < 0)
+            if (RestReminderCombo.SelectedIndex < 0 || !mainWindow.IsLoadAndSet)
             {
                 return;
             }

@@ -967,8 +967,9 @@ namespace DisplayWidgetCenter
           // 切換頁面前先把最新的使用者條件儲存起來
           this.userConfigClass.SaveUserVariablesToUserConfig();
           // Each navigation clears IsLoadAndSet while the page is prepared and navigated, then
-          // sets it back. Pages that keep a theme or language check first refresh themselves if
-          // the device's theme or language has changed.
+          // sets it back (EyeCare's loader sets it back once it has filled the page). Pages that
+          // keep a theme or language check first refresh themselves if the device's theme or
+          // language has changed.
           switch (targetPage)
           {
             case MainWindow.ControlBehavior.GameVisual:
@@ -1008,7 +1009,6 @@ namespace DisplayWidgetCenter
                 this.pageEyeCare.SetLanguageAndStringUI();
               this.IsLoadAndSet = false;
               this.pageEyeCare.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.IsLoadAndSet = true;
               this.MainFrame.Navigate((object) this.pageEyeCare);
               break;
             case MainWindow.ControlBehavior.SystemSettings:
