@@ -421,7 +421,7 @@ namespace DisplayWidgetCenter.GameAssistSettings
             // instances it subscribed.
             _onR1HardwareChanged = _ => { OnPropertyChanged(nameof(IsR1Available)); RecenterPoseCommand.NotifyCanExecuteChanged(); };
             _onR1OwnershipChanged = _ => { OnPropertyChanged(nameof(IsR1Available)); RecenterPoseCommand.NotifyCanExecuteChanged(); };
-            // This handler is attached once here and detached in Unload.
+            // This handler is attached here, detached in Unload and reattached in LoadAsync.
             _recenterHook.KeyDownEvent += OnRecenterHookKeyDown;
         }
 
@@ -457,6 +457,8 @@ namespace DisplayWidgetCenter.GameAssistSettings
             // Each load subscribes here, and Unload makes the matching unsubscribe.
             DwcEventBus.Instance.Subscribe<R1HardwareChangedEvent>(_onR1HardwareChanged);
             DwcEventBus.Instance.Subscribe<R1OwnershipChangedEvent>(_onR1OwnershipChanged);
+            _recenterHook.KeyDownEvent -= OnRecenterHookKeyDown;
+            _recenterHook.KeyDownEvent += OnRecenterHookKeyDown;
 
             // Events raised before subscribing were missed, so availability is read once now.
             OnPropertyChanged(nameof(IsR1Available));
