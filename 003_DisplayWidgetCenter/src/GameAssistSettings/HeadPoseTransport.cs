@@ -132,7 +132,10 @@ namespace DisplayWidgetCenter.GameAssistSettings
                 uint seq1 = _view!.ReadUInt32(32);
                 if ((seq1 & 1) != 0)
                 {
-                    spin.SpinOnce();
+                    if (spin.NextSpinWillYield)
+                        await Task.Delay(1, ct).ConfigureAwait(false);
+                    else
+                        spin.SpinOnce();
                     continue;
                 }
 
