@@ -115,6 +115,14 @@ namespace DisplayWidgetCenter
             {
 
                 Log.Error("[DisplayWidgetCenter::ExportVCPSettings] Error: " + ex.ToString());
+                this.Dispatcher.Invoke(() =>
+                {
+                    SetLoadingStyle(false);
+                    ControlGrid.Visibility = Visibility.Visible;
+                    Import.Visibility = Visibility.Visible;
+                    Export.Visibility = Visibility.Visible;
+                    SetIntroductionImage(true);
+                });
             }
 
         }
