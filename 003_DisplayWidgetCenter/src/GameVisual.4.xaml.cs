@@ -1092,6 +1092,12 @@ namespace DisplayWidgetCenter
                     case 1:
                         ProArtBacklightCombo.SelectedIndex = 1;
                         break;
+                    case 2:
+                        ProArtBacklightCombo.SelectedIndex = 2;
+                        break;
+                    case 3:
+                        ProArtBacklightCombo.SelectedIndex = 3;
+                        break;
                 }
 
                 CurrentSettings.Backlight = gettemp3;
