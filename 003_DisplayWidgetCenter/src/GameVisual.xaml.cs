@@ -497,6 +497,8 @@ namespace DisplayWidgetCenter
 
             Serilog.Log.Information("[DisplayWidgetCenter::LoadOD] LoadOD: " + current.ToString() + " Max: " + max.ToString());
 
+            bool odUnsupported = (current == 254 || max == 254 || max == 0);
+
             Action labelAction = delegate ()
             {
                 if (DeviceStatus.Series == ProductLine.ProArt)
@@ -530,7 +532,7 @@ namespace DisplayWidgetCenter
                     CurrentSettings.OD = ODSlider.Value;
                 }
 
-                if (current == 254 || max == 254 || max == 0)
+                if (odUnsupported)
                 {
                     SetODGroup(false);
                 }
