@@ -203,6 +203,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetGreen(hMonitor, (uint)ColorGSlider.Value);
             }
+            UserVariables.UIsSettingsChanged = true;
         }
         private void ColorG_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
@@ -336,6 +337,7 @@ namespace DisplayWidgetCenter
             }
 
             vcpAPI.SetBlackLevelGreen(hMonitor, (uint)ProArtOffsetGSlider.Value);
+            UserVariables.UIsSettingsChanged = true;
         }
         private void OffsetG_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
