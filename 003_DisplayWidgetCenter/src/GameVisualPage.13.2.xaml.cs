@@ -555,7 +555,7 @@ namespace DisplayWidgetCenter
                     success = vcpAPI.SetYellowSaturation(ptr, value);
                     break;
                 case "dynamicdimming":
-                    success = vcpAPI.SetDynamicDimming(hMonitor, value);
+                    success = vcpAPI.SetDynamicDimming(ptr, value);
                     break;
                 case "inputrange":
                     success = vcpAPI.SetInputSelect(ptr, value);
