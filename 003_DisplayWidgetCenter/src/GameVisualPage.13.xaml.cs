@@ -758,6 +758,7 @@ namespace DisplayWidgetCenter
                     break;
                 case "aivisual":
                     currentValue = (uint)(Ai.IsChecked == true ? 1 : 0);
+                    success = true;
                     break;
                 case "hdrsettings":
                     if (currentSeries == ProductLine.ProArt)
