@@ -224,7 +224,7 @@ namespace DisplayWidgetCenter
                 case "greenoffset":
                     for (var i = 0; i <= 3; i++)
                     {
-                        result = vcpAPI.GetGreenSaturation(ptr, ref value, ref maximum);
+                        result = vcpAPI.GetBlackLevelGreen(ptr, ref value, ref maximum);
                         if (result is true)
                             break;
                         else
@@ -304,7 +304,7 @@ namespace DisplayWidgetCenter
                 case "dynamicdimming":
                     for (var i = 0; i <= 3; i++)
                     {
-                        result = vcpAPI.GetDynamicDimming(hMonitor, ref value, ref maximum);
+                        result = vcpAPI.GetDynamicDimming(ptr, ref value, ref maximum);
                         if (result is true)
                             break;
                         else
