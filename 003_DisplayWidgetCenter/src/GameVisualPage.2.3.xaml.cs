@@ -96,7 +96,7 @@ namespace DisplayWidgetCenter
 
             // While either loading overlay is visible, no device state is read. The flags keep
             // their previous values, and the logic below acts on the last known state.
-            if (this.Loading.Visibility == Visibility.Hidden && this.STDLoading.Visibility == Visibility.Hidden)
+            if (this.Dispatcher.Invoke<bool>(() => this.Loading.Visibility == Visibility.Hidden && this.STDLoading.Visibility == Visibility.Hidden))
             {
                 DisplayVariables.IsEnableHDR = getHDRInfo.CheckDeviceHDRStatus(DeviceStatus.DeviceName);
                 // Power saving is read only when HDR is off. With HDR on, IsPowerSavingMode keeps
@@ -866,6 +866,7 @@ namespace DisplayWidgetCenter
                 CurrentSettings.BlueGain = ProArtColorBSlider.Value;
                 CurrentSettings.RedOffset = this.ProArtOffsetRSlider.Value;
                 CurrentSettings.GreenOffset = this.ProArtOffsetGSlider.Value;
+                CurrentSettings.BlueOffset = this.ProArtOffsetBSlider.Value;
                 CurrentSettings.Signal = this.ProArtSignalSlider.Value;
                 CurrentSettings.Backlight = (uint)this.ProArtBacklightCombo.SelectedIndex;
             }
