@@ -510,10 +510,9 @@ namespace DisplayWidgetCenter
                 }
             }
 
-            // There is no count check here, unlike in Orientation_SelectionChanged. DLMiraList
-            // must hold an entry at CurrentDevice, or this throws and the tick handler logs a
-            // failure.
-            int monitor_type = DisplayVariables.DLMiraList[CurrentDevice];
+            // When DLMiraList holds no entry at CurrentDevice, monitor_type stays 0, as in
+            // Orientation_SelectionChanged.
+            int monitor_type = DisplayVariables.DLMiraList.Count > CurrentDevice ? DisplayVariables.DLMiraList[CurrentDevice] : 0;
 
             // The wait blocks the calling thread for Delay_Time before every read.
             Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
