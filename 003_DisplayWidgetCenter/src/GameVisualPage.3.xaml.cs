@@ -273,10 +273,16 @@ namespace DisplayWidgetCenter
             this.User3.Margin = new Thickness(1106, 37, 0, 0);
 
             // Visibility is reset to the non-Ace layout first, so switching away from an Ace
-            // device hides FPS1-3 and shows the game buttons again.
+            // device hides FPS1-3, User2, User3 and Ai and shows the game buttons again.
             this.FPS1.Visibility = Visibility.Hidden;
             this.FPS2.Visibility = Visibility.Hidden;
             this.FPS3.Visibility = Visibility.Hidden;
+            this.Ai.Visibility = Visibility.Hidden;
+            if (DeviceStatus.Series != ProductLine.ProArt)
+            {
+                this.User2.Visibility = Visibility.Hidden;
+                this.User3.Visibility = Visibility.Hidden;
+            }
 
             this.RTS.Visibility = Visibility.Visible;
             this.FPS.Visibility = Visibility.Visible;
