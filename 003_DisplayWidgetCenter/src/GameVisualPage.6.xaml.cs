@@ -561,6 +561,11 @@ namespace DisplayWidgetCenter
                         User3.IsEnabled = false;
                     }
                 }
+                else if (DeviceStatus.Series == ProductLine.Ace) //Ace
+                {
+                    User2.IsEnabled = false;
+                    User3.IsEnabled = false;
+                }
             }
         }
 
