@@ -75,7 +75,7 @@ namespace DisplayWidgetCenter
             // each monitor holds the UI thread for roughly 1000 + n × 200 ms.
             int delayTime = 200;
 
-            foreach (IntPtr monitor in allModelPtrList)
+            foreach (IntPtr monitor in allModelPtrList.ToList())
             {
                 // The monitor the settings come from is also in the list, so it is skipped.
                 if (monitor == hMonitor)
@@ -500,7 +500,7 @@ namespace DisplayWidgetCenter
                                 }
                             }
 
-                            if ((ColorTempCombo.SelectedIndex == 11) || (GamingColorTempCombo.SelectedIndex == 11))
+                            if (data == 11)
                             {
                                 Thread.Sleep(delayTime);
                                 success = vcpAPI.SetRed(monitor, (uint)ColorRSlider.Value);
@@ -619,7 +619,7 @@ namespace DisplayWidgetCenter
                 {
                     if (RotationCombo.SelectedIndex == 4)
                     {
-                        SetAutoPivotStatus(true);
+                        SetAutoPivotStatus(false);
                     }
                 };
                 Dispatcher.Invoke(action);
