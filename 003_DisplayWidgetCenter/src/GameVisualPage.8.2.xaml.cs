@@ -86,10 +86,10 @@ public partial class GameVisualPage : BasePage
                         Thread.Sleep(1500);
                         result = vcpAPI.GetDisplayMode(hMonitor, ref readValue, ref maximum, DeviceStatus.Series);
                         Log.Information("[DisplayWidgetLite::CheckHDRPowerSavingStatus] Delay 1.5sec, Re-Read Previous Mode: " + readValue.ToString() + ", " + result.ToString());
-                        // The loop also stops when the re-read falls outside the listed values. It
-                        // goes on to another pass only when the re-read is inside them.
-                        if ((((readValue & 0xFF00) >> 8) != (uint)DisplayMode.HDRHLGBT2100 && ((readValue & 0xFF00) >> 8) != (uint)DisplayMode.HDRHLGDCI && ((readValue & 0xFF00) >> 8) != 16 &&
-                            ((readValue & 0xFF00) >> 8) != 15 && ((readValue & 0xFF00) >> 8) != 20 && ((readValue & 0xFF00) >> 8) != 19))
+                        // The loop also stops when the re-read is one of the listed values. It
+                        // goes on to another pass only when the re-read is still outside them.
+                        if ((((readValue & 0xFF00) >> 8) == (uint)DisplayMode.HDRHLGBT2100 || ((readValue & 0xFF00) >> 8) == (uint)DisplayMode.HDRHLGDCI || ((readValue & 0xFF00) >> 8) == 16 ||
+                            ((readValue & 0xFF00) >> 8) == 15 || ((readValue & 0xFF00) >> 8) == 20 || ((readValue & 0xFF00) >> 8) == 19))
                         {
                             break;
                         }
