@@ -128,6 +128,28 @@ namespace DisplayWidgetCenter
                         retVal = vcpAPI.SetBlueGain(item, (uint)ProArtColorBSlider.Value);
                         Thread.Sleep(delayTime);
 
+                        switch (ProArtInputRangeCombo.SelectedIndex)
+                        {
+                            case 0:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeBlack;
+                                break;
+                            case 1:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.Highlight;
+                                break;
+                            case 2:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.DarkDetails;
+                                break;
+                            case 3:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.AllDetail;
+                                break;
+                            case 4:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeWhite;
+                                break;
+                            default:
+                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeBlack;
+                                break;
+                        }
+
                         retVal = vcpAPI.SetProArtInputRange(item, buf);
                         Thread.Sleep(delayTime);
 
@@ -523,7 +545,7 @@ namespace DisplayWidgetCenter
                                 }
                             }
 
-                            if (ColorTempCombo.SelectedIndex == 11 || GamingColorTempCombo.SelectedIndex == 11)
+                            if (buf == 11)
                             {
                                 Thread.Sleep(200);
                                 retVal = vcpAPI.SetRedGain(item, (uint)ColorRSlider.Value);
@@ -580,7 +602,7 @@ namespace DisplayWidgetCenter
         private void ModeSync_Unchecked(object sender, RoutedEventArgs e)
         {
             isModeSyncEnable = false;
-            allModelPtrList.Clear();
+            allModelPtrList = new List<IntPtr>();
             if (DeviceStatus.Series == ProductLine.MainStream)
             {
                 mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.EyeCare, 0, 0, "", "", false);
@@ -738,7 +760,7 @@ namespace DisplayWidgetCenter
         private void CheckPowerSavingOnly()
         {
             // The monitor is read only while all three loading indicators are hidden.
-            if (Loading.Visibility == Visibility.Hidden && STDLoading.Visibility == Visibility.Hidden && ProArtLoading.Visibility == Visibility.Hidden)
+            if (this.Dispatcher.Invoke(() => Loading.Visibility == Visibility.Hidden && STDLoading.Visibility == Visibility.Hidden && ProArtLoading.Visibility == Visibility.Hidden))
             {
                 uint cmd = 0;
                 uint msk = 0;
