@@ -545,11 +545,18 @@ namespace DisplayWidgetCenter
                     CurrentSettings.ASCR = false;
                 }
 
-                // Every NonB model takes the gaming colour temperature combo here, with no check
-                // on the model name.
+                // On NonB, VG model names take ColorTempCombo and all other names take the gaming
+                // colour temperature combo.
                 if (DeviceStatus.Series == ProductLine.NonB)
                 {
-                    CurrentSettings.ColorTemp = (uint)GamingColorTempCombo.SelectedIndex;
+                    if (DeviceStatus.DeviceName.ToUpper().Contains("VG"))
+                    {
+                        CurrentSettings.ColorTemp = (uint)ColorTempCombo.SelectedIndex;
+                    }
+                    else
+                    {
+                        CurrentSettings.ColorTemp = (uint)GamingColorTempCombo.SelectedIndex;
+                    }
                 }
                 else
                 {
