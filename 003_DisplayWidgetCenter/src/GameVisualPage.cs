@@ -244,16 +244,19 @@ namespace DisplayWidgetCenter
                 }
 
             };
+            // HDR state is refreshed from the system before the layout block runs, so the HDR
+            // branches above read the current value.
+            if (DisplayVariables.IsBriveriaVCP || MainWindow.IsDebugMode)
+            {
+                DisplayVariables.IsEnableHDR = GetSystemHDRStatus();
+            }
+
             // Dispatcher.Invoke runs the layout on the UI thread and waits for it, so the steps
             // below start only after every control above is set.
             Dispatcher.Invoke(action);
 
             if (DisplayVariables.IsBriveriaVCP || MainWindow.IsDebugMode)
             {
-                // HDR state is refreshed from the system only here, after the layout block has
-                // run, so the HDR branches above read the value held before this call.
-                DisplayVariables.IsEnableHDR = GetSystemHDRStatus();
-
                 LoadMode();
 
                 if (DeviceStatus.Series == ProductLine.Ace)
