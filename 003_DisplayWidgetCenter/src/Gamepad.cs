@@ -33,6 +33,7 @@ namespace DisplayWidgetCenter
         }
 
         private Joystick joystick;
+        private DirectInput directInput;
         public bool IsDeviceFound = false;
         public bool IsGamePadHotkeyEnable = false;
         public bool IsCheckAllKey = false;
@@ -74,7 +75,8 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                var directInput = new DirectInput();
+                if (directInput == null)
+                    directInput = new DirectInput();
 
                 IsDeviceFound = false;
 
