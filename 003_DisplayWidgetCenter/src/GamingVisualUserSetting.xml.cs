@@ -1002,6 +1002,7 @@ namespace DisplayWidgetCenter
                 vcpAPI.SetGreenGain(this.hMonitor, (uint)ProArtColorGSlider.Value);
             else
                 vcpAPI.SetGreenGain(this.hMonitor, (uint)ColorGSlider.Value);
+            UserVariables.UIsSettingsChanged = true;
         }
 
         private void ColorB_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -1042,6 +1043,7 @@ namespace DisplayWidgetCenter
             if (isByPassCommand)
                 return;
             vcpAPI.SetBlackLevelGreen(this.hMonitor, (uint)ProArtOffsetGSlider.Value);
+            UserVariables.UIsSettingsChanged = true;
         }
 
         private void OffsetB_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
