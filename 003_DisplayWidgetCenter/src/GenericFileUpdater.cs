@@ -531,6 +531,10 @@ namespace DisplayWidgetCenter
             {
                 try
                 {
+                    if (attempt > 1)
+                    {
+                        DeleteExtractedEntries(zipFilePath, destinationFolder);
+                    }
                     ZipFile.ExtractToDirectory(zipFilePath, destinationFolder);
                     return;
                 }
@@ -539,6 +543,22 @@ namespace DisplayWidgetCenter
                 {
                     Log.Warning($"[{nameof(DisplayWidgetCenter)}::{nameof(ExtractWithRetry)}] {zipFilePath} -> {destinationFolder} hit a locked file (likely antivirus scanning), retrying (attempt {attempt}).");
                     System.Threading.Thread.Sleep(delayMs);
+                }
+            }
+        }
+
+        private static void DeleteExtractedEntries(string zipFilePath, string destinationFolder)
+        {
+            using (ZipArchive archive = ZipFile.OpenRead(zipFilePath))
+            {
+                foreach (ZipArchiveEntry entry in archive.Entries)
+                {
+                    if (string.IsNullOrEmpty(entry.Name)) { continue; }
+                    string target = Path.Combine(destinationFolder, entry.FullName);
+                    if (IsPathContainedIn(target, destinationFolder) && File.Exists(target))
+                    {
+                        File.Delete(target);
+                    }
                 }
             }
         }
@@ -636,6 +656,8 @@ namespace DisplayWidgetCenter
 
                 using (Process process = Process.Start(startInfo))
                 {
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
                     process.WaitForExit();
                     return process.ExitCode == 0;
                 }
