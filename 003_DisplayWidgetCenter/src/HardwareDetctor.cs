@@ -20,8 +20,8 @@ namespace DisplayWidgetCenter {
               // Only the first chassis type of each enclosure is checked; later entries are
               // ignored.
               ushort chassisType = chassisTypes[0];
-              // 視為筆記型電腦的 ChassisTypes (4, 9, 10, 21, 31)
-              if (chassisType == 4 || chassisType == 9 || chassisType == 10 || chassisType == 21 || chassisType == 31) {
+              // 視為筆記型電腦的 ChassisTypes (8, 9, 10, 14, 21, 30, 31, 32)
+              if (chassisType == 8 || chassisType == 9 || chassisType == 10 || chassisType == 14 || chassisType == 21 || chassisType == 30 || chassisType == 31 || chassisType == 32) {
                 return true;
               }
             }
