@@ -275,12 +275,10 @@ namespace DisplayWidgetCenter
         /// </summary>
         public ResourceDictionary GetResourceDictionaryByDisplay()
         {
-            ResourceDictionary tempMutiLangPath = new ResourceDictionary();
-
             GetDisplayLanguageCode();
             GetResourceDictionary();
 
-            return tempMutiLangPath;
+            return DeviceStatus.DeviceLanguageDictionary;
         }
 
         /// <summary>
