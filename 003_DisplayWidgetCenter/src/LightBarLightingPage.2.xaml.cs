@@ -51,6 +51,7 @@ namespace DisplayWidgetCenter
         private double previousB;
 
         private AuraEffectId lightoffBackupId;
+        private AuraEffectId auraOffEffectId;
         private double lightoffBackupR;
         private double lightoffBackupG;
         private double lightoffBackupB;
@@ -282,6 +283,7 @@ namespace DisplayWidgetCenter
             modeList = PresetMode.LoadPresetModes(serialNum);
             SetModeByUserConfig();
             LoadInitialAuraMode(UserVariables.UAuraMode);
+            IDBackUpSavedSettings(currentModeId);
             SyncLightBarBrightness();
 
             isInitialized = true;
@@ -1283,6 +1285,7 @@ namespace DisplayWidgetCenter
                         break;
                     case "AuraLightCB":
                         //Update auaraEffect settings
+                        auraOffEffectId = currentEffectId;
                         previousEffectId = currentEffectId;
                         AuraEffectDark.IsChecked = true;
 
@@ -1306,7 +1309,7 @@ namespace DisplayWidgetCenter
             {
                 return;
             }
-            switch (previousEffectId)
+            switch (auraOffEffectId)
             {
                 case AuraEffectId.Static:
                     AuraEffectStatic.IsChecked = true;
