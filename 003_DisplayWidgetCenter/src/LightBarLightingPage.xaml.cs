@@ -1442,8 +1442,8 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// This uses the effect that was active before the click. Moving between Cycle and Dark
         /// changes nothing. Moving into Cycle or Dark disables the colour controls. Moving out of
-        /// Cycle or Dark re-enables them and restores previousR/G/B. Moving between colour effects
-        /// leaves the controls as they are.
+        /// Cycle or Dark re-enables them and restores the colour recorded when they were disabled.
+        /// Moving between colour effects leaves the controls as they are.
         /// </summary>
         private void SetAuraSettingsByMode(AuraEffectId preMode)
         {
@@ -1471,7 +1471,7 @@ namespace DisplayWidgetCenter
                 SetColorREnable(true);
                 SetColorGEnable(true);
                 SetColorBEnable(true);
-                isBackupRGBValue(false);
+                isBackupRGBValue(true);
             }
         }
         private void isBackupRGBValue(bool isBackup)
