@@ -94,10 +94,10 @@ namespace DisplayWidgetCenter
         /// </summary>
         private TabPage pageTab
         {
-            get => _pageTab ?? (_pageTab = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true)
+            get => _pageTab ?? (_pageTab = (this.Dispatcher?.CheckAccess() ?? true)
                 // 線程安全的 Property get
                     ? new TabPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new TabPage(this))); // on UI thread, initialize directly, else use Dispatcher
+                    : this.Dispatcher.Invoke(() => new TabPage(this))); // on UI thread, initialize directly, else use Dispatcher
             
             set => _pageTab = value;
         }
@@ -106,7 +106,7 @@ namespace DisplayWidgetCenter
         public GameVisualPage GameVisualPageIfInitialized => _pageGameVisual;
         private GameVisualPage pageGameVisual
         {
-            get => _pageGameVisual ?? (_pageGameVisual = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new GameVisualPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new GameVisualPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageGameVisual ?? (_pageGameVisual = (this.Dispatcher?.CheckAccess() ?? true) ? new GameVisualPage(this) : this.Dispatcher.Invoke(() => new GameVisualPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageGameVisual = value;
         }
 
@@ -114,7 +114,7 @@ namespace DisplayWidgetCenter
         public GamePlusPage GamePlusPageIfInitialized => _pageGamePlus;
         private GamePlusPage pageGamePlus
         {
-            get => _pageGamePlus ?? (_pageGamePlus = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new GamePlusPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new GamePlusPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageGamePlus ?? (_pageGamePlus = (this.Dispatcher?.CheckAccess() ?? true) ? new GamePlusPage(this) : this.Dispatcher.Invoke(() => new GamePlusPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageGamePlus = value;
         }
 
@@ -123,7 +123,7 @@ namespace DisplayWidgetCenter
 
         private OLEDSettingsPage pageOLEDSettings
         {
-            get => _pageOLEDSettings ?? (_pageOLEDSettings = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new OLEDSettingsPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new OLEDSettingsPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageOLEDSettings ?? (_pageOLEDSettings = (this.Dispatcher?.CheckAccess() ?? true) ? new OLEDSettingsPage(this) : this.Dispatcher.Invoke(() => new OLEDSettingsPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageOLEDSettings = value;
         }
 
@@ -131,7 +131,7 @@ namespace DisplayWidgetCenter
         public EyeCarePage EyeCarePageIfInitialized => _pageEyeCare;
         private EyeCarePage pageEyeCare
         {
-            get => _pageEyeCare ?? (_pageEyeCare = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new EyeCarePage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new EyeCarePage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageEyeCare ?? (_pageEyeCare = (this.Dispatcher?.CheckAccess() ?? true) ? new EyeCarePage(this) : this.Dispatcher.Invoke(() => new EyeCarePage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageEyeCare = value;
         }
 
@@ -139,7 +139,7 @@ namespace DisplayWidgetCenter
         public SystemSettingsPage SystemSettingsPageIfInitialized => _pageSystemSettings;
         private SystemSettingsPage pageSystemSettings
         {
-            get => _pageSystemSettings ?? (_pageSystemSettings = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new SystemSettingsPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new SystemSettingsPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageSystemSettings ?? (_pageSystemSettings = (this.Dispatcher?.CheckAccess() ?? true) ? new SystemSettingsPage(this) : this.Dispatcher.Invoke(() => new SystemSettingsPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageSystemSettings = value;
         }
 
@@ -147,7 +147,7 @@ namespace DisplayWidgetCenter
         public MultiScreen MultiScreenIfInitialized => _pageMultiScreen;
         private MultiScreen pageMultiScreen
         {
-            get => _pageMultiScreen ?? (_pageMultiScreen = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new MultiScreen(this) : Dispatcher.CurrentDispatcher.Invoke(() => new MultiScreen(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageMultiScreen ?? (_pageMultiScreen = (this.Dispatcher?.CheckAccess() ?? true) ? new MultiScreen(this) : this.Dispatcher.Invoke(() => new MultiScreen(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageMultiScreen = value;
         }
 
@@ -157,7 +157,7 @@ namespace DisplayWidgetCenter
 
         private HotKeyPage pageHotKeyPage
         {
-            get => _pageHotKeyPage ?? (_pageHotKeyPage = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new HotKeyPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new HotKeyPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageHotKeyPage ?? (_pageHotKeyPage = (this.Dispatcher?.CheckAccess() ?? true) ? new HotKeyPage(this) : this.Dispatcher.Invoke(() => new HotKeyPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageHotKeyPage = value;
         }
 
@@ -167,7 +167,7 @@ namespace DisplayWidgetCenter
 
         private AdvanceSettingsPage pageAdvanceSettings
         {
-            get => _pageAdvanceSettings ?? (_pageAdvanceSettings = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new AdvanceSettingsPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new AdvanceSettingsPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageAdvanceSettings ?? (_pageAdvanceSettings = (this.Dispatcher?.CheckAccess() ?? true) ? new AdvanceSettingsPage(this) : this.Dispatcher.Invoke(() => new AdvanceSettingsPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageAdvanceSettings = value;
         }
 
@@ -176,7 +176,7 @@ namespace DisplayWidgetCenter
 
         private AppSyncPage pageAppSync
         {
-            get => _pageAppSync ?? (_pageAppSync = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new AppSyncPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new AppSyncPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageAppSync ?? (_pageAppSync = (this.Dispatcher?.CheckAccess() ?? true) ? new AppSyncPage(this) : this.Dispatcher.Invoke(() => new AppSyncPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageAppSync = value;
         }
 
@@ -186,7 +186,7 @@ namespace DisplayWidgetCenter
 
         private ColorCalibrationPage pageColorCalibration
         {
-            get => _pageColorCalibration ?? (_pageColorCalibration = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new ColorCalibrationPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new ColorCalibrationPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageColorCalibration ?? (_pageColorCalibration = (this.Dispatcher?.CheckAccess() ?? true) ? new ColorCalibrationPage(this) : this.Dispatcher.Invoke(() => new ColorCalibrationPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageColorCalibration = value;
         }
 
@@ -195,7 +195,7 @@ namespace DisplayWidgetCenter
 
         private OSDControlPage pageOSDControl
         {
-            get => _pageOSDControl ?? (_pageOSDControl = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new OSDControlPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new OSDControlPage(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageOSDControl ?? (_pageOSDControl = (this.Dispatcher?.CheckAccess() ?? true) ? new OSDControlPage(this) : this.Dispatcher.Invoke(() => new OSDControlPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageOSDControl = value;
         }
 
@@ -205,7 +205,7 @@ namespace DisplayWidgetCenter
 
         private ApplicationSettings pageApplicationSettings
         {
-            get => _pageApplicationSettings ?? (_pageApplicationSettings = (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new ApplicationSettings(this) : Dispatcher.CurrentDispatcher.Invoke(() => new ApplicationSettings(this))); // on UI thread, initialize directly, else use Dispatcher
+            get => _pageApplicationSettings ?? (_pageApplicationSettings = (this.Dispatcher?.CheckAccess() ?? true) ? new ApplicationSettings(this) : this.Dispatcher.Invoke(() => new ApplicationSettings(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageApplicationSettings = value;
         }
 
@@ -216,7 +216,7 @@ namespace DisplayWidgetCenter
         private AiAdvisorPage pageAiAdvisor
         {
             get => _pageAiAdvisor ?? (_pageAiAdvisor =
-                (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true) ? new AiAdvisorPage(this) : Dispatcher.CurrentDispatcher.Invoke(() => new AiAdvisorPage(this))); // on UI thread, initialize directly, else use Dispatcher
+                (this.Dispatcher?.CheckAccess() ?? true) ? new AiAdvisorPage(this) : this.Dispatcher.Invoke(() => new AiAdvisorPage(this))); // on UI thread, initialize directly, else use Dispatcher
             set => _pageAiAdvisor = value;
         }
 
@@ -229,9 +229,9 @@ namespace DisplayWidgetCenter
         {
             get => _pageDisplayBatterySettings ??
                    (_pageDisplayBatterySettings =
-                        (Dispatcher.CurrentDispatcher?.CheckAccess() ?? true)
+                        (this.Dispatcher?.CheckAccess() ?? true)
                             ? new DisplayBatterySettingsPage(this)
-                            : Dispatcher.CurrentDispatcher.Invoke(() => new DisplayBatterySettingsPage(this))); // on UI thread, initialize directly, else use Dispatcher;
+                            : this.Dispatcher.Invoke(() => new DisplayBatterySettingsPage(this))); // on UI thread, initialize directly, else use Dispatcher;
             set => _pageDisplayBatterySettings = value;
         }
 
