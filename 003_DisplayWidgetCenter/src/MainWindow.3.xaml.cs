@@ -126,10 +126,11 @@ namespace DisplayWidgetCenter
             InitializeComponent();
 
             // A named global mutex keeps to one running instance. When the name already exists,
-            // this window closes, but the rest of the constructor still runs.
+            // this window closes and the rest of the constructor is skipped.
             if (Mutex.TryOpenExisting("Global\\" + appGuid, out mutex))
             {
                 Close();
+                return;
             }
             else
             {
@@ -233,8 +234,8 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Called from WndProc on the UI thread after a device change. The enumeration thread is
-        /// started, but the steps after it run at once without waiting for it. Any exception in the
-        /// sequence is caught and reported only as false.
+        /// started, and the steps after it run on the UI thread once it finishes. Any exception
+        /// before the thread starts is reported only as false; later ones are caught and ignored.
         /// </summary>
         private bool ReEnumDeviceList()
         {
@@ -258,15 +259,27 @@ namespace DisplayWidgetCenter
                 // enumeration runs.
                 SetDeviceListMask();
                 
-                Thread EnumDeviceThread = new Thread(EnumDevice) { IsBackground = true };
+                Thread EnumDeviceThread = new Thread(() =>
+                {
+                    EnumDevice();
+                    this.Dispatcher.Invoke((Action)(() =>
+                    {
+                        try
+                        {
+                            pageGameVisual.InitialCurrentSettings(false);
+                            SetTimerStatus(true);
+
+                            UpdateDisplayHandler();
+                            pageApplicationSettings.LoadLanguage();
+                            pageMultiScreen.InitialMode(false);
+                            IsFirstInit = false;
+                        }
+                        catch
+                        {
+                        }
+                    }));
+                }) { IsBackground = true };
                 EnumDeviceThread.Start();           
-                pageGameVisual.InitialCurrentSettings(false);
-                SetTimerStatus(true);
-                
-                UpdateDisplayHandler();
-                pageApplicationSettings.LoadLanguage();                
-                pageMultiScreen.InitialMode(false);
-                IsFirstInit = false;                              
             }
             catch
             {
@@ -626,7 +639,7 @@ namespace DisplayWidgetCenter
             else if (behavior == ListBehavior.Add)
             {                
                 IList<string> tempList = new List<string>();
-                tempList = pageTab.MonitorName.ItemsSource.Cast<string>().ToList();
+                tempList = this.Dispatcher.Invoke(() => pageTab.MonitorName.ItemsSource.Cast<string>().ToList());
 
                 // When the current list is only the "No Support Device" placeholder, the light
                 // bars replace it, numbered from 1.
