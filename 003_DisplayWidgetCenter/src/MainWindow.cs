@@ -106,8 +106,8 @@ namespace DisplayWidgetCenter
       // Awaited. It completes only after any registration prompt opened by EnumDevice has been
       // closed and handled, so the next step waits for that as well.
       await this.StartEnumProcess();
-      // ColorCalibrationExecutor is created only in this method, so the ColorCalibration case of
-      // CallFromPage needs this step to have run.
+      // ColorCalibrationExecutor is created in this method unless the ColorCalibration case of
+      // CallFromPage has already created it.
       this.ActivateDeviceFunctionsAfterReady();
     }
 
@@ -502,8 +502,8 @@ namespace DisplayWidgetCenter
       this.pageAppSync.SetThemeStyle();
       this.pageAiAdvisor.SetThemeStyle();
       this.pageSystemSettings.SetThemeStyle();
-      // Created only here; see the ColorCalibration case in CallFromPage.
-      this.colorCalibrationExecutor = new ColorCalibrationExecutor();
+      // Kept if the ColorCalibration case in CallFromPage has already created it.
+      this.colorCalibrationExecutor ??= new ColorCalibrationExecutor();
     }
 
     //建立所需物件與實例
@@ -568,8 +568,8 @@ namespace DisplayWidgetCenter
     {
       try
       {
-        // The tray icon and the tool started in MainWindow_Closing are looked up in the current
-        // working directory instead, which can differ from this directory.
+        // The tool started in MainWindow_Closing is looked up in the current working directory
+        // instead, which can differ from this directory.
         return File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName));
       }
       catch (Exception ex)
@@ -1050,9 +1050,9 @@ namespace DisplayWidgetCenter
               break;
             case MainWindow.ControlBehavior.ColorCalibration:
               this.IsLoadAndSet = false;
-              // Uses the executor created in ActivateDeviceFunctionsAfterReady; this case does not
-              // navigate MainFrame.
-              this.colorCalibrationExecutor.ExcuteCalibration(this);
+              // Creates the executor if ActivateDeviceFunctionsAfterReady has not run yet; this
+              // case does not navigate MainFrame.
+              (this.colorCalibrationExecutor ??= new ColorCalibrationExecutor()).ExcuteCalibration(this);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.OSDControl:
@@ -1763,7 +1763,7 @@ namespace DisplayWidgetCenter
         {
           if (behavior != MainWindow.ListBehavior.Add)
             return;
-          IList<string> stringList = (IList<string>) ((IEnumerable) this.pageTab.MonitorName.ItemsSource).Cast<string>().ToList<string>();
+          IList<string> stringList = this.Dispatcher.Invoke<IList<string>>((Func<IList<string>>) (() => (IList<string>) ((IEnumerable) this.pageTab.MonitorName.ItemsSource).Cast<string>().ToList<string>()));
           // If the placeholder is in the list, the added entries replace the whole list and are
           // numbered from 1. Otherwise numbering continues after the existing entries. Example:
           // with two entries listed, light bar "X" becomes "3.X".
@@ -2428,13 +2428,13 @@ namespace DisplayWidgetCenter
 
     private void CreateNotifyIconMenu()
     {
-      // Needs the language dictionary and an icon file in the current working directory. Any
+      // Needs the language dictionary and an icon file in the program directory. Any
       // failure is logged and rethrown, which fails the constructor.
       try
       {
         this.notifyIcon.BalloonTipText = (string) DeviceStatus.DeviceLanguageDictionary[(object) "BalloonTip_String"];
         this.notifyIcon.Text = " BRIVERIA DisplayWidget Center ";
-        string path = Path.Combine(Directory.GetCurrentDirectory(), "briveria_display_widget_center_app_icon_256.ico");
+        string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "briveria_display_widget_center_app_icon_256.ico");
         this.notifyIcon.Icon = new System.Drawing.Icon(path);
         this.notifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OnNotifyIconSingleClick);
         this.notifyIcon.Visible = true;
