@@ -129,9 +129,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageTab ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageTab ??= Dispatcher?.CheckAccess() ?? true
                     ? new TabPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new TabPage(this));
+                    : Dispatcher.Invoke(() => new TabPage(this));
             }
             set
             {
@@ -144,9 +144,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageGameVisual ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageGameVisual ??= Dispatcher?.CheckAccess() ?? true
                     ? new GameVisualPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new GameVisualPage(this));
+                    : Dispatcher.Invoke(() => new GameVisualPage(this));
             }
             set
             {
@@ -159,9 +159,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageGamePlus ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageGamePlus ??= Dispatcher?.CheckAccess() ?? true
                     ? new GamePlusPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new GamePlusPage(this));
+                    : Dispatcher.Invoke(() => new GamePlusPage(this));
             }
             set
             {
@@ -174,9 +174,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageOLEDSettings ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageOLEDSettings ??= Dispatcher?.CheckAccess() ?? true
                     ? new OLEDSettingsPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new OLEDSettingsPage(this));
+                    : Dispatcher.Invoke(() => new OLEDSettingsPage(this));
             }
             set
             {
@@ -189,9 +189,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageEyeCare ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageEyeCare ??= Dispatcher?.CheckAccess() ?? true
                     ? new EyeCarePage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new EyeCarePage(this));
+                    : Dispatcher.Invoke(() => new EyeCarePage(this));
             }
             set
             {
@@ -204,9 +204,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageSystemSettings ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageSystemSettings ??= Dispatcher?.CheckAccess() ?? true
                     ? new SystemSettingsPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new SystemSettingsPage(this));
+                    : Dispatcher.Invoke(() => new SystemSettingsPage(this));
             }
             set
             {
@@ -219,9 +219,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageMultiScreen ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageMultiScreen ??= Dispatcher?.CheckAccess() ?? true
                     ? new MultiScreen(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new MultiScreen(this));
+                    : Dispatcher.Invoke(() => new MultiScreen(this));
             }
             set
             {
@@ -234,9 +234,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageHotKeyPage ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageHotKeyPage ??= Dispatcher?.CheckAccess() ?? true
                     ? new HotKeyPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new HotKeyPage(this));
+                    : Dispatcher.Invoke(() => new HotKeyPage(this));
             }
             set
             {
@@ -249,9 +249,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageAdvanceSettings ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageAdvanceSettings ??= Dispatcher?.CheckAccess() ?? true
                     ? new AdvanceSettingsPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new AdvanceSettingsPage(this));
+                    : Dispatcher.Invoke(() => new AdvanceSettingsPage(this));
             }
             set
             {
@@ -264,9 +264,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageAppSync ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageAppSync ??= Dispatcher?.CheckAccess() ?? true
                     ? new AppSyncPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new AppSyncPage(this));
+                    : Dispatcher.Invoke(() => new AppSyncPage(this));
             }
             set
             {
@@ -279,9 +279,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageColorCalibration ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageColorCalibration ??= Dispatcher?.CheckAccess() ?? true
                     ? new ColorCalibrationPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new ColorCalibrationPage(this));
+                    : Dispatcher.Invoke(() => new ColorCalibrationPage(this));
             }
             set
             {
@@ -294,9 +294,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageOSDControl ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageOSDControl ??= Dispatcher?.CheckAccess() ?? true
                     ? new OSDControlPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new OSDControlPage(this));
+                    : Dispatcher.Invoke(() => new OSDControlPage(this));
             }
             set
             {
@@ -309,9 +309,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageAiAdvisor ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageAiAdvisor ??= Dispatcher?.CheckAccess() ?? true
                     ? new AiAdvisorPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new AiAdvisorPage(this));
+                    : Dispatcher.Invoke(() => new AiAdvisorPage(this));
             }
             set
             {
@@ -324,9 +324,9 @@ public partial class MainWindow : Window
         {
             get
             {
-                return _pageDisplayBatterySettings ??= Dispatcher.CurrentDispatcher?.CheckAccess() ?? true
+                return _pageDisplayBatterySettings ??= Dispatcher?.CheckAccess() ?? true
                     ? new DisplayBatterySettingsPage(this)
-                    : Dispatcher.CurrentDispatcher.Invoke(() => new DisplayBatterySettingsPage(this));
+                    : Dispatcher.Invoke(() => new DisplayBatterySettingsPage(this));
             }
             set
             {
