@@ -670,7 +670,7 @@ namespace DisplayWidgetCenter
             windowHandle = mouseHook.foregroundWindowHandle;
 
             //滑鼠位置
-            System.Drawing.Point point = Cursor.Position;
+            System.Drawing.Point point = System.Windows.Forms.Cursor.Position;
 
             //取得滑鼠位置螢幕大小
             Screen screen = Screen.FromPoint(new System.Drawing.Point(point.X, point.Y));
