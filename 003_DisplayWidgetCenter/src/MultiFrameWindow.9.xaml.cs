@@ -349,9 +349,8 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Moves the window to (x, y) at a size of 1 by 1 first, and applies the real width and
-        /// height only once the position has settled. The only way out of the loop is reaching six
-        /// matching samples, so a window that never lands within 10 pixels of (x, y) keeps this
-        /// call blocked.
+        /// height only once the position has settled, after six matching samples or once the
+        /// attempt limit is reached.
         /// </summary>
         public void SetWindowPositionAndSize(IntPtr hWnd, int x, int y, int width, int height)
         {
@@ -359,6 +358,7 @@ namespace DisplayWidgetCenter
             int check_count = 0;
 
             int check_pos_value = 10;
+            int max_call_count = 50;
 
 
             // Shrinking to 1 by 1 first means the window is not shown at full size in the wrong
@@ -384,7 +384,7 @@ namespace DisplayWidgetCenter
                     check_count++;
                 }
 
-                if(check_count >= 6)
+                if(check_count >= 6 || callcount >= max_call_count)
                 {
                     WindowController.MoveWindow(hWnd, x, y, width, height, true);
                     break;
@@ -392,7 +392,7 @@ namespace DisplayWidgetCenter
                 else
                 {
                     // After a miss, the 1 by 1 move is sent again so the window keeps being pushed
-                    // toward (x, y) until enough samples match.
+                    // toward (x, y) until enough samples match or the attempt limit is reached.
                     WindowController.MoveWindow(hWnd, x, y, 1, 1, true);
                     callcount += 1;
                 }
