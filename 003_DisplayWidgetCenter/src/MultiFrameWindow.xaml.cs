@@ -526,7 +526,7 @@ namespace DisplayWidgetCenter
 
         private void CreateNumberWindows()
         {
-            if (totalMonitorCount == 0)
+            if (totalMonitorCount == 0 && !isAirVisionInProcess)
             {
                 return;
             }
