@@ -223,12 +223,12 @@ namespace DisplayWidgetCenter
                     // only when that call returns null. The same rule holds for styles 7 and 8.
                     if (PIPPBPStyle6.IsChecked == true)
                     {
-                        (this.DataContext as MainViewModel).ImageSource19 = new BitmapImage(new Uri(GetProArtStyleIconUri(6, "d_on") ?? "../UIContent/ROG/briveria_dwc_rog_mode_style_icon_pbp_03_d_on@3x.png", UriKind.RelativeOrAbsolute));
+                        (this.DataContext as MainViewModel).ImageSource19 = new BitmapImage(new Uri(GetProArtStyleIconUri(6, "d_on") ?? "../UIContent/ROG/briveria_dwc_rog_mode_style_icon_pbp_02_d_on@3x.png", UriKind.RelativeOrAbsolute));
                     }
 
                     if (PIPPBPStyle7.IsChecked == true)
                     {
-                        (this.DataContext as MainViewModel).ImageSource20 = new BitmapImage(new Uri(GetProArtStyleIconUri(7, "d_on") ?? "../UIContent/ROG/briveria_dwc_rog_mode_style_icon_pbp_02_d_on@3x.png", UriKind.RelativeOrAbsolute));
+                        (this.DataContext as MainViewModel).ImageSource20 = new BitmapImage(new Uri(GetProArtStyleIconUri(7, "d_on") ?? "../UIContent/ROG/briveria_dwc_rog_mode_style_icon_pbp_03_d_on@3x.png", UriKind.RelativeOrAbsolute));
                     }
 
                     if (PIPPBPStyle8.IsChecked == true)
