@@ -134,7 +134,7 @@ namespace DisplayWidgetCenter
 
             if (MultiFrameStyle10.IsChecked == true)
             {
-                MultiFrameValue[index] = ProArtPBPx3Left2Right1;
+                MultiFrameValue[index] = 10;
                 index++;
                 AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "10", "", 1);
             }
