@@ -589,7 +589,7 @@ namespace DisplayWidgetCenter
             // margins of the rows below it using its larger offset.
             if (!DisplayVariables.IsSupportTaskbarDetection)
             {
-                OLEDControlSubGrid.Height = OLEDControlSubGrid.Height - Offset;
+                OLEDControlSubGrid.Height = 1080 - Offset;
                 // Hides the divider under the missing row; each later block hides the next divider
                 // down in the same way.
                 Grid3.Visibility = Visibility.Hidden;
@@ -639,7 +639,7 @@ namespace DisplayWidgetCenter
                 {
                     Offset = 192;
                 }
-                OLEDControlSubGrid.Height = OLEDControlSubGrid.Height - Offset;
+                OLEDControlSubGrid.Height = 1080 - Offset;
                 Grid4.Visibility = Visibility.Hidden;
                 Grid5.Margin = new Thickness(0, 436 - Offset, 0, 0);
                 Grid6.Margin = new Thickness(0, 518 - Offset, 0, 0);
@@ -692,7 +692,7 @@ namespace DisplayWidgetCenter
                 {
                     Offset = 274;
                 }
-                OLEDControlSubGrid.Height = OLEDControlSubGrid.Height - Offset;
+                OLEDControlSubGrid.Height = 1080 - Offset;
                 Grid5.Visibility = Visibility.Hidden;
                 Grid6.Margin = new Thickness(0, 518 - Offset, 0, 0);
                 Grid7.Margin = new Thickness(0, 600 - Offset, 0, 0);
@@ -757,7 +757,7 @@ namespace DisplayWidgetCenter
                 {
                     Offset = 356;
                 }
-                OLEDControlSubGrid.Height = OLEDControlSubGrid.Height - Offset;
+                OLEDControlSubGrid.Height = 1080 - Offset;
                 Grid6.Visibility = Visibility.Hidden;
                 Grid7.Margin = new Thickness(0, 600 - Offset, 0, 0);
                 Grid8.Margin = new Thickness(0, 682 - Offset, 0, 0);
