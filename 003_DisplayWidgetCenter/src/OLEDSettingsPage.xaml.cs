@@ -1611,10 +1611,10 @@ namespace DisplayWidgetCenter
         {
             if (mainWindow.IsLoadAndSet)
             {
-                targetWindow.SetTargetModeTimer(false);
+                targetWindow?.SetTargetModeTimer(false);
                 DisplayVariables.TargetmodeEnableList[selectIndex] = false;
                 TargetCB.IsChecked = false;
-                targetWindow.Close();
+                targetWindow?.Close();
                 Serilog.Log.Information("[DisplayWidgetCenter::Target_Checked] Target Mode OFF !");
                 AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "OFF", "", 1);
             }
