@@ -633,8 +633,16 @@ namespace DisplayWidgetCenter
                     value = 4;
                     break;
 
+                case ShortcutType.ProArt_MotionSync:
+                    value = 5;
+                    break;
+
                 case ShortcutType.ProArt_Contrast:
                     value = 6;
+                    break;
+
+                case ShortcutType.ProArt_InputSelect:
+                    value = 7;
                     break;
 
                 case ShortcutType.ProArt_HDR:
