@@ -509,6 +509,7 @@ namespace DisplayWidgetCenter
             // call time, so it runs after the language is applied.
             SetLanguageDictionary();
             SetComboBoxLanguage();
+            SyncComboBoxShortcutStatusBySeries(DeviceStatus.Series);
         }
         #endregion
 
@@ -765,7 +766,8 @@ namespace DisplayWidgetCenter
             List<ComboBoxItem> itemsCombo1 = new List<ComboBoxItem>();
             // Each new item starts enabled. Per-series disabling is applied only by
             // SyncComboBoxShortcutStatusBySeries, which SyncComboBoxShortcutStatus runs only when
-            // the monitor serial differs from the cached one.
+            // the monitor serial differs from the cached one, and SetLanguageAndStringUI runs
+            // after each rebuild.
             foreach (string input in _OSDShortcutComboItems)
             {
                 itemsCombo1.Add( 
@@ -1385,11 +1387,11 @@ namespace DisplayWidgetCenter
                 case 11:
                     if (comboBox == OSDShortcutCombo1)
                     {
-                        osdControlManager.ShortcutValue1 = OSDControlManager.ShortcutType.Portable_InputSelect;
+                        osdControlManager.ShortcutValue1 = OSDControlManager.ShortcutType.ProArt_InputSelect;
                     }
                     else if (comboBox == OSDShortcutCombo2)
                     {
-                        osdControlManager.ShortcutValue2 = OSDControlManager.ShortcutType.Portable_InputSelect;
+                        osdControlManager.ShortcutValue2 = OSDControlManager.ShortcutType.ProArt_InputSelect;
                     }
 
                     if (style == ThemeStyle.ROG)
@@ -2542,11 +2544,11 @@ namespace DisplayWidgetCenter
                 case 6:
                     if (comboBox == OSDShortcutCombo1)
                     {
-                        osdControlManager.ShortcutValue1 = OSDControlManager.ShortcutType.MainStream_Volume;
+                        osdControlManager.ShortcutValue1 = OSDControlManager.ShortcutType.Portable_Volume;
                     }
                     else if (comboBox == OSDShortcutCombo2)
                     {
-                        osdControlManager.ShortcutValue2 = OSDControlManager.ShortcutType.MainStream_Volume;
+                        osdControlManager.ShortcutValue2 = OSDControlManager.ShortcutType.Portable_Volume;
                     }
 
                     if (style == ThemeStyle.ROG)
