@@ -1040,8 +1040,8 @@ namespace DisplayWidgetCenter
 
             // SelectedItem is the label string from the shared source list, so the code is
             // recovered by text match.
-            isMode1 = CheckInputSource(SourceCombo1.SelectedItem.ToString());
-            isMode2 = CheckInputSource(SourceCombo2.SelectedItem.ToString());
+            isMode1 = CheckInputSource(SourceCombo1.SelectedItem?.ToString() ?? "");
+            isMode2 = CheckInputSource(SourceCombo2.SelectedItem?.ToString() ?? "");
 
             multiScreen.GVMode1 = gvMode1;
             multiScreen.GVMode2 = gvMode2;
