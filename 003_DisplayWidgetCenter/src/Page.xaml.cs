@@ -82,9 +82,9 @@ namespace DisplayWidgetCenter
                                 Thread.Sleep(1500);
                                 status = vcpAPI.GetDisplayMode(hMonitor,ref currentMode, ref scalerVersion, DeviceStatus.Series);
                                 Log.Information("[DisplayWidgetCenter::CheckHDRPowerSavingStatus] Delay 1.5sec, Re-Read Previous Mode: " + currentMode.ToString() + ", " + status.ToString());
-                                if (((currentMode & 0xFF00) >> 8) != 15 && ((currentMode & 0xFF00) >> 8) != 16 &&
-                                    ((currentMode & 0xFF00) >> 8) != 17 && ((currentMode & 0xFF00) >> 8) != 18 &&
-                                    ((currentMode & 0xFF00) >> 8) != 19 && ((currentMode & 0xFF00) >> 8) != 20)
+                                if (((currentMode & 0xFF00) >> 8) == 15 || ((currentMode & 0xFF00) >> 8) == 16 ||
+                                    ((currentMode & 0xFF00) >> 8) == 17 || ((currentMode & 0xFF00) >> 8) == 18 ||
+                                    ((currentMode & 0xFF00) >> 8) == 19 || ((currentMode & 0xFF00) >> 8) == 20)
                                 {
                                     break;
                                 }
