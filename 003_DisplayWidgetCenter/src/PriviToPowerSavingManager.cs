@@ -1120,11 +1120,16 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                // A nonzero PD input reading skips the cap entirely. Here only the flag is
-                // cleared, and brightness is not written back. A read that fails on every attempt
-                // returns 0 and does not skip.
+                // A nonzero PD input reading skips the cap entirely. If the cap was applied, the
+                // brightness from before it is written back and the flags are cleared. A read that
+                // fails on every attempt returns 0 and does not skip.
                 if (GetPowerDeliveryInStatus() > 0)
                 {
+                    if (isExcutedPowerSaving)
+                    {
+                        SetBackBrightness(backupPowerSavingBrightness);
+                        IsPowerSavingExcutedByPSManager = false;
+                    }
                     isExcutedPowerSaving = false;
                     Log.Information("[DisplayWidgetCenter::ActivateBatteryMode] Not Support Charging Mode");
                     return;
