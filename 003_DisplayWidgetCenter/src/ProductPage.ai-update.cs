@@ -502,11 +502,13 @@ namespace DisplayWidgetCenter
                 else
                 {
                     Log.Information("[DisplayWidgetCenter::InstallApplication] Installation failed with exit code: " + process.ExitCode);
+                    throw new InvalidOperationException("Installation failed with exit code: " + process.ExitCode);
                 }
             }
             catch (Exception err)
             {
                 Log.Error("[DisplayWidgetCenter::InstallApplication] Error: " + err.ToString());
+                throw;
             }
         }
 
