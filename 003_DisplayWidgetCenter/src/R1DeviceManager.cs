@@ -719,6 +719,15 @@ namespace DisplayWidgetCenter
                 Serilog.Log.Information("[R1DeviceManager] Attach cancelled ({Reason}).", reason);
                 outcome = AttachOutcome.Cancelled;
             }
+            catch (Exception ex)
+            {
+                Serilog.Log.Error("[R1DeviceManager::AttachOnceAsync] " + ex.ToString());
+                UpdateState(phase: R1LifecyclePhase.Unavailable, blockedReason: "R1 SDK connection failed.");
+                _controller.SetLifecycleCommandGate(CommandGate.Closed, "R1 SDK connection failed.");
+                hardwarePresenceJustAnnounced = AnnounceHardwarePresence();
+                scheduleBackoff = true;
+                outcome = AttachOutcome.Failed;
+            }
             finally
             {
                 _stateLock.Release();
