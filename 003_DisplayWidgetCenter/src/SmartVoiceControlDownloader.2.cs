@@ -45,7 +45,7 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                currentDirectory = Directory.GetCurrentDirectory();
+                currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 string exePath = Path.Combine(Path.Combine(currentDirectory, "SmartVoiceControl"), "BRIVERIASmartVoiceControl.exe");
 
                 // 檢查檔案是否存在
@@ -241,7 +241,7 @@ namespace DisplayWidgetCenter
                     await CheckCurrentFileAndDownloadAsync(DUrl);
 
                     // 等待 Update Click
-                    if (isUpdate)
+                    if (isUpdate && File.Exists(downloadFile))
                     { 
                         DeleteSmartVoiceControlFolder();
                         await Task.Delay(1000);
@@ -383,6 +383,7 @@ namespace DisplayWidgetCenter
             catch (Exception ex)
             {
                 Log.Error("[DisplayWidgetCenter::DownloadHttpFileAsync] Error: " + ex.ToString());
+                File.Delete(saveUrl);
             }
         }
 
@@ -402,7 +403,7 @@ namespace DisplayWidgetCenter
                 setupPath = Path.Combine(folderPath, zipFile);
 
                 // Get Current Path
-                currentDirectory = Directory.GetCurrentDirectory();
+                currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
 
                 // Zip File is exits
                 if (File.Exists(setupPath))
@@ -463,7 +464,7 @@ namespace DisplayWidgetCenter
             try
             {
                 // 獲取應用程序文件夾路徑
-                currentDirectory = Directory.GetCurrentDirectory();
+                currentDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 string folderPath = Path.Combine(currentDirectory, "SmartVoiceControl");
 
                 if (Directory.Exists(folderPath))
