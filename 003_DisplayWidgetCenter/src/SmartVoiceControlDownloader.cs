@@ -299,6 +299,7 @@ namespace DisplayWidgetCenter
             catch (Exception ex)
             {
                 Serilog.Log.Error($"[DisplayWidgetCenter::CheckCurrentFileAndDownloadAsync] Error: {ex.ToString()}");
+                throw;
             }
         }
 
@@ -343,6 +344,7 @@ namespace DisplayWidgetCenter
             catch (Exception ex)
             {
                 Serilog.Log.Error($"[DisplayWidgetCenter::DownloadHttpFileAsync] Error: {ex}");
+                throw;
             }
         }
 
