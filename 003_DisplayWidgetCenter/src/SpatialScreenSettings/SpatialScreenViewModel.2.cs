@@ -1867,7 +1867,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                     uint number = Convert.ToUInt32(data.CurrentValue); // 100004
                     if (number != colorTemperaturePreValue)
                     {
-                        SetColorTemp(colorTemperaturePreValue);
+                        AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.ColorPreset, colorTemperaturePreValue);
                     }
                     isValueChanged = false;
                 }
@@ -2299,6 +2299,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 // range.
                 ElectrochromicDimmingMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 3;
                 ElectrochromicDimmingValue = Convert.ToDouble(value.CurrentValue);
+                electrochromicDimmingPreValue = (uint)ElectrochromicDimmingValue;
 
                 ElectrochromicDimmingString = (ElectrochromicDimmingValue + 1).ToString();
             }
@@ -2312,6 +2313,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 // When the device gives no maximum, 10 is used, which matches the initial slider
                 // range.
                 BrightnessValue = Convert.ToDouble(value.CurrentValue);
+                brightnessPreValue = (uint)BrightnessValue;
 
                 BrightnessString = (BrightnessValue + 1).ToString();
             }
@@ -2323,11 +2325,18 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
         /// </summary>
         private async void ReSyncBrightness()
         {
-            var value = await AirVisionDeviceManager.Instance.GetValueCMD(AirVisionVCPCode.Brightness);
-            BrightnessMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 10;
-            BrightnessValue = Convert.ToDouble(value.CurrentValue);
+            try
+            {
+                var value = await AirVisionDeviceManager.Instance.GetValueCMD(AirVisionVCPCode.Brightness);
+                BrightnessMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 10;
+                BrightnessValue = Convert.ToDouble(value.CurrentValue);
 
-            BrightnessString = (BrightnessValue + 1).ToString();
+                BrightnessString = (BrightnessValue + 1).ToString();
+            }
+            catch (Exception ex)
+            {
+                Log.Error($"[DisplayWidgetCenter::ReSyncBrightness] Error: {ex.ToString()}");
+            }
         }
         private void SyncTextOptimization(Dictionary<AirVisionVCPCode, DeviceValueInfo> allValues)
         {
@@ -2335,6 +2344,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 TextOptimizationMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 4;
                 TextOptimizationValue = Convert.ToDouble(value.CurrentValue);
+                textOptimizationPreValue = (uint)TextOptimizationValue;
             }
         }
 
@@ -2357,6 +2367,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 }
 
                 uint number = Convert.ToUInt32(value.CurrentValue);
+                colorTemperaturePreValue = number;
                 GetColorTempString(number);
             }
         }
@@ -2369,6 +2380,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 // replaces it with the high byte, after ScreenSizeValue has already been assigned.
                 ScreenSizeMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 100;
                 ScreenSizeValue = Convert.ToDouble(value.CurrentValue);
+                screenSizePreValue = (uint)ScreenSizeValue;
 
                 // Screen Size Range
                 UpdateScreenSizeRange((uint)ScreenSizeMaxValue);
@@ -2390,6 +2402,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ScreenDistanceMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 100;
                 ScreenDistanceValue = Convert.ToDouble(value.CurrentValue);
+                screenDistancePreValue = (uint)ScreenDistanceValue;
 
                 // Screen Distance Range
                 UpdateScreenDistanceRange();
@@ -2405,6 +2418,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ScreenLevelingXMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 100;
                 ScreenLevelingXValue = Convert.ToDouble(value.CurrentValue);
+                screenLevelingXPreValue = (uint)ScreenLevelingXValue;
 
                 // Screen Roll Range
                 UpdateScreenLevelingRollRange((uint)ScreenLevelingXValue, (uint)ScreenLevelingXMaxValue);
@@ -2418,6 +2432,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ScreenLevelingYMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 100;
                 ScreenLevelingYValue = Convert.ToDouble(value.CurrentValue);
+                screenLevelingYPreValue = (uint)ScreenLevelingYValue;
 
                 // Screen Yaw Range
                 UpdateScreenLevelingYawRange((uint)ScreenLevelingYValue, (uint)ScreenLevelingYMaxValue);
@@ -2431,6 +2446,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ScreenLevelingZMaxValue = value.MaxValue != null ? Convert.ToDouble(value.MaxValue) : 100;
                 ScreenLevelingZValue = Convert.ToDouble(value.CurrentValue);
+                screenLevelingZPreValue = (uint)ScreenLevelingZValue;
 
                 // Screen Pitch Range
                 UpdateScreenLevelingPitchRange((uint)ScreenLevelingZValue, (uint)ScreenLevelingZMaxValue);
@@ -2450,6 +2466,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 // minimum of 122 sits 6 below the centre.
                 IPDAdjustmentMaxValue = ExtractLowByteFromDouble(IPDAdjustmentMaxValue);
                 IPDAdjustmentValue = ExtractLowByteFromDouble(IPDAdjustmentValue);
+                ipdAdjustmentPreValue = 256 + (uint)IPDAdjustmentValue;
                 GetIPDAdjustmentString((uint)IPDAdjustmentValue);
             }
         }
