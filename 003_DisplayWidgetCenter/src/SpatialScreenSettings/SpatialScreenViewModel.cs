@@ -2335,8 +2335,15 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
 
             ThreadPool.QueueUserWorkItem(async state =>
             {
-                Task.Delay(2000).Wait();
-                await AirVisionDeviceManager.Instance.DisconnectAsync();
+                try
+                {
+                    Task.Delay(2000).Wait();
+                    await AirVisionDeviceManager.Instance.DisconnectAsync();
+                }
+                catch (Exception ex)
+                {
+                    Log.Error($"[DisplayWidgetCenter::SetAudioProtocol] Error: {ex.ToString()}");
+                }
             });
         }
 
