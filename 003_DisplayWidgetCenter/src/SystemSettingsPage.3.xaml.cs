@@ -553,6 +553,7 @@ namespace DisplayWidgetCenter
                 else
                 {
                     SetNormalMode();
+                    return;
                 }
             }
             
