@@ -829,6 +829,10 @@ namespace DisplayWidgetCenter
                 {
                     DisplayVariables.IsSupportHDR10 = true;
                 }
+                else
+                {
+                    DisplayVariables.IsSupportHDR10 = false;
+                }
 
                 if (DisplayVariables.DolbyHDRBrightHDRList.Count > 0)
                 {
@@ -851,6 +855,10 @@ namespace DisplayWidgetCenter
                     DisplayVariables.IsSupportDolbyHDRGaming || DisplayVariables.IsSupportDolbyHDRSoftware)
                 {
                     DisplayVariables.IsSupportHDRDolby = true;
+                }
+                else
+                {
+                    DisplayVariables.IsSupportHDRDolby = false;
                 }
             }
             else
@@ -1122,6 +1130,7 @@ namespace DisplayWidgetCenter
                         AppSync.Visibility = Visibility.Visible;
                         AIAgent.Visibility = Visibility.Visible;
 
+                        EyeCare.Margin = new System.Windows.Thickness(0, 246, 0, 0);
                         MultiScreen.Margin = new System.Windows.Thickness(0, 294, 0, 0);
                         HotKey.Margin = new System.Windows.Thickness(0, 342, 0, 0);
                         AppSync.Margin = new System.Windows.Thickness(0, 390, 0, 0);
@@ -1254,6 +1263,7 @@ namespace DisplayWidgetCenter
                 if (isOLED)
                 {
                     OLEDSettings.Visibility = Visibility.Visible;
+                    OLEDSettings.Margin = new System.Windows.Thickness(0, 246, 0, 0);
                     MultiScreen.Margin = new System.Windows.Thickness(0, 294, 0, 0);
                     HotKey.Margin = new System.Windows.Thickness(0, 342, 0, 0);
                     AppSync.Margin = new System.Windows.Thickness(0, 390, 0, 0);
