@@ -87,11 +87,11 @@ namespace DisplayWidgetCenter
         /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
-            if (e.Property.Name == "Height")
+            if (e.Property.Name == "Height" && !(e.NewValue is double newHeight && double.IsNaN(newHeight)))
             {
                 SpinnerHeight = Convert.ToInt32(e.NewValue);
             }
-            if (e.Property.Name == "Width")
+            if (e.Property.Name == "Width" && !(e.NewValue is double newWidth && double.IsNaN(newWidth)))
             {
                 SpinnerWidth = Convert.ToInt32(e.NewValue);
             }
