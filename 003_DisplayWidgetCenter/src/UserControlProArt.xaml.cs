@@ -87,11 +87,11 @@ namespace DisplayWidgetCenter
         {
             if (e.Property.Name == "Height")
             {
-                SpinnerHeight = Convert.ToInt32(e.NewValue);
+                SpinnerHeight = double.IsNaN((double)e.NewValue) ? 0 : Convert.ToInt32(e.NewValue);
             }
             if (e.Property.Name == "Width")
             {
-                SpinnerWidth = Convert.ToInt32(e.NewValue);
+                SpinnerWidth = double.IsNaN((double)e.NewValue) ? 0 : Convert.ToInt32(e.NewValue);
             }
             if (SpinnerHeight > 0 && SpinnerWidth > 0)
             {
