@@ -209,7 +209,10 @@ namespace DisplayWidgetCenter
         {
             uint currentValue = 0;
             uint maxValue = 0;
-            GetVCPFeatureInternal(hMonitor, dwVCPCode, ref currentValue, ref maxValue);
+            if (!GetVCPFeatureInternal(hMonitor, dwVCPCode, ref currentValue, ref maxValue))
+            {
+                return false;
+            }
 
             if (dwNewValue == 0) //turn off
             {
@@ -1417,9 +1420,11 @@ namespace DisplayWidgetCenter
                             splendidMode = "HDR_PQ Rec.2020";
                             break;
                         case 17:
+                        case 0x11FF:
                             splendidMode = "HDR_HLG BT2100";
                             break;
                         case 18:
+                        case 0x12FF:
                             splendidMode = "HDR_HLG DCI";
                             break;
                         case 19:
@@ -1622,18 +1627,21 @@ namespace DisplayWidgetCenter
                             break;
                         case SplendidGroup.sRGB:
                             // When the AI visual path picks sRGB, brightness is read first and
-                            // written back afterwards, so the brightness in use before the mode
+                            // written back afterwards if the read succeeded, so the brightness in use before the mode
                             // change is kept. The 100 ms pauses add spacing on top of Set_Time
                             // between the three commands.
                             if (isSetByAiVisual == true)
                             {
                                 uint currentValue = 0;
                                 uint maxValue = 0;
-                                GetBrightness(hMonitor, ref currentValue, ref maxValue);
+                                bool brightnessRead = GetBrightness(hMonitor, ref currentValue, ref maxValue);
                                 Thread.Sleep(100);
                                 SetDisplayMode(hMonitor, 3, deviceType, isSRGBCalibration);
                                 Thread.Sleep(100);
-                                SetBrightness(hMonitor,currentValue);
+                                if (brightnessRead)
+                                {
+                                    SetBrightness(hMonitor,currentValue);
+                                }
                             }
                             else
                             {
@@ -1785,9 +1793,17 @@ namespace DisplayWidgetCenter
                     break;
             }
         }
+        private static bool IsProArtHDRSubModeCode(uint value)
+        {
+            return value == 0xF00 || value == 0xF01 || value == 0xF02 ||
+                   value == 0x1000 || value == 0x1001 || value == 0x1002 ||
+                   value == 0x1303 || value == 0x1304 ||
+                   value == 0x1400 || value == 0x1401 || value == 0x1402;
+        }
         /// <summary>
         /// Reads the current display mode and maps it back to a group. The switch tests the raw
-        /// register value. Values not listed, 0 included, give None.
+        /// register value, except that on ProArt a value that is not an HDR sub-mode code is
+        /// reduced to its high byte. Values not listed, 0 included, give None.
         /// </summary>
         public SplendidGroup GetGameVisualGroup(IntPtr hMonitor, ProductLine deviceType)
         {
@@ -1862,6 +1878,10 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case ProductLine.ProArt:
+                    if (!IsProArtHDRSubModeCode(currentLocal))
+                    {
+                        currentLocal = (currentLocal & 0xFF00) >> 8;
+                    }
                     switch (currentLocal)
                     {
                         case 1:
