@@ -129,9 +129,10 @@ namespace DisplayWidgetCenter
                 else if (dwNewValue == 1)
                     currentFlags |= ((uint)item);
 
-                // The write always follows the read in this branch, so the flags written are those
-                // the read left in currentFlags.
-                result = SetVCPFeatureInternal(hMonitor, dwVCPCode, currentFlags);
+                // The write follows only a successful read, so the flags written are those the
+                // read left in currentFlags.
+                if (result)
+                    result = SetVCPFeatureInternal(hMonitor, dwVCPCode, currentFlags);
             }
 
             return result;
@@ -1949,9 +1950,10 @@ namespace DisplayWidgetCenter
                     }
                 case ProductLine.ProArt:
                     {
-                        // Values are compared as GetSplendid returns them, without the high-byte
-                        // shift GetSplendidModeFromTable applies.
-                        switch (currentValue)
+                        // Non-HDR values are moved down from the high byte, as
+                        // GetSplendidModeFromTable does. The HDR PQ values 5120 to 5122 listed
+                        // below are compared as returned.
+                        switch ((currentValue >= 5120 && currentValue <= 5122) ? currentValue : (currentValue & 0xFF00) >> 8)
                         {
                             case 1:
                                 {
