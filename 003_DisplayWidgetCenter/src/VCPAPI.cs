@@ -230,9 +230,10 @@ namespace DisplayWidgetCenter
         {
             uint currentValue = 0, maxValue = 0;
 
-            // The read result is not checked. If the read fails, the mask is applied to whatever
-            // currentValue holds afterwards, which starts at 0, and the write still goes ahead.
-            GetVCPFeatureInternal(hMonitor, dwVCPCode, ref currentValue, ref maxValue);
+            // If the read fails, nothing is written and false is returned, so the other bits are
+            // not overwritten with values that were never read.
+            if (!GetVCPFeatureInternal(hMonitor, dwVCPCode, ref currentValue, ref maxValue))
+                return false;
 
             if (dwNewValue == 0) // 關閉
             {
@@ -2255,9 +2256,11 @@ namespace DisplayWidgetCenter
                         case 16:
                             mode = "HDR_PQ Rec.2020";
                             break;
+                        case 0x11FF:
                         case 17:
                             mode = "HDR_HLG BT2100";
                             break;
+                        case 0x12FF:
                         case 18:
                             mode = "HDR_HLG DCI";
                             break;
@@ -2535,15 +2538,16 @@ namespace DisplayWidgetCenter
                                 if(isSetByAiVisual)
                                 {
                                     uint currentBrightnessValue = 0, maxBrightnessValue = 0;
-                                    // The read result is not checked. If it fails, the value
-                                    // written back afterwards is the 0 it started with.
-                                    this.GetBrightness(hMonitor, ref currentBrightnessValue, ref maxBrightnessValue);
+                                    // The value is written back afterwards only if this read
+                                    // succeeds.
+                                    bool brightnessRead = this.GetBrightness(hMonitor, ref currentBrightnessValue, ref maxBrightnessValue);
                                     Thread.Sleep(100);
 
                                     SetDisplayMode(hMonitor, 3, deviceType, isSRGBCalibration);
                                     Thread.Sleep(100);
 
-                                    this.SetBrightness(hMonitor, currentBrightnessValue);
+                                    if (brightnessRead)
+                                        this.SetBrightness(hMonitor, currentBrightnessValue);
                                 }
                                 else
                                 {
@@ -2756,9 +2760,9 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Returns None when the reply matches no case, including after a failed read that leaves
-        /// currentSplendid at 0. Gaming, MainStream, Portable and ProArt compare the full reply, so
-        /// a non-zero high byte on those lines yields None. Only Ace masks the reply down to its
-        /// low byte first.
+        /// currentSplendid at 0. Gaming, MainStream and Portable compare the full reply, so a
+        /// non-zero high byte on those lines yields None. ProArt reduces a reply that is not an HDR
+        /// sub-mode code to its high byte. Ace masks the reply down to its low byte first.
         /// </summary>
         public SplendidGroup GetGameVisualGroup(IntPtr hMonitor, ProductLine deviceType)
         {
@@ -2831,6 +2835,13 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case ProductLine.ProArt:
+                    // As in GetSplendidModeFromTable, a reply that is not an HDR sub-mode code
+                    // carries the mode number in the high byte (0x05FF or 0x0500 gives 5).
+                    if (currentSplendid != 0x0F00 && currentSplendid != 0x0F01 && currentSplendid != 0x0F02
+                            && currentSplendid != 0x1000 && currentSplendid != 0x1001 && currentSplendid != 0x1002
+                            && currentSplendid != 0x1303 && currentSplendid != 0x1304
+                            && currentSplendid != 0x1400 && currentSplendid != 0x1401 && currentSplendid != 0x1402)
+                        currentSplendid = (currentSplendid & 0xFF00) >> 8;
                     switch (currentSplendid)
                     {
                         case 0x1:
