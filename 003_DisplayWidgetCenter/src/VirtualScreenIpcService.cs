@@ -638,7 +638,7 @@ namespace DisplayWidgetCenter
 
         public void CloseLaunchedVirtualScreenProcess()
         {
-            // Kills by PID without sending CloseUnity and without ending the route lifetime here.
+            // Kills by PID without sending CloseUnity. A process that exits has its route ended as on a normal exit.
             ForceKillTrackedVirtualScreenIfAlive();
         }
 
@@ -1116,8 +1116,47 @@ namespace DisplayWidgetCenter
             }
             finally
             {
-                ClearTrackedVirtualScreenProcess(trackedPid);
+                _ = CompleteTrackedVirtualScreenExitAsync(trackedPid);
             }
+        }
+
+        /// <summary>
+        /// Clears tracking under the serializer lease. Clearing drops the exit callback, so for a
+        /// tracked process that has exited, the work that callback would have done runs here.
+        /// </summary>
+        private Task CompleteTrackedVirtualScreenExitAsync(int trackedPid)
+        {
+            using (_operationSerializer.Enter())
+            {
+                if (_launchedVirtualScreenPid != trackedPid || IsTrackedVirtualScreenProcessAliveForRegistration())
+                {
+                    ClearTrackedVirtualScreenProcess(trackedPid);
+                    return Task.CompletedTask;
+                }
+
+                lock (_virtualScreenLifecycleSync)
+                {
+                    if (_launchedVirtualScreenRoute != null)
+                    {
+                        TryEndVirtualScreenRuntimeLifetime(
+                            $"Tracked VirtualScreen.exe exited. PID={trackedPid}",
+                            _launchedVirtualScreenRoute.Generation,
+                            _launchedVirtualScreenRoute.ConnectionId);
+                    }
+                }
+
+                ClearTrackedVirtualScreenProcess(trackedPid);
+                try
+                {
+                    VirtualScreenProcessExited?.Invoke();
+                }
+                catch (Exception ex)
+                {
+                    Serilog.Log.Error($"[DisplayWidgetCenter::CompleteTrackedVirtualScreenExitAsync] Error while notifying process exit subscribers: {ex?.ToString()}");
+                }
+            }
+
+            return ReturnDwcSdkOwnershipBestEffortAsync("VirtualScreen process exited");
         }
 
         private bool HasTrackedVirtualScreenProcess()
