@@ -232,7 +232,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             {
                 return LoadExistingSettings(repairWallpaperReferences, out gameModeRatio);
             }
-            catch (Exception exception)
+            catch (Exception exception) when (!(exception is IOException))
             {
                 _log.Warning("Mode profile settings are malformed. Replacing them with defaults.", exception);
                 return CreateAndPersistDefaultProfiles(out gameModeRatio);
@@ -483,7 +483,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
                 ValidateCurrentDocument(settings, false);
                 return settings;
             }
-            catch (Exception exception)
+            catch (Exception exception) when (!(exception is IOException))
             {
                 _log.Warning("Mode profile settings are malformed. Replacing them with defaults.", exception);
                 return CreateAndPersistDefaultSettingsDocument();
