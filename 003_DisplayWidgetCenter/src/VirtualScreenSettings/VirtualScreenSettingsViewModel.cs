@@ -2024,6 +2024,9 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
                     {
                         NormalizeWallpaperSourceAfterInitialization();
                     }
+                    // The snapshot is now applied, so row choices made while thumbnails are
+                    // still being created are saved again.
+                    _isLoadingModeProfile = false;
                 });
 
                 foreach (WallpaperPresetItem item in presetItems)
