@@ -214,8 +214,8 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Runs on the UI thread after the first enumeration. colorCalibrationExecutor stays null
-        /// until this runs.
+        /// Runs on the UI thread after the first enumeration. colorCalibrationExecutor is created
+        /// here unless the ColorCalibration case of CallFromPage has already created it.
         /// </summary>
         private void ActivateDeviceFunctionsAfterReady()
         {
@@ -227,7 +227,7 @@ namespace DisplayWidgetCenter
             pageAiAdvisor.SetThemeStyle();
             pageSystemSettings.SetThemeStyle();
             pageApplicationSettings.SetThemeStyle();
-            colorCalibrationExecutor = new ColorCalibrationExecutor();
+            colorCalibrationExecutor ??= new ColorCalibrationExecutor();
         }
 
         /// <summary>
@@ -678,9 +678,9 @@ namespace DisplayWidgetCenter
                             break;
                         case ControlBehavior.ColorCalibration:
                             IsLoadAndSet = false;
-                            // Depends on colorCalibrationExecutor, which is created after the
-                            // first enumeration in ActivateDeviceFunctionsAfterReady.
-                            colorCalibrationExecutor.ExcuteCalibration(this);
+                            // Creates the executor if ActivateDeviceFunctionsAfterReady has not
+                            // run yet.
+                            (colorCalibrationExecutor ??= new ColorCalibrationExecutor()).ExcuteCalibration(this);
                             IsLoadAndSet = true;
                             break;
                         case ControlBehavior.OSDControl:
@@ -1098,10 +1098,9 @@ namespace DisplayWidgetCenter
 
                     if (!displayManager.IsOverTwoProductNeedRegistration())
                     {
-                        // An async lambda typed as Action is async void. InvokeAsync therefore
-                        // completes at the lambda's first await, which comes after the dialog and
-                        // any login but before registration ends, so "End" can be logged first.
-                        Action action = async () =>
+                        // The lambda returns its task, which is awaited below, so registration
+                        // ends and its errors reach the catch before "End" is logged.
+                        Func<Task> action = async () =>
                         {
                             if (registerWindow != null)
                             {
@@ -1185,11 +1184,11 @@ namespace DisplayWidgetCenter
                             }
                         };
 
-                        await Dispatcher.InvokeAsync(action);
+                        await await Dispatcher.InvokeAsync(action);
                     }
                     else
                     {
-                        Action action = async () =>
+                        Func<Task> action = async () =>
                         {
                             if (registerWindow != null)
                             {
@@ -1236,7 +1235,7 @@ namespace DisplayWidgetCenter
                             }
                         };
 
-                        await Dispatcher.InvokeAsync(action);
+                        await await Dispatcher.InvokeAsync(action);
                     }
 
                     Serilog.Log.Information($"[DisplayWidgetCenter::PromptUserForProductRegistration] End");
