@@ -372,7 +372,7 @@ namespace DisplayWidgetCenter
                 Log.Information("[DisplayWidgetCenter::LoadHDRSupport] HDR Status: " + DisplayVariables.IsEnableHDR);
                 if (DisplayVariables.IsAutoSyncHDR == true)
                 {
-                    GetSystemHDRStatus();
+                    DisplayVariables.IsEnableHDR = GetSystemHDRStatus();
                    
                     if (DisplayVariables.IsEnableHDR == true)
                     {
@@ -705,7 +705,7 @@ namespace DisplayWidgetCenter
                 }
             }
             isfirstInit = false;
-            DisplayVariables.IsPowerSavingMode = true;
+            DisplayVariables.IsPowerSavingMode = PowerMode.IsChecked == true;
         }
 
         /// <summary>
