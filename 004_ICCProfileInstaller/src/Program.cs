@@ -9,10 +9,16 @@ namespace ICCProfileInstaller
     class Program
     {
         // P/Invoke declaration for the Color System API's InstallColorProfile function
-        [DllImport("WcsApi.dll", CharSet = CharSet.Auto, SetLastError = true)]
-        public static extern bool InstallColorProfile(
-            [In] string pProfileName,
-            [In] uint dwFlags);
+        [DllImport("mscms.dll", EntryPoint = "InstallColorProfileW", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern bool NativeInstallColorProfile(
+            [In] string pMachineName,
+            [In] string pProfileName);
+
+        // Registers the profile on the local machine; dwFlags is not used by the native call.
+        public static bool InstallColorProfile(string pProfileName, uint dwFlags)
+        {
+            return NativeInstallColorProfile(null, pProfileName);
+        }
 
         // Entry point of the application
         static int Main(string[] args)
