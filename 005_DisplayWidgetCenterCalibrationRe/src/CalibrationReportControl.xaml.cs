@@ -17,9 +17,10 @@ namespace DisplayWidgetCenter.CalibrationReport
         public CalibrationReportControl()
         {
             InitializeComponent();
-            // Bindings in the XAML resolve against this control itself, so a DataContext set by
-            // the parent is not inherited.
-            this.DataContext = this;
+            // Bindings in the XAML resolve against this control itself through its root element,
+            // so a DataContext set by the parent is still inherited by the control.
+            var root = this.Content as FrameworkElement;
+            if (root != null) root.DataContext = this;
         }
 
         /// <summary>
