@@ -203,7 +203,7 @@ namespace DisplayWidgetCenter.CalibrationReport
             sRGBGamutCheck = (coverage > 0.99);
             // Both limits are inclusive. A temperature of 0 from a parse failure always fails.
             ColorTemperatureCheck = (sRGB_ColorTemperature >= 6000 && sRGB_ColorTemperature <= 7000);
-            GammaCheck = (SDR_Gamma >= 2.0M && SDR_Gamma <= 2.4M);
+            GammaCheck = (sRGB_Gamma >= 2.0M && sRGB_Gamma <= 2.4M);
 
             #endregion
 
