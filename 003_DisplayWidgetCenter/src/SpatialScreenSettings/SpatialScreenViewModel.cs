@@ -2808,6 +2808,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ElectrochromicDimmingMaxValue = info.MaxValue != null ? Convert.ToDouble(info.MaxValue) : 3;
                 ElectrochromicDimmingValue = Convert.ToDouble(info.CurrentValue);
+                electrochromicDimmingPreValue = (uint)ElectrochromicDimmingValue;
                 ElectrochromicDimmingString = Convert.ToString(ElectrochromicDimmingValue + 1);
             }
         }
@@ -2818,6 +2819,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 BrightnessMaxValue = info.MaxValue != null ? Convert.ToDouble(info.MaxValue) : 10;
                 BrightnessValue = Convert.ToDouble(info.CurrentValue);
+                brightnessPreValue = (uint)BrightnessValue;
                 BrightnessString = Convert.ToString(BrightnessValue + 1);
             }
         }
@@ -2835,6 +2837,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             var info = await AirVisionDeviceManager.Instance.GetValueCMD(AirVisionVCPCode.Brightness);
             BrightnessMaxValue = info.MaxValue != null ? Convert.ToDouble(info.MaxValue) : 10;
             SetProperty(ref _brightnessValue, Convert.ToDouble(info.CurrentValue));
+            brightnessPreValue = (uint)BrightnessValue;
             BrightnessString = Convert.ToString(BrightnessValue + 1);
         }
 
@@ -2844,6 +2847,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 TextOptimizationMaxValue = info.MaxValue != null ? Convert.ToDouble(info.MaxValue) : 4;
                 TextOptimizationValue = Convert.ToDouble(info.CurrentValue);
+                textOptimizationPreValue = (uint)TextOptimizationValue;
             }
         }
 
@@ -2881,6 +2885,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 // The max set above is replaced by UpdateScreenSizeRange, which unpacks the same
                 // value.
                 ScreenSizeValue = Convert.ToDouble(info.CurrentValue);
+                screenSizePreValue = (uint)ScreenSizeValue;
                 UpdateScreenSizeRange((uint)ScreenSizeMaxValue);
             }
             if (allValues.TryGetValue(AirVisionVCPCode.SimulatedScreenSize, out var infoSimulate))
@@ -2901,6 +2906,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ScreenDistanceMaxValue = info.MaxValue != null ? Convert.ToDouble(info.MaxValue) : 100;
                 ScreenDistanceValue = Convert.ToDouble(info.CurrentValue);
+                screenDistancePreValue = (uint)ScreenDistanceValue;
                 // Replaces the device max read above with the fixed range.
                 UpdateScreenDistanceRange();
                 ScreenDistanceString = Convert.ToString((double)(ScreenDistanceValue / 10.0));
@@ -2913,6 +2919,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ScreenLevelingXMaxValue = info.MaxValue != null ? Convert.ToDouble(info.MaxValue) : 100;
                 ScreenLevelingXValue = Convert.ToDouble(info.CurrentValue);
+                screenLevelingXPreValue = (uint)ScreenLevelingXValue;
                 UpdateScreenLevelingRollRange((uint)ScreenLevelingXValue, (uint)ScreenLevelingXMaxValue);
             }
         }
@@ -2923,6 +2930,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ScreenLevelingYMaxValue = info.MaxValue != null ? Convert.ToDouble(info.MaxValue) : 100;
                 ScreenLevelingYValue = Convert.ToDouble(info.CurrentValue);
+                screenLevelingYPreValue = (uint)ScreenLevelingYValue;
                 UpdateScreenLevelingYawRange((uint)ScreenLevelingYValue, (uint)ScreenLevelingYMaxValue);
             }
         }
@@ -2933,6 +2941,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             {
                 ScreenLevelingZMaxValue = info.MaxValue != null ? Convert.ToDouble(info.MaxValue) : 100;
                 ScreenLevelingZValue = Convert.ToDouble(info.CurrentValue);
+                screenLevelingZPreValue = (uint)ScreenLevelingZValue;
                 UpdateScreenLevelingPitchRange((uint)ScreenLevelingZValue, (uint)ScreenLevelingZMaxValue);
             }
         }
@@ -2948,6 +2957,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 IPDAdjustmentMinValue = 122;
                 IPDAdjustmentMaxValue = ExtractLowByteFromDouble(IPDAdjustmentMaxValue);
                 IPDAdjustmentValue = ExtractLowByteFromDouble(IPDAdjustmentValue);
+                ipdAdjustmentPreValue = 0x0100 + (uint)IPDAdjustmentValue;
                 GetIPDAdjustmentString((uint)IPDAdjustmentValue);
             }
         }
