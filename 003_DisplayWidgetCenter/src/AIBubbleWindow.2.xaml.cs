@@ -379,13 +379,13 @@ namespace DisplayWidgetCenter
                     break;
                 case AnalysisUIStatus.ScalarUp:
                     isImageSizeChanged = true;
-                    // The target frame wraps at totalFrames, as frameIndex does. Example:
-                    // frameIndex 50 gives 80 - 72 = 8, reached 30 ticks later (22 ticks to the
-                    // wrap, then 8).
+                    // The target frame wraps at totalFrames, as frameIndex does, into 1..71, since
+                    // frame 0 is never checked. Example: frameIndex 50 gives 80 - 72 = 8, reached
+                    // 30 ticks later (22 ticks to the wrap, then 8).
                     imageChangeIndex = frameIndex + 30;
                     if (imageChangeIndex >= totalFrames)
                     {
-                        imageChangeIndex -= totalFrames;
+                        imageChangeIndex = Math.Max(1, imageChangeIndex - totalFrames);
                     }
                     // frameSpeed / 2 ≈ 34.7 ms, so the 30 frames take about one second, while the
                     // zoom animation runs for three.
@@ -404,7 +404,7 @@ namespace DisplayWidgetCenter
                     imageChangeIndex = frameIndex + 40;
                     if (imageChangeIndex >= totalFrames)
                     {
-                        imageChangeIndex -= totalFrames;
+                        imageChangeIndex = Math.Max(1, imageChangeIndex - totalFrames);
                     }
                     // frameSpeed / 20 ≈ 3.5 ms per frame.
                     frameTime = frameSpeed / 20;
