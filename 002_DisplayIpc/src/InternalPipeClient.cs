@@ -1,6 +1,7 @@
 using System;
 using System.IO.Pipes;
 using System.Text;
+using System.Text.Json;
 using Serilog;
 using System.Threading.Tasks;
 using DisplayIpc;
@@ -16,6 +17,7 @@ namespace DisplayIpc
         private readonly NamedPipeClientStream _pipeClient;
         private string _clientId; // Every client will have a unique ID
         private readonly string _serverId; // Every client should know the server ID
+        private bool _isStopping;
 
         private const int BufferSize = 2048;
 
@@ -83,6 +85,8 @@ namespace DisplayIpc
         /// </summary>
         public void Stop()
         {
+            // Set before closing so that a pending read callback does not touch the closed pipe.
+            _isStopping = true;
             try
             {
                 // Waits until the server has read everything written. This throws if the pipe is
@@ -176,7 +180,15 @@ namespace DisplayIpc
         {
             // Zero bytes means the server has closed the pipe. No further read is queued and no
             // event is raised.
-            int bytesRead = _pipeClient.EndRead(result);
+            int bytesRead;
+            try
+            {
+                bytesRead = _pipeClient.EndRead(result);
+            }
+            catch (Exception) when (_isStopping)
+            {
+                return;
+            }
             if (bytesRead > 0)
             {
                 Info info = (Info)result.AsyncState;
@@ -193,8 +205,17 @@ namespace DisplayIpc
                 }
                 else
                 {
-                    // Malformed JSON throws inside the callback, and the read loop ends.
-                    IPCMessage message = IPCMessage.FromJsonString(info.StringBuilder.ToString().TrimEnd('\0'));
+                    // Malformed JSON is logged, and the read loop ends.
+                    IPCMessage message;
+                    try
+                    {
+                        message = IPCMessage.FromJsonString(info.StringBuilder.ToString().TrimEnd('\0'));
+                    }
+                    catch (JsonException e)
+                    {
+                        Log.Error($"[DisplayIpc::{nameof(InternalPipeClient)}] Invalid message: {e.Message}");
+                        return;
+                    }
                     OnMessageReceived(message);
                     // Each message gets a fresh Info, so its text is never prepended to the next
                     // message.
