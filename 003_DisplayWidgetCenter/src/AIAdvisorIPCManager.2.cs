@@ -58,9 +58,9 @@ namespace DisplayWidgetCenter
 
         private static bool CheckCurrentAppDirectory()
         {
-            // This is the process working directory, not the executable's folder, so the result
-            // depends on how the app was launched.
-            string dirName = Path.Combine(Path.Combine(Directory.GetCurrentDirectory(), "SmartVoiceControl"), "BRIVERIASmartVoiceControl.exe");
+            // Resolved against the executable's folder, so the result does not depend on how the
+            // app was launched.
+            string dirName = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SmartVoiceControl"), "BRIVERIASmartVoiceControl.exe");
             if (File.Exists(dirName))
             {
                 svcAppPath = dirName;
