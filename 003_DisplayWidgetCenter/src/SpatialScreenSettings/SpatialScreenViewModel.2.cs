@@ -1659,8 +1659,15 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             // each change. The wait blocks that pool thread for the whole two seconds.
             ThreadPool.QueueUserWorkItem(async state =>
             {
-                Task.Delay(2000).Wait();
-                await AirVisionDeviceManager.Instance.DisconnectAsync();
+                try
+                {
+                    Task.Delay(2000).Wait();
+                    await AirVisionDeviceManager.Instance.DisconnectAsync();
+                }
+                catch (Exception ex)
+                {
+                    Log.Error($"[DisplayWidgetCenter::SetAudioProtocol] Error: {ex.ToString()}");
+                }
             });
         }
 
