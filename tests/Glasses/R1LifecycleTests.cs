@@ -43,6 +43,15 @@ namespace DisplayWidgetCenter.Tests.Glasses
             public Task<bool> TerminateUntrackedUnityAsync(TimeSpan timeout) => Task.FromResult(true);
         }
 
+        /// <summary>No VirtualScreen.exe runs, but the first look for one fails (the process list can't be read).</summary>
+        private sealed class UnityListFailsOnce : IUnityRuntime
+        {
+            private int _calls;
+            public bool IsTrackedUnityAlive => false;
+            public Task<bool> TerminateUntrackedUnityAsync(TimeSpan timeout) =>
+                Interlocked.Increment(ref _calls) == 1 ? throw new System.ComponentModel.Win32Exception(5) : Task.FromResult(true);
+        }
+
         private sealed class NoHeadPose : IHeadPosePipeline
         {
             public bool IsEnabled => false;
@@ -82,6 +91,29 @@ namespace DisplayWidgetCenter.Tests.Glasses
                 Assert.False(manager.IsR1Present);
                 Assert.False(manager.IsCommandReady);
                 Assert.Contains(peer.Received, m => m.CommandType == R1SDKMessageType.StopSDKConnection);
+            }
+        }
+
+        [Fact]
+        public async Task AttachThatFailsWithAnErrorBacksOffAndConnectsLater()
+        {
+            using (var peer = new R1ServicePeer())
+            {
+                var clock = new VirtualClock();
+                var probe = new Probe();
+                var helper = new AirVisionR1IPCClientHelper(peer.Options);
+                var manager = new R1DeviceManager(new AirVisionR1IpcController(helper), probe, helper.ServiceProcess, new UnityListFailsOnce(), new NoHeadPose(), clock);
+
+                Assert.False(await manager.OnR1HardwareArrivalAsync("R1", "test"));
+                for (var i = 0; i < 200 && !manager.IsCommandReady; i++)
+                    await Task.Delay(50);
+
+                // The failed attach is left like any other failure: the backoff tries again.
+                Assert.True(manager.IsCommandReady);
+                Assert.Contains(R1DeviceManager.BackoffSchedule[0], clock.Waits);
+
+                probe.Present = false;
+                await manager.OnR1HardwareRemovalAsync("test");
             }
         }
     }

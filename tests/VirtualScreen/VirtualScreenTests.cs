@@ -136,6 +136,36 @@ namespace DisplayWidgetCenter.Tests.VirtualScreen
             Assert.Equal(ModeProfileWallpaperSource.Preset, coordinator.Snapshot.WallpaperSource);
         }
 
+        /// <summary>The settings file, which another program may hold for a moment so that reading it fails.</summary>
+        private sealed class BusyStorage : IModeProfileStorage
+        {
+            private readonly PhysicalModeProfileStorage _file;
+            public bool Busy;
+            public BusyStorage(string path) { _file = new PhysicalModeProfileStorage(path); }
+            public bool Exists() => _file.Exists();
+            public string ReadAllText() => Busy ? throw new IOException("The file is in use by another process.") : _file.ReadAllText();
+            public void WriteAtomically(string content) => _file.WriteAtomically(content);
+        }
+
+        [Fact]
+        public void SavedModeProfilesOutliveAReadThatFailsForTheMoment()
+        {
+            var storage = new BusyStorage(Path.Combine(_folder, "UserSettings.json"));
+            var repository = new ModeProfileRepository(storage);
+            repository.SaveWallpaper(ModeProfileMode.Game, ModeProfileWallpaperSource.Preset, "Aurora.png");
+            repository.SaveAdvanced(ModeProfileMode.Game, true, false, true);
+
+            // A failed read is not a malformed file: it is reported, and nothing is replaced with defaults.
+            storage.Busy = true;
+            Assert.Throws<IOException>(() => repository.LoadWallpaper(ModeProfileMode.Game));
+            Assert.Throws<IOException>(() => repository.LoadAdvanced(ModeProfileMode.Game));
+            storage.Busy = false;
+
+            var profile = repository.LoadProfileForActivation(ModeProfileMode.Game);
+            Assert.Equal("Aurora.png", profile.Wallpaper.Selection);
+            Assert.True(profile.Advanced.LowPowerEnabled && !profile.Advanced.MouseMovementEffectEnabled);
+        }
+
         [Fact]
         public async Task ApplyReplyThatNeverComesWaitsUntilTheRouteEnds()
         {
