@@ -116,8 +116,8 @@ namespace DisplayWidgetCenter
                                             case "versionName":
                                                 try
                                                 {
-                                                    // A bad versionName is logged and skipped. It only
-                                                    // feeds UpdateVersion, not the update decision.
+                                                    // A bad versionName is logged and skipped; the
+                                                    // versionCode result then stands.
                                                     versionName = new Version(reader.Value);
                                                     UpdateVersion = versionName.ToString();
                                                     Log.Information("[DisplayWidgetCenter::CheckXmlVersion] versionName: " + versionName.ToString());
@@ -133,9 +133,9 @@ namespace DisplayWidgetCenter
                                                 Log.Debug("[DisplayWidgetCenter::CheckXmlVersion] versionCode: " + versionCode.ToString());
                                                 try
                                                 {
-                                                    // This comparison alone decides HaveNewVersion. If
-                                                    // versionCode is not an integer, the flag keeps its
-                                                    // earlier value.
+                                                    // Used only when versionName is missing or bad (see
+                                                    // below). If versionCode is not an integer, the flag
+                                                    // keeps its earlier value.
                                                     if (Convert.ToInt32(versionCode) > appVersion)
                                                         HaveNewVersion = true;
                                                     else
@@ -187,6 +187,13 @@ namespace DisplayWidgetCenter
                                                 break;
                                         }
                                     }
+                                }
+
+                                // Glued digits misorder versions (1.1.0.0 gives 1100, below 10100
+                                // for 1.0.10.0), so a parsed versionName decides by its parts.
+                                if (versionName != null)
+                                {
+                                    HaveNewVersion = versionName > new Version(fileVersion);
                                 }
                             }
                             else
