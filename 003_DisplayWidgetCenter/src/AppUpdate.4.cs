@@ -126,6 +126,7 @@ namespace DisplayWidgetCenter
                             }
                         }
                     }
+                    if (xmlVersion != null) haveNewVersion = xmlVersion > new System.Version(appVersion);
                 }
                 else
                 {
