@@ -55,14 +55,21 @@ namespace DisplayWidgetCenter
 
         private void TerminateAiEngineProcess()
         {
-            Process[] prc = Process.GetProcessesByName("AIEngine");
-            if (prc.Length == 0)
+            try
             {
-                Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] No AiEngie Process Exist");
-                return;
+                Process[] prc = Process.GetProcessesByName("AIEngine");
+                if (prc.Length == 0)
+                {
+                    Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] No AiEngie Process Exist");
+                    return;
+                }
+                Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] Kill AiEngie Process !!");
+                prc[0].Kill();
             }
-            Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] Kill AiEngie Process !!");
-            prc[0].Kill();
+            catch (Exception ex)
+            {
+                Log.Error($"[DisplayWidgetCenter::KillAiEngineProcess] Error: {ex.ToString()}");
+            }
         }
 
         // Check Internet for updating
