@@ -62,16 +62,23 @@ namespace DisplayWidgetCenter
 
         private void TerminateAiEngineProcess()
         {
-            Process[] myProcess = Process.GetProcessesByName("AIEngine");
-
-            if (myProcess.Length == 0)
+            try
             {
-                Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] No AiEngie Process Exist");
-                return;
-            }
+                Process[] myProcess = Process.GetProcessesByName("AIEngine");
 
-            Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] Kill AiEngie Process !!");
-            myProcess[0].Kill();
+                if (myProcess.Length == 0)
+                {
+                    Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] No AiEngie Process Exist");
+                    return;
+                }
+
+                Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] Kill AiEngie Process !!");
+                myProcess[0].Kill();
+            }
+            catch (Exception err)
+            {
+                Log.Error("[DisplayWidgetCenter::KillAiEngineProcess] Error: " + err.ToString());
+            }
         }
 
 
