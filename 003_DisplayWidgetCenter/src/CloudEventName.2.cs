@@ -33,17 +33,21 @@ namespace DisplayWidgetCenter
 
                         if (chassisTypes != null && chassisTypes.Length > 0)
                         {
-                            // 筆電類型: 9 (Laptop), 10 (Notebook), 21 (Convertible), 31 (2-in-1 Device)
+                            // 筆電類型: 8 (Portable), 9 (Laptop), 10 (Notebook), 14 (Sub Notebook), 21 (Convertible), 30 (Tablet), 31 (2-in-1 Device), 32 (Detachable)
                             ushort chassisType = chassisTypes[0]; // 第一個設備的類型
 
                             // Only the first chassis type of each enclosure is tested. Later
                             // entries in the array are ignored.
                             switch (chassisType)
                             {
+                                case 8:  // Portable
                                 case 9:  // Laptop
                                 case 10: // Notebook
+                                case 14: // Sub Notebook
                                 case 21: // Convertible
+                                case 30: // Tablet
                                 case 31: // 2-in-1 Device
+                                case 32: // Detachable
                                     return true;
                             }
                         }
