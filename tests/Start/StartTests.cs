@@ -1,6 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace DisplayWidgetCenter.Tests.Start
@@ -96,6 +102,61 @@ namespace DisplayWidgetCenter.Tests.Start
                 SystemPowerGuard.Suspended -= onSuspend;
                 SystemPowerGuard.Resumed -= onResume;
             }
+        }
+    }
+
+    public class DownloadTransportTests
+    {
+        // The update downloads go through DualStackHttpMessageHandler; behind a proxy it hands
+        // them to the framework handler, which follows redirects itself. A cookie that a.test set
+        // goes to a.test once, and not on to the CDN host it redirects to.
+        [Fact]
+        public async Task BehindAProxy_ACookieGoesOnceToItsHostAndNotAcrossARedirect()
+        {
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            var requests = new List<string>();
+            Task serve = Task.Run(async () =>
+            {
+                for (int i = 0; i < 3; i++)
+                    using (TcpClient client = await proxy.AcceptTcpClientAsync())
+                    using (NetworkStream stream = client.GetStream())
+                    {
+                        var reader = new StreamReader(stream, Encoding.ASCII);
+                        var head = new StringBuilder();
+                        for (string line; !string.IsNullOrEmpty(line = reader.ReadLine());)
+                            head.Append(line).Append('\n');
+                        requests.Add(head.ToString());
+                        string reply = i == 0 ? "200 OK\r\nSet-Cookie: sid=1; Path=/"
+                                     : i == 1 ? "302 Found\r\nLocation: http://b.test/file"
+                                     : "200 OK";
+                        byte[] bytes = Encoding.ASCII.GetBytes("HTTP/1.1 " + reply + "\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                        await stream.WriteAsync(bytes, 0, bytes.Length);
+                    }
+            });
+            var handler = new DualStackHttpMessageHandler(
+                host => Task.FromResult(new IPAddress[0]),
+                () => new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port),
+                () => new HttpClientHandler(),
+                message => { });
+            try
+            {
+                using (var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) })
+                {
+                    (await client.GetAsync("http://a.test/first")).Dispose();
+                    (await client.GetAsync("http://a.test/file")).Dispose();
+                }
+                await serve;
+            }
+            finally
+            {
+                proxy.Stop();
+            }
+
+            Assert.StartsWith("GET http://a.test/file", requests[1]);
+            Assert.Contains("Cookie: sid=1\n", requests[1]);
+            Assert.StartsWith("GET http://b.test/file", requests[2]);
+            Assert.DoesNotContain("Cookie", requests[2]);
         }
     }
 }
