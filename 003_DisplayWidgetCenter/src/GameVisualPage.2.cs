@@ -363,6 +363,8 @@ namespace DisplayWidgetCenter {
             {
                 vcpAPI.SetGreenGain(hMonitor, (uint)ColorGSlider.Value);
             }
+
+            UserVariables.UIsSettingsChanged = true; 
         }
 
         private void ColorG_PreviewMouseUp(object sender, MouseButtonEventArgs e)
@@ -480,6 +482,7 @@ namespace DisplayWidgetCenter {
             if (isByPassCommand) return;
 
             vcpAPI.SetGreenOffset(hMonitor, (uint)ProArtOffsetGSlider.Value);
+            UserVariables.UIsSettingsChanged = true; 
         }
 
         private void OffsetG_PreviewMouseUp(object sender, MouseButtonEventArgs e)
