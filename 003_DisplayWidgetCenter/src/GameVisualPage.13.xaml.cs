@@ -162,7 +162,7 @@ namespace DisplayWidgetCenter
                     success = vcpAPI.SetYellowSaturation(ptr, value);
                     break;
                 case "dynamicdimming":
-                    success = vcpAPI.SetDynamicDimming(hMonitor, value);
+                    success = vcpAPI.SetDynamicDimming(ptr, value);
                     break;
                 case "inputrange":
                     success = vcpAPI.SetInputSource(ptr, value);
@@ -703,7 +703,7 @@ namespace DisplayWidgetCenter
                 case "dynamicdimming":
                     for (int i = 0; i <= 3; i++)
                     {
-                        success = vcpAPI.GetDynamicDimming(hMonitor, ref currentValue, ref maxValue);
+                        success = vcpAPI.GetDynamicDimming(ptr, ref currentValue, ref maxValue);
                         if (success)
                         {
                             break;
