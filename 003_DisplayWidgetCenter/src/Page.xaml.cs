@@ -33,7 +33,7 @@ namespace DisplayWidgetCenter
 
             // The system HDR state is read only while no loading overlay is shown. Otherwise
             // IsEnableHDR keeps its last value, and the comparison below may find nothing to do.
-            if ((Loading.Visibility == Visibility.Hidden) && (STDLoading.Visibility == Visibility.Hidden) && (ProArtLoading.Visibility == Visibility.Hidden))
+            if (this.Dispatcher.Invoke(() => (Loading.Visibility == Visibility.Hidden) && (STDLoading.Visibility == Visibility.Hidden) && (ProArtLoading.Visibility == Visibility.Hidden)))
                 DisplayVariables.IsEnableHDR = GetSystemHDRStatus();
 
             // Work happens only on a change of state. IsSetHDRDone is brought level at the end, so
