@@ -264,7 +264,12 @@ namespace DisplayWidgetCenter
                     User.IsEnabled = false;
                 }
 
-                if (DeviceStatus.Series == ProductLine.ProArt)
+                if (DeviceStatus.Series == ProductLine.Ace)
+                {
+                    User2.IsEnabled = true;
+                    User3.IsEnabled = true;
+                }
+                else if (DeviceStatus.Series == ProductLine.ProArt)
                 {
                     User2.IsEnabled = true;
                     SetIconVisibilityByPAType(DisplayVariables.IsProArtWithoutVSeries);
@@ -301,6 +306,11 @@ namespace DisplayWidgetCenter
                     {
                         User3.IsEnabled = false;
                     }
+                }
+                else if (DeviceStatus.Series == ProductLine.Ace)
+                {
+                    User2.IsEnabled = false;
+                    User3.IsEnabled = false;
                 }
             }
         }
