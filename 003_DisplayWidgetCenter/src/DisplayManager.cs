@@ -1624,6 +1624,11 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsSupportOD = false;
             DisplayVariables.IsSupportDynamicShdowBoost = false;
             DisplayVariables.IsSupportNewOLED = false;
+            DisplayVariables.IsSupportKVM = false;
+            DisplayVariables.IsSupportSmartKVM = false;
+            DisplayVariables.IsSupportAutoKVM = false;
+            DisplayVariables.IsSupportBacklightLevel = false;
+            DisplayVariables.IsSupportMultiP3 = false;
             DisplayVariables.IsSupportTaskbarDetection = false;
             DisplayVariables.IsSupportBoundaryDetection = false;
             DisplayVariables.IsSupportOuterDimmingControl = false;
