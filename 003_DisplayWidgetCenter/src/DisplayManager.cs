@@ -1506,7 +1506,7 @@ namespace DisplayWidgetCenter
                 DisplayVariables.ColorPreset = ChecksColorPresetFromDictionary(modelName.ToLower(), dictionaryResult);
                 DisplayVariables.IsSRGBCalibration = ChecksRGBTypeFromDictionary(dictionaryResult);
                 DisplayVariables.IsNewCrosshair = CheckCrosshairTypeFromDictionary(dictionaryResult);
-                DisplayVariables.IsSupportOD = IsSupportODFromDictionary(dictionaryResult);
+                DisplayVariables.IsSupportOD = IsSupportODFromDictionary(dictionaryResult, intPtr);
                 DisplayVariables.IsSupportHue = IsSupportHueFromDictionary(dictionaryResult);
                 DisplayVariables.IsSupportNewOLED = IsSupportNewOLEDTypeFromDictionary(dictionaryResult);
                 DisplayVariables.IsSupportProtectionIntensity = IsSupportProtectionIntensityFromDictionary(dictionaryResult);
@@ -3672,10 +3672,10 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Key e0 means supported. Without it, the overdrive register is read from
-        /// PresentMonitor.ptr, and a value of 0, 254 or 255 in vcpCode means unsupported.
+        /// Key e0 means supported. Without it, the overdrive register is read from ptr, the
+        /// display being probed, and a value of 0, 254 or 255 in vcpCode means unsupported.
         /// </summary>
-        private Boolean IsSupportODFromDictionary(Dictionary<string, List<string>> dict)
+        private Boolean IsSupportODFromDictionary(Dictionary<string, List<string>> dict, IntPtr ptr)
         {
             try
             {
@@ -3692,7 +3692,7 @@ namespace DisplayWidgetCenter
                 {
                     uint vcpCode = 0;
                     uint vcpMaxValue = 0;
-                    vcpAPI.GetOverDrive(PresentMonitor.ptr, ref vcpMaxValue, ref vcpCode);
+                    vcpAPI.GetOverDrive(ptr, ref vcpMaxValue, ref vcpCode);
                     switch (vcpCode)
                     {
                         case 0:
