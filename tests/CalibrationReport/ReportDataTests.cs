@@ -41,6 +41,20 @@ namespace DisplayWidgetCenter.Tests.CalibrationReport
         }
 
         [Fact]
+        public void SrgbGammaOutOfRangeFailsTheGammaCheck()
+        {
+            // The racing-mode gamma stays 2.2; only the sRGB mode's gamma, the mode judged, is off.
+            var json = JObject.Parse(Json("report_valid.json"));
+            json["srgb_calibrated_gamma"] = "2.6";
+
+            var report = new ReportData(json.ToString());
+
+            Assert.Equal(2.2M, report.SDR_Gamma);
+            Assert.False(report.GammaCheck);
+            Assert.False(report.isVaildData);
+        }
+
+        [Fact]
         public void NarrowSrgbGamutFailsTheCoverageCheck()
         {
             // Green pulled towards white: the measured triangle covers less of sRGB.

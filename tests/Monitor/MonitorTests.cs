@@ -82,6 +82,24 @@ namespace DisplayWidgetCenter.Tests.Monitor
         }
 
         /// <summary>
+        /// ProArt keeps the picture mode in the high byte of 0xE3: SetDisplayMode fills the low byte
+        /// (sRGB 5 is 0x05FF), SetDisplayModeByProduct leaves it 0 (DCI-P3 10 is 0x0A00). Either
+        /// way the mode reads back as its group, and an HDR sub-mode code is read as it is.
+        /// </summary>
+        [Fact]
+        public void ProArtPictureMode_ReadsBackAsItsGroup()
+        {
+            IntPtr monitor = StandInMonitor.Open(null);
+
+            Assert.True(vcpAPI.SetDisplayMode(monitor, 5, ProductLine.ProArt, false));
+            Assert.Equal(SplendidGroup.sRGB, vcpAPI.GetGameVisualGroup(monitor, ProductLine.ProArt));
+            StandInMonitor.StubSetVCPFeature(0, 0xE3, 0x0A00, 0xFFFF);
+            Assert.Equal(SplendidGroup.DCIP3, vcpAPI.GetGameVisualGroup(monitor, ProductLine.ProArt));
+            Assert.True(vcpAPI.SetDisplayMode(monitor, 0x1401, ProductLine.ProArt, false));
+            Assert.Equal(SplendidGroup.HDRPQClip, vcpAPI.GetGameVisualGroup(monitor, ProductLine.ProArt));
+        }
+
+        /// <summary>
         /// What DisplayManager.GetCapability caches (GetCapability itself reaches MainWindow, a WPF
         /// type Mono can't load): the string read from the monitor is saved on disk under its model
         /// and serial, with the firmware version it is checked against.
