@@ -1083,9 +1083,9 @@ namespace DisplayWidgetCenter
             notifyIcon.BalloonTipText = " DisplayWidgetCenter is running in the background.";
             notifyIcon.Text = " BRIVERIA DisplayWidget Center ";
 
-            // The icon and the helper tool are looked up in the current directory, while logs use
-            // the application base directory, so the two can differ.
-            string iconPath = Path.Combine(Directory.GetCurrentDirectory(), "briveria_display_widget_center_app_icon_256.ico");
+            // The icon is read from the application base directory, as the logs are; the helper
+            // tool is still looked up in the current directory, which can differ.
+            string iconPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "briveria_display_widget_center_app_icon_256.ico");
             notifyIcon.Icon = new System.Drawing.Icon(iconPath);
             notifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(OnNotifyIconSingleClick);
             notifyIcon.Visible = true;
