@@ -16,7 +16,7 @@ namespace DisplayWidgetCenter
         #region Notify icon react function
         /// <summary>
         /// The tooltip stays under the 63-character limit NotifyIcon.Text has in .NET Framework.
-        /// The icon file is read from the working directory. Left click restores the window; the
+        /// The icon file is read from the program directory. Left click restores the window; the
         /// context menu holds only Exit.
         /// </summary>
         private void CreateNotifyIconMenu()
@@ -25,7 +25,7 @@ namespace DisplayWidgetCenter
             notifyIcon.Text = " BRIVERIA DisplayWidget Center ";
             //也就是說程序中使用的圖示，與應用程式 exe 檔案上面顯示的圖示一樣。
 
-            string localFilePath = Path.Combine(Directory.GetCurrentDirectory(), "briveria_display_widget_center_app_icon_256.ico");
+            string localFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "briveria_display_widget_center_app_icon_256.ico");
             notifyIcon.Icon = new System.Drawing.Icon(localFilePath);
             notifyIcon.MouseClick += OnNotifyIconSingleClick;
             notifyIcon.Visible = true;
