@@ -387,7 +387,7 @@ namespace DisplayWidgetCenter
 
         private void CreateNumberWindows()
         {
-            if(totalMonitorCount == 0)
+            if(totalMonitorCount == 0 && !isAirVisionInProcess)
             {
                 return;
             }
