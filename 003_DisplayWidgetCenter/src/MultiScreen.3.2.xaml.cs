@@ -226,12 +226,12 @@ namespace DisplayWidgetCenter
 
                     if (PIPPBPStyle6.IsChecked.GetValueOrDefault())
                     {
-                        ((MainViewModel)DataContext).ImageSource19 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_rog_mode_style_icon_pbp_03_d_on@3x.png", UriKind.Relative));
+                        ((MainViewModel)DataContext).ImageSource19 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_rog_mode_style_icon_pbp_02_d_on@3x.png", UriKind.Relative));
                     }
 
                     if (PIPPBPStyle7.IsChecked.GetValueOrDefault())
                     {
-                        ((MainViewModel)DataContext).ImageSource20 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_rog_mode_style_icon_pbp_02_d_on@3x.png", UriKind.Relative));
+                        ((MainViewModel)DataContext).ImageSource20 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_rog_mode_style_icon_pbp_03_d_on@3x.png", UriKind.Relative));
                     }
                 }
                 else if (DeviceStatus.DeviceTheme == ThemeStyle.ProArt)
