@@ -78,17 +78,17 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Width and Height arrive as doubles, and Convert.ToInt32 rounds them to the nearest
-        /// integer, with halves going to the even value. Positions stay unset until both sides are
-        /// positive.
+        /// integer, with halves going to the even value; an automatic (NaN) size is skipped.
+        /// Positions stay unset until both sides are positive.
         /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
-            if (e.Property.Name == "Height")
+            if (e.Property.Name == "Height" && !(e.NewValue is double newHeight && double.IsNaN(newHeight)))
             {
                 SpinnerHeight = Convert.ToInt32(e.NewValue);
             }
 
-            if (e.Property.Name == "Width")
+            if (e.Property.Name == "Width" && !(e.NewValue is double newWidth && double.IsNaN(newWidth)))
             {
                 SpinnerWidth = Convert.ToInt32(e.NewValue);
             }
