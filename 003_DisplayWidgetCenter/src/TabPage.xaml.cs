@@ -1226,6 +1226,7 @@ namespace DisplayWidgetCenter
                         this.EyeCare.Visibility = Visibility.Visible;
                         this.AppSync.Visibility = Visibility.Visible;
                         this.AIAgent.Visibility = Visibility.Visible;
+                        this.EyeCare.Margin = new Thickness(0, 246, 0, 0);
                         this.MultiScreen.Margin = new Thickness(0, 294, 0, 0);
                         this.HotKey.Margin = new Thickness(0, 342, 0, 0);
                         this.AppSync.Margin = new Thickness(0, 390, 0, 0);
@@ -1381,8 +1382,8 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Places OLEDSettings and the tabs after it for Gaming/Ace and ProArt; other series are
-        /// left unchanged. For Gaming/Ace, OLEDSettings keeps its current margin (246 in the XAML),
-        /// while ProArt moves it to 198.
+        /// left unchanged. For Gaming/Ace, OLEDSettings is placed at 246, while ProArt moves it to
+        /// 198.
         /// </summary>
         public void SetTabOrderForOLEDFunction(bool isOLED)
         {
@@ -1391,6 +1392,7 @@ namespace DisplayWidgetCenter
                 if (isOLED)
                 {
                     this.OLEDSettings.Visibility = Visibility.Visible;
+                    this.OLEDSettings.Margin = new Thickness(0, 246, 0, 0);
                     this.MultiScreen.Margin = new Thickness(0, 294, 0, 0);
                     this.HotKey.Margin = new Thickness(0, 342, 0, 0);
                     this.AppSync.Margin = new Thickness(0, 390, 0, 0);
