@@ -684,6 +684,7 @@ namespace DisplayWidgetCenter
                 if (isOLED)
                 {
                     OLEDSettings.Visibility = System.Windows.Visibility.Visible;
+                    OLEDSettings.Margin = new Thickness(0, 246, 0, 0);
                     MultiScreen.Margin = new Thickness(0, 294, 0, 0);
                     HotKey.Margin = new Thickness(0, 342, 0, 0);
                     AppSync.Margin = new Thickness(0, 390, 0, 0);
