@@ -77,6 +77,7 @@ namespace DisplayWidgetCenter
             Dark
         }
         private AuraEffectId lightoffBackupId;
+        private AuraEffectId auraOffEffectId;
         private double lightoffBackupR;
         private double lightoffBackupG;
         private double lightoffBackupB;
@@ -1289,7 +1290,9 @@ namespace DisplayWidgetCenter
                         break;
                     case "AuraLightCB":
                         // The active effect is remembered before forcing Dark, so that re-checking
-                        // AuraLightCB can restore it through ResetEffect.
+                        // AuraLightCB can restore it through ResetEffect. Checking Dark runs
+                        // AuraEffect_Checked, which sets previousEffectId to Dark.
+                        auraOffEffectId = currentEffectId;
                         previousEffectId = currentEffectId;
                         AuraEffectDark.IsChecked = true;
                         SetEffectEnable(false);
@@ -1314,7 +1317,7 @@ namespace DisplayWidgetCenter
             {
                 return;
             }
-            switch (previousEffectId)
+            switch (auraOffEffectId)
             {
                 case AuraEffectId.Static:
                     AuraEffectStatic.IsChecked = true;
