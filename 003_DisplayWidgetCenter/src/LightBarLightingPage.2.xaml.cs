@@ -1457,8 +1457,9 @@ namespace DisplayWidgetCenter
                 SetColorREnable(true);
                 SetColorGEnable(true);
                 SetColorBEnable(true);
-                // Coming from Cycle or Dark, the sliders are reloaded from the last snapshot.
-                isBackRGBValue(false);
+                // Coming from Cycle or Dark, EnableAuraSliders has put back the colour recorded
+                // when they were disabled; that colour becomes the snapshot.
+                isBackRGBValue(true);
             }
         }
 
