@@ -1420,7 +1420,7 @@ namespace DisplayWidgetCenter
                 {
                     IList<String> tempList = new List<String>();
                     // detected devices from lightbar
-                    tempList = pageTab.MonitorName.ItemsSource.Cast<string>().ToList();
+                    tempList = this.Dispatcher.Invoke(() => pageTab.MonitorName.ItemsSource.Cast<string>().ToList());
 
                     // When devices are added, the "No Support Device" placeholder is dropped: the
                     // new entries replace the list and are numbered from 1. Otherwise numbering
