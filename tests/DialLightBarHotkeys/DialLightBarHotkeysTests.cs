@@ -58,6 +58,34 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
         }
 
         [Fact]
+        public void Dial_EnterPressAndReleaseAreBothReported()
+        {
+            IntPtr monitor = OpenMonitor();
+            var dial = new HidDevice("mca02", 0xB05, 0x1CE0, unchecked((short)65472), 14);
+            HidDevices.Add(dial);
+            var manager = new OSDControlManager();
+            var keys = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            BRIVERIADialHelper.DialKeyEventHandler onKey = (sender, e) => keys.Enqueue(e.KeyInfo);
+            BRIVERIADialHelper.Instance.DialKeyReceived += onKey;
+            try
+            {
+                manager.SyncMonitorPtr(monitor);
+                manager.Initial();
+
+                dial.QueueInputReport(11, new byte[] { 0x01, 0x00, 0x00, 0x00 });   // five-way Enter down
+                Assert.True(WaitForVcp(monitor, EzOsdCode, (uint)VCPAPI.OSDOperate.Enter));
+                dial.QueueInputReport(11, new byte[] { 0x00, 0x00, 0x00, 0x00 });   // Enter up
+                Assert.True(SpinWait.SpinUntil(() => keys.Contains("fivewayKeyEnterReleased"), 3000));
+            }
+            finally
+            {
+                BRIVERIADialHelper.Instance.DialKeyReceived -= onKey;
+                manager.Deactivate();
+                HidDevices.Remove(dial);
+            }
+        }
+
+        [Fact]
         public void Dial_PreferencesAreWrittenToTheDialAndReadBack()
         {
             var dial = new HidDevice("mca02", 0xB05, 0x1CE0, unchecked((short)65472), 14);
