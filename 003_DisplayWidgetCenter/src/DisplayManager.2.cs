@@ -471,7 +471,7 @@ namespace DisplayWidgetCenter
 
                                         // A capability model of "proartdisplay" is generic, so the
                                         // EDID name is used instead.
-                                        if (tempModelName.ToLower() == "proartdisplay")
+                                        if (tempModelName != null && tempModelName.ToLower() == "proartdisplay")
                                         {
                                             tempModelName = tempEdidModelName;
                                         }
@@ -772,7 +772,7 @@ namespace DisplayWidgetCenter
                                             tempModelName = GetModelNameFormCapability(MCCSList);
                                             inputSource = GetInputSource(MCCSList);
 
-                                            if (tempModelName.ToLower() == "proartdisplay")
+                                            if (tempModelName == null || tempModelName.ToLower() == "proartdisplay")
                                             {
                                                 tempModelName = tempEdidModelNameClone;
                                             }
