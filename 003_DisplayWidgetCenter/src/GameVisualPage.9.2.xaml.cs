@@ -325,6 +325,14 @@ namespace DisplayWidgetCenter
             catch (Exception ex)
             {
                 Serilog.Log.Error("[DisplayWidgetCenter::ExportVCPSettings] Error: " + ex.ToString());
+                Action setLoading = () =>
+                {
+                    SetLoadingStyle(false);
+                    ControlGrid.Visibility = Visibility.Visible;
+                    Import.Visibility = Visibility.Visible;
+                    Export.Visibility = Visibility.Visible;
+                };
+                this.Dispatcher.Invoke(setLoading);
             }
         }
 
