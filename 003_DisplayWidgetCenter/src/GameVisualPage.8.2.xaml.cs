@@ -22,7 +22,7 @@ public partial class GameVisualPage : BasePage
         // Status is read only when all three loading overlays are hidden. Otherwise IsEnableHDR
         // and IsPowerSavingMode keep their earlier values, and the transition checks below run
         // against those.
-        if (Loading.Visibility == Visibility.Hidden && STDLoading.Visibility == Visibility.Hidden && ProArtLoading.Visibility == Visibility.Hidden)
+        if (this.Dispatcher.Invoke(() => Loading.Visibility == Visibility.Hidden && STDLoading.Visibility == Visibility.Hidden && ProArtLoading.Visibility == Visibility.Hidden))
         {
             DisplayVariables.IsEnableHDR = GetSystemHDRStatus();
             if (DisplayVariables.IsEnableHDR == false) 
