@@ -114,8 +114,9 @@ namespace DisplayWidgetCenter
                             Thread.Sleep(delayTime);
                             success = vcpAPI.SetBlue(monitor, (uint)ProArtColorBSlider.Value);
                             Thread.Sleep(delayTime);
-                            // Input range is sent here with whatever data currently holds. data is
-                            // shared across all monitors and steps in this loop.
+                            // Input range is sent from the combo as in the full set below: index 0
+                            // to 4 as the value itself, any other index as 0.
+                            data = (ProArtInputRangeCombo.SelectedIndex >= 0 && ProArtInputRangeCombo.SelectedIndex <= 4) ? (uint)ProArtInputRangeCombo.SelectedIndex : 0;
                             success = vcpAPI.SetProArtInputRange(monitor, data);
                             Thread.Sleep(delayTime);
                             success = vcpAPI.SetBlackLevelSignal(monitor, (uint)ProArtSignalSlider.Value);
