@@ -1093,12 +1093,12 @@ namespace DisplayWidgetCenter
         {
             if (mainWindow.IsLoadAndSet)
             {
-                // Expects targetWindow to have been created by Target_Checked on this page
-                // instance.
-                targetWindow.SetTargetModeTimer(false);
+                // targetWindow is null when the box was checked by LoadOLEDSettings rather than
+                // by Target_Checked on this page instance.
+                targetWindow?.SetTargetModeTimer(false);
                 DisplayVariables.TargetmodeEnableList[selectIndex] = false;
                 TargetCB.IsChecked = false;
-                targetWindow.Close();
+                targetWindow?.Close();
                 Serilog.Log.Information("[DisplayWidgetCenter::Target_Checked] Target Mode OFF !");
 
                 appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "OFF", "", 1);
