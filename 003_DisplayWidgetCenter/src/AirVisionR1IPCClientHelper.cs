@@ -770,7 +770,7 @@ namespace DisplayWidgetCenter
                 // Blocks the calling thread until the async call finishes. With both waits at 5000
                 // ms, that can be around 15000 ms plus the write timeout.
                 R1SDKMessage response = JsonConvert.DeserializeObject<R1SDKMessage>(
-                    SendCommandAndWaitForReplyAsync(command, timeoutMs: 5000, pipeServerWaitMs: 5000).GetAwaiter().GetResult());
+                    Task.Run(() => SendCommandAndWaitForReplyAsync(command, timeoutMs: 5000, pipeServerWaitMs: 5000)).GetAwaiter().GetResult());
                 if (response == null) return false;
                 // The ref arguments are written only when a reply was parsed. On false they keep
                 // the caller's values.
