@@ -2000,8 +2000,7 @@ namespace DisplayWidgetCenter
                                     result = SplendidGroup.User2;
                                     break;
                                 }
-                            // 5120 to 5122 are 0x1300 to 0x1302, the HDR PQ codes SetSplendid
-                            // sends unshifted.
+                            // 5120 to 5122 are the HDR PQ codes 0x1400 to 0x1402.
                             case 5120:
                                 {
                                     result = SplendidGroup.HDRPQOptimized;
