@@ -1,6 +1,7 @@
 using System;
 using System.IO.Pipes;
 using System.Text;
+using System.Text.Json;
 using Serilog;
 using System.Threading.Tasks;
 using DisplayIpc;
@@ -16,8 +17,12 @@ namespace DisplayIpc
         private readonly NamedPipeClientStream _pipeClient;
         private string _clientId; // Every client will have a unique ID
         private readonly string _serverId; // Every client should know the server ID
+        private bool _isStopping;
 
         private const int BufferSize = 2048;
+
+        // Keeps partial UTF-8 sequences between read chunks. Reads are sequential, so one is enough.
+        private readonly Decoder _utf8Decoder = Encoding.UTF8.GetDecoder();
 
         /// <summary>
         /// Constructor for the PipeClient class.
@@ -80,6 +85,8 @@ namespace DisplayIpc
         /// </summary>
         public void Stop()
         {
+            // Set before closing so that a pending read callback does not touch the closed pipe.
+            _isStopping = true;
             try
             {
                 // Waits until the server has read everything written. This throws if the pipe is
@@ -173,13 +180,23 @@ namespace DisplayIpc
         {
             // Zero bytes means the server has closed the pipe. No further read is queued and no
             // event is raised.
-            int bytesRead = _pipeClient.EndRead(result);
+            int bytesRead;
+            try
+            {
+                bytesRead = _pipeClient.EndRead(result);
+            }
+            catch (Exception) when (_isStopping)
+            {
+                return;
+            }
             if (bytesRead > 0)
             {
                 Info info = (Info)result.AsyncState;
-                // Each chunk is decoded separately, so a multi-byte UTF-8 character split across
-                // chunk edges is mangled.
-                info.StringBuilder.Append(Encoding.UTF8.GetString(info.Buffer, 0, bytesRead));
+                // The decoder carries a multi-byte UTF-8 character split across chunk edges over
+                // to the next chunk.
+                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(bytesRead)];
+                int charCount = _utf8Decoder.GetChars(info.Buffer, 0, bytesRead, chars, 0);
+                info.StringBuilder.Append(chars, 0, charCount);
                 // A message longer than BufferSize arrives in several chunks that are accumulated
                 // in the same Info. Example: 5000 bytes arrives as 2048 + 2048 + 904.
                 if (!_pipeClient.IsMessageComplete)
@@ -188,11 +205,21 @@ namespace DisplayIpc
                 }
                 else
                 {
-                    // Malformed JSON throws inside the callback, and the read loop ends.
-                    IPCMessage message = IPCMessage.FromJsonString(info.StringBuilder.ToString().TrimEnd('\0'));
+                    // Malformed JSON is logged, and the read loop ends.
+                    IPCMessage message;
+                    try
+                    {
+                        message = IPCMessage.FromJsonString(info.StringBuilder.ToString().TrimEnd('\0'));
+                    }
+                    catch (JsonException e)
+                    {
+                        Log.Error($"[DisplayIpc::{nameof(InternalPipeClient)}] Invalid message: {e.Message}");
+                        return;
+                    }
                     OnMessageReceived(message);
                     // Each message gets a fresh Info, so its text is never prepended to the next
                     // message.
+                    _utf8Decoder.Reset();
                     BeginRead(new Info());
                 }
             }

@@ -166,6 +166,7 @@ namespace DisplayWidgetCenter
                 DisplayVariables.BrightnessInNitsStringList.Clear();
                 DisplayVariables.OSDShortcutList.Clear();
                 DisplayVariables.OSDShortcutStringList.Clear();
+                DisplayVariables.DLMiraList.Clear();
                 DeviceStatus.ARGlassIndex = 99u;
             }
             catch (Exception ex)
@@ -542,7 +543,7 @@ namespace DisplayWidgetCenter
                                             // When the capability model field holds the generic
                                             // name tested here, the EDID model name is used
                                             // instead.
-                                            if (friendName.ToLower() == "proartdisplay")
+                                            if (friendName != null && friendName.ToLower() == "proartdisplay")
                                             {
                                                 friendName = modelName;
                                             }
@@ -866,9 +867,9 @@ namespace DisplayWidgetCenter
                                         SetDWCSupportStatusToDefault();
 
                                         isARDevice = true;
-                                        // This branch takes friendName from modelName, which still
-                                        // holds the group head's name.
-                                        friendName = modelName;
+                                        // This branch takes friendName from the member's own EDID
+                                        // model name.
+                                        friendName = tempEdidModelName;
                                         deviseType = DeviseType.Glasses;
                                         DisplayVariables.IsBriveriaVCP = true;
                                     }
@@ -895,7 +896,7 @@ namespace DisplayWidgetCenter
                                                 friendName = GetModelNameFormCapability(capabilityStr);
                                                 inputSource = GetInputSource(capabilityStr);
 
-                                                if (friendName.ToLower() == "proartdisplay")
+                                                if (friendName == null || friendName.ToLower() == "proartdisplay")
                                                 {
                                                     friendName = tempEdidModelName;
                                                 }
@@ -1505,7 +1506,7 @@ namespace DisplayWidgetCenter
                 DisplayVariables.ColorPreset = ChecksColorPresetFromDictionary(modelName.ToLower(), dictionaryResult);
                 DisplayVariables.IsSRGBCalibration = ChecksRGBTypeFromDictionary(dictionaryResult);
                 DisplayVariables.IsNewCrosshair = CheckCrosshairTypeFromDictionary(dictionaryResult);
-                DisplayVariables.IsSupportOD = IsSupportODFromDictionary(dictionaryResult);
+                DisplayVariables.IsSupportOD = IsSupportODFromDictionary(dictionaryResult, intPtr);
                 DisplayVariables.IsSupportHue = IsSupportHueFromDictionary(dictionaryResult);
                 DisplayVariables.IsSupportNewOLED = IsSupportNewOLEDTypeFromDictionary(dictionaryResult);
                 DisplayVariables.IsSupportProtectionIntensity = IsSupportProtectionIntensityFromDictionary(dictionaryResult);
@@ -1623,6 +1624,11 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsSupportOD = false;
             DisplayVariables.IsSupportDynamicShdowBoost = false;
             DisplayVariables.IsSupportNewOLED = false;
+            DisplayVariables.IsSupportKVM = false;
+            DisplayVariables.IsSupportSmartKVM = false;
+            DisplayVariables.IsSupportAutoKVM = false;
+            DisplayVariables.IsSupportBacklightLevel = false;
+            DisplayVariables.IsSupportMultiP3 = false;
             DisplayVariables.IsSupportTaskbarDetection = false;
             DisplayVariables.IsSupportBoundaryDetection = false;
             DisplayVariables.IsSupportOuterDimmingControl = false;
@@ -3666,10 +3672,10 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Key e0 means supported. Without it, the overdrive register is read from
-        /// PresentMonitor.ptr, and a value of 0, 254 or 255 in vcpCode means unsupported.
+        /// Key e0 means supported. Without it, the overdrive register is read from ptr, the
+        /// display being probed, and a value of 0, 254 or 255 in vcpCode means unsupported.
         /// </summary>
-        private Boolean IsSupportODFromDictionary(Dictionary<string, List<string>> dict)
+        private Boolean IsSupportODFromDictionary(Dictionary<string, List<string>> dict, IntPtr ptr)
         {
             try
             {
@@ -3686,7 +3692,7 @@ namespace DisplayWidgetCenter
                 {
                     uint vcpCode = 0;
                     uint vcpMaxValue = 0;
-                    vcpAPI.GetOverDrive(PresentMonitor.ptr, ref vcpMaxValue, ref vcpCode);
+                    vcpAPI.GetOverDrive(ptr, ref vcpMaxValue, ref vcpCode);
                     switch (vcpCode)
                     {
                         case 0:

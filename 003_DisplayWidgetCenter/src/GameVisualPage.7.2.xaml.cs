@@ -75,7 +75,7 @@ namespace DisplayWidgetCenter
             // each monitor holds the UI thread for roughly 1000 + n × 200 ms.
             int delayTime = 200;
 
-            foreach (IntPtr monitor in allModelPtrList)
+            foreach (IntPtr monitor in allModelPtrList.ToList())
             {
                 // The monitor the settings come from is also in the list, so it is skipped.
                 if (monitor == hMonitor)
@@ -114,8 +114,9 @@ namespace DisplayWidgetCenter
                             Thread.Sleep(delayTime);
                             success = vcpAPI.SetBlue(monitor, (uint)ProArtColorBSlider.Value);
                             Thread.Sleep(delayTime);
-                            // Input range is sent here with whatever data currently holds. data is
-                            // shared across all monitors and steps in this loop.
+                            // Input range is sent from the combo as in the full set below: index 0
+                            // to 4 as the value itself, any other index as 0.
+                            data = (ProArtInputRangeCombo.SelectedIndex >= 0 && ProArtInputRangeCombo.SelectedIndex <= 4) ? (uint)ProArtInputRangeCombo.SelectedIndex : 0;
                             success = vcpAPI.SetProArtInputRange(monitor, data);
                             Thread.Sleep(delayTime);
                             success = vcpAPI.SetBlackLevelSignal(monitor, (uint)ProArtSignalSlider.Value);
@@ -500,7 +501,7 @@ namespace DisplayWidgetCenter
                                 }
                             }
 
-                            if ((ColorTempCombo.SelectedIndex == 11) || (GamingColorTempCombo.SelectedIndex == 11))
+                            if (data == 11)
                             {
                                 Thread.Sleep(delayTime);
                                 success = vcpAPI.SetRed(monitor, (uint)ColorRSlider.Value);
@@ -619,7 +620,7 @@ namespace DisplayWidgetCenter
                 {
                     if (RotationCombo.SelectedIndex == 4)
                     {
-                        SetAutoPivotStatus(true);
+                        SetAutoPivotStatus(false);
                     }
                 };
                 Dispatcher.Invoke(action);

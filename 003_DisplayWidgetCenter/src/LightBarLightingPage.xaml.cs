@@ -77,6 +77,7 @@ namespace DisplayWidgetCenter
             Dark
         }
         private AuraEffectId lightoffBackupId;
+        private AuraEffectId auraOffEffectId;
         private double lightoffBackupR;
         private double lightoffBackupG;
         private double lightoffBackupB;
@@ -1289,7 +1290,9 @@ namespace DisplayWidgetCenter
                         break;
                     case "AuraLightCB":
                         // The active effect is remembered before forcing Dark, so that re-checking
-                        // AuraLightCB can restore it through ResetEffect.
+                        // AuraLightCB can restore it through ResetEffect. Checking Dark runs
+                        // AuraEffect_Checked, which sets previousEffectId to Dark.
+                        auraOffEffectId = currentEffectId;
                         previousEffectId = currentEffectId;
                         AuraEffectDark.IsChecked = true;
                         SetEffectEnable(false);
@@ -1314,7 +1317,7 @@ namespace DisplayWidgetCenter
             {
                 return;
             }
-            switch (previousEffectId)
+            switch (auraOffEffectId)
             {
                 case AuraEffectId.Static:
                     AuraEffectStatic.IsChecked = true;
@@ -1442,8 +1445,8 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// This uses the effect that was active before the click. Moving between Cycle and Dark
         /// changes nothing. Moving into Cycle or Dark disables the colour controls. Moving out of
-        /// Cycle or Dark re-enables them and restores previousR/G/B. Moving between colour effects
-        /// leaves the controls as they are.
+        /// Cycle or Dark re-enables them and restores the colour recorded when they were disabled.
+        /// Moving between colour effects leaves the controls as they are.
         /// </summary>
         private void SetAuraSettingsByMode(AuraEffectId preMode)
         {
@@ -1471,7 +1474,7 @@ namespace DisplayWidgetCenter
                 SetColorREnable(true);
                 SetColorGEnable(true);
                 SetColorBEnable(true);
-                isBackupRGBValue(false);
+                isBackupRGBValue(true);
             }
         }
         private void isBackupRGBValue(bool isBackup)

@@ -33,7 +33,7 @@ namespace DisplayWidgetCenter
 
             // The system HDR state is read only while no loading overlay is shown. Otherwise
             // IsEnableHDR keeps its last value, and the comparison below may find nothing to do.
-            if ((Loading.Visibility == Visibility.Hidden) && (STDLoading.Visibility == Visibility.Hidden) && (ProArtLoading.Visibility == Visibility.Hidden))
+            if (this.Dispatcher.Invoke(() => (Loading.Visibility == Visibility.Hidden) && (STDLoading.Visibility == Visibility.Hidden) && (ProArtLoading.Visibility == Visibility.Hidden)))
                 DisplayVariables.IsEnableHDR = GetSystemHDRStatus();
 
             // Work happens only on a change of state. IsSetHDRDone is brought level at the end, so
@@ -82,9 +82,9 @@ namespace DisplayWidgetCenter
                                 Thread.Sleep(1500);
                                 status = vcpAPI.GetDisplayMode(hMonitor,ref currentMode, ref scalerVersion, DeviceStatus.Series);
                                 Log.Information("[DisplayWidgetCenter::CheckHDRPowerSavingStatus] Delay 1.5sec, Re-Read Previous Mode: " + currentMode.ToString() + ", " + status.ToString());
-                                if (((currentMode & 0xFF00) >> 8) != 15 && ((currentMode & 0xFF00) >> 8) != 16 &&
-                                    ((currentMode & 0xFF00) >> 8) != 17 && ((currentMode & 0xFF00) >> 8) != 18 &&
-                                    ((currentMode & 0xFF00) >> 8) != 19 && ((currentMode & 0xFF00) >> 8) != 20)
+                                if (((currentMode & 0xFF00) >> 8) == 15 || ((currentMode & 0xFF00) >> 8) == 16 ||
+                                    ((currentMode & 0xFF00) >> 8) == 17 || ((currentMode & 0xFF00) >> 8) == 18 ||
+                                    ((currentMode & 0xFF00) >> 8) == 19 || ((currentMode & 0xFF00) >> 8) == 20)
                                 {
                                     break;
                                 }
