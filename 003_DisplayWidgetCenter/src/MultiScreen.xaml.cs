@@ -860,7 +860,7 @@ namespace DisplayWidgetCenter
         #endregion
 
 
-        // Merged from MultiScreenLayout.xaml.cs: used by MultiScreen_cs.cs.
+        // Merged from MultiScreenLayout.xaml.cs: used by MultiScreen.LanguageAndKvm.cs.
         /// <summary>
         /// Maps a monitor input code to the name shown in the combo box. There is no entry for
         /// 0x19, so looking up 0x19 or any other unlisted code with the indexer throws
