@@ -58,8 +58,8 @@ namespace DisplayIpc
         /// <summary>
         /// Show the bubble window
         /// </summary>
-        // The wire names of the three values below are placeholders in this file's style: the first
-        // commit names the values but not their wire text.
+        // The wire names of the three values below are placeholders in this file's style: the wire
+        // text of these three is not known.
         [EnumMember(Value = "bubble_show")]
         BubbleShow,
 

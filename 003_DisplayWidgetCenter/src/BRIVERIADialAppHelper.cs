@@ -14,7 +14,7 @@ namespace DisplayWidgetCenter
     /// </summary>
     public static class BRIVERIADialAppHelper
     {
-        // Placeholder: the first commit doesn't name the tool kit's package.
+        // Placeholder: the tool kit's package name is not known.
         /// <summary>Part of the tool kit's package name that identifies it.</summary>
         public const string ToolKitPackageNamePart = "DialToolKit";
 

@@ -15,7 +15,7 @@ namespace DisplayWidgetCenter
     /// </summary>
     public static class BriveriaCNAccountHelper
     {
-        // Placeholder addresses: the real China account service is not in the first commit.
+        // Placeholder addresses: the real China account service is not known.
         private const string UserInfoUrl = "https://account.displaywidget.example.cn/oauth2/userinfo";
         private const string TokenUrl = "https://account.displaywidget.example.cn/oauth2/token";
 

@@ -234,8 +234,8 @@ namespace DisplayWidgetCenter
         VCPCode_Lum8BitRedGain = 0x16,
         VCPCode_Lum8BitGreenGain = 0x18,
         VCPCode_Lum8BitBlueGain = 0x1A,
-        // The maker's own dock codes are not in the first commit: placeholders until the real ones
-        // are known, each a code that no other member of this enum uses (0xA0-0xBB).
+        // The maker's own dock codes: placeholders until the real ones are known, each a code that
+        // no other member of this enum uses (0xA0-0xBB).
         VCPCode_UserDefinedMultiJoyset = 0xA0,
         VCPCode_LuminanceRed = 0xA1,
         VCPCode_LuminanceBlue = 0xA2,

@@ -15,7 +15,7 @@ namespace DisplayWidgetCenter
         PROART_SDR2020 = 9,
         PROART_P3 = 10,
         PROART_DICOM = 11,
-        PROART_BROADCAST = 12,  // placeholder: the first commit doesn't give this mode's value
+        PROART_BROADCAST = 12,  // placeholder: this mode's value is not known
         PROART_REC709 = 14,
         PROART_HDR10 = 0x14,
     }

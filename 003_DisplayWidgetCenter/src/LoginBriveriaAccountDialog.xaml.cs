@@ -14,7 +14,7 @@ namespace DisplayWidgetCenter
     /// </summary>
     public partial class LoginBriveriaAccountDialog : Window
     {
-        // Placeholder addresses and reply names: the real sign-in pages are not in the first commit.
+        // Placeholder addresses and reply names: the real sign-in pages are not known.
         private const string RedirectUrl = "https://account.displaywidget.example/signin/complete";
         private const string GlobalSignInUrl = "https://account.displaywidget.example/signin?redirect_uri=" + RedirectUrl;
         private const string ChinaSignInUrl = "https://account.displaywidget.example.cn/oauth2/authorize?response_type=token&redirect_uri=" + RedirectUrl;

@@ -5,8 +5,8 @@ namespace DisplayWidgetCenter
 {
     /// <summary>
     /// How an R1's USB network interface is recognised: a USB device of the maker's vendor id
-    /// (0B05, as the program's other USB devices) in the network class. The first commit names no
-    /// R1 product id, so any product id of that vendor on a network interface counts.
+    /// (0B05, as the program's other USB devices) in the network class. No R1 product id is
+    /// known, so any product id of that vendor on a network interface counts.
     /// </summary>
     public static class R1UsbDeviceIdentity
     {

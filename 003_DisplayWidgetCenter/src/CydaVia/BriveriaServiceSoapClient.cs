@@ -67,7 +67,7 @@ namespace CydaVia {
     }
 
     public partial class BriveriaServiceSoapClient : ClientBase<BriveriaServiceSoap>, BriveriaServiceSoap {
-        // Placeholder address: the real service address is not in the first commit.
+        // Placeholder address: the real service address is not known.
         private const string ServiceAddress = "https://account.displaywidget.example/BriveriaService.asmx";
 
         public enum EndpointConfiguration {

@@ -14,7 +14,7 @@ namespace DisplayWidgetCenter.CalibrationReport.ReportContent
     /// </summary>
     public static class FactoryReportHelper
     {
-        // Placeholder address and query: the real report service is not in the first commit.
+        // Placeholder address and query: the real report service is not known.
         public static string ReportUrl { get; set; } = "https://factory-report.example/api/color_report";
 
         private static readonly HttpClient Client = new HttpClient();
