@@ -781,7 +781,7 @@ namespace DisplayWidgetCenter
             return vcpAPI.SetCaliCtrlOControlMode(ptr, 0x0101); // PC mode
         }
 
-        // Merged from GameVisualPage.6.xaml.cs (older piece, left out of the build): callers in GameVisualPage.cs and GameVisualPage.PowerSavingStatus.cs.
+        // The frame rate boost and colour temperature groups: enable or lock their controls.
         public void GetSetFrameRateBoostGroup(bool isEnable)
         {
             if (isEnable == true)

@@ -23,8 +23,6 @@ namespace DisplayWidgetCenter
         Task<Dictionary<AirVisionVCPCode, DeviceValueInfo>> ReadAllValuesAsync();
     }
 
-    // Moved from IAirVisionDeviceProtocol.2.cs (left out of the build: its copies of IAirVisionDeviceProtocol
-    // and IAirVisionVCPProtocolHandler repeat the built ones with other return types).
     /// <summary>
     /// Enhanced interface for protocols supporting explicit connection management
     /// </summary>

@@ -860,7 +860,7 @@ namespace DisplayWidgetCenter
         #endregion
 
 
-        // Merged from MultiScreenLayout.xaml.cs: used by MultiScreen.LanguageAndKvm.cs.
+        // Used by the KVM input source lists in MultiScreen.LanguageAndKvm.cs.
         /// <summary>
         /// Maps a monitor input code to the name shown in the combo box. There is no entry for
         /// 0x19, so looking up 0x19 or any other unlisted code with the indexer throws
@@ -904,7 +904,6 @@ namespace DisplayWidgetCenter
         };
 
         #region Clsss
-        // Merged from MultiScreenLayout.xaml.cs (older piece, left out of the build): the full view model in place of the empty one.
         /// <summary>
         /// Holds one preview image for each of the twenty-five layout slots, ImageSource1 to
         /// ImageSource25. Each setter raises PropertyChanged with its own name, so a binding

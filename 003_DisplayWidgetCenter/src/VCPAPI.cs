@@ -3079,7 +3079,7 @@ namespace DisplayWidgetCenter
             IncreaseBrightness = 512,
         }
 
-        // Merged from VCPAPI.3.cs (older copy, left out of the build): members its callers still use.
+        // Language (0xCC), colour gains (0x16, 0x18, 0x1A), input (0x60), backlight (0x6B) and black levels (0x6C, 0x6E, 0x70).
         public bool SetLanguage(IntPtr hMonitor, uint dwNewValue)
         {
             return SetVCPFeatureInternal(hMonitor, 0xCC, dwNewValue);
@@ -3130,7 +3130,7 @@ namespace DisplayWidgetCenter
             return GetVCPFeatureInternal(hMonitor, 0x70, ref currentValue, ref maxValue);
         }
 
-        // Merged from VCPAPI.4.cs (older copy, left out of the build).
+        // Colour temperature (0x14).
         public bool GetColorTemp(IntPtr hMonitor, ref uint currentValue, ref uint maxValue)
         {
             bool result = false;
