@@ -1,6 +1,6 @@
 // What AiAdvisorPage answers the agent from CapabilityConfigManager: the model's configuration JSON
 // for a MonitorConfig request, and the VCP value for a MonitorCommand's text value. Needs
-// CapabilityConfigManager in the build (003 whole).
+// CapabilityConfigManager as built.
 using DisplayIpc;
 using Xunit;
 

@@ -1,6 +1,7 @@
-// Jobs 10-11 under Mono: the MCA02 dial (HidLibrary stand-in) driving the monitor over DDC/CI (dxva2
-// stand-in), and the light bar schedule's trigger. HotKeyClass, Gamepad and LightBarLightingPage
-// cannot be loaded by Mono (each holds a WPF type, directly or through DisplayManager).
+// The dial and light bar under Mono: the MCA02 dial (HidLibrary stand-in) driving the monitor over
+// DDC/CI (dxva2 stand-in), and the light bar schedule's trigger. HotKeyClass, Gamepad and
+// LightBarLightingPage cannot be loaded by Mono (each holds a WPF type, directly or through
+// DisplayManager).
 using System;
 using System.Linq;
 using System.Reflection;

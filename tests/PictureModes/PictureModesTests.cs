@@ -1,4 +1,4 @@
-// Picture modes, import/export, AI visual and app sync (issue 7), run against the dxva2 stand-in
+// Picture modes, import/export, AI visual and app sync, run against the dxva2 stand-in
 // (stubs/dxva2), which plays the monitor. GameVisualPage, GamePlusPage, EyeCarePage and
 // OLEDSettingsPage are WPF pages and are followed through the code, not run.
 using System;
@@ -109,7 +109,7 @@ namespace DisplayWidgetCenter.Tests.PictureModes
         }
 
         /// <summary>
-        /// A program's saved profile (issue 29) brings its own mode: the import skips 0xDC, so
+        /// A program's saved profile brings its own mode: the import skips 0xDC, so
         /// ProfileVCPHelper sets the file's mode (Racing, 5) first. The mode write reads
         /// DisplayVariables, hence the X display.
         /// </summary>

@@ -1,4 +1,4 @@
-// Virtual screen jobs, run without the VirtualScreen program: VirtualPeer stands in for it on
+// Virtual screen, run without the VirtualScreen program: VirtualPeer stands in for it on
 // "VirtualScreenPipe". Message-mode pipes don't run under Mono, so the peer is the service's pipe
 // server (set in its _pipeServer field) and feeds its replies to the service's own message handler.
 using System;
