@@ -57,7 +57,7 @@ namespace DisplayWidgetCenter
     /// <summary>
     /// Raises IntPtrUpdated on the calling thread, and handlers run synchronously.
     /// </summary>
-    public virtual void OnIntPtrUpdated(MainWindow.IntPtrEventArgs e) => this.IntPtrUpdated?.Invoke((object) this, e);
+    public virtual void OnIntPtrUpdated(MainWindow.IntPtrEventArgs e) => this.IntPtrUpdated?.Invoke(this, e);
 
     /// <summary>
     /// Order matters. InitialMethod must precede InitialUserConfig, SetDeviceListMask and
@@ -223,7 +223,7 @@ namespace DisplayWidgetCenter
       // The tick carries the generation the timer was created for, not the current one.
       this._resumeHidGateTimer.Tick += new EventHandler((_, __) => this.OnMca02HidResumeGraceElapsed(generation));
       this._resumeHidGateTimer.Start();
-      global::Serilog.Log.Information("[DisplayWidgetCenter::BeginMca02HidResumeGate] MCA02 HID event processing paused. Generation: {Generation}", (object) generation);
+      global::Serilog.Log.Information("[DisplayWidgetCenter::BeginMca02HidResumeGate] MCA02 HID event processing paused. Generation: {Generation}", generation);
     }
 
     /// <summary>
@@ -328,7 +328,7 @@ namespace DisplayWidgetCenter
       }
       // Written after the lock is released; WndProc reads this flag without the lock.
       Volatile.Write(ref this._isHidEventProcessingEnabled, 1);
-      global::Serilog.Log.Information("[DisplayWidgetCenter::OpenMca02HidGate] MCA02 HID event processing resumed. Generation: {Generation}", (object) generation);
+      global::Serilog.Log.Information("[DisplayWidgetCenter::OpenMca02HidGate] MCA02 HID event processing resumed. Generation: {Generation}", generation);
     }
 
     /// <summary>
@@ -527,7 +527,7 @@ namespace DisplayWidgetCenter
       if (UserVariables.UIsSetToDebugLog == 2U)
       {
         LogEncryptHelper.SetupDebugLog(logFileDir);
-        this.TitleName.Content = (object) "DisplayWidgetCenter(Debug)";
+        this.TitleName.Content = "DisplayWidgetCenter(Debug)";
       }
       else
         LogEncryptHelper.SetupInformationLog(logFileDir);
@@ -586,7 +586,7 @@ namespace DisplayWidgetCenter
     {
       // The tab page is shown first. The light-bar page is built eagerly because EnumDevice calls
       // it on every pass.
-      this.TabFrame.Navigate((object) this.pageTab);
+      this.TabFrame.Navigate(this.pageTab);
       this.pageLightBarEffect = new LightBarLightingPage(this);
       MainWindow.IspageAppSyncInitial = true;
       this.pageSystemSettings.InitialThemeMode();
@@ -628,7 +628,7 @@ namespace DisplayWidgetCenter
       R1LifecycleSnapshot lifecycleSnapshot = R1DeviceManager.Instance.GetSnapshot();
       if (flag)
       {
-        global::Serilog.Log.Information("[MainWindow::ReconcileR1LifecycleFromDisplayList] R1 detected from display enumeration: {Model}", (object) modelName);
+        global::Serilog.Log.Information("[MainWindow::ReconcileR1LifecycleFromDisplayList] R1 detected from display enumeration: {Model}", modelName);
         R1DeviceManager.Instance.OnR1HardwareArrivalAsync(modelName, "display enumeration");
       }
       else
@@ -660,7 +660,7 @@ namespace DisplayWidgetCenter
         // stays in place.
         if (new Version(fileVersion) != new Version("1.0.0.0"))
           return;
-        global::Serilog.Log.Warning("[MainWindow::EnsureStaleXrealSdkRemoved] Detected stale AirVisionService.exe v{Version}. Terminating and removing SDK folder.", (object) fileVersion);
+        global::Serilog.Log.Warning("[MainWindow::EnsureStaleXrealSdkRemoved] Detected stale AirVisionService.exe v{Version}. Terminating and removing SDK folder.", fileVersion);
         // The folder is deleted only if every service process has exited, because a running
         // executable keeps its files locked.
         if (!MainWindow.TerminateAirVisionServiceProcesses(3000))
@@ -698,7 +698,7 @@ namespace DisplayWidgetCenter
             bool exited = obj.WaitForExit(waitTimeoutMs);
             if (!exited)
               flag = false;
-            global::Serilog.Log.Information("[MainWindow::TerminateAirVisionServiceProcesses] Kill issued for AirVisionService.exe (PID={Pid}), exited={Exited}", (object) obj.Id, (object) exited);
+            global::Serilog.Log.Information("[MainWindow::TerminateAirVisionServiceProcesses] Kill issued for AirVisionService.exe (PID={Pid}), exited={Exited}", obj.Id, exited);
           }
           catch (Exception ex)
           {
@@ -798,7 +798,7 @@ namespace DisplayWidgetCenter
         DisplayVariables.IsBriveriaVCP = false;
         this.Dispatcher.Invoke((Action) (() =>
         {
-          this.MainFrame.Navigate((object) this.pageGamePlus);
+          this.MainFrame.Navigate(this.pageGamePlus);
           this.pageGameVisual.SetLoadingStyle(true);
         }));
         GameVisualPage.IsGetAllMonitorInputStatus = false;
@@ -979,7 +979,7 @@ namespace DisplayWidgetCenter
                 this.pageGameVisual.SetLanguageAndStringUI();
               this.IsLoadAndSet = false;
               this.pageGameVisual.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageGameVisual);
+              this.MainFrame.Navigate(this.pageGameVisual);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.GamePlus:
@@ -989,7 +989,7 @@ namespace DisplayWidgetCenter
                 this.pageGamePlus.SetLanguageAndStringUI();
               this.IsLoadAndSet = false;
               this.pageGamePlus.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageGamePlus);
+              this.MainFrame.Navigate(this.pageGamePlus);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.OLEDSettings:
@@ -999,7 +999,7 @@ namespace DisplayWidgetCenter
                 this.pageOLEDSettings.SetLanguageAndStringUI();
               this.IsLoadAndSet = false;
               this.pageOLEDSettings.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageOLEDSettings);
+              this.MainFrame.Navigate(this.pageOLEDSettings);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.EyeCare:
@@ -1009,43 +1009,43 @@ namespace DisplayWidgetCenter
                 this.pageEyeCare.SetLanguageAndStringUI();
               this.IsLoadAndSet = false;
               this.pageEyeCare.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageEyeCare);
+              this.MainFrame.Navigate(this.pageEyeCare);
               break;
             case MainWindow.ControlBehavior.SystemSettings:
               this.IsLoadAndSet = false;
               this.pageSystemSettings.PagePreNavigate(MainWindow.PresentMonitor.ptr, DisplayVariables.InputSource);
-              this.MainFrame.Navigate((object) this.pageSystemSettings);
+              this.MainFrame.Navigate(this.pageSystemSettings);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.MultiScreen:
               this.IsLoadAndSet = false;
               this.pageMultiScreen.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageMultiScreen);
+              this.MainFrame.Navigate(this.pageMultiScreen);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.HotKey:
               this.IsLoadAndSet = false;
               this.pageHotKeyPage.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageHotKeyPage);
+              this.MainFrame.Navigate(this.pageHotKeyPage);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.AdvancedSettings:
               this.IsLoadAndSet = false;
               this.pageAdvanceSettings.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageAdvanceSettings);
+              this.MainFrame.Navigate(this.pageAdvanceSettings);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.AppSync:
               this.IsLoadAndSet = false;
               this.pageAppSync.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageAppSync);
+              this.MainFrame.Navigate(this.pageAppSync);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.AiAdvisor:
               this.IsLoadAndSet = false;
               this.pageAiAdvisor.SyncLoginUser(this._loginUser);
               this.pageAiAdvisor.PagePreNavigate();
-              this.MainFrame.Navigate((object) this.pageAiAdvisor);
+              this.MainFrame.Navigate(this.pageAiAdvisor);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.ColorCalibration:
@@ -1062,13 +1062,13 @@ namespace DisplayWidgetCenter
                 this.pageOSDControl.SetLanguageAndStringUI();
               this.IsLoadAndSet = false;
               this.pageOSDControl.PagePreNavigate(MainWindow.PresentMonitor.ptr);
-              this.MainFrame.Navigate((object) this.pageOSDControl);
+              this.MainFrame.Navigate(this.pageOSDControl);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.ApplicationSettings:
               this.IsLoadAndSet = false;
               this.pageSystemSettings.PagePreNavigate(MainWindow.PresentMonitor.ptr, DisplayVariables.InputSource);
-              this.MainFrame.Navigate((object) this.pageSystemSettings);
+              this.MainFrame.Navigate(this.pageSystemSettings);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.DisplayBattery:
@@ -1078,7 +1078,7 @@ namespace DisplayWidgetCenter
                 this.pageDisplayBatterySettings.SetLanguageAndStringUI();
               this.IsLoadAndSet = false;
               this.pageDisplayBatterySettings.PagePreNavigate(MainWindow.PresentMonitor.ptr, (string) this.pageTab.MonitorName.SelectedItem);
-              this.MainFrame.Navigate((object) this.pageDisplayBatterySettings);
+              this.MainFrame.Navigate(this.pageDisplayBatterySettings);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.VirtualScreenSettings:
@@ -1094,7 +1094,7 @@ namespace DisplayWidgetCenter
               this.IsLoadAndSet = false;
               this.pageLightBarEffect.MainControlGrid.Visibility = Visibility.Visible;
               this.pageLightBarEffect.SetPresentDevice(LightBarVariables.LightBarSN);
-              this.MainFrame.Navigate((object) this.pageLightBarEffect);
+              this.MainFrame.Navigate(this.pageLightBarEffect);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.DeviceInfo:
@@ -1264,7 +1264,7 @@ namespace DisplayWidgetCenter
         this._featurePageInstance = new FeaturePage(this._sharedDeviceSettings, targetViewName);
       }
       
-      this.MainFrame.Navigate((object) this._featurePageInstance);
+      this.MainFrame.Navigate(this._featurePageInstance);
       
       // 更新 FeaturePage 的顯示內容
       if (this._featurePageInstance.DataContext is DynamicContentPageViewModel viewModel)
@@ -1292,7 +1292,7 @@ namespace DisplayWidgetCenter
         if (targetViewName == "GameAssistSettings")
           str = "GameAssist_Title";
 
-        OkCancelWindow okCancelWindow = new OkCancelWindow(this.Height, this.Width, OkCancelWindow.WindowId.VirtualScreenStopWindow, (string) DeviceStatus.DeviceLanguageDictionary[(object) str], (string) DeviceStatus.DeviceLanguageDictionary[(object) "VirtualScreenStopConfirmation_String"], false, 0);
+        OkCancelWindow okCancelWindow = new OkCancelWindow(this.Height, this.Width, OkCancelWindow.WindowId.VirtualScreenStopWindow, (string) DeviceStatus.DeviceLanguageDictionary[str], (string) DeviceStatus.DeviceLanguageDictionary["VirtualScreenStopConfirmation_String"], false, 0);
         // Modal; the prompt flag stays set until the dialog closes.
         okCancelWindow.ShowDialog();
         if (okCancelWindow.Result != OkCancelWindow.ButtonId.OK)
@@ -1323,12 +1323,12 @@ namespace DisplayWidgetCenter
       catch (Exception ex)
       {
         global::Serilog.Log.Error<string>(ex, "[MainWindow::StopVirtualScreenForViewAsync] Failed to stop Virtual Screen for {View}.", targetViewName);
-        new CompleteWindow(false, false, (RoutedEventHandler) null, this.Height, this.Width, (string) DeviceStatus.DeviceLanguageDictionary[(object) "VirtualScreenStopFailed_String"], (System.Windows.Controls.Grid) null)
+        new CompleteWindow(false, false, (RoutedEventHandler) null, this.Height, this.Width, (string) DeviceStatus.DeviceLanguageDictionary["VirtualScreenStopFailed_String"], (System.Windows.Controls.Grid) null)
         {
           Owner = (Window) this,
           WindowStartupLocation = WindowStartupLocation.CenterOwner,
           ButtonConfirm = {
-            Content = (object) (string) DeviceStatus.DeviceLanguageDictionary[(object) "Confirm_String"]
+            Content = (string) DeviceStatus.DeviceLanguageDictionary["Confirm_String"]
           }
         }.ShowDialog();
       }
@@ -1448,10 +1448,10 @@ namespace DisplayWidgetCenter
       // Reads the strings on the calling thread, then on the UI thread closes the first warning
       // window already open and shows a new one without blocking. The task completes when that
       // window closes.
-      string title = (string) DeviceStatus.DeviceLanguageDictionary[(object) "DDCCIWarningTitle_String"];
-      string msg1 = (string) DeviceStatus.DeviceLanguageDictionary[(object) "DDCCIWarningMessage1_String"];
-      string msg2 = (string) DeviceStatus.DeviceLanguageDictionary[(object) "DDCCIWarningMessage2_String"];
-      string msg3 = (string) DeviceStatus.DeviceLanguageDictionary[(object) "DDCCIWarningMessage3_String"];
+      string title = (string) DeviceStatus.DeviceLanguageDictionary["DDCCIWarningTitle_String"];
+      string msg1 = (string) DeviceStatus.DeviceLanguageDictionary["DDCCIWarningMessage1_String"];
+      string msg2 = (string) DeviceStatus.DeviceLanguageDictionary["DDCCIWarningMessage2_String"];
+      string msg3 = (string) DeviceStatus.DeviceLanguageDictionary["DDCCIWarningMessage3_String"];
       string message = msg1 + "\n\n\n" + msg2 + "\n\n" + msg3;
       // May be called off the UI thread; show the window on the UI thread.
       await await this.Dispatcher.InvokeAsync((Func<Task>) (async () =>
@@ -1799,7 +1799,7 @@ namespace DisplayWidgetCenter
       this.SetEnumDeviceToList(MainWindow.ListBehavior.Initial, this.displayManager.DisplayMask());
       this.SetTabButtonEnable(false);
       this.pageGameVisual.SetLoadingStyle(true);
-      this.MainFrame.Navigate((object) this.pageGameVisual);
+      this.MainFrame.Navigate(this.pageGameVisual);
       this.IsLoadAndSet = true;
       this.IsMaskEnable = false;
     }
@@ -1927,15 +1927,15 @@ namespace DisplayWidgetCenter
       this._isPowerSavingPromptShowing = true;
       try
       {
-        string title = (string) DeviceStatus.DeviceLanguageDictionary[(object) "PowerSettings_String"];
-        string msg = (string) DeviceStatus.DeviceLanguageDictionary[(object) "SwitchReminder_String"];
-        string confirm = (string) DeviceStatus.DeviceLanguageDictionary[(object) "Confirm_String"];
+        string title = (string) DeviceStatus.DeviceLanguageDictionary["PowerSettings_String"];
+        string msg = (string) DeviceStatus.DeviceLanguageDictionary["SwitchReminder_String"];
+        string confirm = (string) DeviceStatus.DeviceLanguageDictionary["Confirm_String"];
         if (DeviceStatus.Series == ProductLine.MainStream || DeviceStatus.Series == ProductLine.ProArt)
-          msg = (string) DeviceStatus.DeviceLanguageDictionary[(object) "MainStreamSwitchReminder_String"];
+          msg = (string) DeviceStatus.DeviceLanguageDictionary["MainStreamSwitchReminder_String"];
 
         OkCancelWindow popup = new OkCancelWindow(this.Height, this.Width,
           OkCancelWindow.WindowId.PowerSettingWindow, title, msg, false, 0);
-        popup.ButtonOk.Content = (object) confirm;
+        popup.ButtonOk.Content = confirm;
         if (Utils.IsMainWindowPositionValid())
         {
           popup.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -2432,7 +2432,7 @@ namespace DisplayWidgetCenter
       // failure is logged and rethrown, which fails the constructor.
       try
       {
-        this.notifyIcon.BalloonTipText = (string) DeviceStatus.DeviceLanguageDictionary[(object) "BalloonTip_String"];
+        this.notifyIcon.BalloonTipText = (string) DeviceStatus.DeviceLanguageDictionary["BalloonTip_String"];
         this.notifyIcon.Text = " BRIVERIA DisplayWidget Center ";
         string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "briveria_display_widget_center_app_icon_256.ico");
         this.notifyIcon.Icon = new System.Drawing.Icon(path);
@@ -2462,7 +2462,7 @@ namespace DisplayWidgetCenter
       this.notifyIcon.ContextMenuStrip = contextMenuStrip;
     }
 
-    private string GetLocalizedExitText() => (string) DeviceStatus.DeviceLanguageDictionary[(object) "EndProcess_String"];
+    private string GetLocalizedExitText() => (string) DeviceStatus.DeviceLanguageDictionary["EndProcess_String"];
 
     private void OnNotifyIconSingleClick(object sender, System.Windows.Forms.MouseEventArgs e)
     {
@@ -2641,12 +2641,12 @@ namespace DisplayWidgetCenter
       if (this._loginUser.LoginUser == "")
       {
         MainWindow.IsUserLogin = false;
-        this.Button_Login.Content = (object) (string) DeviceStatus.DeviceLanguageDictionary[(object) "Login_String"];
+        this.Button_Login.Content = (string) DeviceStatus.DeviceLanguageDictionary["Login_String"];
       }
       else
       {
         MainWindow.IsUserLogin = true;
-        this.Button_Login.Content = (object) this._loginUser.LoginUser;
+        this.Button_Login.Content = this._loginUser.LoginUser;
       }
     }
 
