@@ -3,7 +3,6 @@ using DisplayWidgetCenter.GameAssistSettings;
 using Microsoft.Win32;
 using BriveriaDisplayMonitorInfoCLR;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -610,7 +609,7 @@ namespace DisplayWidgetCenter
           return true;
         }
       }
-      modelName = (string) null;
+      modelName = null;
       return false;
     }
 
@@ -624,7 +623,7 @@ namespace DisplayWidgetCenter
       // The stale SDK check runs before any R1 arrival is reported.
       MainWindow.EnsureStaleXrealSdkRemoved();
       string modelName;
-      bool flag = MainWindow.TryGetR1ModelName((IEnumerable<string>) displayDeviceList, out modelName);
+      bool flag = MainWindow.TryGetR1ModelName(displayDeviceList, out modelName);
       R1LifecycleSnapshot lifecycleSnapshot = R1DeviceManager.Instance.GetSnapshot();
       if (flag)
       {
@@ -1323,7 +1322,7 @@ namespace DisplayWidgetCenter
       catch (Exception ex)
       {
         global::Serilog.Log.Error<string>(ex, "[MainWindow::StopVirtualScreenForViewAsync] Failed to stop Virtual Screen for {View}.", targetViewName);
-        new CompleteWindow(false, false, (RoutedEventHandler) null, this.Height, this.Width, (string) DeviceStatus.DeviceLanguageDictionary["VirtualScreenStopFailed_String"], (System.Windows.Controls.Grid) null)
+        new CompleteWindow(false, false, null, this.Height, this.Width, (string) DeviceStatus.DeviceLanguageDictionary["VirtualScreenStopFailed_String"], null)
         {
           Owner = (Window) this,
           WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -1763,7 +1762,7 @@ namespace DisplayWidgetCenter
         {
           if (behavior != MainWindow.ListBehavior.Add)
             return;
-          IList<string> stringList = this.Dispatcher.Invoke<IList<string>>((Func<IList<string>>) (() => (IList<string>) ((IEnumerable) this.pageTab.MonitorName.ItemsSource).Cast<string>().ToList<string>()));
+          IList<string> stringList = this.Dispatcher.Invoke(() => this.pageTab.MonitorName.ItemsSource.Cast<string>().ToList());
           // If the placeholder is in the list, the added entries replace the whole list and are
           // numbered from 1. Otherwise numbering continues after the existing entries. Example:
           // with two entries listed, light bar "X" becomes "3.X".
@@ -1777,7 +1776,7 @@ namespace DisplayWidgetCenter
           {
             for (int index = 0; index < deviceList.Count; ++index)
               deviceList[index] = $"{stringList.Count + index + 1}.{deviceList[index]}";
-            IList<string> list = (IList<string>) stringList.Concat<string>((IEnumerable<string>) deviceList).ToList<string>();
+            IList<string> list = stringList.Concat(deviceList).ToList();
             this.Dispatcher.Invoke((Action) (() => this.pageTab.SetEnumeratedDeviceList(list)));
           }
         }
@@ -2367,8 +2366,8 @@ namespace DisplayWidgetCenter
       // the height check lifts it to 307, about 480.4 wide.
       double num1 = 480.0;
       double num2 = 307.0;
-      double resizeX = e.GetPosition((IInputElement) tag).X;
-      double resizeY = e.GetPosition((IInputElement) tag).Y;
+      double resizeX = e.GetPosition(tag).X;
+      double resizeY = e.GetPosition(tag).Y;
       rectangle.CaptureMouse();
       switch (rectangle.Name.ToLower())
       {
