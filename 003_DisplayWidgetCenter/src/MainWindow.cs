@@ -2360,69 +2360,57 @@ namespace DisplayWidgetCenter
     {
       if (!this.ResizeInProcess)
         return;
-      if (!(sender is Rectangle rectangle) || !(rectangle.Tag is Window tag))
+      if (!(sender is Rectangle rectangle) || !(rectangle.Tag is Window window))
         return;
       // Minimum size is 480 wide by 307 high. Example: a width below 480 snaps to 480×306.75, then
       // the height check lifts it to 307, about 480.4 wide.
-      double num1 = 480.0;
-      double num2 = 307.0;
-      double resizeX = e.GetPosition(tag).X;
-      double resizeY = e.GetPosition(tag).Y;
+      double minWidth = 480.0;
+      double minHeight = 307.0;
+      double resizeX = e.GetPosition(window).X;
+      double resizeY = e.GetPosition(window).Y;
       rectangle.CaptureMouse();
       switch (rectangle.Name.ToLower())
       {
         case "topleftsizegrip":
-          double resizeX1 = resizeX - 5.0;
-          tag.Left = (tag.Left + resizeX1);
-          double width1 = tag.Width - resizeX1;
-          double num3 = width1 / this.aspectRatio;
+          double topLeftShiftX = resizeX - 5.0;
+          window.Left = window.Left + topLeftShiftX;
+          resizeX = window.Width - topLeftShiftX;
+          resizeY = resizeX / this.aspectRatio;
           // The top moves so the bottom edge stays where it was.
-          tag.Top = (tag.Top + tag.Height - num3);
-          resizeX = width1;
-          resizeY = num3;
+          window.Top = window.Top + window.Height - resizeY;
           break;
         case "toprightsizegrip":
-          double resizeY1 = resizeY - 5.0;
-          tag.Top = (tag.Top + resizeY1);
-          double height1 = tag.Height - resizeY1;
-          double width2 = height1 * this.aspectRatio;
-          resizeX = width2;
-          resizeY = height1;
+          double topRightShiftY = resizeY - 5.0;
+          window.Top = window.Top + topRightShiftY;
+          resizeY = window.Height - topRightShiftY;
+          resizeX = resizeY * this.aspectRatio;
           break;
         case "bottomleftsizegrip":
-          double resizeX2 = resizeX - 5.0;
-          tag.Left = (tag.Left + resizeX2);
-          double width3 = tag.Width - resizeX2;
-          double num4 = width3 / this.aspectRatio;
-          resizeX = width3;
-          resizeY = num4;
+          double bottomLeftShiftX = resizeX - 5.0;
+          window.Left = window.Left + bottomLeftShiftX;
+          resizeX = window.Width - bottomLeftShiftX;
+          resizeY = resizeX / this.aspectRatio;
           break;
         case "bottomrightsizegrip":
           // Example: the cursor at X = 700 gives width 705 and height 705 / 1.5648 ≈ 450.5.
-          double num5 = resizeX + 5.0;
-          double num6 = num5 / this.aspectRatio;
-          resizeX = num5;
-          resizeY = num6;
+          resizeX += 5.0;
+          resizeY = resizeX / this.aspectRatio;
           break;
       }
-      if (resizeX < num1)
+      if (resizeX < minWidth)
       {
-        double num7 = num1;
-        double num8 = num7 / this.aspectRatio;
-        resizeX = num7;
-        resizeY = num8;
+        resizeX = minWidth;
+        resizeY = resizeX / this.aspectRatio;
       }
-      if (resizeY < num2)
+      if (resizeY < minHeight)
       {
-        double height2 = num2;
-        double width4 = height2 * this.aspectRatio;
-        resizeX = width4;
-        resizeY = height2;
+        resizeY = minHeight;
+        resizeX = resizeY * this.aspectRatio;
       }
       if (resizeX <= 0.0 || resizeY <= 0.0)
         return;
-      tag.Width = (resizeX);
-      tag.Height = (resizeY);
+      window.Width = resizeX;
+      window.Height = resizeY;
     }
 
     private void CreateNotifyIconMenu()
