@@ -430,11 +430,11 @@ namespace DisplayWidgetCenter
     private async Task StartEnumProcess()
     {
       object lockObject = this._lock;
-      bool flag = false;
+      bool lockTaken = false;
       CancellationTokenSource cts;
       try
       {
-        Monitor.Enter(lockObject, ref flag);
+        Monitor.Enter(lockObject, ref lockTaken);
         // The earlier enumeration notices the cancel only at the two checkpoints inside
         // EnumDevice.
         if (this._cts != null)
@@ -444,7 +444,7 @@ namespace DisplayWidgetCenter
       }
       finally
       {
-        if (flag)
+        if (lockTaken)
           Monitor.Exit(lockObject);
       }
       try
@@ -453,11 +453,10 @@ namespace DisplayWidgetCenter
       }
       finally
       {
-        lockObject = this._lock;
-        flag = false;
+        lockTaken = false;
         try
         {
-          Monitor.Enter(lockObject, ref flag);
+          Monitor.Enter(lockObject, ref lockTaken);
           // Cleared only if no newer enumeration has taken over the field.
           if (this._cts == cts)
             this._cts = (CancellationTokenSource) null;
@@ -465,7 +464,7 @@ namespace DisplayWidgetCenter
         }
         finally
         {
-          if (flag)
+          if (lockTaken)
             Monitor.Exit(lockObject);
         }
       }
@@ -833,7 +832,6 @@ namespace DisplayWidgetCenter
       }
       finally
       {
-        lockObject = this._reEnumLock;
         lockTaken = false;
         try
         {
