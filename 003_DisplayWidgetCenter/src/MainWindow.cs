@@ -622,9 +622,9 @@ namespace DisplayWidgetCenter
       // The stale SDK check runs before any R1 arrival is reported.
       MainWindow.EnsureStaleXrealSdkRemoved();
       string modelName;
-      bool flag = MainWindow.TryGetR1ModelName(displayDeviceList, out modelName);
+      bool hasR1 = MainWindow.TryGetR1ModelName(displayDeviceList, out modelName);
       R1LifecycleSnapshot lifecycleSnapshot = R1DeviceManager.Instance.GetSnapshot();
-      if (flag)
+      if (hasR1)
       {
         global::Serilog.Log.Information("[MainWindow::ReconcileR1LifecycleFromDisplayList] R1 detected from display enumeration: {Model}", modelName);
         R1DeviceManager.Instance.OnR1HardwareArrivalAsync(modelName, "display enumeration");
@@ -685,27 +685,27 @@ namespace DisplayWidgetCenter
     private static bool TerminateAirVisionServiceProcesses(int waitTimeoutMs)
     {
       Process[] processesByName = Process.GetProcessesByName("AirVisionService");
-      bool flag = true;
-      foreach (Process obj in processesByName)
+      bool allExited = true;
+      foreach (Process process in processesByName)
       {
-        using (obj)
+        using (process)
         {
           try
           {
-            obj.Kill();
-            bool exited = obj.WaitForExit(waitTimeoutMs);
+            process.Kill();
+            bool exited = process.WaitForExit(waitTimeoutMs);
             if (!exited)
-              flag = false;
-            global::Serilog.Log.Information("[MainWindow::TerminateAirVisionServiceProcesses] Kill issued for AirVisionService.exe (PID={Pid}), exited={Exited}", obj.Id, exited);
+              allExited = false;
+            global::Serilog.Log.Information("[MainWindow::TerminateAirVisionServiceProcesses] Kill issued for AirVisionService.exe (PID={Pid}), exited={Exited}", process.Id, exited);
           }
           catch (Exception ex)
           {
-            global::Serilog.Log.Error($"[MainWindow::TerminateAirVisionServiceProcesses] Error killing AirVisionService.exe (PID={{Pid}}): {ex}", obj.Id);
-            flag = false;
+            global::Serilog.Log.Error($"[MainWindow::TerminateAirVisionServiceProcesses] Error killing AirVisionService.exe (PID={{Pid}}): {ex}", process.Id);
+            allExited = false;
           }
         }
       }
-      return flag;
+      return allExited;
     }
 
     /// <summary>
@@ -1760,11 +1760,11 @@ namespace DisplayWidgetCenter
         {
           if (behavior != MainWindow.ListBehavior.Add)
             return;
-          IList<string> stringList = this.Dispatcher.Invoke(() => this.pageTab.MonitorName.ItemsSource.Cast<string>().ToList());
+          IList<string> listedNames = this.Dispatcher.Invoke(() => this.pageTab.MonitorName.ItemsSource.Cast<string>().ToList());
           // If the placeholder is in the list, the added entries replace the whole list and are
           // numbered from 1. Otherwise numbering continues after the existing entries. Example:
           // with two entries listed, light bar "X" becomes "3.X".
-          if (stringList.Contains("No Support Device") && deviceList.Count != 0)
+          if (listedNames.Contains("No Support Device") && deviceList.Count != 0)
           {
             for (int index = 0; index < deviceList.Count; ++index)
               deviceList[index] = $"{index + 1}.{deviceList[index]}";
@@ -1773,9 +1773,9 @@ namespace DisplayWidgetCenter
           else
           {
             for (int index = 0; index < deviceList.Count; ++index)
-              deviceList[index] = $"{stringList.Count + index + 1}.{deviceList[index]}";
-            IList<string> list = stringList.Concat(deviceList).ToList();
-            this.Dispatcher.Invoke((Action) (() => this.pageTab.SetEnumeratedDeviceList(list)));
+              deviceList[index] = $"{listedNames.Count + index + 1}.{deviceList[index]}";
+            IList<string> allNames = listedNames.Concat(deviceList).ToList();
+            this.Dispatcher.Invoke((Action) (() => this.pageTab.SetEnumeratedDeviceList(allNames)));
           }
         }
       }
