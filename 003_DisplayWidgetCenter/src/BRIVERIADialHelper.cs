@@ -39,7 +39,7 @@ namespace DisplayWidgetCenter
         /// Values 1 to 3 are the bytes written and read for the radial interface setting.
         /// Calibration is only mapped when reading, and None marks an unknown type.
         /// </summary>
-        public enum DailInterface
+        public enum DialInterface
         {
             Microsoft_Radial = 1,
             BRIVERIA_Radial = 2,
@@ -84,9 +84,9 @@ namespace DisplayWidgetCenter
         /// found and queried, and also when a query fails.
         /// </summary>
         public static bool IsHIDDeviceExist = false;
-        public static string DailUuid = string.Empty;
-        public static string DailFW = string.Empty;
-        public static int DailMode = 0;
+        public static string DialUuid = string.Empty;
+        public static string DialFW = string.Empty;
+        public static int DialMode = 0;
         public static int VibrationStatus = 0;
 
         public static BRIVERIADialHelper Instance
@@ -94,7 +94,7 @@ namespace DisplayWidgetCenter
             get
             {
                 // The same _lock also serializes initialization, disconnect,
-                // StartMonitoringHIDDevice and ChangeDailType.
+                // StartMonitoringHIDDevice and ChangeDialType.
                 lock (_lock)
                 {
                     if (_instance == null)
@@ -140,12 +140,12 @@ namespace DisplayWidgetCenter
         /// report ProcessReport decodes.
         /// </summary>
         private byte curReport_ID = CaliContrOReport_ID;
-        private BRIVERIADialHelper.DailInterface currentDailType = BRIVERIADialHelper.DailInterface.CaliContrO;
+        private BRIVERIADialHelper.DialInterface currentDialType = BRIVERIADialHelper.DialInterface.CaliContrO;
         /// <summary>
-        /// Starts as None so the first ChangeDailType always writes the mode to the dial, even if
+        /// Starts as None so the first ChangeDialType always writes the mode to the dial, even if
         /// the dial already uses it.
         /// </summary>
-        private BRIVERIADialHelper.DailInterface previousDailType = BRIVERIADialHelper.DailInterface.None;
+        private BRIVERIADialHelper.DialInterface previousDialType = BRIVERIADialHelper.DialInterface.None;
         private BRIVERIADialHelper()
         {
         }
@@ -205,51 +205,51 @@ namespace DisplayWidgetCenter
         }
 
 
-        public DailType GetCurrentDailType()
+        public DialType GetCurrentDialType()
         {
             try
             {
                 // A known cached type is returned without touching the device. The cast relies on
-                // DailType using the same numbers as DailInterface.
-                if (currentDailType != DailInterface.None)
+                // DialType using the same numbers as DialInterface.
+                if (currentDialType != DialInterface.None)
                 {
-                    return (DailType)currentDailType;
+                    return (DialType)currentDialType;
                 }
                 // Feature exchanges need the handle reopened with no input read pending, so the
                 // read loop is stopped here and restarted after the query.
                 PauseMonitoring();
                 int type = GetControlInterface();
 
-                DailType dailType = OSDControlManager.DailType.None;
+                DialType dialType = OSDControlManager.DialType.None;
 
                 // Any value other than 1 to 4, including 0 from a failed read, yields
-                // DailType.None.
+                // DialType.None.
                 switch (type)
                 {
                     case 1:
-                        dailType = OSDControlManager.DailType.Microsoft_Radial;
+                        dialType = OSDControlManager.DialType.Microsoft_Radial;
                         break;
                     case 2:
-                        dailType = OSDControlManager.DailType.BRIVERIA_Radial;
+                        dialType = OSDControlManager.DialType.BRIVERIA_Radial;
                         break;
                     case 3:
-                        dailType = OSDControlManager.DailType.CaliContrO;
+                        dialType = OSDControlManager.DialType.CaliContrO;
                         break;
                     case 4:
-                        dailType = OSDControlManager.DailType.Calibration;
+                        dialType = OSDControlManager.DialType.Calibration;
                         break;
                 }
                 StartMonitoring();
-                return dailType;
+                return dialType;
             }
             catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::GetCurrentDailType] Error: " + ex.ToString());
-                return DailType.None;
+                Log.Error("[DisplayWidgetCenter::GetCurrentDialType] Error: " + ex.ToString());
+                return DialType.None;
             }
         }
 
-        public void ChangeDailType(DailType dailInterface)
+        public void ChangeDialType(DialType dialInterface)
         {
             try
             {
@@ -259,56 +259,56 @@ namespace DisplayWidgetCenter
                 {
                     if (!isInitialized)
                         return;
-                    // Calibration and None have no case, so currentDailType keeps its old value
+                    // Calibration and None have no case, so currentDialType keeps its old value
                     // and no command is sent for them.
-                    switch (dailInterface)
+                    switch (dialInterface)
                     {
-                        case DailType.Microsoft_Radial:
-                            currentDailType = DailInterface.Microsoft_Radial;
+                        case DialType.Microsoft_Radial:
+                            currentDialType = DialInterface.Microsoft_Radial;
                             break;
-                        case DailType.BRIVERIA_Radial:
-                            currentDailType = DailInterface.BRIVERIA_Radial;
+                        case DialType.BRIVERIA_Radial:
+                            currentDialType = DialInterface.BRIVERIA_Radial;
                             break;
-                        case DailType.CaliContrO:
-                            currentDailType = DailInterface.CaliContrO;
+                        case DialType.CaliContrO:
+                            currentDialType = DialInterface.CaliContrO;
                             break;
                     }
                     // Only a change from the last requested type is written, which avoids a
                     // needless close and reopen of the handle.
-                    if (previousDailType != currentDailType)
+                    if (previousDialType != currentDialType)
                     {
-                        previousDailType = currentDailType;
-                        CheckSetDialType(currentDailType);
+                        previousDialType = currentDialType;
+                        CheckSetDialType(currentDialType);
                     }
                 }
             }
             catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::ChangeDailType] Error: " + ex.ToString());
+                Log.Error("[DisplayWidgetCenter::ChangeDialType] Error: " + ex.ToString());
             }
         }
 
-        private void CheckSetDialType(DailInterface curType)
+        private void CheckSetDialType(DialInterface curType)
         {
             try
             {
-                Log.Information("[DisplayWidgetCenter::CheckSetDialType] Dail type changed to: " + curType.ToString());
+                Log.Information("[DisplayWidgetCenter::CheckSetDialType] Dial type changed to: " + curType.ToString());
                 // Closing the handle ends the pending input read; the reopened handle then carries
                 // the feature write.
                 PauseMonitoring();
                 switch (curType)
                 {
-                    case DailInterface.Microsoft_Radial:
+                    case DialInterface.Microsoft_Radial:
                         SetControlInterface(1);
                         // curReport_ID follows the mode so it matches the input report the dial
                         // sends next.
                         curReport_ID = MicrosoftReport_ID;
                         break;
-                    case DailInterface.BRIVERIA_Radial:
+                    case DialInterface.BRIVERIA_Radial:
                         SetControlInterface(2);
                         curReport_ID = BRIVERIAReport_ID;
                         break;
-                    case DailInterface.CaliContrO:
+                    case DialInterface.CaliContrO:
                         SetControlInterface(3);
                         curReport_ID = CaliContrOReport_ID;
                         break;
@@ -340,7 +340,7 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Returns the value cached by GetDailInfo or the last SetVibration, not a fresh read.
+        /// Returns the value cached by GetDialInfo or the last SetVibration, not a fresh read.
         /// </summary>
         public int GetCurrentVibrationStatus()
         {
@@ -393,13 +393,13 @@ namespace DisplayWidgetCenter
                 // Routing is set back to the PC before the info reads. A 0 is written only when
                 // the dial reports exactly 1.
                 GetSetSidebandLevelToPC();
-                GetDailInfo();
+                GetDialInfo();
                 // The model name is fixed and not read from the dial. Success is returned even
                 // when the info reads came back empty.
                 HIDDeviceVariables.ModelName = "CaliContrO MCA02";
-                HIDDeviceVariables.SerialNumber = DailUuid;
-                HIDDeviceVariables.FWVersion = DailFW;
-                HIDDeviceVariables.Mode = DailMode.ToString();
+                HIDDeviceVariables.SerialNumber = DialUuid;
+                HIDDeviceVariables.FWVersion = DialFW;
+                HIDDeviceVariables.Mode = DialMode.ToString();
                 IsHIDDeviceExist = true;
                 IsConnected = true;
 
@@ -832,13 +832,13 @@ namespace DisplayWidgetCenter
         }
         /// <summary>
         /// Six exchanges of at least 100 ms each, so this takes about 600 ms. GetControlInterface
-        /// also refreshes currentDailType.
+        /// also refreshes currentDialType.
         /// </summary>
-        private void GetDailInfo()
+        private void GetDialInfo()
         {
-            DailUuid = GetUuid();
-            DailFW = GetFW();
-            DailMode = GetControlInterface();
+            DialUuid = GetUuid();
+            DialFW = GetFW();
+            DialMode = GetControlInterface();
             VibrationStatus = GetVibration();
         }
 
@@ -925,7 +925,7 @@ namespace DisplayWidgetCenter
                     laststringhex += " " + tmpuuid[i].ToString("X2");
                 }
 
-                Log.Information($"[DisplayWidgetCenter::GetUuid] Dail Uuid: {laststringhex}");
+                Log.Information($"[DisplayWidgetCenter::GetUuid] Dial Uuid: {laststringhex}");
                 return laststringhex;
             }
             catch (Exception ex)
@@ -961,7 +961,7 @@ namespace DisplayWidgetCenter
                 }
                 laststringhex = ConvertToAsciiStrings(laststring);
 
-                Log.Information($"[DisplayWidgetCenter::GetFW] Dail FWVersion: {laststringhex}");
+                Log.Information($"[DisplayWidgetCenter::GetFW] Dial FWVersion: {laststringhex}");
                 return laststringhex;
             }
             catch (Exception ex)
@@ -973,7 +973,7 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Needs an open handle with no input read pending. Returns the raw interface byte, or 0
-        /// when no reply comes; only 1 to 3 update currentDailType.
+        /// when no reply comes; only 1 to 3 update currentDialType.
         /// </summary>
         public int GetControlInterface()
         {
@@ -1002,19 +1002,19 @@ namespace DisplayWidgetCenter
                 switch (interfaceValue)
                 {
                     case 1:
-                        currentDailType = DailInterface.Microsoft_Radial;
+                        currentDialType = DialInterface.Microsoft_Radial;
                         break;
 
                     case 2:
-                        currentDailType = DailInterface.BRIVERIA_Radial;
+                        currentDialType = DialInterface.BRIVERIA_Radial;
                         break;
 
                     case 3:
-                        currentDailType = DailInterface.CaliContrO;
+                        currentDialType = DialInterface.CaliContrO;
                         break;
                 }
 
-                Log.Information($"[DisplayWidgetCenter::GetControlInterface] Dail ControlInterface: {readbuf[3]}");
+                Log.Information($"[DisplayWidgetCenter::GetControlInterface] Dial ControlInterface: {readbuf[3]}");
                 return readbuf[3];
             }
             catch (Exception ex)
@@ -1026,9 +1026,9 @@ namespace DisplayWidgetCenter
 
 
         /// <summary>
-        /// The cached type, DailMode and HIDDeviceVariables.Mode take the requested value with no
-        /// read-back. Values outside 1 to 3 still reach the dial and DailMode but leave
-        /// currentDailType unchanged. CheckSetDialType pauses monitoring before calling this.
+        /// The cached type, DialMode and HIDDeviceVariables.Mode take the requested value with no
+        /// read-back. Values outside 1 to 3 still reach the dial and DialMode but leave
+        /// currentDialType unchanged. CheckSetDialType pauses monitoring before calling this.
         /// </summary>
         public void SetControlInterface(int interfaceValue)
         {
@@ -1042,17 +1042,17 @@ namespace DisplayWidgetCenter
                 switch (interfaceValue)
                 {
                     case 1:
-                        currentDailType = DailInterface.Microsoft_Radial;
+                        currentDialType = DialInterface.Microsoft_Radial;
                         break;
                     case 2:
-                        currentDailType = DailInterface.BRIVERIA_Radial;
+                        currentDialType = DialInterface.BRIVERIA_Radial;
                         break;
                     case 3:
-                        currentDailType = DailInterface.CaliContrO;
+                        currentDialType = DialInterface.CaliContrO;
                         break;
                 }
-                DailMode = interfaceValue;
-                HIDDeviceVariables.Mode = DailMode.ToString();
+                DialMode = interfaceValue;
+                HIDDeviceVariables.Mode = DialMode.ToString();
             }
             catch (Exception ex)
             {
@@ -1147,7 +1147,7 @@ namespace DisplayWidgetCenter
                 {
                     return 0;
                 }
-                Log.Information($"[DisplayWidgetCenter::GetControlInterface] Dail ControlInterface: {readbuf[3]}");
+                Log.Information($"[DisplayWidgetCenter::GetControlInterface] Dial ControlInterface: {readbuf[3]}");
                 return readbuf[3];
             }
             catch (Exception ex)

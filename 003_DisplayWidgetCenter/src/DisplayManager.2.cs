@@ -466,7 +466,7 @@ namespace DisplayWidgetCenter
                                         {
                                             // Switches the dial control to the PC only for "pa"
                                             // models whose capability lists VCP 0f.
-                                            CheckSetDailControlMode(temp.PhyMonitorIntptr);
+                                            CheckSetDialControlMode(temp.PhyMonitorIntptr);
                                         }
 
                                         // A capability model of "proartdisplay" is generic, so the
@@ -794,7 +794,7 @@ namespace DisplayWidgetCenter
                                             GetDWCSupportStatus(tempEdidModelNameClone, tempEdidSerialNumberClone, MCCSList, temp.PhyMonitorIntptr);
                                             if (isSupportProArtCaliCtrlOControlMode)
                                             {
-                                                CheckSetDailControlMode(temp.PhyMonitorIntptr);
+                                                CheckSetDialControlMode(temp.PhyMonitorIntptr);
                                             }
                                         }
                                         else
@@ -1152,11 +1152,11 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Switches the dial control to the PC only when the monitor currently holds it.
         /// </summary>
-        private void CheckSetDailControlMode(IntPtr ptr)
+        private void CheckSetDialControlMode(IntPtr ptr)
         {
-            if (IsDailControledByMonitor(ptr))
+            if (IsDialControlledByMonitor(ptr))
             {
-                SetDailControlModeToPC(ptr);
+                SetDialControlModeToPC(ptr);
             }
         }
 
@@ -1164,7 +1164,7 @@ namespace DisplayWidgetCenter
         /// Makes up to 4 reads (i from 0 to 3). If all fail, current and maximum stay 0 and the
         /// result is false.
         /// </summary>
-        private bool IsDailControledByMonitor(IntPtr ptr)
+        private bool IsDialControlledByMonitor(IntPtr ptr)
         {
             uint current = 0, maximum = 0;
 
@@ -1199,9 +1199,9 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Writes 257, the same value IsDailControledByMonitor requires as the maximum.
+        /// Writes 257, the same value IsDialControlledByMonitor requires as the maximum.
         /// </summary>
-        private bool SetDailControlModeToPC(IntPtr ptr)
+        private bool SetDialControlModeToPC(IntPtr ptr)
         {
             return vcpAPI.SetCaliCtrlOControlMode(ptr, 257u);
         }

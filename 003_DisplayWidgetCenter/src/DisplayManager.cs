@@ -537,7 +537,7 @@ namespace DisplayWidgetCenter
                                             // display.
                                             if (isSupportProArtCaliCtrlOControlMode)
                                             {
-                                                CheckSetDailControlMode(currentDeviceInfoToDDC.PhyMonitorIntptr);
+                                                CheckSetDialControlMode(currentDeviceInfoToDDC.PhyMonitorIntptr);
                                             }
 
                                             // When the capability model field holds the generic
@@ -918,7 +918,7 @@ namespace DisplayWidgetCenter
 
                                                 if (isSupportProArtCaliCtrlOControlMode)
                                                 {
-                                                    CheckSetDailControlMode(currentDeviceInfoToDDC.PhyMonitorIntptr);
+                                                    CheckSetDialControlMode(currentDeviceInfoToDDC.PhyMonitorIntptr);
                                                 }
                                             }
                                             else
@@ -1281,11 +1281,11 @@ namespace DisplayWidgetCenter
             return false;
         }
 
-        private void CheckSetDailControlMode(IntPtr ptr)
+        private void CheckSetDialControlMode(IntPtr ptr)
         {
-            if (IsDailControledByMonitor(ptr))
+            if (IsDialControlledByMonitor(ptr))
             {
-                SetDailControlModeToPC(ptr);
+                SetDialControlModeToPC(ptr);
             }
             // The delayed write is scheduled whether or not control was switched. It runs on the
             // thread pool without being awaited, so EnumDisplayDevice carries on at once.
@@ -1299,7 +1299,7 @@ namespace DisplayWidgetCenter
         /// Reads the register up to four times (i runs from 0 to 3), stopping at the first success.
         /// If all reads fail, both values stay 0 and the result is false.
         /// </summary>
-        private bool IsDailControledByMonitor(IntPtr ptr)
+        private bool IsDialControlledByMonitor(IntPtr ptr)
         {
             uint tempCode = 0;
             uint tempMaxValue = 0;
@@ -1331,9 +1331,9 @@ namespace DisplayWidgetCenter
             return false;
         }
 
-        private bool SetDailControlModeToPC(IntPtr ptr)
+        private bool SetDialControlModeToPC(IntPtr ptr)
         {
-            // Writes 257 (0x0101) to the same register read by IsDailControledByMonitor.
+            // Writes 257 (0x0101) to the same register read by IsDialControlledByMonitor.
             return vcpAPI.SetCaliCtrlOControlMode(ptr, 257);
         }
 

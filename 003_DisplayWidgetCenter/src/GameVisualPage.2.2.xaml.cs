@@ -479,14 +479,14 @@ namespace DisplayWidgetCenter
             String trimPMName = Utils.ExtractAndCleanString(DeviceStatus.DeviceName).ToUpper();
             if (trimPMName == "PA27JCV" || trimPMName == "PA32QCV" || trimPMName == "PA32UCDM")
             {
-                CheckSetDailControlMode(this.hMonitor);
+                CheckSetDialControlMode(this.hMonitor);
             }
         }
-        private void CheckSetDailControlMode(IntPtr ptr)
+        private void CheckSetDialControlMode(IntPtr ptr)
         {
-            if (IsDailControledByMonitor(ptr))
+            if (IsDialControlledByMonitor(ptr))
             {
-                SetDailControlModeToPC(ptr);
+                SetDialControlModeToPC(ptr);
             }
         }
         /// <summary>
@@ -494,7 +494,7 @@ namespace DisplayWidgetCenter
         /// reads are made, with a delay before each retry. If every read fails, both values stay 0
         /// and the result is false, so a failed read never triggers a write.
         /// </summary>
-        private bool IsDailControledByMonitor(IntPtr ptr)
+        private bool IsDialControlledByMonitor(IntPtr ptr)
         {
             uint currentCTL_OModeValue = 0, maxCTL_OModeValue = 0;
 
@@ -529,7 +529,7 @@ namespace DisplayWidgetCenter
 
             return false;
         }
-        private bool SetDailControlModeToPC(IntPtr ptr)
+        private bool SetDialControlModeToPC(IntPtr ptr)
         {
             // Writes 0x101, the same value the check above compares the maximum against. The
             // caller ignores the result.

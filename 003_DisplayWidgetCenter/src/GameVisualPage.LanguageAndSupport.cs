@@ -720,22 +720,22 @@ namespace DisplayWidgetCenter
             // MCA02 Support calibration model variant_1
             if (colorName == "PA27JCV" || colorName == "PA32QCV" || colorName == "PA32UCDM")
             {
-                CheckSetDailControlMode(hMonitor);
+                CheckSetDialControlMode(hMonitor);
             }
         }
 
-        private void CheckSetDailControlMode(IntPtr ptr)
+        private void CheckSetDialControlMode(IntPtr ptr)
         {
             // The write is sent only when the read reports the dial as monitor-controlled, so a
             // dial already under PC control gets no extra write. The write result is not checked
             // here.
-            if (IsDailControledByMonitor(ptr))
+            if (IsDialControlledByMonitor(ptr))
             {
-                SetDailControlModeToPC(ptr);
+                SetDialControlModeToPC(ptr);
             }
         }
 
-        private bool IsDailControledByMonitor(IntPtr ptr)
+        private bool IsDialControlledByMonitor(IntPtr ptr)
         {
             uint value = 0;
             uint max = 0;
@@ -759,7 +759,7 @@ namespace DisplayWidgetCenter
             }
 
             // Only the low byte of value counts, and max must be exactly 0x0101, the same value
-            // SetDailControlModeToPC writes. For example, value 0x0102 masks to 0x02 and returns
+            // SetDialControlModeToPC writes. For example, value 0x0102 masks to 0x02 and returns
             // true when max is 0x0101. Value 0x0101 masks to 0x01 and returns false.
             value &= 0xFF;
 
@@ -776,7 +776,7 @@ namespace DisplayWidgetCenter
         /// Hands the dial to the PC and returns the write result. The value written matches the max
         /// value the read check requires.
         /// </summary>
-        private bool SetDailControlModeToPC(IntPtr ptr)
+        private bool SetDialControlModeToPC(IntPtr ptr)
         {
             return vcpAPI.SetCaliCtrlOControlMode(ptr, 0x0101); // PC mode
         }

@@ -32,22 +32,22 @@ namespace DisplayWidgetCenter
         /// the numbers read from the monitor, so it must be set before GetShortcuts is called.
         /// </summary>
         public static ProductLine CurrentProductLine = ProductLine.NONE;
-        private DailType _dailValue;
+        private DialType _dialValue;
         private ShortcutType _shortcutValue1;
         private ShortcutType _shortcutValue2;
         private bool _vibrationValue = false;
         /// <summary>
         /// The dial is reconfigured only when the value actually changes.
         /// </summary>
-        public DailType DailValue
+        public DialType DialValue
         {
-            get { return _dailValue; }
+            get { return _dialValue; }
             set
             {
-                if (_dailValue != value)
+                if (_dialValue != value)
                 {
-                    _dailValue = value;
-                    DailValueChanged();
+                    _dialValue = value;
+                    DialValueChanged();
                 }
             }
         }
@@ -143,12 +143,12 @@ namespace DisplayWidgetCenter
         /// </summary>
         public void ResetControlMode(IntPtr displayPtr)
         {
-            SetDailControlModeToPC(displayPtr);
+            SetDialControlModeToPC(displayPtr);
         }
 
-        public DailType GetCurrentDailType()
+        public DialType GetCurrentDialType()
         {
-            return _briveriaDialHelper.GetCurrentDailType();
+            return _briveriaDialHelper.GetCurrentDialType();
         }
 
         public bool GetVibrationStatus()
@@ -467,23 +467,23 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Calibration and None are stored but not forwarded to the dial.
         /// </summary>
-        private void DailValueChanged()
+        private void DialValueChanged()
         {
-            switch (DailValue)
+            switch (DialValue)
             {
-                case DailType.Microsoft_Radial:
+                case DialType.Microsoft_Radial:
                     {
-                        _briveriaDialHelper.ChangeDailType(DailType.Microsoft_Radial);
+                        _briveriaDialHelper.ChangeDialType(DialType.Microsoft_Radial);
                         break;
                     }
-                case DailType.BRIVERIA_Radial:
+                case DialType.BRIVERIA_Radial:
                     {
-                        _briveriaDialHelper.ChangeDailType(DailType.BRIVERIA_Radial);
+                        _briveriaDialHelper.ChangeDialType(DialType.BRIVERIA_Radial);
                         break;
                     }
-                case DailType.CaliContrO:
+                case DialType.CaliContrO:
                     {
-                        _briveriaDialHelper.ChangeDailType(DailType.CaliContrO);
+                        _briveriaDialHelper.ChangeDialType(DialType.CaliContrO);
                         break;
                     }
                 default:
@@ -492,7 +492,7 @@ namespace DisplayWidgetCenter
             }
         }
 
-        public enum DailType
+        public enum DialType
         {
             Microsoft_Radial = 0x01,
             BRIVERIA_Radial = 0x02,
@@ -1042,7 +1042,7 @@ namespace DisplayWidgetCenter
             return type;
         }
 
-        private bool SetDailControlModeToPC(IntPtr ptr)
+        private bool SetDialControlModeToPC(IntPtr ptr)
         {
             bool SetValue = false;
 

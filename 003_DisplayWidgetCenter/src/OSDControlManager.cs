@@ -43,15 +43,15 @@ namespace DisplayWidgetCenter
         /// These setters call their change handler only when the value differs, so assigning the
         /// current value sends nothing to the dial or monitor.
         /// </summary>
-        public DailType DailValue
+        public DialType DialValue
         {
-            get => _dailValue;
+            get => _dialValue;
             set
             {
-                if (_dailValue != value)
+                if (_dialValue != value)
                 {
-                    _dailValue = value;
-                    DailValueChanged();
+                    _dialValue = value;
+                    DialValueChanged();
                 }
             }
         }
@@ -158,7 +158,7 @@ namespace DisplayWidgetCenter
             Portable_Volume = 311
         }
 
-        public enum DailType
+        public enum DialType
         {
             Microsoft_Radial = 1,
             BRIVERIA_Radial = 2,
@@ -167,7 +167,7 @@ namespace DisplayWidgetCenter
             None = 99,
         }
 
-        private DailType _dailValue;
+        private DialType _dialValue;
         private ShortcutType _shortcutValue1;
         private ShortcutType _shortcutValue2;
         private bool _vibrationValue;
@@ -328,12 +328,12 @@ namespace DisplayWidgetCenter
 
         public void ResetControlMode(IntPtr displayPtr)
         {
-            SetDailControlModeToPC(displayPtr);
+            SetDialControlModeToPC(displayPtr);
         }
 
-        public DailType GetCurrentDailType()
+        public DialType GetCurrentDialType()
         {
-            return _briveriaDialHelper.GetCurrentDailType();
+            return _briveriaDialHelper.GetCurrentDialType();
         }
 
         public bool GetVibrationStatus()
@@ -707,20 +707,20 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Send command function when dial type is changed
         /// </summary>
-        private void DailValueChanged()
+        private void DialValueChanged()
         {
             // Only these three dial types are forwarded. Calibration and None change the property
             // without sending a command to the dial.
-            switch (DailValue)
+            switch (DialValue)
             {
-                case DailType.Microsoft_Radial:
-                    _briveriaDialHelper.ChangeDailType(DailType.Microsoft_Radial);
+                case DialType.Microsoft_Radial:
+                    _briveriaDialHelper.ChangeDialType(DialType.Microsoft_Radial);
                     break;
-                case DailType.BRIVERIA_Radial:
-                    _briveriaDialHelper.ChangeDailType(DailType.BRIVERIA_Radial);
+                case DialType.BRIVERIA_Radial:
+                    _briveriaDialHelper.ChangeDialType(DialType.BRIVERIA_Radial);
                     break;
-                case DailType.CaliContrO:
-                    _briveriaDialHelper.ChangeDailType(DailType.CaliContrO);
+                case DialType.CaliContrO:
+                    _briveriaDialHelper.ChangeDialType(DialType.CaliContrO);
                     break;
             }
         }
@@ -1036,7 +1036,7 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Set Monitor control mode to PC
         /// </summary>
-        private bool SetDailControlModeToPC(IntPtr ptr)
+        private bool SetDialControlModeToPC(IntPtr ptr)
         {
             bool success = false;
             vcpAPI.SetCaliCtrlOControlMode(ptr, 0x101);

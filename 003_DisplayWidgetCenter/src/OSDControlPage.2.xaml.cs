@@ -51,7 +51,7 @@ namespace DisplayWidgetCenter
             // The manager is pointed at the monitor first, so vibration, dial type and shortcuts
             // below are all read from that display.
             SyncVibrationStatus(osdControlManager.GetVibrationStatus());
-            SyncDailType(osdControlManager.GetCurrentDailType());
+            SyncDialType(osdControlManager.GetCurrentDialType());
             SyncShortcutSettings();
         }
 
@@ -64,7 +64,7 @@ namespace DisplayWidgetCenter
             // buttons reflect the device's dial type before the method returns.
             SetRadioButtonEnableStatus(true);
             Action action = new Action(() => {
-                SyncDailType(osdControlManager.GetCurrentDailType());
+                SyncDialType(osdControlManager.GetCurrentDialType());
             });
 
             Dispatcher.Invoke(action);
@@ -142,36 +142,36 @@ namespace DisplayWidgetCenter
             VibrationCB.IsChecked = isEnable;
         }
 
-        private void SyncDailType(OSDControlManager.DailType dailType)
+        private void SyncDialType(OSDControlManager.DialType dialType)
         {
             // Detach the Checked handlers before setting IsChecked from the device value.
             // Otherwise the sync would run the user-choice handlers, write the same mode back to
-            // DailValue and send a "Dial Mode" count event as if the user had picked it. Every
+            // DialValue and send a "Dial Mode" count event as if the user had picked it. Every
             // exit path must reach the re-attach lines below, so no early return belongs in this
             // method.
             OSDControlGridRB.Checked -= OSDControlGrid_Checked;
             BriveriaDialGridRB.Checked -= BriveriaDialGrid_Checked;
             SurfaceDialGridRB.Checked -= SurfaceDialGrid_Checked;
 
-            // A dailType matching none of the three cases leaves every radio button and panel
+            // A dialType matching none of the three cases leaves every radio button and panel
             // exactly as it was.
-            switch (dailType)
+            switch (dialType)
             {
-                case OSDControlManager.DailType.Microsoft_Radial:
+                case OSDControlManager.DialType.Microsoft_Radial:
                     SurfaceDialGridRB.IsChecked = true;
                     OSDControlGrid.Visibility = Visibility.Collapsed;
                     BRIVERIADialGrid.Visibility = Visibility.Collapsed;
                     SurfaceDialGrid.Visibility = Visibility.Visible;
                     break;
 
-                case OSDControlManager.DailType.BRIVERIA_Radial:
+                case OSDControlManager.DialType.BRIVERIA_Radial:
                     BriveriaDialGridRB.IsChecked = true;
                     OSDControlGrid.Visibility = Visibility.Collapsed;
                     BRIVERIADialGrid.Visibility = Visibility.Visible;
                     SurfaceDialGrid.Visibility = Visibility.Collapsed;
                     break;
 
-                case OSDControlManager.DailType.CaliContrO:
+                case OSDControlManager.DialType.CaliContrO:
                     OSDControlGridRB.IsChecked = true;
                     OSDControlGrid.Visibility = Visibility.Visible;
                     BRIVERIADialGrid.Visibility = Visibility.Collapsed;
@@ -201,7 +201,7 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Row 3 holds all three mode panels in the same cell, so each Checked handler makes
         /// exactly one visible. The handler also sets the manager's dial mode and sends a count
-        /// event. SyncDailType detaches these handlers, so only user clicks reach here.
+        /// event. SyncDialType detaches these handlers, so only user clicks reach here.
         /// </summary>
         private void OSDControlGrid_Checked(object sender, RoutedEventArgs e)
         {
@@ -209,7 +209,7 @@ namespace DisplayWidgetCenter
             BRIVERIADialGrid.Visibility = Visibility.Collapsed;
             SurfaceDialGrid.Visibility = Visibility.Collapsed;
 
-            osdControlManager.DailValue = OSDControlManager.DailType.CaliContrO;
+            osdControlManager.DialValue = OSDControlManager.DialType.CaliContrO;
             // The returned task is discarded, so the count event is sent without waiting and its
             // outcome is not observed here.
             _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "OSDControl", "", 1);
@@ -221,7 +221,7 @@ namespace DisplayWidgetCenter
             BRIVERIADialGrid.Visibility = Visibility.Visible;
             SurfaceDialGrid.Visibility = Visibility.Collapsed;
 
-            osdControlManager.DailValue = OSDControlManager.DailType.BRIVERIA_Radial;
+            osdControlManager.DialValue = OSDControlManager.DialType.BRIVERIA_Radial;
             _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "BriveriaDial", "", 1);
         }
 
@@ -231,7 +231,7 @@ namespace DisplayWidgetCenter
             BRIVERIADialGrid.Visibility = Visibility.Collapsed;
             SurfaceDialGrid.Visibility = Visibility.Visible;
 
-            osdControlManager.DailValue = OSDControlManager.DailType.Microsoft_Radial;
+            osdControlManager.DialValue = OSDControlManager.DialType.Microsoft_Radial;
             _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "MicrosoftDial", "", 1);
         }
 

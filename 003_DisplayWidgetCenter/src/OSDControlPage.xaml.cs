@@ -74,7 +74,7 @@ namespace DisplayWidgetCenter
             // manager currently targets.
             osdControlManager.SyncMonitorPtr(displayPtr); // Synchronize Monitor Pointer
             SyncVibrationStatus(osdControlManager.GetVibrationStatus()); // Sync Vibration Status  
-            SyncDailType(osdControlManager.GetCurrentDailType()); // Sync Dail Type
+            SyncDialType(osdControlManager.GetCurrentDialType()); // Sync Dial Type
 
             // This check has to run before SyncComboBoxShortcutStatus, because that method
             // overwrites currentDeviceSN. In the reverse order the new serial would always look
@@ -111,7 +111,7 @@ namespace DisplayWidgetCenter
                 SetRadioButtonEnableStatus(true);
                 // The dial type is read inside the dispatcher action, so the radio buttons are
                 // enabled and reflect the device in the same UI step.
-                SyncDailType(osdControlManager.GetCurrentDailType()); // Sync Dial Type
+                SyncDialType(osdControlManager.GetCurrentDialType()); // Sync Dial Type
             };
             // Dispatcher.Invoke blocks until the action has run. When this method returns, the
             // radio buttons are enabled and match the device's dial type.
@@ -217,32 +217,32 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Sync Dial Type
         /// </summary>
-        /// <param name="dailType">Dail Type</param>
-        private void SyncDailType(OSDControlManager.DailType dailType)
+        /// <param name="dialType">Dial Type</param>
+        private void SyncDialType(OSDControlManager.DialType dialType)
         {
             // The three Checked handlers are detached while IsChecked is set from the device's
             // state. Otherwise checking a radio button here would run its handler, which assigns
-            // osdControlManager.DailValue back and sends a "Dial Mode" usage count for a change
+            // osdControlManager.DialValue back and sends a "Dial Mode" usage count for a change
             // the user never made.
             OSDControlGridRB.Checked -= OSDControlGrid_Checked;
             BriveriaDialGridRB.Checked -= BriveriaDialGrid_Checked;
             SurfaceDialGridRB.Checked -= SurfaceDialGrid_Checked;
 
-            switch (dailType)
+            switch (dialType)
             {
-                case OSDControlManager.DailType.Microsoft_Radial:
+                case OSDControlManager.DialType.Microsoft_Radial:
                     SurfaceDialGridRB.IsChecked = true;
                     OSDControlGrid.Visibility = Visibility.Hidden;
                     BRIVERIADialGrid.Visibility = Visibility.Hidden;
                     SurfaceDialGrid.Visibility = Visibility.Visible;
                     break;
-                case OSDControlManager.DailType.BRIVERIA_Radial:
+                case OSDControlManager.DialType.BRIVERIA_Radial:
                     BriveriaDialGridRB.IsChecked = true;
                     OSDControlGrid.Visibility = Visibility.Hidden;
                     BRIVERIADialGrid.Visibility = Visibility.Visible;
                     SurfaceDialGrid.Visibility = Visibility.Hidden;
                     break;
-                case OSDControlManager.DailType.CaliContrO:
+                case OSDControlManager.DialType.CaliContrO:
                     OSDControlGridRB.IsChecked = true;
                     OSDControlGrid.Visibility = Visibility.Visible;
                     BRIVERIADialGrid.Visibility = Visibility.Hidden;
@@ -250,7 +250,7 @@ namespace DisplayWidgetCenter
                     break;
             }
 
-            // Handlers are reattached on every call, including when dailType matched no case. A
+            // Handlers are reattached on every call, including when dialType matched no case. A
             // value outside the three listed leaves the checked radio button and the visible grid
             // as they were.
             OSDControlGridRB.Checked += OSDControlGrid_Checked;
@@ -457,13 +457,13 @@ namespace DisplayWidgetCenter
         /// </summary>
         private void OSDControlGrid_Checked(object sender, RoutedEventArgs e)
         {
-            // Runs only while attached, that is for user clicks. SyncDailType detaches it during
+            // Runs only while attached, that is for user clicks. SyncDialType detaches it during
             // updates that come from the device.
             OSDControlGrid.Visibility = Visibility.Visible;
             BRIVERIADialGrid.Visibility = Visibility.Hidden;
             SurfaceDialGrid.Visibility = Visibility.Hidden;
 
-            osdControlManager.DailValue = OSDControlManager.DailType.CaliContrO;
+            osdControlManager.DialValue = OSDControlManager.DialType.CaliContrO;
             // The count is sent on every check, without the mainWindow.IsLoadAndSet test that the
             // shortcut counts use.
             appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "OSDControl", "", 1);
@@ -478,7 +478,7 @@ namespace DisplayWidgetCenter
             BRIVERIADialGrid.Visibility = Visibility.Visible;
             SurfaceDialGrid.Visibility = Visibility.Hidden;
 
-            osdControlManager.DailValue = OSDControlManager.DailType.BRIVERIA_Radial;
+            osdControlManager.DialValue = OSDControlManager.DialType.BRIVERIA_Radial;
             // Same rule as OSDControlGrid_Checked: exactly one of the three grids is visible, and
             // the count is sent on every check.
             appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "BriveriaDial", "", 1);
@@ -493,8 +493,8 @@ namespace DisplayWidgetCenter
             BRIVERIADialGrid.Visibility = Visibility.Hidden;
             SurfaceDialGrid.Visibility = Visibility.Visible;
 
-            osdControlManager.DailValue = OSDControlManager.DailType.Microsoft_Radial;
-            // The three handlers must keep the same grid-to-mode pairing as SyncDailType, or the
+            osdControlManager.DialValue = OSDControlManager.DialType.Microsoft_Radial;
+            // The three handlers must keep the same grid-to-mode pairing as SyncDialType, or the
             // page would show one mode while the manager holds another.
             appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "MicrosoftDial", "", 1);
         }

@@ -96,13 +96,13 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
             {
                 manager.Initial();
                 manager.VibrationValue = true;
-                manager.DailValue = OSDControlManager.DailType.BRIVERIA_Radial;
+                manager.DialValue = OSDControlManager.DialType.BRIVERIA_Radial;
 
                 var written = dial.WrittenFeatureReports;
                 Assert.Contains(written, r => r.SequenceEqual(new byte[] { 10, 0xC0, 0x05, 1, 0 }));
                 Assert.Contains(written, r => r.SequenceEqual(new byte[] { 10, 0xC0, 0x03, 2, 0 }));
                 Assert.True(manager.GetVibrationStatus());
-                Assert.Equal(OSDControlManager.DailType.BRIVERIA_Radial, manager.GetCurrentDailType());
+                Assert.Equal(OSDControlManager.DialType.BRIVERIA_Radial, manager.GetCurrentDialType());
                 // The adjustment speed is rounded and clamped to the four repeat steps.
                 Assert.Equal(new[] { 200, 100, 50 }, new[] { -3, 2.4, 7 }.Select(OSDControlManager.GetContinuousInputInterval));
             }
