@@ -50,7 +50,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         private static class ProductSeries
         {
-            public static class ProviArt
+            public static class ProArt
             {
                 public enum BackLevelWhite : uint { BackLight100 = 0, BackLight0 = 1 }
 

@@ -131,22 +131,22 @@ namespace DisplayWidgetCenter
                         switch (ProArtInputRangeCombo.SelectedIndex)
                         {
                             case 0:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeBlack;
+                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
                                 break;
                             case 1:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.Highlight;
+                                buf = (uint)ProductSeries.ProArt.InputRange.Highlight;
                                 break;
                             case 2:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.DarkDetails;
+                                buf = (uint)ProductSeries.ProArt.InputRange.DarkDetails;
                                 break;
                             case 3:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.AllDetail;
+                                buf = (uint)ProductSeries.ProArt.InputRange.AllDetail;
                                 break;
                             case 4:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeWhite;
+                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeWhite;
                                 break;
                             default:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeBlack;
+                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
                                 break;
                         }
 
@@ -160,13 +160,13 @@ namespace DisplayWidgetCenter
                         switch (ProArtBacklightCombo.SelectedIndex)
                         {
                             case 0:
-                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight100;
+                                buf = (uint)ProductSeries.ProArt.BackLevelWhite.BackLight100;
                                 break;
                             case 1:
-                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight0;
+                                buf = (uint)ProductSeries.ProArt.BackLevelWhite.BackLight0;
                                 break;
                             default:
-                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight100;
+                                buf = (uint)ProductSeries.ProArt.BackLevelWhite.BackLight100;
                                 break;
                         }
 
@@ -198,22 +198,22 @@ namespace DisplayWidgetCenter
                         switch (ProArtInputRangeCombo.SelectedIndex)
                         {
                             case 0:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeBlack;
+                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
                                 break;
                             case 1:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.Highlight;
+                                buf = (uint)ProductSeries.ProArt.InputRange.Highlight;
                                 break;
                             case 2:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.DarkDetails;
+                                buf = (uint)ProductSeries.ProArt.InputRange.DarkDetails;
                                 break;
                             case 3:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.AllDetail;
+                                buf = (uint)ProductSeries.ProArt.InputRange.AllDetail;
                                 break;
                             case 4:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeWhite;
+                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeWhite;
                                 break;
                             default:
-                                buf = (uint)ProductSeries.ProviArt.InputRange.ExtremeBlack;
+                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
                                 break;
                         }
 
@@ -288,22 +288,22 @@ namespace DisplayWidgetCenter
                         switch (ProArtGammaCombo.SelectedIndex)
                         {
                             case 0:
-                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma1_8;
+                                buf = (uint)ProductSeries.ProArt.Gamma.Gamma1_8;
                                 break;
                             case 1:
-                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2;
+                                buf = (uint)ProductSeries.ProArt.Gamma.Gamma2;
                                 break;
                             case 2:
-                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2_2;
+                                buf = (uint)ProductSeries.ProArt.Gamma.Gamma2_2;
                                 break;
                             case 3:
-                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2_4;
+                                buf = (uint)ProductSeries.ProArt.Gamma.Gamma2_4;
                                 break;
                             case 4:
-                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2_6;
+                                buf = (uint)ProductSeries.ProArt.Gamma.Gamma2_6;
                                 break;
                             default:
-                                buf = (uint)ProductSeries.ProviArt.Gamma.Gamma2_2;
+                                buf = (uint)ProductSeries.ProArt.Gamma.Gamma2_2;
                                 break;
                         }
                         if (ProArtGammaCombo.IsEnabled)
@@ -359,13 +359,13 @@ namespace DisplayWidgetCenter
                         switch (ProArtBacklightCombo.SelectedIndex)
                         {
                             case 0:
-                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight100;
+                                buf = (uint)ProductSeries.ProArt.BackLevelWhite.BackLight100;
                                 break;
                             case 1:
-                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight0;
+                                buf = (uint)ProductSeries.ProArt.BackLevelWhite.BackLight0;
                                 break;
                             default:
-                                buf = (uint)ProductSeries.ProviArt.BackLevelWhite.BackLight100;
+                                buf = (uint)ProductSeries.ProArt.BackLevelWhite.BackLight100;
                                 break;
                         }
 
