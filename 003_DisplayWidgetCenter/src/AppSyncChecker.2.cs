@@ -197,7 +197,7 @@ namespace DisplayWidgetCenter
             if (UserVariables.UUploadAppTweakerDate != newDate)
             {
                 UserVariables.UUploadAppTweakerDate = newDate;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "AppTweaker execute", "", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "AppTweaker execute", "", "", 1);
             }
 
         }

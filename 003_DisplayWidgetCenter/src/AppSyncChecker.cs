@@ -277,7 +277,7 @@ namespace DisplayWidgetCenter
             if (UserVariables.UUploadAppTweakerDate != today)
             {
                 UserVariables.UUploadAppTweakerDate = today;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "AppTweaker execute", "", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "AppTweaker execute", "", "", 1);
             }
 
         }

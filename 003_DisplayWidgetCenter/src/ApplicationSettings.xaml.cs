@@ -459,7 +459,7 @@ namespace DisplayWidgetCenter
                 // when the change was not made by model.
                 if (themeName != "UnKnow" && IsSetThemeByModel == false)
                 {
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "App Theme", themeName, "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "App Theme", themeName, "", 1);
                 }
             }
 
@@ -492,7 +492,7 @@ namespace DisplayWidgetCenter
                 // waiting for the first timer tick.
                 if (AppUpdate.HaveNewVersion == true)
                 {
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "App Update", "Auto", "", 1);//Cloud Report
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "App Update", "Auto", "", 1);//Cloud Report
                     await ProcessToUpdate();
                 }
 
@@ -630,7 +630,7 @@ namespace DisplayWidgetCenter
                 CreateThreadToSetAutoStart(true);
 
                 if (mainWindow.IsFirstInit == false)
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Auto Launch", "ON", "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Auto Launch", "ON", "", 1);
             }
             catch (Exception ex)
             {
@@ -649,7 +649,7 @@ namespace DisplayWidgetCenter
                 CreateThreadToSetAutoStart(false);
 
                 if (mainWindow.IsFirstInit == false)
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Auto Launch", "OFF", "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Auto Launch", "OFF", "", 1);
             }
             catch (Exception ex)
             {
@@ -659,7 +659,7 @@ namespace DisplayWidgetCenter
 
         private async void Update_Click(object sender, RoutedEventArgs e)
         {
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "App Update", "Manual", "", 1);//Cloud Report
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "App Update", "Manual", "", 1);//Cloud Report
             await ProcessToUpdate();
         }
 
@@ -743,7 +743,7 @@ namespace DisplayWidgetCenter
                 }
 
                 // The report is sent in both branches unless an exception is thrown first.
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Service Log Data", "", "", 1);//Cloud Report
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Service Log Data", "", "", 1);//Cloud Report
 
             }
             catch

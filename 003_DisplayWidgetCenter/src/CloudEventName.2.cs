@@ -9,7 +9,7 @@ namespace DisplayWidgetCenter
     static class CloudEventName
     {
         public static string CloudEventModelName = "";
-        public static string CloudEventSeriese = "";
+        public static string CloudEventSeries = "";
     }
 
     public static class HardwareDetctor

@@ -5,6 +5,6 @@ namespace DisplayWidgetCenter {
   internal static class CloudEventName {
     public static string CloudEventModelName = "";
 
-    public static string CloudEventSeriese = "";
+    public static string CloudEventSeries = "";
   }
 }

@@ -49,7 +49,7 @@ namespace DisplayWidgetCenter
                         await colorCalibrationDownloader.DownloadCalibrationTool();
                         await Task.Delay(2000);
                         wCaliToolWindow.Close();
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Update ProArtCalibration", "", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Update ProArtCalibration", "", "", 1);
                     }
 
                     if(isActivate)
@@ -66,7 +66,7 @@ namespace DisplayWidgetCenter
 
                 if(isActivate)
                 {
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Launch ProArtCalibration", "", "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Launch ProArtCalibration", "", "", 1);
                 }
             }
             else
@@ -82,9 +82,9 @@ namespace DisplayWidgetCenter
                         await _colorCalibrationManager.StartBRIVERIAProArtCalibration();
                     }
 
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Install ProArtCalibration", "", "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Install ProArtCalibration", "", "", 1);
                     await Task.Delay(50); //wait for event send
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Launch ProArtCalibration", "", "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Launch ProArtCalibration", "", "", 1);
                 }
             }
         }

@@ -1220,7 +1220,7 @@ namespace DisplayWidgetCenter
                     };
                     reportWindow.Show();
                 }
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Device info-Color Report", "", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Device info-Color Report", "", "", 1);
                 
             }
         }
@@ -1348,7 +1348,7 @@ namespace DisplayWidgetCenter
                 Button button = sender as Button;
                 this.ShowWindowToAskFWUpdate(button, deviceViewModel.DisplayName, deviceViewModel.NewFWVersion, deviceViewModel.NewMCUVersion, deviceViewModel.UpgradeUrl);
 
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Device info-Reminder to Download", "", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Device info-Reminder to Download", "", "", 1);
             }        
         }
         /// <summary>

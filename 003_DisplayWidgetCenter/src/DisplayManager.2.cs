@@ -3600,8 +3600,8 @@ namespace DisplayWidgetCenter
         private void SendGradualRolloutEvent(DisplayFWUpdateManager modelInfo)
         {
             string delayDaysString = displayFWUpdateManager.GetDelayDaysString();
-            Serilog.Log.Information("[DisplayWidgetCenter::SetGradualRolloutEvent] Series: " + CloudEventName.CloudEventSeriese + " ,ModelName: " + modelInfo.ModelName + " ,CheckDate: " + modelInfo.CheckDate + " ,DelayDay: " + delayDaysString);
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, modelInfo.ModelName, "Gradual rollout", modelInfo.CheckDate, delayDaysString, 1);
+            Serilog.Log.Information("[DisplayWidgetCenter::SetGradualRolloutEvent] Series: " + CloudEventName.CloudEventSeries + " ,ModelName: " + modelInfo.ModelName + " ,CheckDate: " + modelInfo.CheckDate + " ,DelayDay: " + delayDaysString);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, modelInfo.ModelName, "Gradual rollout", modelInfo.CheckDate, delayDaysString, 1);
         }
 
         /// <summary>

@@ -830,7 +830,7 @@ namespace DisplayWidgetCenter
         {
             // The count event is sent before the read-back and sync, on every release, with or
             // without HDR.
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Eye Care-Blue Light Filter", BlueFilterSlider.Value.ToString(), "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Eye Care-Blue Light Filter", BlueFilterSlider.Value.ToString(), "", 1);
 
 
             uint currentLocal = 0;
@@ -919,7 +919,7 @@ namespace DisplayWidgetCenter
         /// <param name="e"></param>
         private void ColorR_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Eye Care-Color Augmentation R", ColorRSlider.Value.ToString(), "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Eye Care-Color Augmentation R", ColorRSlider.Value.ToString(), "", 1);
 
             // 设置同机型模式同步设定
             if (isModeSyncEnable && allModelPtrList.Count > 0)
@@ -971,7 +971,7 @@ namespace DisplayWidgetCenter
         /// <param name="e"></param>
         private void ColorG_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Eye Care-Color Augmentation G", ColorGSlider.Value.ToString(), "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Eye Care-Color Augmentation G", ColorGSlider.Value.ToString(), "", 1);
 
             // 设置同机型模式同步设定
             if (isModeSyncEnable && allModelPtrList.Count > 0)
@@ -1024,7 +1024,7 @@ namespace DisplayWidgetCenter
         /// <param name="e"></param>
         private void ColorB_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Eye Care-Color Augmentation B", ColorBSlider.Value.ToString(), "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Eye Care-Color Augmentation B", ColorBSlider.Value.ToString(), "", 1);
 
             // 设置同机型模式同步设定
             if (isModeSyncEnable && allModelPtrList.Count > 0)
@@ -1077,7 +1077,7 @@ namespace DisplayWidgetCenter
         /// <param name="e"></param>
         private void ColorY_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Eye Care-Color Augmentation Y", ColorYSlider.Value.ToString(), "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Eye Care-Color Augmentation Y", ColorYSlider.Value.ToString(), "", 1);
 
             // 设置同机型模式同步设定
             if (isModeSyncEnable && allModelPtrList.Count > 0)
@@ -1145,7 +1145,7 @@ namespace DisplayWidgetCenter
             }
 
             // The count event carries the combo index, not the minutes shown in the item.
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Eye Care-Rest Reminder", RestReminderCombo.SelectedIndex.ToString(), "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Eye Care-Rest Reminder", RestReminderCombo.SelectedIndex.ToString(), "", 1);
         }
     }
 }

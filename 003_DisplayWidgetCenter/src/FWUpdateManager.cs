@@ -607,8 +607,8 @@ namespace DisplayWidgetCenter
         {
             string delayDayString = DisplayFWUpdateManager.GetDelayDaysString();
 
-            Log.Information("[DisplayWidgetCenter::SetGradualRolloutEvent] Series: " + CloudEventName.CloudEventSeriese + " ,ModelName: " + modelInfo.ModelName + " ,CheckDate: " + modelInfo.CheckDate + " ,DelayDay: " + delayDayString);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, modelInfo.ModelName,
+            Log.Information("[DisplayWidgetCenter::SetGradualRolloutEvent] Series: " + CloudEventName.CloudEventSeries + " ,ModelName: " + modelInfo.ModelName + " ,CheckDate: " + modelInfo.CheckDate + " ,DelayDay: " + delayDayString);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, modelInfo.ModelName,
                 "Gradual rollout", modelInfo.CheckDate, delayDayString, 1);
         }
 

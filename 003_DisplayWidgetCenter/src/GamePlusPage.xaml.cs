@@ -884,11 +884,11 @@ namespace DisplayWidgetCenter
                 {
                     // The count tag is NEW or OLD depending on which crosshair set is active, so
                     // OFF is counted separately for each set.
-                    this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "OFF NEW", "", 1);
+                    this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "OFF NEW", "", 1);
                 }
                 else
                 {
-                    this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "OFF OLD", "", 1);
+                    this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "OFF OLD", "", 1);
                 }
             }
         }
@@ -911,7 +911,7 @@ namespace DisplayWidgetCenter
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x1);
                 // Codes 1 to 6 are the old crosshair set and carry OLD in their count tag; codes 7
                 // to 12 carry no suffix.
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Red Point OLD", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Red Point OLD", "", 1);
             }
         }
 
@@ -924,7 +924,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x2);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Point OLD", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Point OLD", "", 1);
             }
         }
 
@@ -937,7 +937,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x3);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Red Dial OLD", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Red Dial OLD", "", 1);
             }
         }
 
@@ -950,7 +950,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x4);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Dial OLD", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Dial OLD", "", 1);
             }
         }
 
@@ -963,7 +963,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x5);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Red Crosshair OLD", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Red Crosshair OLD", "", 1);
             }
         }
 
@@ -976,7 +976,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x6);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Crosshair OLD", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Crosshair OLD", "", 1);
             }
         }
 
@@ -989,7 +989,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x7);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Blue Point", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Blue Point", "", 1);
             }
         }
 
@@ -1002,7 +1002,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x8);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Point", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Point", "", 1);
             }
         }
 
@@ -1015,7 +1015,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0x9);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Blue Target Dial", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Blue Target Dial", "", 1);
             }
         }
 
@@ -1028,7 +1028,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0xA);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Target Dial", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Target Dial", "", 1);
             }
         }
 
@@ -1041,7 +1041,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0xB);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Blue Target Crosshair", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Blue Target Crosshair", "", 1);
             }
         }
 
@@ -1054,7 +1054,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetCrosshair(this.hMonitor, 0xC);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Target Crosshair", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Crosshair", "Green Target Crosshair", "", 1);
             }
         }
 
@@ -1065,7 +1065,7 @@ namespace DisplayWidgetCenter
                 // The OFF handlers touch no other group, so switching one aid off never changes
                 // the others.
                 this.vcpAPI.SetGamePlusTimer(this.hMonitor, 0x0);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Timer", "OFF", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Timer", "OFF", "", 1);
             }
         }
 
@@ -1080,7 +1080,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetGamePlusTimer(this.hMonitor, 0x1);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Timer", "30Min", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Timer", "30Min", "", 1);
             }
         }
 
@@ -1093,7 +1093,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetGamePlusTimer(this.hMonitor, 0x2);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Timer", "40Min", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Timer", "40Min", "", 1);
             }
         }
 
@@ -1106,7 +1106,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetGamePlusTimer(this.hMonitor, 0x3);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Timer", "50Min", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Timer", "50Min", "", 1);
             }
         }
 
@@ -1119,7 +1119,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetGamePlusTimer(this.hMonitor, 0x4);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Timer", "60Min", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Timer", "60Min", "", 1);
             }
         }
 
@@ -1132,7 +1132,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetGamePlusTimer(this.hMonitor, 0x5);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Timer", "90Min", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Timer", "90Min", "", 1);
             }
         }
 
@@ -1141,7 +1141,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetFPSCounter(this.hMonitor, 0x0);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-FPS Counter", "OFF", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-FPS Counter", "OFF", "", 1);
             }
         }
 
@@ -1155,7 +1155,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetFPSCounter(this.hMonitor, 0x1);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-FPS Counter", "Numerical", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-FPS Counter", "Numerical", "", 1);
             }
         }
 
@@ -1168,7 +1168,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetFPSCounter(this.hMonitor, 0x2);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-FPS Counter", "BarGraph", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-FPS Counter", "BarGraph", "", 1);
             }
         }
 
@@ -1177,7 +1177,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetDisplayAlignment(this.hMonitor, 0x0);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Display Alignment", "OFF", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Display Alignment", "OFF", "", 1);
             }
         }
 
@@ -1191,7 +1191,7 @@ namespace DisplayWidgetCenter
             if (this.mainWindow.IsLoadAndSet == true)
             {
                 this.vcpAPI.SetDisplayAlignment(this.hMonitor, 0x1);
-                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "GamePlus-Display Alignment", "ON", "", 1);
+                this.appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "GamePlus-Display Alignment", "ON", "", 1);
             }
         }
 

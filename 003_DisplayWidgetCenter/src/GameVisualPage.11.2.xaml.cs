@@ -927,11 +927,11 @@ namespace DisplayWidgetCenter
             if (DeviceStatus.Series == ProductLine.ProArt)
             {
                 // The usage event is sent once on mouse release, not on every step.
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Brightness", ProArtBrightnessSlider.Value.ToString(), "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Brightness", ProArtBrightnessSlider.Value.ToString(), "", 1);
             }
             else
             {
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Brightness", BrightnessSlider.Value.ToString(), "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Brightness", BrightnessSlider.Value.ToString(), "", 1);
             }
             if (isModeSyncEnable)
             {

@@ -1091,7 +1091,7 @@ namespace DisplayWidgetCenter
             SetColorTempSliderBarStyle();
 
             // Event Log
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "ColorTemp", value.ToString(), Content, 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "ColorTemp", value.ToString(), Content, 1);
 
         }
         #endregion

@@ -549,7 +549,7 @@ namespace DisplayWidgetCenter
 
             // Records one "Mode Sync" ON usage count for the month.
             appEvent.SendCountEvent(DateType.Month,
-                                    CloudEventName.CloudEventSeriese,
+                                    CloudEventName.CloudEventSeries,
                                     CloudEventName.CloudEventModelName,
                                     "Mode Sync", "ON", "", 1);
         }
@@ -568,7 +568,7 @@ namespace DisplayWidgetCenter
 
             // Records one "Mode Sync" OFF usage count, matching the ON event.
             appEvent.SendCountEvent(DateType.Month,
-                                    CloudEventName.CloudEventSeriese,
+                                    CloudEventName.CloudEventSeries,
                                     CloudEventName.CloudEventModelName,
                                     "Mode Sync", "OFF", "", 1);
         }

@@ -237,7 +237,7 @@ namespace DisplayWidgetCenter
 
             // This is sent for every import that gets past the model check, including one where
             // the user declined the mode switch.
-            _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Import", "", "", 1);
+            _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Import", "", "", 1);
         }
 
         private async void Export_Click(object sender, RoutedEventArgs e)
@@ -261,7 +261,7 @@ namespace DisplayWidgetCenter
                 SetLoadingStyle(true);
 
                 await ExportDisplayVCPSettings(name, mode, filePath);
-                _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Export", "", "", 1);
+                _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Export", "", "", 1);
             }
             catch (Exception ex)
             {

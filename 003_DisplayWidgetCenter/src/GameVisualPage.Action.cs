@@ -310,7 +310,7 @@ namespace DisplayWidgetCenter
                 if (!CurrentSettings.InitialFlag)
                 {
                     appEvent.SendCountEvent(AppCenterCloudEvent.DateType.Month,
-                                            CloudEventName.CloudEventSeriese,
+                                            CloudEventName.CloudEventSeries,
                                             CloudEventName.CloudEventModelName,
                                             "Auto Rotation",
                                             "ON");
@@ -322,7 +322,7 @@ namespace DisplayWidgetCenter
                 if (!CurrentSettings.InitialFlag)
                 {
                     appEvent.SendCountEvent(AppCenterCloudEvent.DateType.Month,
-                                         CloudEventName.CloudEventSeriese,
+                                         CloudEventName.CloudEventSeries,
                                          CloudEventName.CloudEventModelName,
                                          "Auto Rotation",
                                          "OFF");
@@ -454,7 +454,7 @@ namespace DisplayWidgetCenter
                 if (isInstall)
                 {
                     appEvent.SendCountEvent(AppCenterCloudEvent.DateType.Month,
-                                            CloudEventName.CloudEventSeriese,
+                                            CloudEventName.CloudEventSeries,
                                             CloudEventName.CloudEventModelName,
                                             "Download AIEngine",
                                             "Install");
@@ -462,7 +462,7 @@ namespace DisplayWidgetCenter
                 else
                 {
                     appEvent.SendCountEvent(AppCenterCloudEvent.DateType.Month,
-                                            CloudEventName.CloudEventSeriese,
+                                            CloudEventName.CloudEventSeries,
                                             CloudEventName.CloudEventModelName,
                                             "Download AIEngine",
                                             "Update");
@@ -555,7 +555,7 @@ namespace DisplayWidgetCenter
                     {
                         mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.AppSync, 8, 0, "SetAiVisualOnOff", "", true);
                         appEvent.SendCountEvent(AppCenterCloudEvent.DateType.Month,
-                                                CloudEventName.CloudEventSeriese,
+                                                CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName,
                                                 "AI Visual",
                                                 "ON");
@@ -1079,7 +1079,7 @@ namespace DisplayWidgetCenter
             // 12).
             mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.AppSync, 12, 0, "SetAIScoreWindowSettings", "", true);
             appEvent.SendCountEvent(AppCenterCloudEvent.DateType.Month,
-                                             CloudEventName.CloudEventSeriese,
+                                             CloudEventName.CloudEventSeries,
                                              CloudEventName.CloudEventModelName,
                                              "AI Visual Demo Mode",
                                              "ON");
@@ -1095,7 +1095,7 @@ namespace DisplayWidgetCenter
             UserVariables.UIsAIScoreWindowShow = false;
             mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.AppSync, 12, 0, "SetAIScoreWindowSettings", "", false);
             appEvent.SendCountEvent(AppCenterCloudEvent.DateType.Month,
-                                             CloudEventName.CloudEventSeriese,
+                                             CloudEventName.CloudEventSeries,
                                              CloudEventName.CloudEventModelName,
                                              "AI Visual Demo Mode",
                                              "OFF");

@@ -145,7 +145,7 @@ namespace DisplayWidgetCenter
 				if (aiEngineUpdater.IsAiEngineExist)
 				{
 					mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.AppSync, 8u, 0u, "SetAiVisualOnOff", "", true, false);
-					AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "AI Visual", "ON", "", 1);
+					AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "AI Visual", "ON", "", 1);
 					isAION = true;
 				}
 			}

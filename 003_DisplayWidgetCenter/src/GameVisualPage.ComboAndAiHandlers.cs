@@ -450,7 +450,7 @@ namespace DisplayWidgetCenter
 			LoadBLFilter();
 			SetColorTempSliderBarStyle();
 			// If no case matched, ColorMode is still 0 and btnName is "None" in this event.
-			AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "ColorTemp", ColorMode.ToString(), btnName, 1);
+			AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "ColorTemp", ColorMode.ToString(), btnName, 1);
 		}
 
 		/// <summary>
@@ -687,7 +687,7 @@ namespace DisplayWidgetCenter
                 // switched on or off.
                 if (!CurrentSettings.InitialFlag)
                 {
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Auto Rotation", "ON", "", 1);
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Auto Rotation", "ON", "", 1);
                 }
             }
             else
@@ -695,7 +695,7 @@ namespace DisplayWidgetCenter
                 SetAutoPivotStatus(false);
                 if (!CurrentSettings.InitialFlag)
                 {
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Auto Rotation", "OFF", "", 1);
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Auto Rotation", "OFF", "", 1);
                 }
                 switch (deviceType)
                 {
@@ -813,11 +813,11 @@ namespace DisplayWidgetCenter
                 isAIUnChecked = false;
                 if (isNewInstall_RealTime)
                 {
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Download AIEngine", "Install", "", 1);
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Download AIEngine", "Install", "", 1);
                 }
                 else
                 {
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Download AIEngine", "Update", "", 1);
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Download AIEngine", "Update", "", 1);
                 }
                 return true;
             }

@@ -49,7 +49,7 @@ namespace DisplayWidgetCenter
 
                 await ExportDisplayVCPSettings(monitorName, modeName, filePath!);
 
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Export", "", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Export", "", "", 1);
 
             }
             catch (Exception ex)

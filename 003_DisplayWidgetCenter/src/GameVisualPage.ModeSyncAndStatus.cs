@@ -596,7 +596,7 @@ namespace DisplayWidgetCenter
                 }));
             }
             // The usage event is sent even when no other monitor of the model was found.
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Mode Sync", "ON", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Mode Sync", "ON", "", 1);
         }
 
         private void ModeSync_Unchecked(object sender, RoutedEventArgs e)
@@ -608,7 +608,7 @@ namespace DisplayWidgetCenter
                 mainWindow.CallFromPage(MainWindow.ControlBehavior.GameVisual, MainWindow.ControlBehavior.EyeCare, 0, 0, "", "", false);
             }
 
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Mode Sync", "OFF", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Mode Sync", "OFF", "", 1);
         }
 
         /// <summary>

@@ -659,7 +659,7 @@ namespace DisplayWidgetCenter
                 isAION = false;
                 if (DeviceStatus.Series == ProductLine.Gaming)
                 {
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "AI Visual", "OFF", "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "AI Visual", "OFF", "", 1);
                 }
             }
         }

@@ -801,7 +801,7 @@ namespace DisplayWidgetCenter
                 }
 
                 // April_Milestone_UI_Analytics_Models_feature_usage
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Import", "", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Import", "", "", 1);
             }
             else // Import Non Ace File 
             {
@@ -913,7 +913,7 @@ namespace DisplayWidgetCenter
                 }
 
                 // April_Milestone_UI_Analytics_Models_feature_usage
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Import", "", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Import", "", "", 1);
             }
         }
 

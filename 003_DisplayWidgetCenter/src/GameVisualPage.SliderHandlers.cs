@@ -62,14 +62,14 @@ namespace DisplayWidgetCenter {
                 if(isBrightnessInNits) {
                     // Counted per month. In nits mode the label text is sent rather than the raw
                     // step value.
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Brightness_nits", ProArtBrightnessValue.Text.ToString(), string.Empty);
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Brightness_nits", ProArtBrightnessValue.Text.ToString(), string.Empty);
                 }
                 else {
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Brightness", ProArtBrightnessSlider.Value.ToString(), string.Empty);
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Brightness", ProArtBrightnessSlider.Value.ToString(), string.Empty);
                 }
             }
             else {
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Brightness", BrightnessSlider.Value.ToString(), string.Empty);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Brightness", BrightnessSlider.Value.ToString(), string.Empty);
             }
 
             if (isModeSyncEnable && allModelPtrList.Count > 0) 

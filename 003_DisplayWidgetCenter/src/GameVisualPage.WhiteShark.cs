@@ -239,7 +239,7 @@ namespace DisplayWidgetCenter
                 isAION = false;
                 if (DeviceStatus.Series == ProductLine.Gaming || DeviceStatus.Series == ProductLine.Ace)
                     AppEventManager.Instance.SendCountEvent(DateType.Month,
-                CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName,
+                CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName,
                 "AI Visual", "OFF", "", 1);
             }
         }

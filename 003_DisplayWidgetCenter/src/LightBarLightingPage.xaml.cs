@@ -1127,7 +1127,7 @@ namespace DisplayWidgetCenter
 
         private void SendAllEvent()
         {
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                    CloudEventName.CloudEventModelName, "LightBar Splendid",
                                    currentModeId.ToString(), "", 1);
             // The four count events are spaced 500 ms apart.
@@ -1135,7 +1135,7 @@ namespace DisplayWidgetCenter
 
             //LightBar Effect
             appEvent.SendCountEvent(DateType.Month,
-                                  CloudEventName.CloudEventSeriese,
+                                  CloudEventName.CloudEventSeries,
                                   CloudEventName.CloudEventModelName,
                                   "LightBar Effect",
                                   currentEffectId.ToString(), "", 1);
@@ -1144,7 +1144,7 @@ namespace DisplayWidgetCenter
             // This is the value last copied by SyncLightBarBrightness. It is updated on slider
             // release and on device selection, not on every tick.
             appEvent.SendCountEvent(DateType.Month,
-                                    CloudEventName.CloudEventSeriese,
+                                    CloudEventName.CloudEventSeries,
                                     CloudEventName.CloudEventModelName,
                                     "LightBar Brightness",
                                     LightBarVariables.LightBarBrightness.ToString(), "", 1);
@@ -1153,7 +1153,7 @@ namespace DisplayWidgetCenter
 
             PresetMode currentSetting = GetModeSetting(currentModeId);
             appEvent.SendCountEvent(DateType.Month,
-                                   CloudEventName.CloudEventSeriese,
+                                   CloudEventName.CloudEventSeries,
                                    CloudEventName.CloudEventModelName,
                                    "LightBar ColorTemp",
                                currentSetting.ColorTemp.ToString(), "", 1);
@@ -1242,7 +1242,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsFirstInit == false)
             {
                 appEvent.SendCountEvent(DateType.Month,
-                                   CloudEventName.CloudEventSeriese,
+                                   CloudEventName.CloudEventSeries,
                                    CloudEventName.CloudEventModelName,
                                    "LightBar Splendid",
                                    currentModeId.ToString(), "", 1);

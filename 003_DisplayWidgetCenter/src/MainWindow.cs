@@ -2647,7 +2647,7 @@ namespace DisplayWidgetCenter
       if (!(UserVariables.UUploadDate != nowDateString))
         return;
       UserVariables.UUploadDate = nowDateString;
-      AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Logged in account", "", "", 1);
+      AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Logged in account", "", "", 1);
     }
 
     /// <summary>
@@ -2702,7 +2702,7 @@ namespace DisplayWidgetCenter
             this._loginUser.LoginUser = RegistryHelper.UserName;
             this._loginUser.CustId = RegistryHelper.CustId;
             this._loginUser.Email = RegistryHelper.Email;
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "CN User Login", "", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "CN User Login", "", "", 1);
           }
           else if (BriveriaAccountHelper.GetCusId(accountDialog.Ticket))
           {
@@ -2713,7 +2713,7 @@ namespace DisplayWidgetCenter
             this._loginUser.LoginUser = RegistryHelper.UserName;
             this._loginUser.CustId = RegistryHelper.CustId;
             this._loginUser.Email = RegistryHelper.Email;
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "User Login", "", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "User Login", "", "", 1);
           }
           this.SyncUserCenterButtonString();
           this.SyncLoginUserToAiAdvisor();
@@ -2739,7 +2739,7 @@ namespace DisplayWidgetCenter
         if (MainWindow.IsLocatedChina)
         {
           global::Serilog.Log.Information("[DisplayWidgetCenter::UserLogoutProcess] Logout CN Account");
-          AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "CN User Logout", "", "", 1);
+          AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "CN User Logout", "", "", 1);
           RegistryHelper.Ticket = string.Empty;
           RegistryHelper.IdToken = string.Empty;
           RegistryHelper.RefreshToken = string.Empty;
@@ -2757,7 +2757,7 @@ namespace DisplayWidgetCenter
         else
         {
           global::Serilog.Log.Information("[DisplayWidgetCenter::UserLogoutProcess] Logout Global Account");
-          AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "User Logout", "", "", 1);
+          AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "User Logout", "", "", 1);
           if (BriveriaAccountHelper.EraseTicket(RegistryHelper.Ticket))
           {
             RegistryHelper.Ticket = string.Empty;

@@ -842,7 +842,7 @@ namespace DisplayWidgetCenter
                 // The date is stored before the send. If SendCountEvent throws, no further send
                 // happens until the date string changes.
                 UserVariables.UUploadMultiFrameFDate = date;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                     CloudEventName.CloudEventModelName, "MultiFrame execute",
                     "", "", 1);
             }

@@ -880,7 +880,7 @@ namespace DisplayWidgetCenter
                 if (UserVariables.UUploadMultiFrameFDate != curDate)
                 {
                     UserVariables.UUploadMultiFrameFDate = curDate;
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiFrame execute", "", "", 1);
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiFrame execute", "", "", 1);
                 }
             }
         }

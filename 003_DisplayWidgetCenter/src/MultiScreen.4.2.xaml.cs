@@ -364,7 +364,7 @@ namespace DisplayWidgetCenter
             CheckPIPPBPBTNSelect();
             Log.Information("[DisplayWidgetCenter::PIPPBPFunc_Checked] PIPPBP ON !");
             // Usage counter: one count per switch, grouped by month.
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", "ON", "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", "ON", "", 1);
         }
 
         private void PIPPBPFunc_Unchecked(object sender, RoutedEventArgs e)
@@ -390,7 +390,7 @@ namespace DisplayWidgetCenter
             }
 
             Log.Information("[DisplayWidgetCenter::PIPPBPFunc_Checked] PIPPBP OFF !");
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", "OFF", "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", "OFF", "", 1);
         }
 
         private void KVMFunc_Checked(object sender, RoutedEventArgs e)
@@ -421,7 +421,7 @@ namespace DisplayWidgetCenter
             }
 
             Log.Information("[DisplayWidgetCenter::KVMFunc_Checked] Enable SmartKVM !");
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-SmartKVM", "ON", "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-SmartKVM", "ON", "", 1);
         }
 
         private void KVMFunc_Unchecked(object sender, RoutedEventArgs e)
@@ -441,7 +441,7 @@ namespace DisplayWidgetCenter
                 keyBoardHook.Start();
             }
             Log.Information("[DisplayWidgetCenter::KVMFunc_Checked] Disable SmartKVM !");
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-SmartKVM", "OFF", "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-SmartKVM", "OFF", "", 1);
         }
 
         private void SmartKVM_Click(object sender, RoutedEventArgs e)

@@ -42,80 +42,80 @@ namespace DisplayWidgetCenter
                 i++;
                 // One usage event is counted per checked style, with the raw style number, before
                 // the slots are rewritten below.
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "1", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "1", "", 1);
             }
             if (MultiFrameStyle2.IsChecked == true)
             {
                 MultiFrameValue[i] = 2;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "2", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "2", "", 1);
             }
             if (MultiFrameStyle3.IsChecked == true)
             {
                 MultiFrameValue[i] = 3;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "3", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "3", "", 1);
             }
             if (MultiFrameStyle4.IsChecked == true)
             {
                 MultiFrameValue[i] = 4;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "4", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "4", "", 1);
             }
             if (MultiFrameStyle5.IsChecked == true)
             {
                 MultiFrameValue[i] = 5;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "5", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "5", "", 1);
             }
             if (MultiFrameStyle6.IsChecked == true)
             {
                 MultiFrameValue[i] = 6;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "6", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "6", "", 1);
             }
             if (MultiFrameStyle7.IsChecked == true)
             {
                 MultiFrameValue[i] = 7;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "7", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "7", "", 1);
             }
             if (MultiFrameStyle8.IsChecked == true)
             {
                 MultiFrameValue[i] = 8;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "8", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "8", "", 1);
             }
             if (MultiFrameStyle9.IsChecked == true)
             {
                 MultiFrameValue[i] = 9;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "9", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "9", "", 1);
             }
             if (MultiFrameStyle10.IsChecked == true)
             {
                 MultiFrameValue[i] = 10;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "10", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "10", "", 1);
             }
             if (MultiFrameStyle11.IsChecked == true)
             {
                 MultiFrameValue[i] = 11;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "11", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "11", "", 1);
             }
             if (MultiFrameStyle12.IsChecked == true)
             {
                 MultiFrameValue[i] = 12;
                 i++;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "12", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "12", "", 1);
             }
             // Style 13 is tested last, so i is not advanced after it. UpdateMultiFrameCheckUI caps
             // checked boxes at three, which keeps i within the three slots.
             if (MultiFrameStyle13.IsChecked == true)
             {
                 MultiFrameValue[i] = 13;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "13", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "13", "", 1);
             }
 
             //強制兩個畫面為SizeByA比例,3個畫面前2個強制為SizeByA比例,且第三個強制為Off
@@ -237,7 +237,7 @@ namespace DisplayWidgetCenter
         private void SendAllPIPPBPEvent()
         {
             // The event value is the mode number as text.
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", PIPPBPMode.ToString(), "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", PIPPBPMode.ToString(), "", 1);
         }
 
         /// <summary>
@@ -279,7 +279,7 @@ namespace DisplayWidgetCenter
             userConfigClass.SaveUserVariablesToUserConfig();
 
             // No value is attached; only the apply itself is counted.
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-KVM", "", "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-KVM", "", "", 1);
 
             SetKVMKeyGroup();
         }

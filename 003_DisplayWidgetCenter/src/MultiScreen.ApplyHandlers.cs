@@ -38,7 +38,7 @@ namespace DisplayWidgetCenter
             }
 
             Log.Information(@"[DisplayWidgetCenter::KVMFunc_Checked] Disable SmartKVM !");
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-SmartKVM", "OFF", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-SmartKVM", "OFF", "", 1);
         }
 
         private void SmartKVM_Click(object sender, RoutedEventArgs e)
@@ -73,90 +73,90 @@ namespace DisplayWidgetCenter
             {
                 MultiFrameValue[index] = 1;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "1", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "1", "", 1);
             }
 
             if (MultiFrameStyle2.IsChecked == true)
             {
                 MultiFrameValue[index] = 2;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "2", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "2", "", 1);
             }
 
             if (MultiFrameStyle3.IsChecked == true)
             {
                 MultiFrameValue[index] = 3;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "3", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "3", "", 1);
             }
 
             if (MultiFrameStyle4.IsChecked == true)
             {
                 MultiFrameValue[index] = 4;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "4", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "4", "", 1);
             }
 
             if (MultiFrameStyle5.IsChecked == true)
             {
                 MultiFrameValue[index] = 5;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "5", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "5", "", 1);
             }
 
             if (MultiFrameStyle6.IsChecked == true)
             {
                 MultiFrameValue[index] = 6;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "6", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "6", "", 1);
             }
 
             if (MultiFrameStyle7.IsChecked == true)
             {
                 MultiFrameValue[index] = 7;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "7", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "7", "", 1);
             }
 
             if (MultiFrameStyle8.IsChecked == true)
             {
                 MultiFrameValue[index] = 8;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "8", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "8", "", 1);
             }
 
             if (MultiFrameStyle9.IsChecked == true)
             {
                 MultiFrameValue[index] = 9;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "9", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "9", "", 1);
             }
 
             if (MultiFrameStyle10.IsChecked == true)
             {
                 MultiFrameValue[index] = 10;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "10", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "10", "", 1);
             }
 
             if (MultiFrameStyle11.IsChecked == true)
             {
                 MultiFrameValue[index] = 11;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "11", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "11", "", 1);
             }
 
             if (MultiFrameStyle12.IsChecked == true)
             {
                 MultiFrameValue[index] = 12;
                 index++;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "12", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "12", "", 1);
             }
 
             if (MultiFrameStyle13.IsChecked == true)
             {
                 MultiFrameValue[index] = 13;
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MuiltFrame", "13", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MuiltFrame", "13", "", 1);
             }
 
             // Only style 2 gives [2,2,13] and only style 13 gives [13,2,13], and both become
@@ -620,7 +620,7 @@ namespace DisplayWidgetCenter
 
         private void SendAllPIPPBPEvent()
         {
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", PIPPBPMode.ToString(), "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", PIPPBPMode.ToString(), "", 1);
         }
 
         private void KVMApply_Click(object sender, RoutedEventArgs e)
@@ -649,7 +649,7 @@ namespace DisplayWidgetCenter
                 UserVariables.ULeftFlag = true;
             }
             userConfigClass.SaveUserVariablesToUserConfig();
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-KVM", "", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-KVM", "", "", 1);
             SetKVMKeyGroup();
         }
     }

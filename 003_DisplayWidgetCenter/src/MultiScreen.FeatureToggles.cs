@@ -558,7 +558,7 @@ namespace DisplayWidgetCenter
             Log.Information("[DisplayWidgetCenter::PIPPBPFunc_Checked] PIPPBP ON !");
             // Counted once per switch-on under a monthly count, using the same event name as the
             // OFF count below.
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", "ON", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", "ON", "", 1);
         }
 
         /// <summary>
@@ -590,7 +590,7 @@ namespace DisplayWidgetCenter
                 vcpAPI.SetPxPMode(hMonitor, 0u);
             }
             Log.Information("[DisplayWidgetCenter::PIPPBPFunc_Checked] PIPPBP OFF !");
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", "OFF", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-PIP/PBP", "OFF", "", 1);
 
         }
 
@@ -628,7 +628,7 @@ namespace DisplayWidgetCenter
             }
             Log.Information("[DisplayWidgetCenter::KVMFunc_Checked] Enable SmartKVM !");
             // This is counted whether or not a KVM mode was actually sent to the monitor.
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-SmartKVM", "ON", "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-SmartKVM", "ON", "", 1);
 
         }
 

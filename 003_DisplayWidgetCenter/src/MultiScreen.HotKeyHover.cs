@@ -470,13 +470,13 @@ namespace DisplayWidgetCenter
                     Log.Information("[DisplayWidgetCenter::GetKVMMode] Set KVM to C: " + KVMMode);
                     // The last argument names the port switched to, so the count records the
                     // direction of each toggle.
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-KVM Triggered", "USB-C");
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-KVM Triggered", "USB-C");
                     break;
                 case (int)KVMTable.USBC:
                     vcpAPI.SetKVMMode(hMonitor, (uint)KVMTable.USBB);
                     // As above, the logged number is the mode read before switching, not USB-B.
                     Log.Information("[DisplayWidgetCenter::GetKVMMode] Set KVM to B: " + KVMMode);
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "MultiScreen-KVM Triggered", "USB-B");
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "MultiScreen-KVM Triggered", "USB-B");
                     break;
                 default:
                     break;

@@ -904,7 +904,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 // Reports the device value, not the combo index.
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Pixel Cleaning Reminder", setValue.ToString(), "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Pixel Cleaning Reminder", setValue.ToString(), "", 1);
             }
         }
 
@@ -919,7 +919,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 // Reports the combo index, which is also the device value.
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Distance Selection", ScreenMoveCombo.SelectedIndex.ToString(), "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Distance Selection", ScreenMoveCombo.SelectedIndex.ToString(), "", 1);
             }
         }
 
@@ -934,7 +934,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDDisplaySaver(hMonitor, DisplaySaverInfo.PixelDetection_On);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Screen Saver Control", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Screen Saver Control", "ON", "", 1);
             }
         }
 
@@ -944,7 +944,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDDisplaySaver(hMonitor, DisplaySaverInfo.PixelDetection_Off);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Screen Saver Control", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Screen Saver Control", "OFF", "", 1);
             }
         }
 
@@ -954,7 +954,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDAdjustLogo(hMonitor, DisplaySaverInfo.AdjustLogo_On);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Logo Detection", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Logo Detection", "ON", "", 1);
             }
         }
 
@@ -964,7 +964,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDAdjustLogo(hMonitor, DisplaySaverInfo.AdjustLogo_Off);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Logo Detection", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Logo Detection", "OFF", "", 1);
             }
         }
 
@@ -974,7 +974,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDTaskbarDetection(hMonitor, DisplaySaverInfo.TaskbarDetection_On);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Taskbar Detection", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Taskbar Detection", "ON", "", 1);
             }
         }
 
@@ -984,7 +984,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDTaskbarDetection(hMonitor, DisplaySaverInfo.TaskbarDetection_Off);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Taskbar Detection", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Taskbar Detection", "OFF", "", 1);
             }
         }
 
@@ -994,7 +994,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDBoundaryDetection(hMonitor, DisplaySaverInfo.BoundaryDetection_On);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Boundary Detection", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Boundary Detection", "ON", "", 1);
             }
         }
 
@@ -1004,7 +1004,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDBoundaryDetection(hMonitor, DisplaySaverInfo.BoundaryDetection_Off);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Boundary Detection", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Boundary Detection", "OFF", "", 1);
             }
         }
 
@@ -1014,7 +1014,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDOuterDimmingControl(hMonitor, DisplaySaverInfo.OuterDimmingControl_On);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Outer Dimming Control", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Outer Dimming Control", "ON", "", 1);
             }
         }
 
@@ -1024,7 +1024,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDOuterDimmingControl(hMonitor, DisplaySaverInfo.OuterDimmingControl_Off);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Outer Dimming Control", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Outer Dimming Control", "OFF", "", 1);
             }
         }
 
@@ -1034,7 +1034,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDGlobalDimmingControl(hMonitor, DisplaySaverInfo.GlobalDimmingControl_On);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Global Dimming Control", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Global Dimming Control", "ON", "", 1);
             }
         }
 
@@ -1044,7 +1044,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDGlobalDimmingControl(hMonitor, DisplaySaverInfo.GlobalDimmingControl_Off);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Global Dimming Control", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Global Dimming Control", "OFF", "", 1);
             }
         }
 
@@ -1054,7 +1054,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDUniformBrightness(hMonitor, DisplaySaverInfo.GlobalBrightness_On);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Uniform Brightness", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Uniform Brightness", "ON", "", 1);
             }
         }
 
@@ -1064,7 +1064,7 @@ namespace DisplayWidgetCenter
             {
                 vcpAPI.SetOLEDUniformBrightness(hMonitor, DisplaySaverInfo.GlobalBrightness_Off);
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Uniform Brightness", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Uniform Brightness", "OFF", "", 1);
             }
         }
 
@@ -1085,7 +1085,7 @@ namespace DisplayWidgetCenter
                 TargetCB.IsChecked = true;
                 Serilog.Log.Information("[DisplayWidgetCenter::Target_Checked] Target Mode ON !");
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "ON", "", 1);
             }
         }
 
@@ -1101,7 +1101,7 @@ namespace DisplayWidgetCenter
                 targetWindow?.Close();
                 Serilog.Log.Information("[DisplayWidgetCenter::Target_Checked] Target Mode OFF !");
 
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "OFF", "", 1);
             }
         }
 
@@ -1112,7 +1112,7 @@ namespace DisplayWidgetCenter
 
             if (mainWindow.IsLoadAndSet)
             {
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Pixel Cleaning", "", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Pixel Cleaning", "", "", 1);
             }
         }
     }

@@ -1307,7 +1307,7 @@ namespace DisplayWidgetCenter
 
             if (mainWindow.IsLoadAndSet)
             {
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Pixel Cleaning Reminder", displayReminder.ToString(), "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Pixel Cleaning Reminder", displayReminder.ToString(), "", 1);
             }
         }
 
@@ -1328,7 +1328,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 AppEventManager.Instance.SendCountEvent(
-                    DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName,
+                    DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName,
                     "OLEDCare-Distance Selection", applyValue.ToString(), "", 1);
             }
         }
@@ -1358,7 +1358,7 @@ namespace DisplayWidgetCenter
             LayoutNewOledRows();
 
             if (!mainWindow.IsLoadAndSet) return;
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Protection Intensity", applyMode.ToString(), "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Protection Intensity", applyMode.ToString(), "", 1);
         }
 
         /// <summary>
@@ -1393,7 +1393,7 @@ namespace DisplayWidgetCenter
             vcpAPI.SetNeoProximitySensor(hMonitor, applyScreenOffMinutes, applyDistance);
 
             // The distance is reported in two-digit hex. Example: Tailored sends "FF".
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Neo Proximity Sensor Distance", applyDistance.ToString("X2"), "", 1);
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Neo Proximity Sensor Distance", applyDistance.ToString("X2"), "", 1);
         }
 
         /// <summary>
@@ -1430,7 +1430,7 @@ namespace DisplayWidgetCenter
             {
                 // Sends the displayed text, so the logged value is the localized label ("--", OFF
                 // or formatted minutes), not the raw minutes.
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Neo Proximity Screen Off", ScreenOffTimerValue.Text, "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Neo Proximity Screen Off", ScreenOffTimerValue.Text, "", 1);
             }
         }
 
@@ -1456,7 +1456,7 @@ namespace DisplayWidgetCenter
         {
             if (mainWindow.IsLoadAndSet)
             {
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Neo Proximity Sensitivity", ((uint)SensitivitySlider.Value).ToString(), "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Neo Proximity Sensitivity", ((uint)SensitivitySlider.Value).ToString(), "", 1);
             }
         }
 
@@ -1467,7 +1467,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDDisplaySaver(hMonitor, 1);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Screen Saver Control", "ON", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Screen Saver Control", "ON", "", 1);
             }
         }
 
@@ -1476,7 +1476,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDDisplaySaver(hMonitor, 0);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Screen Saver Control", "OFF", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Screen Saver Control", "OFF", "", 1);
             }
         }
 
@@ -1485,7 +1485,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDAdjustLogo(hMonitor, 1);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Logo Detection", "ON", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Logo Detection", "ON", "", 1);
             }
         }
 
@@ -1494,7 +1494,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDAdjustLogo(hMonitor, 0);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Logo Detection", "OFF", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Logo Detection", "OFF", "", 1);
             }
         }
 
@@ -1503,7 +1503,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDTaskbarDetection(hMonitor, 1);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Taskbar Detection", "ON", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Taskbar Detection", "ON", "", 1);
             }
         }
 
@@ -1513,7 +1513,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDTaskbarDetection(hMonitor, 0);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Taskbar Detection", "OFF", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Taskbar Detection", "OFF", "", 1);
             }
         }
 
@@ -1522,7 +1522,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDBoundaryDetection(hMonitor, 1);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Boundary Detection", "ON", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Boundary Detection", "ON", "", 1);
             }
         }
 
@@ -1531,7 +1531,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDBoundaryDetection(hMonitor, 0);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Boundary Detection", "OFF", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Boundary Detection", "OFF", "", 1);
             }
         }
 
@@ -1540,7 +1540,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDOuterDimmingControl(hMonitor, 1);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Outer Dimming Control", "ON", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Outer Dimming Control", "ON", "", 1);
             }
         }
 
@@ -1549,7 +1549,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDOuterDimmingControl(hMonitor, 0);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Outer Dimming Control", "OFF", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Outer Dimming Control", "OFF", "", 1);
             }
         }
 
@@ -1558,7 +1558,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDGlobalDimmingControl(hMonitor, 1);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Global Dimming Control", "ON", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Global Dimming Control", "ON", "", 1);
             }
         }
 
@@ -1567,7 +1567,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDGlobalDimmingControl(hMonitor, 0);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Global Dimming Control", "OFF", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Global Dimming Control", "OFF", "", 1);
             }
         }
 
@@ -1576,7 +1576,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDUniformBrightness(hMonitor, 1);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Uniform Brightness", "ON", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Uniform Brightness", "ON", "", 1);
             }
         }
 
@@ -1585,7 +1585,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 vcpAPI.SetOLEDUniformBrightness(hMonitor, 0);
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Uniform Brightness", "OFF", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Uniform Brightness", "OFF", "", 1);
             }
         }
 
@@ -1603,7 +1603,7 @@ namespace DisplayWidgetCenter
                 targetWindow.Show();
                 TargetCB.IsChecked = true;
                 Serilog.Log.Information("[DisplayWidgetCenter::Target_Checked] Target Mode ON !");
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "ON", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "ON", "", 1);
             }
         }
 
@@ -1616,7 +1616,7 @@ namespace DisplayWidgetCenter
                 TargetCB.IsChecked = false;
                 targetWindow?.Close();
                 Serilog.Log.Information("[DisplayWidgetCenter::Target_Checked] Target Mode OFF !");
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "OFF", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Target Mode", "OFF", "", 1);
             }
         }
 
@@ -1627,7 +1627,7 @@ namespace DisplayWidgetCenter
             vcpAPI.SetOLEDPixelCleaning(hMonitor, 1);
             if (mainWindow.IsLoadAndSet)
             {
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OLEDCare-Pixel Cleaning", "", "", 1);
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OLEDCare-Pixel Cleaning", "", "", 1);
             }
         }
 

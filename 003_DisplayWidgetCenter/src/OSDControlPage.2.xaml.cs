@@ -212,7 +212,7 @@ namespace DisplayWidgetCenter
             osdControlManager.DialValue = OSDControlManager.DialType.CaliContrO;
             // The returned task is discarded, so the count event is sent without waiting and its
             // outcome is not observed here.
-            _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "OSDControl", "", 1);
+            _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Dial Mode", "OSDControl", "", 1);
         }
 
         private void BriveriaDialGrid_Checked(object sender, RoutedEventArgs e)
@@ -222,7 +222,7 @@ namespace DisplayWidgetCenter
             SurfaceDialGrid.Visibility = Visibility.Collapsed;
 
             osdControlManager.DialValue = OSDControlManager.DialType.BRIVERIA_Radial;
-            _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "BriveriaDial", "", 1);
+            _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Dial Mode", "BriveriaDial", "", 1);
         }
 
         private void SurfaceDialGrid_Checked(object sender, RoutedEventArgs e)
@@ -232,7 +232,7 @@ namespace DisplayWidgetCenter
             SurfaceDialGrid.Visibility = Visibility.Visible;
 
             osdControlManager.DialValue = OSDControlManager.DialType.Microsoft_Radial;
-            _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "MicrosoftDial", "", 1);
+            _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Dial Mode", "MicrosoftDial", "", 1);
         }
 
         public void SetLanguageAndStringUI()
@@ -583,7 +583,7 @@ namespace DisplayWidgetCenter
                     // counted as user choices.
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
                     }
                     break;
 
@@ -610,7 +610,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
                     }
                     break;
 
@@ -637,7 +637,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "PresetMode", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "PresetMode", "", 1);
                     }
                     break;
 
@@ -664,7 +664,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "HDR", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "HDR", "", 1);
                     }
                     break;
 
@@ -691,7 +691,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "PIP", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "PIP", "", 1);
                     }
                     break;
 
@@ -718,7 +718,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
                     }
                     break;
 
@@ -745,7 +745,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
                     }
                     break;
 
@@ -772,7 +772,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "PowerSaving", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "PowerSaving", "", 1);
                     }
                     break;
 
@@ -799,7 +799,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode1", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode1", "", 1);
                     }
                     break;
 
@@ -826,7 +826,7 @@ namespace DisplayWidgetCenter
                     }
                     if (mainWindow.IsLoadAndSet == true)
                     {
-                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode2", "", 1);
+                        _ = appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode2", "", 1);
                     }
                     break;
             }

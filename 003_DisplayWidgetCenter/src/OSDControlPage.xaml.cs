@@ -466,7 +466,7 @@ namespace DisplayWidgetCenter
             osdControlManager.DialValue = OSDControlManager.DialType.CaliContrO;
             // The count is sent on every check, without the mainWindow.IsLoadAndSet test that the
             // shortcut counts use.
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "OSDControl", "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Dial Mode", "OSDControl", "", 1);
         }
 
         /// <summary>
@@ -481,7 +481,7 @@ namespace DisplayWidgetCenter
             osdControlManager.DialValue = OSDControlManager.DialType.BRIVERIA_Radial;
             // Same rule as OSDControlGrid_Checked: exactly one of the three grids is visible, and
             // the count is sent on every check.
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "BriveriaDial", "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Dial Mode", "BriveriaDial", "", 1);
         }
 
         /// <summary>
@@ -496,7 +496,7 @@ namespace DisplayWidgetCenter
             osdControlManager.DialValue = OSDControlManager.DialType.Microsoft_Radial;
             // The three handlers must keep the same grid-to-mode pairing as SyncDialType, or the
             // page would show one mode while the manager holds another.
-            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Dial Mode", "MicrosoftDial", "", 1);
+            appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Dial Mode", "MicrosoftDial", "", 1);
         }
         #endregion
 
@@ -1097,7 +1097,7 @@ namespace DisplayWidgetCenter
                     // counted.
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "PresetMode", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "PresetMode", "", 1);
                     }
                     break;
                 case 1:
@@ -1125,7 +1125,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
                     }
                     break;
                 case 2:
@@ -1153,7 +1153,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Contrast", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Contrast", "", 1);
                     }
                     break;
                 case 3:
@@ -1181,7 +1181,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
                     }
                     break;
                 case 4:
@@ -1211,7 +1211,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
                     }
                     break;
                 // Position 5 shows the PowerSettings_String text and maps to ProArt_PowerSaving
@@ -1241,7 +1241,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "PowerSaving", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "PowerSaving", "", 1);
                     }
                     break;
                 case 6:
@@ -1269,7 +1269,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode1", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode1", "", 1);
                     }
                     break;
                 case 7:
@@ -1297,7 +1297,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode2", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode2", "", 1);
                     }
                     break;
                 case 8:
@@ -1325,7 +1325,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode3", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "UserMode3", "", 1);
                     }
                     break;
                 case 9:
@@ -1353,7 +1353,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
                     }
                     break;
                 case 10:
@@ -1381,7 +1381,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "HDR", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "HDR", "", 1);
                     }
                     break;
                 case 11:
@@ -1409,7 +1409,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "InputSelect", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "InputSelect", "", 1);
                     }
                     break;
                 case 12:
@@ -1437,7 +1437,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "MotionSync", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "MotionSync", "", 1);
                     }
                     break;
                 case 13:
@@ -1465,7 +1465,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "PIP", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "PIP", "", 1);
                     }
                     break;
             }
@@ -1533,7 +1533,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "GameVisual", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "GameVisual", "", 1);
                     }
                     break;
                 case 1:
@@ -1561,7 +1561,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "GamePlus", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "GamePlus", "", 1);
                     }
                     break;
                 case 2:
@@ -1589,7 +1589,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
                     }
                     break;
                 case 3:
@@ -1617,7 +1617,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Contrast", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Contrast", "", 1);
                     }
                     break;
                 case 4:
@@ -1645,7 +1645,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "ShadowBoost", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "ShadowBoost", "", 1);
                     }
                     break;
                 case 5:
@@ -1673,7 +1673,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
                     }
                     break;
                 case 6:
@@ -1701,7 +1701,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
                     }
                     break;
                 case 7:
@@ -1729,7 +1729,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
                     }
                     break;
                 // Position 8 is the item showing InputRange_String.
@@ -1758,7 +1758,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "InputSelect", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "InputSelect", "", 1);
                     }
                     break;
                 case 9:
@@ -1786,7 +1786,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "HDR", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "HDR", "", 1);
                     }
                     break;
                 case 10:
@@ -1814,7 +1814,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Mute", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Mute", "", 1);
                     }
                     break;
                 case 11:
@@ -1842,7 +1842,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "KVM", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "KVM", "", 1);
                     }
                     break;
                 case 12:
@@ -1870,7 +1870,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Gaming_SmartKVM", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Gaming_SmartKVM", "", 1);
                     }
                     break;
                 case 13:
@@ -1898,7 +1898,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "FrameRateBoos", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "FrameRateBoos", "", 1);
                     }
                     break;
                 case 14:
@@ -1926,7 +1926,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "PixelCleaning", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "PixelCleaning", "", 1);
                     }
                     break;
                 case 15:
@@ -1955,7 +1955,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "CustomizedSettings1", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "CustomizedSettings1", "", 1);
                     }
                     break;
                 case 16:
@@ -1983,7 +1983,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "CustomizedSettings2", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "CustomizedSettings2", "", 1);
                     }
                     break;
             }
@@ -2049,7 +2049,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Splendid", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Splendid", "", 1);
                     }
                     break;
                 case 1:
@@ -2077,7 +2077,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
                     }
                     break;
                 case 2:
@@ -2105,7 +2105,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Contrast", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Contrast", "", 1);
                     }
                     break;
                 case 3:
@@ -2133,7 +2133,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
                     }
                     break;
                 case 4:
@@ -2161,7 +2161,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
                     }
                     break;
                 // Position 5 is the item showing InputRange_String.
@@ -2190,7 +2190,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "InputSelect", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "InputSelect", "", 1);
                     }
                     break;
                 // Position 6 is the item showing PowerSettings_String; it uses the EnergySaving
@@ -2220,7 +2220,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "PowerSaving", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "PowerSaving", "", 1);
                     }
                     break;
                 case 7:
@@ -2248,7 +2248,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
                     }
                     break;
                 case 8:
@@ -2276,7 +2276,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "QuickFit", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "QuickFit", "", 1);
                     }
                     break;
                 case 9:
@@ -2304,7 +2304,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "RestReminder", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "RestReminder", "", 1);
                     }
                     break;
                 case 10:
@@ -2332,7 +2332,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorAugmentation", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorAugmentation", "", 1);
                     }
                     break;
             }
@@ -2398,7 +2398,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Splendid", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Splendid", "", 1);
                     }
                     break;
                 case 1:
@@ -2426,7 +2426,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Brightness", "", 1);
                     }
                     break;
                 case 2:
@@ -2454,7 +2454,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Contrast", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Contrast", "", 1);
                     }
                     break;
                 case 3:
@@ -2482,7 +2482,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "BlueLightFilter", "", 1);
                     }
                     break;
                 case 4:
@@ -2510,7 +2510,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "ColorTemp", "", 1);
                     }
                     break;
                 case 5:
@@ -2538,7 +2538,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "InputSelect", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "InputSelect", "", 1);
                     }
                     break;
                 case 6:
@@ -2566,7 +2566,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "Volume", "", 1);
                     }
                     break;
                 case 7:
@@ -2594,7 +2594,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "AutoRotate", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "AutoRotate", "", 1);
                     }
                     break;
                 case 8:
@@ -2622,7 +2622,7 @@ namespace DisplayWidgetCenter
 
                     if (mainWindow.IsLoadAndSet)
                     {
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "OSDShortcut", "DisplaySettings", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "OSDShortcut", "DisplaySettings", "", 1);
                     }
                     break;
             }

@@ -543,7 +543,7 @@ namespace DisplayWidgetCenter
         private void GetCloudEventBaseName()
         {
             CloudEventName.CloudEventModelName = Utils.ExtractAndCleanString(DeviceStatus.DeviceName);
-            CloudEventName.CloudEventSeriese = Utils.GetProductLine(CloudEventName.CloudEventModelName).ToString();
+            CloudEventName.CloudEventSeries = Utils.GetProductLine(CloudEventName.CloudEventModelName).ToString();
         }
 
         /// <summary>

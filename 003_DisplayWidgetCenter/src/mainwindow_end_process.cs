@@ -282,7 +282,7 @@ namespace DisplayWidgetCenter
             if (!string.Equals(UserVariables.UUploadDate, NowDate))
             {
                 UserVariables.UUploadDate = NowDate;
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Logged in account", "", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Logged in account", "", "", 1);
             }
         }
 
@@ -350,7 +350,7 @@ namespace DisplayWidgetCenter
                         _loginUser.LoginUser = RegistryHelper.UserName;
                         _loginUser.CustId = RegistryHelper.CustId;
                         _loginUser.Email = RegistryHelper.Email;
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "CN User Login", "", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "CN User Login", "", "", 1);
                     }
                     else if (BriveriaAccountHelper.GetCusId(loginBriveriaAccountDialog.Ticket) == true)
                     {
@@ -361,7 +361,7 @@ namespace DisplayWidgetCenter
                         _loginUser.LoginUser = RegistryHelper.UserName;
                         _loginUser.CustId = RegistryHelper.CustId;
                         _loginUser.Email = RegistryHelper.Email;
-                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "User Login", "", "", 1);
+                        appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "User Login", "", "", 1);
                     }
 
                     SyncUserCenterButtonString();
@@ -393,7 +393,7 @@ namespace DisplayWidgetCenter
                 if (IsLocatedChina)
                 {
                     Serilog.Log.Information($"[DisplayWidgetCenter::UserLogoutProcess] Logout CN Account");
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "CN User Logout", "", "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "CN User Logout", "", "", 1);
                     RegistryHelper.Ticket = string.Empty;
                     RegistryHelper.IdToken = string.Empty;
                     RegistryHelper.RefreshToken = string.Empty;
@@ -411,7 +411,7 @@ namespace DisplayWidgetCenter
                 else
                 {
                     Serilog.Log.Information($"[DisplayWidgetCenter::UserLogoutProcess] Logout Global Account");
-                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "User Logout", "", "", 1);
+                    appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "User Logout", "", "", 1);
                     if (BriveriaAccountHelper.EraseTicket(RegistryHelper.Ticket) == true)
                     {
                         RegistryHelper.Ticket = string.Empty;

@@ -635,7 +635,7 @@ namespace DisplayWidgetCenter
             {
                 getHDRInfo.SetDeviceHDRStatus(1, DeviceStatus.DeviceName);
                 Log.Information("[DisplayWidgetCenter::HDR_Checked] Set HDR Enable !!");
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Windows- HDR", "ON", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Windows- HDR", "ON", "", 1);
             }
         }
 
@@ -649,7 +649,7 @@ namespace DisplayWidgetCenter
             {
                 getHDRInfo.SetDeviceHDRStatus(0, DeviceStatus.DeviceName);
                 Log.Information("[DisplayWidgetCenter::HDR_Unchecked] Set HDR Disable !!");
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Windows- HDR", "OFF", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Windows- HDR", "OFF", "", 1);
             }
         }
 
@@ -761,7 +761,7 @@ namespace DisplayWidgetCenter
             }
             if (isLoading == false)
             {
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Windows- Theme", "Light", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Windows- Theme", "Light", "", 1);
             }
             
         }
@@ -782,7 +782,7 @@ namespace DisplayWidgetCenter
             }
             if (isLoading == false)
             {
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Windows- Theme", "Dark", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Windows- Theme", "Dark", "", 1);
             }
         }
 
@@ -802,7 +802,7 @@ namespace DisplayWidgetCenter
             }
             if (isLoading == false)
             {
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Windows- App Theme", "Light", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Windows- App Theme", "Light", "", 1);
             }
         }
 
@@ -822,7 +822,7 @@ namespace DisplayWidgetCenter
             }
             if (isLoading == false)
             {
-                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese, CloudEventName.CloudEventModelName, "Windows- App Theme", "Dark", "", 1);
+                appEvent.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries, CloudEventName.CloudEventModelName, "Windows- App Theme", "Dark", "", 1);
             }
                 
         }

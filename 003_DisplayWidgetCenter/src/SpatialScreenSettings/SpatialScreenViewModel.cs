@@ -2296,10 +2296,10 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             AirVisionDeviceManager.Instance.SetToggleValueCMD(AirVisionVCPCode.ToggleSettings2, VCPAPI.ToggleSettings2.OLEDUniformBrightness, Cfg);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Overclocking", "ON", "");
             else
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Overclocking", "OFF", "");
         }
 
@@ -2314,10 +2314,10 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             SetControlItemInteractionBehavior(AirVisionFeature.FrameRateBoost, Cfg);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Frame Rate Boost", "ON", "");
             else
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Frame Rate Boost", "OFF", "");
         }
 
@@ -2357,10 +2357,10 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             SetControlItemInteractionBehavior(AirVisionFeature.IncreaseBrightness, Cfg);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Increase Brightness", "ON", "");
             else
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Increase Brightness", "OFF", "");
         }
 
@@ -2388,10 +2388,10 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             SetControlItemInteractionBehavior(AirVisionFeature.SpatialLock, CfgPage);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Spatial Lock", "Anchor", "");
             else
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Spatial Lock", "Follow", "");
         }
 
@@ -2399,7 +2399,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
         {
             // Writes 1 to FactoryReset. The page values are not reread here.
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.FactoryReset, 0x0001);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                CloudEventName.CloudEventModelName, "OSD Reset", "", "");
         }
 
@@ -2411,7 +2411,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             AirVisionDeviceManager.Instance.SetToggleValueCMD(AirVisionVCPCode.ToggleSettings2, VCPAPI.ToggleSettings2.OLEDDisplaySaver, Cfg);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Screen Center", "", "");
         }
 
@@ -2423,10 +2423,10 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             AirVisionDeviceManager.Instance.SetToggleValueCMD(AirVisionVCPCode.ToggleSettings2, VCPAPI.ToggleSettings2.OLEDPixelCleaning, Cfg);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Instant Transparent", "ON", "");
             else
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Instant Transparent", "OFF", "");
         }
 
@@ -2441,10 +2441,10 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.AudioVolume, Cfg);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Volume Increase", "ON", "");
             else
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Volume Increase", "OFF", "");
         }
 
@@ -2458,10 +2458,10 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             SetControlItemInteractionBehavior(AirVisionFeature.Stabilizer, Cfg);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Stabilizer", "ON", "");
             else
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Stabilizer", "OFF", "");
         }
 
@@ -2473,10 +2473,10 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             AirVisionDeviceManager.Instance.SetToggleValueCMD(AirVisionVCPCode.ToggleSettings2, VCPAPI.ToggleSettings2.OLEDAdjustLogo, Cfg);
 
             if (enabled == true)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Auto Transparancy", "ON", "");
             else
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                     CloudEventName.CloudEventModelName, "Auto Transparancy", "OFF", "");
         }
 
@@ -2488,28 +2488,28 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
         {
             uint volumeString = 0x0200 + index;
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.AudioVolume, volumeString);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Volume", $"{volumeString}", "");
         }
 
         private void SetElectrochromicDimming(uint index)
         {
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.ElectrochromicDimming, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Tint Level", $"{index}", "");
         }
 
         private void SetBrightness(uint index)
         {
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.Brightness, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Brightness", $"{index}", "");
         }
 
         private void SetTextOptimization(uint index)
         {
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.TextOptimization, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Text Optimization", $"{index}", "");
         }
 
@@ -2612,7 +2612,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
 
             if (inputCode != 0)
             {
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Aspect Ratio", $"{inputCode}", "");
             }
         }
@@ -2620,14 +2620,14 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
         private void SetScreenSize(uint index)
         {
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.ScreenSize, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Screen Size", $"{index}", "");
         }
 
         private void SetScreenDistance(uint index)
         {
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.ScreenDistance, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Screen Distance", $"{index}", "");
         }
 
@@ -2643,7 +2643,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             ScreenLevelingXString = screenLevelingXString;
             screenLevelingXPreValue = index;
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.ScreenLevelingRoll, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Screen Leveling Roll", $"{index}", "");
         }
 
@@ -2655,7 +2655,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             ScreenLevelingYString = screenLevelingYString;
             screenLevelingYPreValue = index;
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.ScreenLevelingYaw, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Screen Leveling Yaw", $"{index}", "");
         }
 
@@ -2667,7 +2667,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             ScreenLevelingZString = screenLevelingZString;
             screenLevelingZPreValue = index;
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.ScreenLevelingPitch, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Screen Leveling Pitch", $"{index}", "");
         }
 
@@ -2681,7 +2681,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             index = 0x0100 + index;
             ipdAdjustmentPreValue = index;
             AirVisionDeviceManager.Instance.SetValueCMD(AirVisionVCPCode.IPDAdjustment, index);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "IPD Adjustment", $"{index}", "");
         }
 
@@ -2692,7 +2692,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             // The lock rules take the same index that was sent.
             SetControlItemInteractionBehavior(AirVisionFeature.ThreeDMode, index);
 
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "3D Mode", $"{index}", "");
         }
 
@@ -2702,7 +2702,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
 
             SetControlItemInteractionBehavior(AirVisionFeature.ThreeDEffect, index);
 
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "3D Effect", $"{index}", "");
         }
 
@@ -2712,7 +2712,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
 
             SetControlItemInteractionBehavior(AirVisionFeature.SideView, index);
 
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                 CloudEventName.CloudEventModelName, "Side View", $"{index}", "");
         }
 
@@ -2796,7 +2796,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                     }
                     break;
             }
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                                                CloudEventName.CloudEventModelName, "ColorTemp", $"{colorTemperaturePreValue}", "");
         }
         #endregion

@@ -1117,7 +1117,7 @@ namespace DisplayWidgetCenter.SystemSettings
             _getHDRInfo.SetDeviceHDRStatus(1, DeviceStatus.DeviceName);
             _localIsHDROn = true;
             Log.Information("[SystemSettingsViewModel] HDR Enabled");
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                 CloudEventName.CloudEventModelName, "Windows- HDR", "ON", "", 1);
         }
 
@@ -1128,7 +1128,7 @@ namespace DisplayWidgetCenter.SystemSettings
             _getHDRInfo.SetDeviceHDRStatus(0, DeviceStatus.DeviceName);
             _localIsHDROn = false;
             Log.Information("[SystemSettingsViewModel] HDR Disabled");
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                 CloudEventName.CloudEventModelName, "Windows- HDR", "OFF", "", 1);
         }
 
@@ -1512,7 +1512,7 @@ namespace DisplayWidgetCenter.SystemSettings
                 Microsoft.Win32.Registry.SetValue(
                     "HKEY_CURRENT_USER\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize",
                     "SystemUsesLightTheme", 1, Microsoft.Win32.RegistryValueKind.DWord);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                 CloudEventName.CloudEventModelName, "Windows- Theme", "Light", "", 1);
         }
 
@@ -1529,7 +1529,7 @@ namespace DisplayWidgetCenter.SystemSettings
                 Microsoft.Win32.Registry.SetValue(
                     "HKEY_CURRENT_USER\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize",
                     "SystemUsesLightTheme", 0, Microsoft.Win32.RegistryValueKind.DWord);
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                 CloudEventName.CloudEventModelName, "Windows- Theme", "Dark", "", 1);
         }
 
@@ -1547,7 +1547,7 @@ namespace DisplayWidgetCenter.SystemSettings
                     "HKEY_CURRENT_USER\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize",
                     "AppsUseLightTheme", 1, Microsoft.Win32.RegistryValueKind.DWord);
             if (!_isLoading)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                     CloudEventName.CloudEventModelName, "Windows- App Theme", "Light", "", 1);
         }
 
@@ -1565,7 +1565,7 @@ namespace DisplayWidgetCenter.SystemSettings
                     "HKEY_CURRENT_USER\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize",
                     "AppsUseLightTheme", 0, Microsoft.Win32.RegistryValueKind.DWord);
             if (!_isLoading)
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                     CloudEventName.CloudEventModelName, "Windows- App Theme", "Dark", "", 1);
         }
 
@@ -1746,7 +1746,7 @@ namespace DisplayWidgetCenter.SystemSettings
 
             if (hasNew)
             {
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                     CloudEventName.CloudEventModelName, "App Update", "Auto", "", 1);
                 _ = ProcessToUpdateAsync();
             }
@@ -2021,7 +2021,7 @@ namespace DisplayWidgetCenter.SystemSettings
                 string themeTypeName = GetThemeTypeName(index);
                 if (themeTypeName != "UnKnow" && !IsSetThemeByModel)
                 {
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                         CloudEventName.CloudEventModelName, "App Theme", themeTypeName, "", 1);
                 }
             }
@@ -2065,7 +2065,7 @@ namespace DisplayWidgetCenter.SystemSettings
 
                 if (AppUpdate.HaveNewVersion)
                 {
-                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                    AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                         CloudEventName.CloudEventModelName, "App Update", "Auto", "", 1);
                     await ProcessToUpdateAsync();
                 }
@@ -2092,7 +2092,7 @@ namespace DisplayWidgetCenter.SystemSettings
                 UserVariables.UIsEnableLauncher = isEnabled;
                 System.Threading.ThreadPool.QueueUserWorkItem(_ =>
                     _autoLaunchManager.SetMeAutoStart(isEnabled));
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                     CloudEventName.CloudEventModelName, "Auto Launch",
                     isEnabled ? "ON" : "OFF", "", 1);
             }
@@ -2114,7 +2114,7 @@ namespace DisplayWidgetCenter.SystemSettings
                 else
                     KeyboardBrightnessSyncManager.Instance.Stop();
 
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                     CloudEventName.CloudEventModelName, "Keyboard Brightness Sync",
                     isEnabled ? "ON" : "OFF", "", 1);
             }
@@ -2197,7 +2197,7 @@ namespace DisplayWidgetCenter.SystemSettings
 
         public System.Windows.Input.ICommand UpdateCommand => _updateCommand ??= new RelayCommand(async () =>
         {
-            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+            AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                 CloudEventName.CloudEventModelName, "App Update", "Manual", "", 1);
             await ProcessToUpdateAsync();
         });
@@ -2232,7 +2232,7 @@ namespace DisplayWidgetCenter.SystemSettings
                         window.Show();
                     });
                 }
-                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeriese,
+                AppEventManager.Instance.SendCountEvent(DateType.Month, CloudEventName.CloudEventSeries,
                     CloudEventName.CloudEventModelName, "Service Log Data", "", "", 1);
             }
             catch { }

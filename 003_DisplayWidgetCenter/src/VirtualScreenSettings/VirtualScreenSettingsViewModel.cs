@@ -714,7 +714,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             // prefixed to the feature.
             AppEventManager.Instance.SendCountEvent(
                 DateType.Month,
-                CloudEventName.CloudEventSeriese,
+                CloudEventName.CloudEventSeries,
                 CloudEventName.CloudEventModelName,
                 "VirtualScreen " + feature,
                 value,
