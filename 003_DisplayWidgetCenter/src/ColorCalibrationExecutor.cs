@@ -20,7 +20,7 @@ namespace DisplayWidgetCenter
 
         private static bool hasNewAppVersion = false;
 
-        public async void ExcuteCalibration(MainWindow window)
+        public async void ExecuteCalibration(MainWindow window)
         {
             mainWindow = window;
 

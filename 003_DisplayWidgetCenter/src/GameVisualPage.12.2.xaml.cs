@@ -838,7 +838,7 @@ namespace DisplayWidgetCenter
         /// In sync mode the preset reaches the current monitor only through the loop, on a pool
         /// task. Otherwise it is written directly and synchronously.
         /// </summary>
-        private void ExcuteColorVCP(uint value)
+        private void ExecuteColorVCP(uint value)
         {
             if (isModeSyncEnable == true)
             {
@@ -911,23 +911,23 @@ namespace DisplayWidgetCenter
                     {
                         case 0:
                             value = 8;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             // Preset cases lock the RGB sliders. Only the user case unlocks them.
                             ColorSliderStatus(false);
                             break;
                         case 1:
                             value = 6;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 2:
                             value = 5;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 3:
                             value = 11;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             DisplayVariables.IsColorTempUser = true;
                             ColorSliderStatus(true);
                             SetRedColorGroup(true);
@@ -947,42 +947,42 @@ namespace DisplayWidgetCenter
                     {
                         case 0:
                             value = 3;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 1:
                             value = 4;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 2:
                             value = 5;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 3:
                             value = 6;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 4:
                             value = 7;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 5:
                             value = 8;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 6:
                             value = 9;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             ColorSliderStatus(false);
                             break;
                         case 7:
                             value = 11;
-                            ExcuteColorVCP(value);
+                            ExecuteColorVCP(value);
                             DisplayVariables.IsColorTempUser = true;
                             SetRedColorGroup(true);
                             SetGreenColorGroup(true);
@@ -1011,31 +1011,31 @@ namespace DisplayWidgetCenter
                     // 5, 3 to 6, 4 to 8, 5 to 15, 6 to 17.
                     case 0:
                         value = 4;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         break;
                     case 1:
                         value = 14;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         break;
                     case 2:
                         value = 5;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         break;
                     case 3:
                         value = 6;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         break;
                     case 4:
                         value = 8;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         break;
                     case 5:
                         value = 15;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         break;
                     case 6:
                         value = 17;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         break;
                 }
             }
@@ -1059,22 +1059,22 @@ namespace DisplayWidgetCenter
                 {
                     case 0:
                         value = 8;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         ColorSliderStatus(false);
                         break;
                     case 1:
                         value = 6;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         ColorSliderStatus(false);
                         break;
                     case 2:
                         value = 5;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         ColorSliderStatus(false);
                         break;
                     case 3:
                         value = 11;
-                        ExcuteColorVCP(value);
+                        ExecuteColorVCP(value);
                         // The user preset sets IsColorTempUser, which later lets the filter check
                         // reload blue gain.
                         DisplayVariables.IsColorTempUser = true;

@@ -331,7 +331,7 @@ namespace DisplayWidgetCenter
         /// off. The same code can mean a different preset on each series, for example 8 is Cool and
         /// also 9300K.
         /// </summary>
-        private void ExcuteColorVCP(uint value)
+        private void ExecuteColorVCP(uint value)
         {
             if (isModeSyncEnable && allModelPtrList.Count > 0)
             {
@@ -374,13 +374,13 @@ namespace DisplayWidgetCenter
 					btnName = GetColorTempNameByIndex(btnIndex);
 					switch (ColorTempCombo.SelectedIndex)
 					{
-						case 0: ColorMode = 8; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Cool
-						case 1: ColorMode = 6; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Normal
-						case 2: ColorMode = 5; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Warm
+						case 0: ColorMode = 8; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Cool
+						case 1: ColorMode = 6; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Normal
+						case 2: ColorMode = 5; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Warm
 						// Only the User preset turns the RGB groups on. The red, green and blue
 						// values are loaded on a pool thread, so this handler does not wait for
 						// them.
-						case 3: ColorMode = 11; ExcuteColorVCP(ColorMode); DisplayVariables.IsColorTempUser = true; ColorSliderStatus(true); SetRedColorGroup(true); SetGreenColorGroup(true); SetBlueColorGroup(true); ThreadPool.QueueUserWorkItem(o => { LoadRed(); LoadGreen(); LoadBlue(); }); break; // User
+						case 3: ColorMode = 11; ExecuteColorVCP(ColorMode); DisplayVariables.IsColorTempUser = true; ColorSliderStatus(true); SetRedColorGroup(true); SetGreenColorGroup(true); SetBlueColorGroup(true); ThreadPool.QueueUserWorkItem(o => { LoadRed(); LoadGreen(); LoadBlue(); }); break; // User
 						default: break;
 					}
 				}
@@ -395,14 +395,14 @@ namespace DisplayWidgetCenter
 					btnName = GetColorTempNameByIndex(btnIndex);
 					switch (GamingColorTempCombo.SelectedIndex)
 					{
-						case 0: ColorMode = 3; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //4000k
-						case 1: ColorMode = 4; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //5000k
-						case 2: ColorMode = 5; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //6500k
-						case 3: ColorMode = 6; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //7500k
-						case 4: ColorMode = 7; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //8200k
-						case 5: ColorMode = 8; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //9300k
-						case 6: ColorMode = 9; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; // 10000k
-						case 7: ColorMode = 11; ExcuteColorVCP(ColorMode); DisplayVariables.IsColorTempUser = true; SetRedColorGroup(true); SetGreenColorGroup(true); SetBlueColorGroup(true); ColorSliderStatus(true); ThreadPool.QueueUserWorkItem(o => { LoadRed(); LoadGreen(); LoadBlue(); }); break; // User
+						case 0: ColorMode = 3; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //4000k
+						case 1: ColorMode = 4; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //5000k
+						case 2: ColorMode = 5; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //6500k
+						case 3: ColorMode = 6; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //7500k
+						case 4: ColorMode = 7; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //8200k
+						case 5: ColorMode = 8; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //9300k
+						case 6: ColorMode = 9; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; // 10000k
+						case 7: ColorMode = 11; ExecuteColorVCP(ColorMode); DisplayVariables.IsColorTempUser = true; SetRedColorGroup(true); SetGreenColorGroup(true); SetBlueColorGroup(true); ColorSliderStatus(true); ThreadPool.QueueUserWorkItem(o => { LoadRed(); LoadGreen(); LoadBlue(); }); break; // User
 						default: break;
 					}
 				}
@@ -418,13 +418,13 @@ namespace DisplayWidgetCenter
 				btnName = GetColorTempNameByIndex(btnIndex);
 				switch (ProArtColorTempCombo.SelectedIndex)
 				{
-					case 0: ColorMode = 4; ExcuteColorVCP(ColorMode); break; //5000k
-					case 1: ColorMode = 14; ExcuteColorVCP(ColorMode); break; //5500k
-					case 2: ColorMode = 5; ExcuteColorVCP(ColorMode); break; //6500k
-					case 3: ColorMode = 6; ExcuteColorVCP(ColorMode); break; //7500k
-					case 4: ColorMode = 8; ExcuteColorVCP(ColorMode); break; //9300k
-					case 5: ColorMode = 15; ExcuteColorVCP(ColorMode); break; // P3-Theater
-					case 6: ColorMode = 17; ExcuteColorVCP(ColorMode); break; // M-Mode
+					case 0: ColorMode = 4; ExecuteColorVCP(ColorMode); break; //5000k
+					case 1: ColorMode = 14; ExecuteColorVCP(ColorMode); break; //5500k
+					case 2: ColorMode = 5; ExecuteColorVCP(ColorMode); break; //6500k
+					case 3: ColorMode = 6; ExecuteColorVCP(ColorMode); break; //7500k
+					case 4: ColorMode = 8; ExecuteColorVCP(ColorMode); break; //9300k
+					case 5: ColorMode = 15; ExecuteColorVCP(ColorMode); break; // P3-Theater
+					case 6: ColorMode = 17; ExecuteColorVCP(ColorMode); break; // M-Mode
 					default: break;
 				}
 			}
@@ -439,10 +439,10 @@ namespace DisplayWidgetCenter
 				btnName = GetColorTempNameByIndex(btnIndex);
 				switch (ColorTempCombo.SelectedIndex)
 				{
-					case 0: ColorMode = 8; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Cool
-					case 1: ColorMode = 6; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Normal
-					case 2: ColorMode = 5; ExcuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Warm
-					case 3: ColorMode = 11; ExcuteColorVCP(ColorMode); DisplayVariables.IsColorTempUser = true; ColorSliderStatus(true); SetRedColorGroup(true); SetGreenColorGroup(true); SetBlueColorGroup(true); ThreadPool.QueueUserWorkItem(o => { LoadRed(); LoadGreen(); LoadBlue(); }); break; // User
+					case 0: ColorMode = 8; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Cool
+					case 1: ColorMode = 6; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Normal
+					case 2: ColorMode = 5; ExecuteColorVCP(ColorMode); ColorSliderStatus(false); break; //Warm
+					case 3: ColorMode = 11; ExecuteColorVCP(ColorMode); DisplayVariables.IsColorTempUser = true; ColorSliderStatus(true); SetRedColorGroup(true); SetGreenColorGroup(true); SetBlueColorGroup(true); ThreadPool.QueueUserWorkItem(o => { LoadRed(); LoadGreen(); LoadBlue(); }); break; // User
 					default: break;
 				}
 			}

@@ -1049,7 +1049,7 @@ namespace DisplayWidgetCenter
               this.IsLoadAndSet = false;
               // Creates the executor if ActivateDeviceFunctionsAfterReady has not run yet; this
               // case does not navigate MainFrame.
-              (this.colorCalibrationExecutor ??= new ColorCalibrationExecutor()).ExcuteCalibration(this);
+              (this.colorCalibrationExecutor ??= new ColorCalibrationExecutor()).ExecuteCalibration(this);
               this.IsLoadAndSet = true;
               break;
             case MainWindow.ControlBehavior.OSDControl:
@@ -1917,7 +1917,7 @@ namespace DisplayWidgetCenter
       // Prompts only when power saving is on and was not switched on by the power-saving manager,
       // and only one prompt at a time. Ok switches to normal mode. Any other result, including the
       // Cancel set when a re-enumeration closes the popup, keeps power saving.
-      if (!(DisplayVariables.IsPowerSavingMode && !PriviToPowerSavingManager.IsPowerSavingExcutedByPSManager))
+      if (!(DisplayVariables.IsPowerSavingMode && !PriviToPowerSavingManager.IsPowerSavingExecutedByPSManager))
         return;
       if (this._isPowerSavingPromptShowing)
         return;

@@ -51,10 +51,10 @@ namespace DisplayWidgetCenter
         /// Static, so shared by every instance. Set only while the battery-mode brightness cap is
         /// applied.
         /// </summary>
-        public static bool IsPowerSavingExcutedByPSManager = false;
-        private bool isExcutedPowerSaving = false;
-        private bool isExcutedOptimizedBatteryCharging = false;
-        private bool isExcutedStopPowerDelivery = false;
+        public static bool IsPowerSavingExecutedByPSManager = false;
+        private bool isExecutedPowerSaving = false;
+        private bool isExecutedOptimizedBatteryCharging = false;
+        private bool isExecutedStopPowerDelivery = false;
 
         //Backup Settings
         private uint backupPowerSavingSettings;
@@ -285,8 +285,8 @@ namespace DisplayWidgetCenter
                     else
                     {
                         SetBackBrightness(backupPowerSavingBrightness);
-                        isExcutedPowerSaving = false;
-                        IsPowerSavingExcutedByPSManager = false;
+                        isExecutedPowerSaving = false;
+                        IsPowerSavingExecutedByPSManager = false;
                         SetCheckTimer(false);
                     }
                 });
@@ -362,7 +362,7 @@ namespace DisplayWidgetCenter
 
                         // Cleared even when the restore above was skipped, so re-enabling starts
                         // from the not-applied state.
-                        isExcutedOptimizedBatteryCharging = false;
+                        isExecutedOptimizedBatteryCharging = false;
                         SetCheckTimer(false);
                     }
                 });
@@ -450,7 +450,7 @@ namespace DisplayWidgetCenter
                     else
                     {
                         SetPowerDeliveryOutput(backupPowerDeliveryOutSettings);
-                        isExcutedStopPowerDelivery = false; 
+                        isExecutedStopPowerDelivery = false; 
                         SetCheckTimer(false);
                     }
                 });
@@ -1125,12 +1125,12 @@ namespace DisplayWidgetCenter
                 // fails on every attempt returns 0 and does not skip.
                 if (GetPowerDeliveryInStatus() > 0)
                 {
-                    if (isExcutedPowerSaving)
+                    if (isExecutedPowerSaving)
                     {
                         SetBackBrightness(backupPowerSavingBrightness);
-                        IsPowerSavingExcutedByPSManager = false;
+                        IsPowerSavingExecutedByPSManager = false;
                     }
-                    isExcutedPowerSaving = false;
+                    isExecutedPowerSaving = false;
                     Log.Information("[DisplayWidgetCenter::ActivateBatteryMode] Not Support Charging Mode");
                     return;
                 }
@@ -1149,7 +1149,7 @@ namespace DisplayWidgetCenter
                     needToActivateBatteryMode = false;
                 }
 
-                if (needToActivateBatteryMode && !isExcutedPowerSaving)
+                if (needToActivateBatteryMode && !isExecutedPowerSaving)
                 {
                     // Replaces the backup taken when the feature was enabled. Both the restore
                     // below and disabling the feature write back the brightness in effect just
@@ -1158,15 +1158,15 @@ namespace DisplayWidgetCenter
                     Thread.Sleep(50);
                     SetBackBrightness(50);
 
-                    IsPowerSavingExcutedByPSManager = true;
-                    isExcutedPowerSaving = true;
+                    IsPowerSavingExecutedByPSManager = true;
+                    isExecutedPowerSaving = true;
                     Log.Information("[DisplayWidgetCenter::ActivateBatteryMode] PriviTo PowerSaving ON, Battery: " + privitoBatteryLevel);
                 }
-                else if (!needToActivateBatteryMode && isExcutedPowerSaving)
+                else if (!needToActivateBatteryMode && isExecutedPowerSaving)
                 {
                     SetBackBrightness(backupPowerSavingBrightness);
-                    IsPowerSavingExcutedByPSManager = false;
-                    isExcutedPowerSaving = false;
+                    IsPowerSavingExecutedByPSManager = false;
+                    isExecutedPowerSaving = false;
                     Log.Information("[DisplayWidgetCenter::ActivateBatteryMode] PriviTo PowerSaving OFF");
                 }
 
@@ -1200,7 +1200,7 @@ namespace DisplayWidgetCenter
                     needToActivateOptimizedBatteryCharging = false;
                 }
 
-                if (needToActivateOptimizedBatteryCharging && !isExcutedOptimizedBatteryCharging)
+                if (needToActivateOptimizedBatteryCharging && !isExecutedOptimizedBatteryCharging)
                 {
                     // On null nothing is written and the flag stays false, so the next pass tries
                     // again.
@@ -1215,13 +1215,13 @@ namespace DisplayWidgetCenter
                     vcpAPI.SetPowerDeliveryInput(intptr, optimizedPDInValue.Value);
                     Thread.Sleep(200);
                     vcpAPI.SetPowerDeliveryInput(intptr, 0);
-                    isExcutedOptimizedBatteryCharging = true;
+                    isExecutedOptimizedBatteryCharging = true;
                     Log.Information("[DisplayWidgetCenter::ActivateOptimizedBatteryCharging] OptimizedBatteryCharging ON, Battery: " + privitoBatteryLevel);
                 }
-                else if (!needToActivateOptimizedBatteryCharging && isExcutedOptimizedBatteryCharging)
+                else if (!needToActivateOptimizedBatteryCharging && isExecutedOptimizedBatteryCharging)
                 {
                     vcpAPI.SetPowerDeliveryInput(intptr, backupPowerDeliveryInSettings);
-                    isExcutedOptimizedBatteryCharging = false;
+                    isExecutedOptimizedBatteryCharging = false;
                     Log.Information("[DisplayWidgetCenter::ActivateOptimizedBatteryCharging] OptimizedBatteryCharging OFF");
                 }
             }
@@ -1393,16 +1393,16 @@ namespace DisplayWidgetCenter
                     needToActivateStopPowerDelivery = false;
                 }
 
-                if (needToActivateStopPowerDelivery && !isExcutedStopPowerDelivery)
+                if (needToActivateStopPowerDelivery && !isExecutedStopPowerDelivery)
                 {
                     vcpAPI.SetPowerDeliveryOutput(intptr, 0);
-                    isExcutedStopPowerDelivery = true;
+                    isExecutedStopPowerDelivery = true;
                     Log.Information("[DisplayWidgetCenter::ActivateStopPowerDelivery] StopPowerDelivery ON, Battery: " + privitoBatteryLevel);
                 }
-                else if (!needToActivateStopPowerDelivery && isExcutedStopPowerDelivery)
+                else if (!needToActivateStopPowerDelivery && isExecutedStopPowerDelivery)
                 {
                     vcpAPI.SetPowerDeliveryOutput(intptr, backupPowerDeliveryOutSettings);
-                    isExcutedStopPowerDelivery = false;
+                    isExecutedStopPowerDelivery = false;
                     Log.Information("[DisplayWidgetCenter::ActivateStopPowerDelivery] StopPowerDelivery OFF");
                 }
             }

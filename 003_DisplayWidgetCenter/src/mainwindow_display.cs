@@ -680,7 +680,7 @@ namespace DisplayWidgetCenter
                             IsLoadAndSet = false;
                             // Creates the executor if ActivateDeviceFunctionsAfterReady has not
                             // run yet.
-                            (colorCalibrationExecutor ??= new ColorCalibrationExecutor()).ExcuteCalibration(this);
+                            (colorCalibrationExecutor ??= new ColorCalibrationExecutor()).ExecuteCalibration(this);
                             IsLoadAndSet = true;
                             break;
                         case ControlBehavior.OSDControl:
@@ -1600,7 +1600,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         private void CheckPowerSavingInitialStatus()
         {
-            if (DisplayVariables.IsPowerSavingMode && !PriviToPowerSavingManager.IsPowerSavingExcutedByPSManager)
+            if (DisplayVariables.IsPowerSavingMode && !PriviToPowerSavingManager.IsPowerSavingExecutedByPSManager)
             {
                 string PowerSettingsWindowTitle = DeviceStatus.DeviceLanguageDictionary["PowerSettings_String"] as string;
                 string SwitchReminder = DeviceStatus.DeviceLanguageDictionary["SwitchReminder_String"] as string;
