@@ -148,26 +148,26 @@ namespace DisplayWidgetCenter
         {
             List<AISwitchHelper.EMA> emaInitVaule = new List<AISwitchHelper.EMA>()
             {
-                new AISwitchHelper.EMA { Name = "FPS", ModeName = SplendidGroup.FPS, Threadhold = 65.0, Alpha =0.6, Value = 0.0, CurrentPS= 0.0, PreviousPS = 0.0, CurrentRawS=0.0, PreviousRawS=0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Moba", ModeName = SplendidGroup.MOBA, Threadhold =75.0, Alpha =0.65, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "FPS", ModeName = SplendidGroup.FPS, Threshold = 65.0, Alpha =0.6, Value = 0.0, CurrentPS= 0.0, PreviousPS = 0.0, CurrentRawS=0.0, PreviousRawS=0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Moba", ModeName = SplendidGroup.MOBA, Threshold =75.0, Alpha =0.65, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
 
-                new AISwitchHelper.EMA { Name = "Office", ModeName = SplendidGroup.sRGB, Threadhold =70.0, Alpha =0.55, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Racing", ModeName = SplendidGroup.Racing, Threadhold =65.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Office", ModeName = SplendidGroup.sRGB, Threshold =70.0, Alpha =0.55, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Racing", ModeName = SplendidGroup.Racing, Threshold =65.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
                 // rts 
-                new AISwitchHelper.EMA { Name = "RPG", ModeName = SplendidGroup.RTS, Threadhold =65.0, Alpha =0.55, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "RPG", ModeName = SplendidGroup.RTS, Threshold =65.0, Alpha =0.55, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
 
                 // sence
-                new AISwitchHelper.EMA { Name = "Sky", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Sea", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Forest", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Mountain", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Snow", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "City", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Country", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Aurora", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
-                new AISwitchHelper.EMA { Name = "Undersea", ModeName = SplendidGroup.Scenery, Threadhold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Sky", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Sea", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Forest", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Mountain", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Snow", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "City", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Country", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Aurora", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Undersea", ModeName = SplendidGroup.Scenery, Threshold =60.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
 
-                new AISwitchHelper.EMA { Name = "Scenery", ModeName = SplendidGroup.Scenery, Threadhold =75.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
+                new AISwitchHelper.EMA { Name = "Scenery", ModeName = SplendidGroup.Scenery, Threshold =75.0, Alpha =0.6, Value=0.0, CurrentPS=0.0, PreviousPS=0.0, CurrentRawS = 0.0, PreviousRawS = 0.0, IsSetMode = false},
             };
 
             return emaInitVaule;
@@ -273,7 +273,7 @@ namespace DisplayWidgetCenter
         {
             bool isOverThreshold = false;
 
-            if (ema.CurrentPS >= ema.Threadhold && currentScore >= ema.Threadhold)
+            if (ema.CurrentPS >= ema.Threshold && currentScore >= ema.Threshold)
             {
                 isOverThreshold = true;
             }
@@ -383,7 +383,7 @@ namespace DisplayWidgetCenter
         {
             public string Name { get; set; }
             public SplendidGroup ModeName { get; set; }
-            public double Threadhold { get; set; }
+            public double Threshold { get; set; }
             public double Alpha { get; set; }
             public double Value { get; set; }
             public double CurrentPS { get; set; }

@@ -18,7 +18,7 @@ namespace DisplayWidgetCenter
         {
             public string Name { get; set; }
             public SplendidGroup ModeName { get; set; }
-            public double Threadhold { get; set; }
+            public double Threshold { get; set; }
             public double Alpha { get; set; }
             public double Value { get; set; }
             public double CurrentPS { get; set; }
@@ -252,21 +252,21 @@ namespace DisplayWidgetCenter
         {
             return new List<EMA>
             {
-                new EMA(){Name = "FPS",        ModeName = SplendidGroup.FPS,        Threadhold = 65, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Moba",       ModeName = SplendidGroup.MOBA,       Threadhold = 75, Alpha = 0.65, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Office",     ModeName = SplendidGroup.sRGB,       Threadhold = 70, Alpha = 0.55, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Racing",     ModeName = SplendidGroup.Racing,     Threadhold = 65, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "RPG",        ModeName = SplendidGroup.RTS,        Threadhold = 65, Alpha = 0.55, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Sky",        ModeName = SplendidGroup.Scenery,        Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Sea",        ModeName = SplendidGroup.Scenery,        Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Forest",     ModeName = SplendidGroup.Scenery,     Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Mountain",   ModeName = SplendidGroup.Scenery,   Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Snow",       ModeName = SplendidGroup.Scenery,       Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "City",       ModeName = SplendidGroup.Scenery,       Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Country",    ModeName = SplendidGroup.Scenery,    Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Aurora",     ModeName = SplendidGroup.Scenery,     Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Undersea",   ModeName = SplendidGroup.Scenery,   Threadhold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
-                new EMA(){Name = "Scenery",    ModeName = SplendidGroup.Scenery,    Threadhold = 75, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false}
+                new EMA(){Name = "FPS",        ModeName = SplendidGroup.FPS,        Threshold = 65, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Moba",       ModeName = SplendidGroup.MOBA,       Threshold = 75, Alpha = 0.65, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Office",     ModeName = SplendidGroup.sRGB,       Threshold = 70, Alpha = 0.55, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Racing",     ModeName = SplendidGroup.Racing,     Threshold = 65, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "RPG",        ModeName = SplendidGroup.RTS,        Threshold = 65, Alpha = 0.55, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Sky",        ModeName = SplendidGroup.Scenery,        Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Sea",        ModeName = SplendidGroup.Scenery,        Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Forest",     ModeName = SplendidGroup.Scenery,     Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Mountain",   ModeName = SplendidGroup.Scenery,   Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Snow",       ModeName = SplendidGroup.Scenery,       Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "City",       ModeName = SplendidGroup.Scenery,       Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Country",    ModeName = SplendidGroup.Scenery,    Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Aurora",     ModeName = SplendidGroup.Scenery,     Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Undersea",   ModeName = SplendidGroup.Scenery,   Threshold = 60, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false},
+                new EMA(){Name = "Scenery",    ModeName = SplendidGroup.Scenery,    Threshold = 75, Alpha = 0.6, Value = 0, CurrentPS = 0, PreviousPS = 0, CurrentRawS = 0, PreviousRawS = 0,IsSetMode = false}
             };
         }
 
@@ -363,7 +363,7 @@ namespace DisplayWidgetCenter
         public bool IsPScoreOverThreshold(EMA ema, double currentScore)
         {
             bool overthreshold = false;
-            if (ema.CurrentPS >= ema.Threadhold && currentScore >= ema.Threadhold)
+            if (ema.CurrentPS >= ema.Threshold && currentScore >= ema.Threshold)
             {
                 overthreshold =  true;
             }
