@@ -91,7 +91,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.BoundaryDetectionList.Clear();
             DisplayVariables.OuterDimmingControlList.Clear();
             DisplayVariables.GlobalDimmingControlList.Clear();
-            DisplayVariables.DynamicShdowBoostList.Clear();
+            DisplayVariables.DynamicShadowBoostList.Clear();
             DisplayVariables.MultiP3List.Clear();
             DisplayVariables.ScreenIndex.Clear();
             DisplayVariables.SplendidModeList.Clear();
@@ -525,7 +525,7 @@ namespace DisplayWidgetCenter
                                     DisplayVariables.SRGBTypeList.Add(DisplayVariables.IsSRGBCalibration);
                                     DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                                     DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
-                                    DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                                    DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                                     DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                                     DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
                                     DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
@@ -624,7 +624,7 @@ namespace DisplayWidgetCenter
                             DisplayVariables.SRGBTypeList.Add(DisplayVariables.IsSRGBCalibration);
                             DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                             DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
-                            DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                            DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                             DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                             DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
                             DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
@@ -844,7 +844,7 @@ namespace DisplayWidgetCenter
                                         DisplayVariables.SRGBTypeList.Add(DisplayVariables.IsSRGBCalibration);
                                         DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                                         DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
-                                        DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                                        DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                                         DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                                         DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
                                         DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
@@ -929,7 +929,7 @@ namespace DisplayWidgetCenter
                                     DisplayVariables.SRGBTypeList.Add(DisplayVariables.IsSRGBCalibration);
                                     DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                                     DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
-                                    DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                                    DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                                     DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                                     DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
                                     DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
@@ -1024,7 +1024,7 @@ namespace DisplayWidgetCenter
                     DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                     DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
                     DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
-                    DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                    DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                     DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                     DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
                     DisplayVariables.ASCRList.Add(DisplayVariables.IsSupportASCR);
@@ -1329,11 +1329,11 @@ namespace DisplayWidgetCenter
                 // The "pg", "xg" and "vg" substrings select the ShadowBoost check.
                 if (modelName.ToLower().Contains("pg") || modelName.ToLower().Contains("xg") || modelName.ToLower().Contains("vg"))
                 {
-                    DisplayVariables.IsSupportDynamicShdowBoost = ChecksDynamicShdowBoostFromDictionary(result);
+                    DisplayVariables.IsSupportDynamicShadowBoost = ChecksDynamicShadowBoostFromDictionary(result);
                 }
                 else
                 {
-                    DisplayVariables.IsSupportDynamicShdowBoost = false;
+                    DisplayVariables.IsSupportDynamicShadowBoost = false;
                 }
 
                 // The "mb" and "mq" substrings select the battery and power-delivery checks.
@@ -1422,7 +1422,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsSupportASCR = false;
             DisplayVariables.IsSupportHue = false;
             DisplayVariables.IsSupportOD = false;
-            DisplayVariables.IsSupportDynamicShdowBoost = false;
+            DisplayVariables.IsSupportDynamicShadowBoost = false;
             DisplayVariables.IsSupportNewOLED = false;
             DisplayVariables.IsSupportKVM = false;
             DisplayVariables.IsSupportBacklightLevel = false;
@@ -1462,7 +1462,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsSupportASCR = true;
             DisplayVariables.IsSupportHue = true;
             DisplayVariables.IsSupportOD = true;
-            DisplayVariables.IsSupportDynamicShdowBoost = true;
+            DisplayVariables.IsSupportDynamicShadowBoost = true;
             DisplayVariables.IsSupportNewOLED = true;
 
             DisplayVariables.IsSupportTaskbarDetection = true;
@@ -2473,7 +2473,7 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Returns true when VCP e5 lists 04.
         /// </summary>
-        private bool ChecksDynamicShdowBoostFromDictionary(Dictionary<string, List<string>> dict)
+        private bool ChecksDynamicShadowBoostFromDictionary(Dictionary<string, List<string>> dict)
         {
             try
             {
@@ -2493,12 +2493,12 @@ namespace DisplayWidgetCenter
                     isResult = false;
                 }
 
-                Serilog.Log.Information("[DisplayWidgetCenter::ChecksDynamicShdowBoostFromDictionary] Support Dynamic ShdowBoost: " + isResult.ToString());
+                Serilog.Log.Information("[DisplayWidgetCenter::ChecksDynamicShadowBoostFromDictionary] Support Dynamic ShadowBoost: " + isResult.ToString());
                 return isResult;
             }
             catch (Exception e)
             {
-                Serilog.Log.Error("[DisplayWidgetCenter::ChecksDynamicShdowBoostFromDictionary] Error: " + e.ToString());
+                Serilog.Log.Error("[DisplayWidgetCenter::ChecksDynamicShadowBoostFromDictionary] Error: " + e.ToString());
                 return false;
             }
         }

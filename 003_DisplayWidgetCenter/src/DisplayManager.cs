@@ -128,7 +128,7 @@ namespace DisplayWidgetCenter
                 DisplayVariables.OLEDAntiFlickerBinaryList.Clear();
                 DisplayVariables.ELMBBinaryList.Clear();
                 DisplayVariables.AdvanceHDRList.Clear();
-                DisplayVariables.DynamicShdowBoostList.Clear();
+                DisplayVariables.DynamicShadowBoostList.Clear();
                 DisplayVariables.MultiP3List.Clear();
                 DisplayVariables.ScreenIndex.Clear();
                 DisplayVariables.SplendidModeList.Clear();
@@ -589,7 +589,7 @@ namespace DisplayWidgetCenter
                                     DisplayVariables.SRGBTypeList.Add(DisplayVariables.IsSRGBCalibration);
                                     DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                                     DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
-                                    DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                                    DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                                     DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                                     DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
                                     DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
@@ -694,7 +694,7 @@ namespace DisplayWidgetCenter
                             DisplayVariables.SRGBTypeList.Add(DisplayVariables.IsSRGBCalibration);
                             DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                             DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
-                            DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                            DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                             DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                             DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
                             DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
@@ -952,7 +952,7 @@ namespace DisplayWidgetCenter
                                         DisplayVariables.SRGBTypeList.Add(DisplayVariables.IsSRGBCalibration);
                                         DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                                         DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
-                                        DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                                        DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                                         DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                                         DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
                                         DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
@@ -1046,7 +1046,7 @@ namespace DisplayWidgetCenter
                                 DisplayVariables.SRGBTypeList.Add(DisplayVariables.IsSRGBCalibration);
                                 DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                                 DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
-                                DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                                DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                                 DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                                 DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
                                 DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
@@ -1151,7 +1151,7 @@ namespace DisplayWidgetCenter
                     DisplayVariables.CrosshairTypeList.Add(DisplayVariables.IsNewCrosshair);
                     DisplayVariables.ODList.Add(DisplayVariables.IsSupportOD);
                     DisplayVariables.HueList.Add(DisplayVariables.IsSupportHue);
-                    DisplayVariables.DynamicShdowBoostList.Add(DisplayVariables.IsSupportDynamicShdowBoost);
+                    DisplayVariables.DynamicShadowBoostList.Add(DisplayVariables.IsSupportDynamicShadowBoost);
                     DisplayVariables.MultiP3List.Add(DisplayVariables.IsSupportMultiP3);
                     DisplayVariables.NewOLEDList.Add(DisplayVariables.IsSupportNewOLED);
                     DisplayVariables.ASCRList.Add(DisplayVariables.IsSupportASCR);
@@ -1484,11 +1484,11 @@ namespace DisplayWidgetCenter
                 }
                 if (modelName.ToLower().Contains("pg") || modelName.ToLower().Contains("xg") || modelName.ToLower().Contains("vg"))
                 {
-                    DisplayVariables.IsSupportDynamicShdowBoost = ChecksDynamicShdowBoostFromDictionary(dictionaryResult);                   
+                    DisplayVariables.IsSupportDynamicShadowBoost = ChecksDynamicShadowBoostFromDictionary(dictionaryResult);                   
                 }
                 else 
                 {
-                    DisplayVariables.IsSupportDynamicShdowBoost = false;
+                    DisplayVariables.IsSupportDynamicShadowBoost = false;
                 }
 
                 if (modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq"))                   
@@ -1622,7 +1622,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsELMBBinary = false;
             DisplayVariables.IsSupportHue = false;
             DisplayVariables.IsSupportOD = false;
-            DisplayVariables.IsSupportDynamicShdowBoost = false;
+            DisplayVariables.IsSupportDynamicShadowBoost = false;
             DisplayVariables.IsSupportNewOLED = false;
             DisplayVariables.IsSupportKVM = false;
             DisplayVariables.IsSupportSmartKVM = false;
@@ -1676,7 +1676,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsELMBBinary = true;
             DisplayVariables.IsSupportHue = true;
             DisplayVariables.IsSupportOD = true;
-            DisplayVariables.IsSupportDynamicShdowBoost = true;
+            DisplayVariables.IsSupportDynamicShadowBoost = true;
             DisplayVariables.IsSupportNewOLED = true;
             DisplayVariables.IsSupportTaskbarDetection = true;
             DisplayVariables.IsSupportBoundaryDetection = true;
@@ -2582,7 +2582,7 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// True only for e5 sub-value 04.
         /// </summary>
-        private Boolean ChecksDynamicShdowBoostFromDictionary(Dictionary<string, List<string>> dict)
+        private Boolean ChecksDynamicShadowBoostFromDictionary(Dictionary<string, List<string>> dict)
         {
             try
             {
@@ -2599,12 +2599,12 @@ namespace DisplayWidgetCenter
                 {
                     result = false;
                 }
-                Log.Information($"[DisplayWidgetCenter::ChecksDynamicShdowBoostFromDictionary] Support Dynamic ShdowBoost: {result}");
+                Log.Information($"[DisplayWidgetCenter::ChecksDynamicShadowBoostFromDictionary] Support Dynamic ShadowBoost: {result}");
                 return result;
             }
             catch (Exception ex)
             {
-                Log.Error($"[DisplayWidgetCenter::ChecksDynamicShdowBoostFromDictionary] Error: {ex}");
+                Log.Error($"[DisplayWidgetCenter::ChecksDynamicShadowBoostFromDictionary] Error: {ex}");
                 return false;
             }
         }

@@ -135,8 +135,8 @@ namespace DisplayWidgetCenter
         public static IList<bool> SmartKVMList = new List<bool>();
         public static bool IsSupportBacklightLevel = false;
         public static IList<bool> BacklightLevelList = new List<bool>();
-        public static bool IsSupportDynamicShdowBoost = false;
-        public static IList<bool> DynamicShdowBoostList = new List<bool>();
+        public static bool IsSupportDynamicShadowBoost = false;
+        public static IList<bool> DynamicShadowBoostList = new List<bool>();
         public static bool IsSupportMultiP3 = false;
         public static IList<bool> MultiP3List = new List<bool>();
         /// <summary>

@@ -597,7 +597,7 @@ namespace DisplayWidgetCenter
 
             Action deviceAction = () =>
             {
-                ShadowBoostDynamicCB.IsEnabled = DisplayVariables.IsSupportDynamicShdowBoost;
+                ShadowBoostDynamicCB.IsEnabled = DisplayVariables.IsSupportDynamicShadowBoost;
             };
             Dispatcher.Invoke(deviceAction);
         }

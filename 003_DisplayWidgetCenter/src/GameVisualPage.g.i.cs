@@ -525,7 +525,7 @@ namespace DisplayWidgetCenter {
                 return;
             }
             System.Action SetGamingShadowBoost = () => {
-                if (!DisplayVariables.IsSupportDynamicShdowBoost) {
+                if (!DisplayVariables.IsSupportDynamicShadowBoost) {
                     foreach (object item in ShadowBoostCombo.Items) {
                         System.Windows.Controls.ComboBoxItem comboBoxItem = item as System.Windows.Controls.ComboBoxItem;
 

@@ -623,7 +623,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.InputSource = "";
             DisplayVariables.IsBriveriaVCP = false;
             DisplayVariables.IsSupportHue = false;
-            DisplayVariables.IsSupportDynamicShdowBoost = false;
+            DisplayVariables.IsSupportDynamicShadowBoost = false;
             DisplayVariables.IsSupportMultiP3 = false;
             DisplayVariables.IsSupportOD = false;
             DisplayVariables.IsSupportASCR = false;
@@ -683,9 +683,9 @@ namespace DisplayWidgetCenter
             {
                 DisplayVariables.IsSupportHue = DisplayVariables.HueList[MonitorName.SelectedIndex];
             }
-            if (DisplayVariables.DynamicShdowBoostList.Count > 0)
+            if (DisplayVariables.DynamicShadowBoostList.Count > 0)
             {
-                DisplayVariables.IsSupportDynamicShdowBoost = DisplayVariables.DynamicShdowBoostList[MonitorName.SelectedIndex];
+                DisplayVariables.IsSupportDynamicShadowBoost = DisplayVariables.DynamicShadowBoostList[MonitorName.SelectedIndex];
             }
             if (DisplayVariables.MultiP3List.Count > 0)
             {

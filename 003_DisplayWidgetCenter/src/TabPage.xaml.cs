@@ -727,7 +727,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.KVMInputSource = "";
             DisplayVariables.IsBriveriaVCP = false;
             DisplayVariables.IsSupportHue = false;
-            DisplayVariables.IsSupportDynamicShdowBoost = false;
+            DisplayVariables.IsSupportDynamicShadowBoost = false;
             DisplayVariables.IsSupportMultiP3 = false;
             DisplayVariables.IsSupportOD = false;
             DisplayVariables.IsSupportASCR = false;
@@ -792,8 +792,8 @@ namespace DisplayWidgetCenter
                 DisplayVariables.IsDDCCIValid = DisplayVariables.IsDDCCIValidList[MonitorName.SelectedIndex];
             if(DisplayVariables.HueList.Count > 0)
                 DisplayVariables.IsSupportHue = DisplayVariables.HueList[MonitorName.SelectedIndex];
-            if(DisplayVariables.DynamicShdowBoostList.Count > 0)
-                DisplayVariables.IsSupportDynamicShdowBoost = DisplayVariables.DynamicShdowBoostList[MonitorName.SelectedIndex];
+            if(DisplayVariables.DynamicShadowBoostList.Count > 0)
+                DisplayVariables.IsSupportDynamicShadowBoost = DisplayVariables.DynamicShadowBoostList[MonitorName.SelectedIndex];
             if(DisplayVariables.MultiP3List.Count > 0)
                 DisplayVariables.IsSupportMultiP3 = DisplayVariables.MultiP3List[MonitorName.SelectedIndex];
             if(DisplayVariables.ODList.Count > 0)
