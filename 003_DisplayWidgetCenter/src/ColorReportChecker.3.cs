@@ -13,7 +13,7 @@ namespace DisplayWidgetCenter
     {
         AppEvent appEvent = new AppEvent();
         string jsonUrl = "https://downloads.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/ColorReportList/ColorReport_SupportList.json";
-        public bool isDataVaild;
+        public bool isDataValid;
 
         public ColorReportChecker()
         {
@@ -54,7 +54,7 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                isDataVaild = false;
+                isDataValid = false;
                 if (!CheckInternet())
                 {
                     return;
@@ -72,7 +72,7 @@ namespace DisplayWidgetCenter
                         return;
                     }
 
-                    isDataVaild = reportData.isVaildData;
+                    isDataValid = reportData.isVaildData;
                 }
             }
             catch (Exception)

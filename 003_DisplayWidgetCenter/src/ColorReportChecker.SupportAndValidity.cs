@@ -12,7 +12,7 @@ namespace DisplayWidgetCenter
     public class ColorReportChecker
     {
         private AppEvent appEvent = new AppEvent();
-        public bool isDataVaild = false;
+        public bool isDataValid = false;
 
         private string jsonUrl = "https://downloads.example/pub/monitors/App/DisplayWidgetCenter/ColorReportList/ColorReport_SupportList.json";
 
@@ -38,16 +38,16 @@ namespace DisplayWidgetCenter
         }
         #endregion
 
-        #region Check If CR Has vaild Data
+        #region Check If CR Has valid Data
         /// <summary>
-        /// The result goes to isDataVaild, not to a return value. It is reset first, so an early
+        /// The result goes to isDataValid, not to a return value. It is reset first, so an early
         /// exit or an exception leaves it false.
         /// </summary>
         public async Task CheckIfColorReportDataValid(string series)
         {
             try
             {
-                isDataVaild = false;
+                isDataValid = false;
                 if (!CheckInternet()) { return; }
                 HttpResponseMessage httpResponse = await FactoryReportHelper.GetReportResponse(new List<string> { series });
                 if (httpResponse.StatusCode != HttpStatusCode.OK) { return; }
@@ -55,7 +55,7 @@ namespace DisplayWidgetCenter
                 // Only the first report in the response is checked.
                 ReportData? reportData = reportList.FirstOrDefault();
                 if (reportData == null) { return; }
-                isDataVaild = reportData.isVaildData;
+                isDataValid = reportData.isVaildData;
             }
             catch (Exception) { }
         }

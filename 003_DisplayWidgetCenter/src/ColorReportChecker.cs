@@ -12,7 +12,7 @@ namespace DisplayWidgetCenter
     {
         private string jsonUrl = @"https://cdn.example/pub/LCD%20Monitors/App/DisplayWidgetCenter/ColorReportList/ColorReport_SupportList.json";
 
-        public bool isDataVaild;
+        public bool isDataValid;
 
         private bool CheckInternet()
         {
@@ -40,14 +40,14 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// isDataVaild is reset first and stays false when offline, on a non-OK status, with no
+        /// isDataValid is reset first and stays false when offline, on a non-OK status, with no
         /// product, or on any exception, which is swallowed. Only the first parsed product is used.
         /// </summary>
         public async Task CheckIfColorReportDataValid(string series)
         {
             try
             {
-                isDataVaild = false;
+                isDataValid = false;
 
                 if (CheckInternet())
                 {
@@ -62,7 +62,7 @@ namespace DisplayWidgetCenter
                             return;
                         }
 
-                        isDataVaild = product.isVaildData;
+                        isDataValid = product.isVaildData;
                     }
                 }
 

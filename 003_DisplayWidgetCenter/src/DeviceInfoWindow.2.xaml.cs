@@ -41,7 +41,7 @@ namespace DisplayWidgetCenter
         private DisplayManager displayManager;
 
         private bool isDeviceListReady;
-        private bool isReportVaild;
+        private bool isReportValid;
 
         private bool ResizeInProcess;
         public DeviceInfoWindow(MainWindow mainWin)
@@ -335,10 +335,10 @@ namespace DisplayWidgetCenter
             return colorReportChecker.IsSupportColorReport(deviceName, series);
         }
 
-        private async Task IsColorReportDataVaild(string series)
+        private async Task IsColorReportDataValid(string series)
         {
-            await colorReportChecker.CheckIfColorReportDataVaild(series);
-            isReportVaild = colorReportChecker.isDataVaild;
+            await colorReportChecker.CheckIfColorReportDataValid(series);
+            isReportValid = colorReportChecker.isDataValid;
         }
 
         /// <summary>
@@ -372,11 +372,11 @@ namespace DisplayWidgetCenter
                     return;
                 }
 
-                // The result comes back through the shared isReportVaild field. It is read right
+                // The result comes back through the shared isReportValid field. It is read right
                 // after the await on the UI thread.
-                await IsColorReportDataVaild(deviceViewModel.SerialNumber);
+                await IsColorReportDataValid(deviceViewModel.SerialNumber);
 
-                if (isReportVaild == true)
+                if (isReportValid == true)
                 {
                     deviceViewModel.ButtonVisibility = Visibility.Visible;
                 }

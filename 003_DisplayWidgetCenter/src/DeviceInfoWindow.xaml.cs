@@ -955,14 +955,14 @@ namespace DisplayWidgetCenter
             return colorReportChecker.IsSupportColorReport(deviceName, series);
         }
         /// <summary>
-        /// The result comes back through the checker's isDataVaild field and is stored in
+        /// The result comes back through the checker's isDataValid field and is stored in
         /// isReportValid.
         /// </summary>
-        private async Task IsColorReportDataVaild(string series)
+        private async Task IsColorReportDataValid(string series)
         {
             await colorReportChecker.CheckIfColorReportDataValid(series);
-            isReportValid = colorReportChecker.isDataVaild;
-            Serilog.Log.Information("[DisplayWidgetCenter::IsColorReportDataVaild] isReportValid: " + isReportValid.ToString());
+            isReportValid = colorReportChecker.isDataValid;
+            Serilog.Log.Information("[DisplayWidgetCenter::IsColorReportDataValid] isReportValid: " + isReportValid.ToString());
         }
         /// <summary>
         /// Only names containing VG, PG or XG, in any letter case, can get the PDF button. A report
@@ -982,7 +982,7 @@ namespace DisplayWidgetCenter
                 }
                 else
                 {
-                    await IsColorReportDataVaild(deviceViewModel.SerialNumber);
+                    await IsColorReportDataValid(deviceViewModel.SerialNumber);
                     if (isReportValid)
                     {
                         deviceViewModel.ButtonVisibility = System.Windows.Visibility.Visible;
