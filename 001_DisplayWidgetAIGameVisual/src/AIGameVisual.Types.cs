@@ -64,11 +64,11 @@ public class AIResult
     public Dictionary<string, double> Outputs { get; set; } = new Dictionary<string, double>();
 }
 
-public class OnInflurenceArgs : EventArgs
+public class OnInferenceArgs : EventArgs
 {
     public AIGameVisualResult Result;
 
-    public OnInflurenceArgs(AIGameVisualResult result)
+    public OnInferenceArgs(AIGameVisualResult result)
     {
         Result = result;
     }

@@ -23,7 +23,7 @@ namespace DisplayWidget.AIGameVisual
         }
 
         public event PropertyChangedEventHandler? PropertyChanged;
-        public event EventHandler<OnInflurenceArgs>? OnInflurence;
+        public event EventHandler<OnInferenceArgs>? OnInference;
 
         public ObservableCollection<DisplayInfo> DisplayList { get; set; } = new ObservableCollection<DisplayInfo>();
 
@@ -62,7 +62,7 @@ namespace DisplayWidget.AIGameVisual
                     // state directly.
                     _uiDispatcher.Invoke(() =>
                     {
-                        OnInflurence?.Invoke(this, new OnInflurenceArgs(result.TranslateToAIGameVisualResult()));
+                        OnInference?.Invoke(this, new OnInferenceArgs(result.TranslateToAIGameVisualResult()));
                     });
                     break;
                 case "list":
@@ -221,7 +221,7 @@ namespace DisplayWidget.AIGameVisual
 
         /// <summary>
         /// The index is sent as a decimal string; the result comes back later as a "go" message and
-        /// raises OnInflurence.
+        /// raises OnInference.
         /// </summary>
         public void Execute(int index)
         {

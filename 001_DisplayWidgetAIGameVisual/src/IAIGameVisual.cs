@@ -9,7 +9,7 @@ public interface IAIGameVisual : IDisposable
 
     bool IsConnected { get; set; }
 
-    event EventHandler<OnInflurenceArgs> OnInflurence;
+    event EventHandler<OnInferenceArgs> OnInference;
 
     bool Init(int threads);
 

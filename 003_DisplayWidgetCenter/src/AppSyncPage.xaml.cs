@@ -219,7 +219,7 @@ namespace DisplayWidgetCenter
             if (isReady)
             {
                 aiEngineManager.SetCaptureMonitorIndex(DisplayVariables.ScreenIdx, DisplayVariables.ScreenInfo?.DeviceName);
-                aiEngineManager.GameVisualEngine.OnInflurence += GameVisualEngine_OnInflurence;
+                aiEngineManager.GameVisualEngine.OnInference += GameVisualEngine_OnInference;
                 aiEngineManager.GameVisualEngine.PropertyChanged += GameVisualEngine_PropertyChanged;
             }
             else
@@ -251,7 +251,7 @@ namespace DisplayWidgetCenter
             });
         }
 
-        private void GameVisualEngine_OnInflurence(object sender, OnInflurenceArgs e)
+        private void GameVisualEngine_OnInference(object sender, OnInferenceArgs e)
         {
             if (!isCheckByAiEngine || appSyncChecker.IsAppInGameList)
             {

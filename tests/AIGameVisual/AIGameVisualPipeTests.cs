@@ -35,7 +35,7 @@ namespace DisplayWidgetCenter.Tests.AIGameVisual
             }
         }
 
-        // The "go" data as the handler reads it, translated into the OnInflurence result.
+        // The "go" data as the handler reads it, translated into the OnInference result.
         [Fact]
         public void GoResultTranslatesCombinedAndGameVisualModels()
         {
