@@ -169,7 +169,7 @@ namespace DisplayWidgetCenter
         /// Returns false rather than throwing when nothing is configured, when the protocol cannot
         /// connect, or when the check fails. It takes no lock, so it can run alongside a configure.
         /// </summary>
-        public async Task<bool> UpdateGlassesConeectStatus()
+        public async Task<bool> UpdateGlassesConnectionStatus()
         {
             try
             {
@@ -183,7 +183,7 @@ namespace DisplayWidgetCenter
                     }
                     catch (Exception ex)
                     {
-                        Log.Error("[DisplayWidgetCenter::UpdateGlassesConeectStatus] Error: " + ex.ToString());
+                        Log.Error("[DisplayWidgetCenter::UpdateGlassesConnectionStatus] Error: " + ex.ToString());
                     }
                 }
                 // If we reach here, it means:
@@ -195,7 +195,7 @@ namespace DisplayWidgetCenter
             }
             catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::UpdateGlassesConeectStatus] Error: " + ex.ToString());
+                Log.Error("[DisplayWidgetCenter::UpdateGlassesConnectionStatus] Error: " + ex.ToString());
                 return false;
             }
         }

@@ -148,7 +148,7 @@ namespace DisplayWidgetCenter
         /// protocol has no status interface, or on any exception. This method does not take the
         /// semaphore.
         /// </summary>
-        public async Task<bool> UpdateGlassesConeectStatus()
+        public async Task<bool> UpdateGlassesConnectionStatus()
         {
             try
             {
@@ -157,7 +157,7 @@ namespace DisplayWidgetCenter
                     var snapshot = R1DeviceManager.Instance.GetSnapshot();
                     if (!snapshot.IsCommandReady)
                     {
-                        Log.Information("[AirVisionDeviceManager::UpdateGlassesConeectStatus] R1 skipped. phase={Phase}, owner={Owner}, pipe={Pipe}, sdk={Sdk}, reason={Reason}",
+                        Log.Information("[AirVisionDeviceManager::UpdateGlassesConnectionStatus] R1 skipped. phase={Phase}, owner={Owner}, pipe={Pipe}, sdk={Sdk}, reason={Reason}",
                             snapshot.Phase,
                             snapshot.Owner,
                             snapshot.PipeConnected,
@@ -177,14 +177,14 @@ namespace DisplayWidgetCenter
                     }
                     catch (Exception ex)
                     {
-                        Log.Error("[DisplayWidgetCenter::UpdateGlassesConeectStatus] Error: " + ex.ToString());
+                        Log.Error("[DisplayWidgetCenter::UpdateGlassesConnectionStatus] Error: " + ex.ToString());
                     }
                 }
                 return false;
             }
             catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::UpdateGlassesConeectStatus] Error: " + ex.ToString());
+                Log.Error("[DisplayWidgetCenter::UpdateGlassesConnectionStatus] Error: " + ex.ToString());
                 return false;
             }
         }

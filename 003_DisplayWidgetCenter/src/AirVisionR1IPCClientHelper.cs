@@ -503,23 +503,23 @@ namespace DisplayWidgetCenter
         /// </summary>
         /// <remarks>This method interacts with the AirVisionService through a named pipe to retrieve the status of the R1 SDK glasses.  The response value from the service is used to determine whether the glasses are connected.</remarks>
         /// <returns><see langword="true"/> if the R1 SDK glasses are connected; otherwise, <see langword="false"/>.</returns>
-        public async Task<bool> GetGlassesConeectionAsync()
+        public async Task<bool> GetGlassesConnectionAsync()
         {
             try
             {
                 var command = new R1SDKMessage
                 {
-                    CommandType = R1SDKMessageType.GetGlassesConeection,
+                    CommandType = R1SDKMessageType.GetGlassesConnection,
                 };
 
                 R1SDKMessage response = JsonConvert.DeserializeObject<R1SDKMessage>(await SendCommandAndWaitForReplyAsync(command));
-                Log.Information($"[DisplayWidgetCenter::AirVisionDockVCPProtocol::GetGlassesConeectionAsync] response.Value: {response?.Value} Error: {response?.ErrorCode}");
+                Log.Information($"[DisplayWidgetCenter::AirVisionDockVCPProtocol::GetGlassesConnectionAsync] response.Value: {response?.Value} Error: {response?.ErrorCode}");
 
                 // Only Value 1 means connected. False covers both disconnected glasses and any
                 // failure to ask.
                 if (response?.Value == 1)
                 {
-                    Log.Information("[DisplayWidgetCenter::GetGlassesConeectionAsync::ConnectSDKAsync] Glasses is Coneected !");
+                    Log.Information("[DisplayWidgetCenter::GetGlassesConnectionAsync::ConnectSDKAsync] Glasses is Connected !");
 
                     return true;
                 }
@@ -530,7 +530,7 @@ namespace DisplayWidgetCenter
             }
             catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::AirVisionDockVCPProtocol::GetGlassesConeectionAsync] Error: " + ex.ToString());
+                Log.Error("[DisplayWidgetCenter::AirVisionDockVCPProtocol::GetGlassesConnectionAsync] Error: " + ex.ToString());
                 return false;
             }
         }

@@ -112,23 +112,23 @@ namespace DisplayWidgetCenter
         /// True only for a reply with Value 1; a timeout, a missing client or any other error gives
         /// false.
         /// </summary>
-        public async Task<bool> GetGlassesConeectionAsync()
+        public async Task<bool> GetGlassesConnectionAsync()
         {
             try
             {
                 R1SDKMessage request = new R1SDKMessage
                 {
-                    CommandType = R1SDKMessageType.GetGlassesConeection
+                    CommandType = R1SDKMessageType.GetGlassesConnection
                 };
 
                 // Send Request and Wait for Response
                 string receivedData = await Instance.SendCommandAndWaitForReplyAsync(request);
                 R1SDKMessage response = JsonConvert.DeserializeObject<R1SDKMessage>(receivedData);
-                Log.Information("[DisplayWidgetCenter::AirVisionDockVCPProtocol::GetGlassesConeectionAsync] response.Value: " + response.Value.ToString() + " Error: " + response.ErrorCode.ToString());
+                Log.Information("[DisplayWidgetCenter::AirVisionDockVCPProtocol::GetGlassesConnectionAsync] response.Value: " + response.Value.ToString() + " Error: " + response.ErrorCode.ToString());
 
                 if (response != null && response.Value == 1)
                 {
-                    Log.Information("[DisplayWidgetCenter::GetGlassesConeectionAsync::ConnectSDKAsync] Glasses is Coneected !");
+                    Log.Information("[DisplayWidgetCenter::GetGlassesConnectionAsync::ConnectSDKAsync] Glasses is Connected !");
                     return true;
                 }
                 else
@@ -136,7 +136,7 @@ namespace DisplayWidgetCenter
             }
             catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::AirVisionDockVCPProtocol::GetGlassesConeectionAsync] Error: " + ex.ToString());
+                Log.Error("[DisplayWidgetCenter::AirVisionDockVCPProtocol::GetGlassesConnectionAsync] Error: " + ex.ToString());
                 return false;
 
             }

@@ -162,5 +162,5 @@ public sealed class AirVisionR1IpcController : IAirVisionController
 
     /// <summary>查詢眼鏡是否已物理連線 / Queries whether the glasses are physically connected.</summary>
     public Task<bool> GetGlassesConnectionAsync() =>
-        _helper.GetGlassesConeectionAsync();
+        _helper.GetGlassesConnectionAsync();
 }

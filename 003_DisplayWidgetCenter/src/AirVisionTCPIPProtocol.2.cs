@@ -119,7 +119,7 @@ namespace DisplayWidgetCenter
                     await ConnectAsync();
                 }
 
-                isGlassesConnected = await AirVisionR1IPCServerHelper.Instance.GetGlassesConeectionAsync();
+                isGlassesConnected = await AirVisionR1IPCServerHelper.Instance.GetGlassesConnectionAsync();
 
                 // If the SDK is up but no glasses are attached, the connection is dropped and the
                 // service terminated. The next call then starts from a fresh connect.

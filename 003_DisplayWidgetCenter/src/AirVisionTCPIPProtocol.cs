@@ -97,7 +97,7 @@ namespace DisplayWidgetCenter
                     return false;
                 }
 
-                return await AirVisionR1IPCClientHelper.Instance.GetGlassesConeectionAsync();
+                return await AirVisionR1IPCClientHelper.Instance.GetGlassesConnectionAsync();
             }
             catch (Exception ex)
             {

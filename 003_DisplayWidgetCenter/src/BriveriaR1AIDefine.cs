@@ -86,7 +86,7 @@ namespace DisplayWidgetCenter
     public enum R1SDKMessageType
     {
         Unknown = 0,
-        GetGlassesConeection = 1,
+        GetGlassesConnection = 1,
         StartSDKConnection = 2,
         StopSDKConnection = 3,
         GetCapabilities = 4,

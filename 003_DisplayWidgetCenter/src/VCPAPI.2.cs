@@ -389,7 +389,7 @@ namespace DisplayWidgetCenter
     public enum R1SDKMessageType
     {
         Unknown,
-        GetGlassesConeection,
+        GetGlassesConnection,
         StartSDKConnection,
         StopSDKConnection,
         GetCapabilities,

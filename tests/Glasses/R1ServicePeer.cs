@@ -58,7 +58,7 @@ namespace DisplayWidgetCenter.Tests.Glasses
                 switch (request.CommandType)
                 {
                     case R1SDKMessageType.StartSDKConnection: reply.Value = (ushort)(ConnectSucceeds() ? 1 : 0); break;
-                    case R1SDKMessageType.GetGlassesConeection: reply.Value = 1; break;
+                    case R1SDKMessageType.GetGlassesConnection: reply.Value = 1; break;
                     case R1SDKMessageType.SetVCPFeature: _registers[request.VCPCode] = request.Value; break;
                     case R1SDKMessageType.GetVCPFeature:
                         _registers.TryGetValue(request.VCPCode, out var value);

@@ -151,13 +151,13 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 foreach (var device in addedDevices)
                 {
                     Log.Information($"[ColorCalibrationPage::OnNetworkChanged] Detect Device Attached: {device.Name}, Type: {device.Type.ToString()}, Status: {device.Status.ToString()}");
-                    await AirVisionDeviceManager.Instance.UpdateGlassesConeectStatus();
+                    await AirVisionDeviceManager.Instance.UpdateGlassesConnectionStatus();
                 }
                 var removedDevices = _previousNetworkInterfaces.Except(currentNetworkInterfaces).ToList();
                 foreach (var device in removedDevices)
                 {
                     Log.Information($"[ColorCalibrationPage::OnNetworkChanged] Detect Device Removed: {device.Name}, Type: {device.Type.ToString()}");
-                    await AirVisionDeviceManager.Instance.UpdateGlassesConeectStatus();
+                    await AirVisionDeviceManager.Instance.UpdateGlassesConnectionStatus();
                 }
                 // Skipped when anything above throws, so the next event compares against the older
                 // snapshot and reports the same changes again.
@@ -166,7 +166,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             }
             catch (Exception ex)
             {
-                Log.Error($"[DisplayWidgetCenter::UpdateGlassesConeectStatus] Error: {ex.ToString()}");
+                Log.Error($"[DisplayWidgetCenter::UpdateGlassesConnectionStatus] Error: {ex.ToString()}");
             }
             finally
             {
