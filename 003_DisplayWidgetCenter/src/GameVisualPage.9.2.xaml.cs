@@ -117,7 +117,7 @@ namespace DisplayWidgetCenter
 
         private async void Import_Click(object sender, RoutedEventArgs e)
         {
-            string errorMedssage;
+            string errorMessage;
             bool isNewTypeJson = false;
             bool importSuccess = false;
 
@@ -196,10 +196,10 @@ namespace DisplayWidgetCenter
                 }
                 else
                 {
-                    errorMedssage = DeviceStatus.DeviceLanguageDictionary["ImportExportDDCCIError_String"] as string;
+                    errorMessage = DeviceStatus.DeviceLanguageDictionary["ImportExportDDCCIError_String"] as string;
                     Action action = () =>
                     {
-                        CompleteWindow errorWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMedssage, null)
+                        CompleteWindow errorWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMessage, null)
                         {
                             WindowStartupLocation = WindowStartupLocation.CenterOwner,
                             Owner = Application.Current.MainWindow,
@@ -298,10 +298,10 @@ namespace DisplayWidgetCenter
                 // Show Result
                 if (jsonVCPSettings == "")
                 {
-                    string errorMedssage = DeviceStatus.DeviceLanguageDictionary["ImportExportDDCCIError_String"] as string;
+                    string errorMessage = DeviceStatus.DeviceLanguageDictionary["ImportExportDDCCIError_String"] as string;
                     Action action = () =>
                     {
-                        CompleteWindow errorWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMedssage, null)
+                        CompleteWindow errorWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMessage, null)
                         {
                             WindowStartupLocation = WindowStartupLocation.CenterOwner,
                             Owner = Application.Current.MainWindow,
@@ -403,7 +403,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         private async Task SyncFileModeAndOverWriteSettings(bool isNewType)
         {
-            string errorMedssage;
+            string errorMessage;
             try
             {
                 bool importSuccess = false;
@@ -454,10 +454,10 @@ namespace DisplayWidgetCenter
                 }
                 else
                 {
-                    errorMedssage = "Detected a possible issue with DDC/CI communication. To resolve this, please check the connection of your monitor's signal cable and make sure DDC/CI is turned on in the OSD settings.";
+                    errorMessage = "Detected a possible issue with DDC/CI communication. To resolve this, please check the connection of your monitor's signal cable and make sure DDC/CI is turned on in the OSD settings.";
                     Action action = () =>
                     {
-                        CompleteWindow errorWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMedssage, null)
+                        CompleteWindow errorWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMessage, null)
                         {
                             WindowStartupLocation = WindowStartupLocation.CenterOwner,
                             Owner = Application.Current.MainWindow,

@@ -95,10 +95,10 @@ namespace DisplayWidgetCenter
                 // is written.
                 if (data == "")
                 {
-                    var errorMedssage = DeviceStatus.DeviceLanguageDictionary["ImportExportDDCCIError_String"] as String;
+                    var errorMessage = DeviceStatus.DeviceLanguageDictionary["ImportExportDDCCIError_String"] as String;
                     this.Dispatcher.Invoke(() =>
                     {
-                        CompleteWindow completeWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMedssage)
+                        CompleteWindow completeWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMessage)
                         { WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow };
                         completeWindow.Show();
                     });
@@ -272,11 +272,11 @@ namespace DisplayWidgetCenter
                 }
                 else
                 {
-                    var errorMedssage = "Detected a possible issue with DDC/CI communication. To resolve this, please check the connection of your monitor's signal cable and make sure DDC/CI is turned on in the OSD settings.";
+                    var errorMessage = "Detected a possible issue with DDC/CI communication. To resolve this, please check the connection of your monitor's signal cable and make sure DDC/CI is turned on in the OSD settings.";
 
                     this.Dispatcher.Invoke(() =>
                     {
-                        CompleteWindow completeWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMedssage )
+                        CompleteWindow completeWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMessage )
                         { WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow };
                         completeWindow.Show();
                     });

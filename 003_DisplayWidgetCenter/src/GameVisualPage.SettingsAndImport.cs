@@ -675,9 +675,9 @@ namespace DisplayWidgetCenter
                 // The user canceled the file selection or an error occurred
                 if (userSelectedKey != null)
                 {
-                    string errorMesssage = DeviceStatus.DeviceLanguageDictionary[userSelectedKey] as string;
+                    string errorMessage = DeviceStatus.DeviceLanguageDictionary[userSelectedKey] as string;
 
-                    CompleteWindow completeWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMesssage)
+                    CompleteWindow completeWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMessage)
                     {
                         WindowStartupLocation = WindowStartupLocation.CenterOwner,
                         Owner = Application.Current.MainWindow
@@ -865,11 +865,11 @@ namespace DisplayWidgetCenter
                     {
                         // An older-layout file that fails to apply also ends up here with the
                         // display control error.
-                        string errorMedssage = DeviceStatus.DeviceLanguageDictionary["ImportExportDDCCIError_String"] as string;
+                        string errorMessage = DeviceStatus.DeviceLanguageDictionary["ImportExportDDCCIError_String"] as string;
 
                         this.Dispatcher.Invoke(new Action(() =>
                         {
-                            CompleteWindow completeWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMedssage)
+                            CompleteWindow completeWindow = new CompleteWindow(false, true, null, mainWindow.Height, mainWindow.Width, errorMessage)
                             {
                                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
                                 Owner = Application.Current.MainWindow
