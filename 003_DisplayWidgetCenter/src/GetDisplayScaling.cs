@@ -98,12 +98,12 @@ namespace DisplayWidgetCenter
         /// </summary>
         private static bool IsOverFullHD()
         {
-            System.Drawing.Point screenResoultion = new System.Drawing.Point();
-            screenResoultion.X = System.Windows.Forms.Screen.AllScreens[0].WorkingArea.Width;
-            screenResoultion.Y = System.Windows.Forms.Screen.AllScreens[0].WorkingArea.Height;
+            System.Drawing.Point screenResolution = new System.Drawing.Point();
+            screenResolution.X = System.Windows.Forms.Screen.AllScreens[0].WorkingArea.Width;
+            screenResolution.Y = System.Windows.Forms.Screen.AllScreens[0].WorkingArea.Height;
             // Both limits are strict, so a working area of exactly 1960 by 1100 still counts as
             // not over.
-            if (screenResoultion.X > 1960 || screenResoultion.Y > 1100)
+            if (screenResolution.X > 1960 || screenResolution.Y > 1100)
             {
                 return true;
             }
