@@ -288,7 +288,7 @@ namespace DisplayWidgetCenter
             };
             this.Dispatcher.Invoke(action);
         }
-        public void SetAIDialogTextEnpty()
+        public void SetAIDialogTextEmpty()
         {
             Action action = () =>
             {

@@ -308,7 +308,7 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Set the text for all dialogs to be empty
         /// </summary>
-        public void SetAIDialogTextEnpty()
+        public void SetAIDialogTextEmpty()
         {
             Action action = () =>
             {

@@ -706,7 +706,7 @@ namespace DisplayWidgetCenter
                     AiBubble.Time.Start();
                     AiBubble.IdleTime.Start();
                 }
-                AiBubble.SetAIDialogTextEnpty();
+                AiBubble.SetAIDialogTextEmpty();
                 AiBubble.SetImageToInitial();
                 // A target is captured from the present monitor only when none is set. Dropping
                 // the bubble on a monitor (AiBubble_MouseReleased) or a re-enumeration changes or
@@ -759,7 +759,7 @@ namespace DisplayWidgetCenter
             // false. Otherwise the bubble and the health timer are left as they are.
             if (!AIBubbleWindow.IsAIAisualShow)
             {
-                AiBubble.SetAIDialogTextEnpty();
+                AiBubble.SetAIDialogTextEmpty();
                 AiBubble.SetImageToInitial();
                 AiBubble.SetAnalysisBallBehavior(AIBubbleWindow.AnalysisUIStatus.ProcessingEnd, 0);
                 healthCheckTimer.Stop();

@@ -800,7 +800,7 @@ namespace DisplayWidgetCenter
                     AiBubble.IdleTime.Start();
                 }
 
-                AiBubble.SetAIDialogTextEnpty();
+                AiBubble.SetAIDialogTextEmpty();
                 AiBubble.SetImageToInitial();
 
                 // An empty target means none was chosen yet or it was cleared after
@@ -871,7 +871,7 @@ namespace DisplayWidgetCenter
             // HealthCheck then holds the counter at 0 because isAIAgentEnabled is false.
             if (AIBubbleWindow.IsAIAisualShow == false)
             {
-                AiBubble.SetAIDialogTextEnpty();
+                AiBubble.SetAIDialogTextEmpty();
                 AiBubble.SetImageToInitial();
                 AiBubble.SetAnalysisBallBehavior(AIBubbleWindow.AnalysisUIStatus.ProcessingEnd);
                 healthCheckTimer.Stop();
