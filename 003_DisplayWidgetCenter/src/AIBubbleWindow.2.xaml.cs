@@ -64,7 +64,7 @@ namespace DisplayWidgetCenter
         public static bool IsAiVisualMessage = false;
         public static bool IsAIAgentMessage = false;
         public static bool IsAIAgentEnable = false;
-        public static bool IsAIAisualShow = false;
+        public static bool IsAIVisualShow = false;
         public static bool IsAIAgentProcessing = false;
         public static IntPtr WindowHandle = IntPtr.Zero;
         private string targetModelName = "";
@@ -482,7 +482,7 @@ namespace DisplayWidgetCenter
             // pointer is outside MainGrid and the bubble is Idle.
             Task.Run(() =>
             {
-                if (IsAIAisualShow)
+                if (IsAIVisualShow)
                 {
                     maxIdleCount = 6;
                 }

@@ -32,7 +32,7 @@ namespace DisplayWidgetCenter
         public static bool IsAiVisualMessage = false;
         public static bool IsAIAgentMessage = false;
         public static bool IsAIAgentEnable = false;
-        public static bool IsAIAisualShow = false;
+        public static bool IsAIVisualShow = false;
         public static bool IsAIAgentProcessing = false;
 
         private static AIBubbleWindow _instance;
@@ -407,7 +407,7 @@ namespace DisplayWidgetCenter
             // the fade starts on the 11th idle tick.
             Task.Run(() =>
             {
-                if (IsAIAisualShow)
+                if (IsAIVisualShow)
                 {
                     maxIdleCount = 6;
                 }

@@ -697,9 +697,9 @@ namespace DisplayWidgetCenter
                 }
                 AIBubbleWindow.IsAIAgentEnable = true;
                 UserVariables.UIsVoiceControlEnable = true;
-                // When IsAIAisualShow is true the bubble is left as it is. Only its text and image
+                // When IsAIVisualShow is true the bubble is left as it is. Only its text and image
                 // are reset below.
-                if (!AIBubbleWindow.IsAIAisualShow)
+                if (!AIBubbleWindow.IsAIVisualShow)
                 {
                     AiBubble.Show();
                     AiBubble.SetAnalysisBallBehavior(AIBubbleWindow.AnalysisUIStatus.ShowUp, 0);
@@ -715,7 +715,7 @@ namespace DisplayWidgetCenter
                 {
                     targetMonitorHandle = MainWindow.PresentMonitor.ptr;
                     targetModelName = Utils.ExtractAndCleanString(DeviceStatus.DeviceName);
-                    if (!AIBubbleWindow.IsAIAisualShow)
+                    if (!AIBubbleWindow.IsAIVisualShow)
                     {
                         InitialBubbleWindowPosition();
                     }
@@ -755,9 +755,9 @@ namespace DisplayWidgetCenter
             AIBubbleWindow.IsAIAgentEnable = false;
             UserVariables.UIsVoiceControlEnable = false;
             aIAdvisorIPCManager.AIAgentTerminate();
-            // The bubble reset, timer stop and flag clearing happen only when IsAIAisualShow is
+            // The bubble reset, timer stop and flag clearing happen only when IsAIVisualShow is
             // false. Otherwise the bubble and the health timer are left as they are.
-            if (!AIBubbleWindow.IsAIAisualShow)
+            if (!AIBubbleWindow.IsAIVisualShow)
             {
                 AiBubble.SetAIDialogTextEmpty();
                 AiBubble.SetImageToInitial();

@@ -791,7 +791,7 @@ namespace DisplayWidgetCenter
                 UserVariables.UIsVoiceControlEnable = true;
 
                 // hide state move bubble to initel position
-                if (AIBubbleWindow.IsAIAisualShow == false)
+                if (AIBubbleWindow.IsAIVisualShow == false)
                 {
                     AiBubble.EnsureWindowInVisibleScreen();
                     AiBubble.Show();
@@ -810,7 +810,7 @@ namespace DisplayWidgetCenter
                 {
                     targetMonitorHandle = MainWindow.PresentMonitor.ptr;
                     targetModelName = Utils.ExtractAndCleanString(DeviceStatus.DeviceName);
-                    if (AIBubbleWindow.IsAIAisualShow == false)
+                    if (AIBubbleWindow.IsAIVisualShow == false)
                     {
                         InitialBubbleWindowPosition();
                     }
@@ -869,7 +869,7 @@ namespace DisplayWidgetCenter
 
             // With the visual showing, the bubble and health timer are left as they are.
             // HealthCheck then holds the counter at 0 because isAIAgentEnabled is false.
-            if (AIBubbleWindow.IsAIAisualShow == false)
+            if (AIBubbleWindow.IsAIVisualShow == false)
             {
                 AiBubble.SetAIDialogTextEmpty();
                 AiBubble.SetImageToInitial();
