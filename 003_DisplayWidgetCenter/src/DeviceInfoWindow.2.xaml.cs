@@ -453,7 +453,7 @@ namespace DisplayWidgetCenter
 
                     if (CheckReportIsExist(deviceViewModel.DisplayName, deviceViewModel.SerialNumber))
                     {
-                        ProcessColorPrport(deviceViewModel.DisplayName, deviceViewModel.SerialNumber);
+                        ProcessColorReport(deviceViewModel.DisplayName, deviceViewModel.SerialNumber);
                     }
                     else
                     {
@@ -517,7 +517,7 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Creating the ColorReport folder under the current working directory is a side effect of
-        /// this check. The file name pattern "{name}_{serial}.pdf" must match ProcessColorPrport.
+        /// this check. The file name pattern "{name}_{serial}.pdf" must match ProcessColorReport.
         /// </summary>
         private bool CheckReportIsExist(string displayName, string series)
         {
@@ -531,7 +531,7 @@ namespace DisplayWidgetCenter
             return File.Exists(System.IO.Path.Combine(reportFolder, displayName + "_" + series + ".pdf"));
         }
 
-        private void ProcessColorPrport(string displayName, string series)
+        private void ProcessColorReport(string displayName, string series)
         {
             // Builds the same path as CheckReportIsExist. Callers check that the file exists
             // first.

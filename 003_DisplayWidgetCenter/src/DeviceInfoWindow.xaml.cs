@@ -1209,7 +1209,7 @@ namespace DisplayWidgetCenter
                 
                 if (CheckReportIsExist(deviceViewModel.DisplayName, deviceViewModel.SerialNumber))
                 {
-                    ProcessColorPrport(deviceViewModel.DisplayName, deviceViewModel.SerialNumber);
+                    ProcessColorReport(deviceViewModel.DisplayName, deviceViewModel.SerialNumber);
                 }
                 else
                 {
@@ -1328,7 +1328,7 @@ namespace DisplayWidgetCenter
         /// Uses the same lookup order as CheckReportIsExist. The PDF opens with whatever program
         /// the shell associates with it.
         /// </summary>
-        private void ProcessColorPrport(string displayName, string series)
+        private void ProcessColorReport(string displayName, string series)
         {
             //先開啟目前資料夾中的報表，若不存在則開啟 Program Data 中的報表
             if (System.IO.File.Exists(System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "ColorReport"), displayName + "_" + series + ".pdf")))
