@@ -23,16 +23,16 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Builds the PIP/PBP dialog for one monitor. The parent screen's size is used only by the
-        /// Standard theme, and functionNmber picks the layout picture pair in LoadMode. The chosen
+        /// Standard theme, and functionNumber picks the layout picture pair in LoadMode. The chosen
         /// values are written back to MultiWindow only when OK is pressed.
         /// </summary>
-        public PIPPBPWindow(MultiScreen MultiWindow, IntPtr briveria, uint functionNmber, double height, double width)
+        public PIPPBPWindow(MultiScreen MultiWindow, IntPtr briveria, uint functionNumber, double height, double width)
         {
             InitializeComponent();
             multiScreen = MultiWindow;
             mainHeight = height;
             mainWidth = width;
-            number = functionNmber;
+            number = functionNumber;
             // The handle must be stored before LoadPIPPBPSettings, which reads the monitor through
             // it.
             this.hMonitor = briveria;
