@@ -1019,7 +1019,7 @@ namespace DisplayWidgetCenter
 
             return gameVisualMode;
         }
-        #region Buttom
+        #region Bottom
 
         /// <summary>
         /// Stores the chosen presets and sources in the parent MultiScreen and closes the dialog.
