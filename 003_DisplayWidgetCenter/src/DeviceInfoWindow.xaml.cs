@@ -835,7 +835,7 @@ namespace DisplayWidgetCenter
         /// two of them still compiles, so keep the order in step with the callers.
         /// </summary>
         private void AddDeviceData(int displayCount, string displayName, string serialNumber,string resolution, string refreshRate, string gameVisual, string inputSelect,
-            string brightnessLevel, string hdr, string fwVersion, string newfwVersion, string mcuVersion, string newMcuVersion, string updradeurl, string registerdate, bool isnewfw, RegistrationStatus isregistered)
+            string brightnessLevel, string hdr, string fwVersion, string newfwVersion, string mcuVersion, string newMcuVersion, string upgradeUrl, string registerdate, bool isnewfw, RegistrationStatus isregistered)
         {
             var deviceViewModel = new DeviceViewModel
             {
@@ -852,7 +852,7 @@ namespace DisplayWidgetCenter
                 NewFWVersion = newfwVersion,
                 MCUVersion = mcuVersion,
                 NewMCUVersion = newMcuVersion,
-                UpgradeUrl = updradeurl, 
+                UpgradeUrl = upgradeUrl, 
                 RegisterDate = registerdate,
                 IsNewFW = isnewfw,
                 IsRegistered = isregistered,
