@@ -24,7 +24,7 @@ namespace DisplayWidgetCenter
         /// Baseline for dimming. It is written back when a window or the cursor returns to the
         /// screen.
         /// </summary>
-        private uint priviousBrightness;
+        private uint previousBrightness;
         /// <summary>
         /// Brightness used while dimmed, and the starting point of the ramp when undimming.
         /// </summary>
@@ -518,7 +518,7 @@ namespace DisplayWidgetCenter
                             DisableHDRStatus();
                             Thread.Sleep(3 * 1000);
                         }
-                        priviousBrightness = GetCurrentBrightness();
+                        previousBrightness = GetCurrentBrightness();
                         SetCheckTimer(true);
                     }
                     else
@@ -526,10 +526,10 @@ namespace DisplayWidgetCenter
                         // Stopping may be refused while other features still need the timer. The
                         // restore below runs either way.
                         SetCheckTimer(false);
-                        if(GetCurrentBrightness() != priviousBrightness) 
+                        if(GetCurrentBrightness() != previousBrightness) 
                         {
                             // The ramp starts from dimBrightness, not from the value just read.
-                            SetStepToTargetBrightness(dimBrightness, priviousBrightness);
+                            SetStepToTargetBrightness(dimBrightness, previousBrightness);
                         }
                         
                         // Reset so the next enable acts on whatever state it sees first.
@@ -670,9 +670,9 @@ namespace DisplayWidgetCenter
                         return;
                     }
 
-                    if (GetCurrentBrightness() != priviousBrightness)
+                    if (GetCurrentBrightness() != previousBrightness)
                     {
-                        SetStepToTargetBrightness(dimBrightness, priviousBrightness);
+                        SetStepToTargetBrightness(dimBrightness, previousBrightness);
                     }
                     previousForegroundStatus = foregroundStatus;
                 }
@@ -687,8 +687,8 @@ namespace DisplayWidgetCenter
 
                     // The baseline is read again just before dimming, so a brightness the user set
                     // while undimmed is the one that comes back later.
-                    priviousBrightness = GetCurrentBrightness();
-                    SetStepToTargetBrightness(priviousBrightness, dimBrightness);
+                    previousBrightness = GetCurrentBrightness();
+                    SetStepToTargetBrightness(previousBrightness, dimBrightness);
                     previousForegroundStatus = foregroundStatus;
                 }
             }
