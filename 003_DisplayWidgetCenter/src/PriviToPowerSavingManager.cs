@@ -67,7 +67,7 @@ namespace DisplayWidgetCenter
         private float systembBatteryLevel;
         private uint privitoBatteryLevel = 0;
 
-        #region Defind Parameters
+        #region Defined Parameters
         private enum behavior
         {
             None = 0,
