@@ -80,7 +80,7 @@ namespace DisplayWidgetCenter
                 StopPowerDeliveryCombo.SelectedIndex = UserVariables.UStopPowerDeliveryIndex;
                 DimmingBrightnessCB.IsChecked = UserVariables.UIsPriviToDimmingBrightnessEnable;
 
-                if (!DisplayVariables.IsSupporPriviToBatteryLevel)
+                if (!DisplayVariables.IsSupportPriviToBatteryLevel)
                 {
                     // Forcing these off raises the Unchecked handlers. Outside first init, that
                     // also stores false in UserVariables for all three features.
@@ -128,7 +128,7 @@ namespace DisplayWidgetCenter
             StopPowerDeliveryGrid.Visibility = Visibility.Visible;
             DimmingBrightnessGrid.Visibility = Visibility.Visible;
 
-            if (DisplayVariables.IsSupporPriviToBatteryLevel)
+            if (DisplayVariables.IsSupportPriviToBatteryLevel)
             {
                 // Rows are stacked inside one cell by top margin: 0, 180, 265, 350, 530. The
                 // battery-mode and stop-power-delivery rows get 180 because each also holds a

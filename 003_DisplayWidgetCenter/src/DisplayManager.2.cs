@@ -547,7 +547,7 @@ namespace DisplayWidgetCenter
                                     DisplayVariables.DisplayCursorX.Add(point.x - 1);
                                     DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
-                                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                                     DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                                     DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -644,7 +644,7 @@ namespace DisplayWidgetCenter
                             DisplayVariables.DisplayCursorX.Add(point.x - 1);
                             DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
-                            DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                            DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                             DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                             DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -863,7 +863,7 @@ namespace DisplayWidgetCenter
                                         DisplayVariables.DisplayCursorX.Add(point.x - 1);
                                         DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
-                                        DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                                        DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                                         DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                                         DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -948,7 +948,7 @@ namespace DisplayWidgetCenter
                                     DisplayVariables.DisplayCursorX.Add(point.x - 1);
                                     DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
-                                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                                     DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                                     DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -1039,7 +1039,7 @@ namespace DisplayWidgetCenter
                     DisplayVariables.OuterDimmingControlList.Add(DisplayVariables.IsSupportOuterDimmingControl);
                     DisplayVariables.GlobalDimmingControlList.Add(DisplayVariables.IsSupportGlobalDimmingControl);
 
-                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                     DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                     DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -1339,13 +1339,13 @@ namespace DisplayWidgetCenter
                 // The "mb" and "mq" substrings select the battery and power-delivery checks.
                 if (modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq"))
                 {
-                    DisplayVariables.IsSupporPriviToBatteryLevel = ChecksPriviToBatteryLevelFromDictionary(result);
+                    DisplayVariables.IsSupportPriviToBatteryLevel = ChecksPriviToBatteryLevelFromDictionary(result);
                     DisplayVariables.PriviToPDInString = ChecksPriviToPowerDeliveryInFromDictionary(result);
                     DisplayVariables.PriviToPDOutString = ChecksPriviToPowerDeliveryOutFromDictionary(result);
                 }
                 else
                 {
-                    DisplayVariables.IsSupporPriviToBatteryLevel = false;
+                    DisplayVariables.IsSupportPriviToBatteryLevel = false;
                     DisplayVariables.PriviToPDInString = string.Empty;
                     DisplayVariables.PriviToPDOutString = string.Empty;
                 }
@@ -1433,7 +1433,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsSupportOuterDimmingControl = false;
             DisplayVariables.IsSupportGlobalDimmingControl = false;
 
-            DisplayVariables.IsSupporPriviToBatteryLevel = false;
+            DisplayVariables.IsSupportPriviToBatteryLevel = false;
             DisplayVariables.PriviToPDInString = string.Empty;
             DisplayVariables.PriviToPDOutString = string.Empty;
 

@@ -616,7 +616,7 @@ namespace DisplayWidgetCenter
                                     DisplayVariables.DisplayCursorX.Add(point.x - 1);
                                     DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
-                                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                                     DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                                     DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -718,7 +718,7 @@ namespace DisplayWidgetCenter
                             DisplayVariables.DisplayCursorX.Add(point.x - 1);
                             DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
-                            DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                            DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                             DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                             DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -976,7 +976,7 @@ namespace DisplayWidgetCenter
                                         DisplayVariables.DisplayCursorX.Add(point.x - 1);
                                         DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
-                                        DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                                        DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                                         DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                                         DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -1070,7 +1070,7 @@ namespace DisplayWidgetCenter
                                 DisplayVariables.DisplayCursorX.Add(point.x - 1);
                                 DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
-                                DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                                DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                                 DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                                 DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
 
@@ -1170,7 +1170,7 @@ namespace DisplayWidgetCenter
                     DisplayVariables.OuterDimmingControlList.Add(DisplayVariables.IsSupportOuterDimmingControl);
                     DisplayVariables.GlobalDimmingControlList.Add(DisplayVariables.IsSupportGlobalDimmingControl);
                     AddCapabilityStateSnapshot();
-                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupporPriviToBatteryLevel);
+                    DisplayVariables.PriviToBatteryList.Add(DisplayVariables.IsSupportPriviToBatteryLevel);
                     DisplayVariables.PriviToPDInList.Add(DisplayVariables.PriviToPDInString);
                     DisplayVariables.PriviToPDOutList.Add(DisplayVariables.PriviToPDOutString);
                     DisplayVariables.BrightnessInNitsStringList.Add(DisplayVariables.BrightnessInNitsString);
@@ -1493,13 +1493,13 @@ namespace DisplayWidgetCenter
 
                 if (modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq"))                   
                 {
-                    DisplayVariables.IsSupporPriviToBatteryLevel = ChecksPriviToBatteryLevelFromDictionary(dictionaryResult);
+                    DisplayVariables.IsSupportPriviToBatteryLevel = ChecksPriviToBatteryLevelFromDictionary(dictionaryResult);
                     DisplayVariables.PriviToPDInString = ChecksPriviToPowerDeliveryInFromDictionary(dictionaryResult);
                     DisplayVariables.PriviToPDOutString = ChecksPriviToPowerDeliveryOutFromDictionary(dictionaryResult);
                 }
                 else
                 {
-                    DisplayVariables.IsSupporPriviToBatteryLevel = false;
+                    DisplayVariables.IsSupportPriviToBatteryLevel = false;
                     DisplayVariables.PriviToPDInString = string.Empty;
                     DisplayVariables.PriviToPDOutString = string.Empty;
                 }
@@ -1643,7 +1643,7 @@ namespace DisplayWidgetCenter
             DisplayVariables.IsSupportProArtPBPx3Left1Right2 = false;
             DisplayVariables.IsSupportProArtPBPx3Left2Right1 = false;
             DisplayVariables.IsSupportProArtPBPx4 = false;
-            DisplayVariables.IsSupporPriviToBatteryLevel = false;
+            DisplayVariables.IsSupportPriviToBatteryLevel = false;
             DisplayVariables.PriviToPDInString = string.Empty;
             DisplayVariables.PriviToPDOutString = string.Empty;
             DisplayVariables.IsSupportCinemaHDR = false;

@@ -144,7 +144,7 @@ namespace DisplayWidgetCenter
         public static readonly List<Screen> AllScreensList = Screen.AllScreens.ToList();
 
         // Device Type
-        public static bool IsSupporPriviToBatteryLevel = false;
+        public static bool IsSupportPriviToBatteryLevel = false;
         public static IList<bool> PriviToBatteryList = new List<bool>();
 
         // PD In

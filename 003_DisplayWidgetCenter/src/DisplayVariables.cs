@@ -171,7 +171,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         public static readonly List<Screen> AllScreensList = System.Windows.Forms.Screen.AllScreens.ToList();
 
-        public static bool IsSupporPriviToBatteryLevel = false;
+        public static bool IsSupportPriviToBatteryLevel = false;
         public static IList<bool> PriviToBatteryList = new List<bool>();
         /// <summary>
         /// Starts as string.Empty rather than null, like the string fields below, so string members

@@ -1277,7 +1277,7 @@ namespace DisplayWidgetCenter
                     {
                         // With the flag set, the input is set to 0. Without it, the smallest entry
                         // of at least 1280 is used, else the second entry, else the only one.
-                        if (DisplayVariables.IsSupporPriviToBatteryLevel)
+                        if (DisplayVariables.IsSupportPriviToBatteryLevel)
                         {
                             vcpAPI.SetPowerDeliveryInput(intptr, 0);
                         }
@@ -1313,7 +1313,7 @@ namespace DisplayWidgetCenter
                     {
                         // Without the flag nothing is written for this range, yet the range is
                         // still recorded below, so nothing is tried again until the range changes.
-                        if (DisplayVariables.IsSupporPriviToBatteryLevel)
+                        if (DisplayVariables.IsSupportPriviToBatteryLevel)
                         {
                             Nullable<uint> optimizedPDInValue = SearchForLowestWattIndex(pdInSubKey, 1280);
                             if (optimizedPDInValue.HasValue)

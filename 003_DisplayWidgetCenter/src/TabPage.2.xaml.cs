@@ -765,7 +765,7 @@ namespace DisplayWidgetCenter
             }     
             if (DisplayVariables.PriviToBatteryList.Count > 0)
             {
-                DisplayVariables.IsSupporPriviToBatteryLevel = DisplayVariables.PriviToBatteryList[MonitorName.SelectedIndex];
+                DisplayVariables.IsSupportPriviToBatteryLevel = DisplayVariables.PriviToBatteryList[MonitorName.SelectedIndex];
             }
             if (DisplayVariables.PriviToPDInList.Count > 0)
             {

@@ -845,7 +845,7 @@ namespace DisplayWidgetCenter
             if (DisplayVariables.BacklightLevelList.Count > 0)
                 DisplayVariables.IsSupportBacklightLevel = DisplayVariables.BacklightLevelList[MonitorName.SelectedIndex];
             if (DisplayVariables.PriviToBatteryList.Count > 0)
-                DisplayVariables.IsSupporPriviToBatteryLevel = DisplayVariables.PriviToBatteryList[MonitorName.SelectedIndex];
+                DisplayVariables.IsSupportPriviToBatteryLevel = DisplayVariables.PriviToBatteryList[MonitorName.SelectedIndex];
             if (DisplayVariables.PriviToPDInList.Count > 0)
                 DisplayVariables.PriviToPDInString = DisplayVariables.PriviToPDInList[MonitorName.SelectedIndex];
             if (DisplayVariables.PriviToPDOutList.Count > 0)
