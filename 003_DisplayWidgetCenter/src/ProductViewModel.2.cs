@@ -15,7 +15,7 @@ namespace DisplayWidgetCenter
         public Products Product { get; private set; }
         public IProductRegister ProductRegisterCallback { get; set; }
 
-        public string ProductDescriptiion
+        public string ProductDescription
         {
             get { return Product?.model + "-" + Product?.serial_no; }
         }

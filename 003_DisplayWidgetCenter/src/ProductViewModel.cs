@@ -15,7 +15,7 @@ namespace DisplayWidgetCenter
         private ICommand _registerCommand;
         public IProductRegister ProductRegisterCallback { get; set; }
 
-        public string ProductDescriptiion
+        public string ProductDescription
         {
             get
             {
