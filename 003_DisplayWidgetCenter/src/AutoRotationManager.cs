@@ -120,12 +120,12 @@ namespace DisplayWidgetCenter
 
             if (deviceName != null)
             {
-                string tempDeivceName = deviceName;
+                string tempDeviceName = deviceName;
                 // An entry matches only with an equal, non-empty name and an equal serial number.
                 // The last match wins, and with no match the index stays 0.
                 foreach (var list in rotateList)
                 {
-                    if (tempDeivceName == list.DeviceFriendName &&
+                    if (tempDeviceName == list.DeviceFriendName &&
                         (list.DeviceFriendName != "") &&
                         seriesNumber == list.SeriesNumber)
                     {
