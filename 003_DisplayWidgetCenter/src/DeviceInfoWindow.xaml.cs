@@ -36,12 +36,12 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
-        /// Unknow means no product record matched the device's serial and model. Only NotRegistered
+        /// Unknown means no product record matched the device's serial and model. Only NotRegistered
         /// can show the Register button.
         /// </summary>
         public enum RegistrationStatus
         {
-            Unknow,
+            Unknown,
             NotRegistered,
             Registered
         }
@@ -524,7 +524,7 @@ namespace DisplayWidgetCenter
             string upgradeurl = "";
             string registerdate = "";
             bool isnewfw = false;
-            RegistrationStatus isregistered = RegistrationStatus.Unknow;
+            RegistrationStatus isregistered = RegistrationStatus.Unknown;
 
             // Refreshes DisplayManager.ProductsList first, because the registration lookup below
             // reads it.
@@ -620,9 +620,9 @@ namespace DisplayWidgetCenter
                         isnewfw = DeviceInfo.HasNewFWVersion[i];
                     }
 
-                    // Reset for each device, so a display with no product record shows Unknow and
+                    // Reset for each device, so a display with no product record shows Unknown and
                     // no date instead of the previous device's state.
-                    isregistered = RegistrationStatus.Unknow;
+                    isregistered = RegistrationStatus.Unknown;
                     registerdate = "";
                     // The first record matching both serial and model decides the state.
                     foreach (var prd in DisplayManager.ProductsList)
@@ -684,7 +684,7 @@ namespace DisplayWidgetCenter
                     newmcuVersion = "";
                     upgradeurl = "";
                     isnewfw = false;
-                    isregistered = RegistrationStatus.Unknow;
+                    isregistered = RegistrationStatus.Unknown;
                     registerdate = "";
                 }
                 // M1 always shows blank brightness and firmware, whichever branch ran above.
@@ -734,7 +734,7 @@ namespace DisplayWidgetCenter
                 newmcuVersion = "";
                 upgradeurl = HIDDeviceVariables.Url;
                 isnewfw = HIDDeviceVariables.IsNewFW;
-                isregistered = RegistrationStatus.Unknow;
+                isregistered = RegistrationStatus.Unknown;
                 registerdate = "";
                 // The dial takes the next position after the loop's cards. Spaces are stripped
                 // from its serial number. Resolution, refresh rate, input, brightness and HDR are
