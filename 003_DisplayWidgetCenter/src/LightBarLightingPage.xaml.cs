@@ -309,7 +309,7 @@ namespace DisplayWidgetCenter
                     case 0x2C:
                         this.ScreenLightCB.IsChecked = true;
                         SetBackToPreAuraMode(lightoffBackupId);
-                        SetOtherDeviceLightEffevt(true);
+                        SetOtherDeviceLightEffect(true);
                         break;
                     case 0x2D:
                         // The current effect and RGB must be captured before AuraEffectDark is
@@ -320,7 +320,7 @@ namespace DisplayWidgetCenter
                         lightoffBackupB = this.ColorSliderB.Value;
                         this.ScreenLightCB.IsChecked = false;
                         this.AuraEffectDark.IsChecked = true;
-                        SetOtherDeviceLightEffevt(false);
+                        SetOtherDeviceLightEffect(false);
                         break;
                 }
                 // A synced change is persisted straight away, both to the device file and to the
@@ -931,7 +931,7 @@ namespace DisplayWidgetCenter
             }
         }
 
-        private void SetOtherDeviceLightEffevt(bool isLightOn)
+        private void SetOtherDeviceLightEffect(bool isLightOn)
         {
             foreach (var hidDevice in LightBarVariables.HIDDevices)
             {
