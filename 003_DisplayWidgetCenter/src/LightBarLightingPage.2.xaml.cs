@@ -880,7 +880,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         private void UpdateColorTempHid()
         {
-            if (IsIcreasingWhilePowerOverDrained())
+            if (IsIncreasingWhilePowerOverDrained())
             {
                 return;
             }
@@ -917,7 +917,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         private void UpdateAuraHid()
         {
-            if (IsIcreasingWhilePowerOverDrained())
+            if (IsIncreasingWhilePowerOverDrained())
             {
                 return;
             }
@@ -956,7 +956,7 @@ namespace DisplayWidgetCenter
         /// recorded values of 510 and 80 pass at 400 and block at 520. Once the device stops
         /// reporting, the record is cleared.
         /// </summary>
-        private bool IsIcreasingWhilePowerOverDrained()
+        private bool IsIncreasingWhilePowerOverDrained()
         {
             byte value = 0;
             GetOverPowerState(serialNum, out value);

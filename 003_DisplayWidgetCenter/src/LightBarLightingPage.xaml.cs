@@ -852,7 +852,7 @@ namespace DisplayWidgetCenter
 
         private void UpdateColorTempHid()
         {
-            if (IsIcreasingWhilePowerOverDrained())
+            if (IsIncreasingWhilePowerOverDrained())
             {
                 return;
             }
@@ -895,7 +895,7 @@ namespace DisplayWidgetCenter
 
         private void UpdateAuraHid()
         {
-            if (IsIcreasingWhilePowerOverDrained())
+            if (IsIncreasingWhilePowerOverDrained())
             {
                 return;
             }
@@ -1003,7 +1003,7 @@ namespace DisplayWidgetCenter
         /// that, a write is let through only if either value has dropped below what was recorded.
         /// When the device stops reporting over-power, the record is cleared.
         /// </summary>
-        private bool IsIcreasingWhilePowerOverDrained()
+        private bool IsIncreasingWhilePowerOverDrained()
         {
             byte overDrained = 0;
             ScreenLightBarHid.GetOverPowerState(serialNumber, out overDrained);
