@@ -179,7 +179,7 @@ namespace DisplayWidgetCenter
                 {
                     try
                     {
-                        BRIVERIAProArtCalibratioProcess(exePath);
+                        BRIVERIAProArtCalibrationProcess(exePath);
                         return true;
                     }
                     catch (Exception ex)
@@ -195,7 +195,7 @@ namespace DisplayWidgetCenter
             }
         }
 
-        private void BRIVERIAProArtCalibratioProcess(string exePath)
+        private void BRIVERIAProArtCalibrationProcess(string exePath)
         {
             try
             {
@@ -203,7 +203,7 @@ namespace DisplayWidgetCenter
                 // with the current culture before comparing.
                 if (exePath.ToLower() != BRIVERIAProArtCalibrationHelper.AppPath.ToLower())
                 {
-                    Log.Information("[DisplayWidgetCenter::BRIVERIAProArtCalibratioProcess] Error: Invalid installer path");
+                    Log.Information("[DisplayWidgetCenter::BRIVERIAProArtCalibrationProcess] Error: Invalid installer path");
                     return;
                 }
                 // Create the process start info
@@ -228,7 +228,7 @@ namespace DisplayWidgetCenter
                         // Data is null at end of stream; empty lines are skipped as well.
                         if (!String.IsNullOrEmpty(e.Data))
                         {
-                            Log.Information("[DisplayWidgetCenter::BRIVERIAProArtCalibratioProcess] OutputData: " + e.Data.ToString());
+                            Log.Information("[DisplayWidgetCenter::BRIVERIAProArtCalibrationProcess] OutputData: " + e.Data.ToString());
                         }
                     };
 
@@ -238,7 +238,7 @@ namespace DisplayWidgetCenter
                         {
                             // Standard error lines are logged at Information level, the same as
                             // standard output.
-                            Log.Information("[DisplayWidgetCenter::BRIVERIAProArtCalibratioProcess] ErrorData: " + e.Data.ToString());
+                            Log.Information("[DisplayWidgetCenter::BRIVERIAProArtCalibrationProcess] ErrorData: " + e.Data.ToString());
                         }
                     };
 
@@ -257,7 +257,7 @@ namespace DisplayWidgetCenter
             }
             catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::BRIVERIAProArtCalibratioProcess] Error: " + ex.ToString());
+                Log.Error("[DisplayWidgetCenter::BRIVERIAProArtCalibrationProcess] Error: " + ex.ToString());
             }
         }
     }
