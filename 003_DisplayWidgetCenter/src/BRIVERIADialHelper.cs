@@ -850,8 +850,8 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                byte fatureId = REPORT_ID;
-                byte[] writbuf = new byte[] { fatureId, cmdtype, subcmd, param1, param2 };
+                byte featureId = REPORT_ID;
+                byte[] writbuf = new byte[] { featureId, cmdtype, subcmd, param1, param2 };
                 byte[] readbuf = new byte[param2];
                 byte[] laststring = new byte[param2];
                 SetFeature(writbuf);
@@ -1034,9 +1034,9 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                byte fatureId = REPORT_ID;
+                byte featureId = REPORT_ID;
                 // The cast keeps only the low byte, so 257 is sent as 1.
-                byte[] writbuf = new byte[] { fatureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_RADIAL_INTERFACE, (byte)interfaceValue, 0x00 };
+                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_RADIAL_INTERFACE, (byte)interfaceValue, 0x00 };
                 byte[] readbuf = new byte[4];
                 SetFeature(writbuf);
                 switch (interfaceValue)
@@ -1086,8 +1086,8 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                byte fatureId = REPORT_ID;
-                byte[] writbuf = new byte[] { fatureId, CMD_RADIAL_HIDCMD_CONFIG_GET, SUBCMD_RADIAL_HIDCONFIG_SIDEBAND_SETTING, 0x00, 0x00 };
+                byte featureId = REPORT_ID;
+                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_GET, SUBCMD_RADIAL_HIDCONFIG_SIDEBAND_SETTING, 0x00, 0x00 };
                 byte[] readbuf = new byte[12];
                 SetFeature(writbuf);
                 Thread.Sleep(100);
@@ -1110,8 +1110,8 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                byte fatureId = REPORT_ID;
-                byte[] writbuf = new byte[] { fatureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_SIDEBAND_SETTING, (byte)sbLevel, 0x00 };
+                byte featureId = REPORT_ID;
+                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_SIDEBAND_SETTING, (byte)sbLevel, 0x00 };
                 byte[] readbuf = new byte[4];
                 SetFeature(writbuf);
                 Thread.Sleep(100);
@@ -1137,8 +1137,8 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                byte fatureId = REPORT_ID;
-                byte[] writbuf = new byte[] { fatureId, CMD_RADIAL_HIDCMD_CONFIG_GET, SUBCMD_RADIAL_HIDCONFIG_VIBRATION_SETTING, 0x00, 0x00 };
+                byte featureId = REPORT_ID;
+                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_GET, SUBCMD_RADIAL_HIDCONFIG_VIBRATION_SETTING, 0x00, 0x00 };
                 byte[] readbuf = new byte[4];
                 SetFeature(writbuf);
                 Thread.Sleep(100);
@@ -1162,8 +1162,8 @@ namespace DisplayWidgetCenter
             try
             {
                 int vibrationStatus = isEnable ? 1 : 0;
-                byte fatureId = REPORT_ID;
-                byte[] writbuf = new byte[] { fatureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_VIBRATION_SETTING, (byte)vibrationStatus, 0x00 };
+                byte featureId = REPORT_ID;
+                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_VIBRATION_SETTING, (byte)vibrationStatus, 0x00 };
                 byte[] readbuf = new byte[4];
                 // VibrationStatus takes the requested value before the write, whatever its
                 // outcome.
