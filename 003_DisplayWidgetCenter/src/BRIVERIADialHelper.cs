@@ -851,10 +851,10 @@ namespace DisplayWidgetCenter
             try
             {
                 byte featureId = REPORT_ID;
-                byte[] writbuf = new byte[] { featureId, cmdtype, subcmd, param1, param2 };
+                byte[] writebuf = new byte[] { featureId, cmdtype, subcmd, param1, param2 };
                 byte[] readbuf = new byte[param2];
                 byte[] laststring = new byte[param2];
-                SetFeature(writbuf);
+                SetFeature(writebuf);
                 // A delay of 0 reads back immediately.
                 if (delay != 0)
                 {
@@ -1036,9 +1036,9 @@ namespace DisplayWidgetCenter
             {
                 byte featureId = REPORT_ID;
                 // The cast keeps only the low byte, so 257 is sent as 1.
-                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_RADIAL_INTERFACE, (byte)interfaceValue, 0x00 };
+                byte[] writebuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_RADIAL_INTERFACE, (byte)interfaceValue, 0x00 };
                 byte[] readbuf = new byte[4];
-                SetFeature(writbuf);
+                SetFeature(writebuf);
                 switch (interfaceValue)
                 {
                     case 1:
@@ -1087,9 +1087,9 @@ namespace DisplayWidgetCenter
             try
             {
                 byte featureId = REPORT_ID;
-                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_GET, SUBCMD_RADIAL_HIDCONFIG_SIDEBAND_SETTING, 0x00, 0x00 };
+                byte[] writebuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_GET, SUBCMD_RADIAL_HIDCONFIG_SIDEBAND_SETTING, 0x00, 0x00 };
                 byte[] readbuf = new byte[12];
-                SetFeature(writbuf);
+                SetFeature(writebuf);
                 Thread.Sleep(100);
                 readbuf = GetFeature();
                 if (readbuf == null)
@@ -1111,16 +1111,16 @@ namespace DisplayWidgetCenter
             try
             {
                 byte featureId = REPORT_ID;
-                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_SIDEBAND_SETTING, (byte)sbLevel, 0x00 };
+                byte[] writebuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_SIDEBAND_SETTING, (byte)sbLevel, 0x00 };
                 byte[] readbuf = new byte[4];
-                SetFeature(writbuf);
+                SetFeature(writebuf);
                 Thread.Sleep(100);
                 // One check and retry: after a mismatch the write is repeated once after 500 ms,
                 // with no second check.
                 if (sbLevel != GetSidebandLevel())
                 {
                     Thread.Sleep(500);
-                    SetFeature(writbuf);
+                    SetFeature(writebuf);
                 }
             }
             catch (Exception ex)
@@ -1138,9 +1138,9 @@ namespace DisplayWidgetCenter
             try
             {
                 byte featureId = REPORT_ID;
-                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_GET, SUBCMD_RADIAL_HIDCONFIG_VIBRATION_SETTING, 0x00, 0x00 };
+                byte[] writebuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_GET, SUBCMD_RADIAL_HIDCONFIG_VIBRATION_SETTING, 0x00, 0x00 };
                 byte[] readbuf = new byte[4];
-                SetFeature(writbuf);
+                SetFeature(writebuf);
                 Thread.Sleep(100);
                 readbuf = GetFeature();
                 if (readbuf == null)
@@ -1163,12 +1163,12 @@ namespace DisplayWidgetCenter
             {
                 int vibrationStatus = isEnable ? 1 : 0;
                 byte featureId = REPORT_ID;
-                byte[] writbuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_VIBRATION_SETTING, (byte)vibrationStatus, 0x00 };
+                byte[] writebuf = new byte[] { featureId, CMD_RADIAL_HIDCMD_CONFIG_SET, SUBCMD_RADIAL_HIDCONFIG_VIBRATION_SETTING, (byte)vibrationStatus, 0x00 };
                 byte[] readbuf = new byte[4];
                 // VibrationStatus takes the requested value before the write, whatever its
                 // outcome.
                 VibrationStatus = vibrationStatus;
-                SetFeature(writbuf);
+                SetFeature(writebuf);
             }
             catch (Exception ex)
             {
