@@ -787,8 +787,8 @@ namespace DisplayWidgetCenter
                 {
                     byte featureID = REPORT_ID;
                     byte[] inputData;
-                    bool suc = _device.ReadFeatureData(out inputData, featureID);
-                    if (suc == true)
+                    bool success = _device.ReadFeatureData(out inputData, featureID);
+                    if (success == true)
                     {
                         return inputData;
                     }
