@@ -903,7 +903,7 @@ namespace DisplayWidgetCenter
             { 0x1F, "SDI 2" },
         };
 
-        #region Clsss
+        #region MainViewModel
         /// <summary>
         /// Holds one preview image for each of the twenty-five layout slots, ImageSource1 to
         /// ImageSource25. Each setter raises PropertyChanged with its own name, so a binding
