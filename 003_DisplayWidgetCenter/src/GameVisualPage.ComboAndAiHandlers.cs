@@ -70,11 +70,11 @@ namespace DisplayWidgetCenter
             {
                 uint value = (uint)ProArtSignalSlider.Value;
 
-                foreach (var IPTR in allModelPtrList)
+                foreach (var monitorHandle in allModelPtrList)
                 {
-                    if (IPTR != hMonitor)
+                    if (monitorHandle != hMonitor)
                     {
-                        IntPtr mon = IPTR;
+                        IntPtr mon = monitorHandle;
                         // The selected monitor is skipped because Signal_ValueChanged already
                         // wrote to it while the slider moved. These writes are not awaited, so the
                         // handler returns before the other monitors are updated.
@@ -143,9 +143,9 @@ namespace DisplayWidgetCenter
 				// Unlike the signal slider, no entry is skipped here. If the list holds hMonitor,
 				// it gets its write through SetModeSyncVCP. The direct write below runs only when
 				// sync is off.
-				foreach (var IPTR in allModelPtrList)
+				foreach (var monitorHandle in allModelPtrList)
 				{
-					Task.Run(() => SetModeSyncVCP(IPTR, "SetGamma", statusValue));
+					Task.Run(() => SetModeSyncVCP(monitorHandle, "SetGamma", statusValue));
 				}
 
 			}
@@ -171,9 +171,9 @@ namespace DisplayWidgetCenter
             // Mode Sync with other Monitor
             if (isModeSyncEnable && allModelPtrList.Count > 0)
             {
-                foreach (var IPTR in allModelPtrList)
+                foreach (var monitorHandle in allModelPtrList)
                 {
-                    IntPtr mon = IPTR;
+                    IntPtr mon = monitorHandle;
                     // The operation is named by a string. Renaming a vcpAPI method does not update
                     // these names.
                     Task.Run(() => SetModeSyncVCP(mon, "SetBacklight", addIndex));
@@ -205,9 +205,9 @@ namespace DisplayWidgetCenter
             //Mode Sync with other Monitor
             if (isModeSyncEnable && allModelPtrList.Count > 0)
             {
-                foreach (var IPTR in allModelPtrList)
+                foreach (var monitorHandle in allModelPtrList)
                 {
-                    IntPtr mon = IPTR;
+                    IntPtr mon = monitorHandle;
                     Task.Run(() => SetModeSyncVCP(mon, "SetProArtInputRange", addIndex));
                 }
             }
@@ -226,9 +226,9 @@ namespace DisplayWidgetCenter
             // Mode Sync with other Monitor
             if (isModeSyncEnable && allModelPtrList.Count > 0)
             {
-                foreach (var IPTR in allModelPtrList)
+                foreach (var monitorHandle in allModelPtrList)
                 {
-                    IntPtr mon = IPTR;
+                    IntPtr mon = monitorHandle;
                     Task.Run(() => SetModeSyncVCP(mon, "SetShadowBoost", value));
                 }
             }
@@ -335,9 +335,9 @@ namespace DisplayWidgetCenter
         {
             if (isModeSyncEnable && allModelPtrList.Count > 0)
             {
-                foreach (var IPTR in allModelPtrList)
+                foreach (var monitorHandle in allModelPtrList)
                 {
-                    IntPtr mon = IPTR;
+                    IntPtr mon = monitorHandle;
                     Task.Run(() => SetModeSyncVCP(mon, "SetColorPreset", value));
                 }
             }
