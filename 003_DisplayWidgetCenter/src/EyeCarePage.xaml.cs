@@ -870,11 +870,11 @@ namespace DisplayWidgetCenter
                         // joined, so the writes to different monitors finish in no fixed order.
                         // Since C# 5 the foreach variable is fresh per iteration, so each lambda
                         // captures its own ptr.
-                        Thread thrd = new Thread(() =>
+                        Thread writeThread = new Thread(() =>
                         {
                             this.SetModeSyncVCP(ptr, "SetBlueLightFilter", value);
                         });
-                        thrd.Start();
+                        writeThread.Start();
 
                     }
                 }
@@ -929,11 +929,11 @@ namespace DisplayWidgetCenter
                 {
                     if (ptr != hMonitor)
                     {
-                        Thread thrd = new Thread(() =>
+                        Thread writeThread = new Thread(() =>
                         {
                             this.SetModeSyncVCP(ptr, "SetRedSaturation", value);
                         });
-                        thrd.Start();
+                        writeThread.Start();
                     }
                 }
             }
@@ -981,11 +981,11 @@ namespace DisplayWidgetCenter
                 {
                     if (ptr != hMonitor)
                     {
-                        Thread thrd = new Thread(() =>
+                        Thread writeThread = new Thread(() =>
                         {
                             this.SetModeSyncVCP(ptr, "SetGreenSaturation", value);
                         });
-                        thrd.Start();
+                        writeThread.Start();
                     }
                 }
             }
@@ -1034,11 +1034,11 @@ namespace DisplayWidgetCenter
                 {
                     if (ptr != hMonitor)
                     {
-                        Thread thrd = new Thread(() =>
+                        Thread writeThread = new Thread(() =>
                         {
                             this.SetModeSyncVCP(ptr, "SetBlueSaturation", value);
                         });
-                        thrd.Start();
+                        writeThread.Start();
                     }
                 }
             }
@@ -1087,11 +1087,11 @@ namespace DisplayWidgetCenter
                 {
                     if (ptr != hMonitor)
                     {
-                        Thread thrd = new Thread(() =>
+                        Thread writeThread = new Thread(() =>
                         {
                             this.SetModeSyncVCP(ptr, "SetYellowSaturation", value);
                         });
-                        thrd.Start();
+                        writeThread.Start();
                     }
                 }
             }
