@@ -625,11 +625,11 @@ namespace DisplayWidgetCenter
                     isregistered = RegistrationStatus.Unknown;
                     registerdate = "";
                     // The first record matching both serial and model decides the state.
-                    foreach (var prd in DisplayManager.ProductsList)
+                    foreach (var product in DisplayManager.ProductsList)
                     {
-                        if (prd.Product.serial_no == DeviceInfo.SerialNumber[i] && prd.Product.model == DeviceInfo.ModelName[i])
+                        if (product.Product.serial_no == DeviceInfo.SerialNumber[i] && product.Product.model == DeviceInfo.ModelName[i])
                         {
-                            if (prd.IsRegister == true)
+                            if (product.IsRegister == true)
                             {
                                 isregistered = RegistrationStatus.Registered;
                             }
@@ -637,7 +637,7 @@ namespace DisplayWidgetCenter
                             {
                                 isregistered = RegistrationStatus.NotRegistered;
                             }
-                            registerdate = prd.Product.register_date;
+                            registerdate = product.Product.register_date;
                             break;
                         }
                     }
