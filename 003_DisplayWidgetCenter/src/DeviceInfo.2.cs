@@ -9,7 +9,7 @@ namespace DisplayWidgetCenter
         public static IList<DeviseType> DeviseType = new List<DeviseType>();
         public static IList<string> ModelName = new List<string>();
         public static IList<string> SerialNumber = new List<string>();
-        public static IList<IntPtr> Displaytptr = new List<IntPtr>();
+        public static IList<IntPtr> PhysicalMonitorHandles = new List<IntPtr>();
         public static IList<Screen> ScreenData = new List<Screen>();
         public static IList<bool> HasNewFWVersion = new List<bool>();
         public static IList<string> UpgradeUrl = new List<string>();

@@ -11,7 +11,7 @@ namespace DisplayWidgetCenter
         public static IList<DeviseType> DeviseType = new List<DeviseType>();
         public static IList<string> ModelName = new List<string>();
         public static IList<string> SerialNumber = new List<string>();
-        public static IList<IntPtr> Displaytptr = new List<IntPtr>();
+        public static IList<IntPtr> PhysicalMonitorHandles = new List<IntPtr>();
         public static IList<System.Windows.Forms.Screen> ScreenData = new List<System.Windows.Forms.Screen>();
         
         public static IList<bool> HasNewFWVersion = new List<bool>();

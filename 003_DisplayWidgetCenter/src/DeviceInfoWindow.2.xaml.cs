@@ -140,12 +140,12 @@ namespace DisplayWidgetCenter
                 Log.Information("[DisplayWidgetCenter::CollectDeviceData] DeviseType: " + DeviceInfo.DeviseType[index].ToString());
                 Log.Information("[DisplayWidgetCenter::CollectDeviceData] ModelName: " + DeviceInfo.ModelName[index]);
                 Log.Information("[DisplayWidgetCenter::CollectDeviceData] SerialNumber: " + DeviceInfo.SerialNumber[index]);
-                Log.Information("[DisplayWidgetCenter::CollectDeviceData] Displaytptr: " + DeviceInfo.Displaytptr[index].ToString());
+                Log.Information("[DisplayWidgetCenter::CollectDeviceData] PhysicalMonitorHandles: " + DeviceInfo.PhysicalMonitorHandles[index].ToString());
 
 
                 if (DeviceInfo.DeviseType[index] == DeviseType.Display)
                 {
-                    hMonitor = DeviceInfo.Displaytptr[index];
+                    hMonitor = DeviceInfo.PhysicalMonitorHandles[index];
 
                     // HDR status is read before the picture mode because GetSplendidMode picks its
                     // lookup table from it.

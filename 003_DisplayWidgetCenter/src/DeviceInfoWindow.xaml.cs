@@ -506,7 +506,7 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Builds one card per entry in DeviceInfo, then one more card for the dial when it is
-        /// present. The DeviceInfo lists ModelName, DeviseType, SerialNumber, Displaytptr and
+        /// present. The DeviceInfo lists ModelName, DeviseType, SerialNumber, PhysicalMonitorHandles and
         /// ScreenData are read with the same index, so they must stay parallel.
         /// </summary>
         private async Task CollectDeviceData()
@@ -536,13 +536,13 @@ namespace DisplayWidgetCenter
                 Serilog.Log.Information("[DisplayWidgetCenter::CollectDeviceData] DeviseType: " + DeviceInfo.DeviseType[i].ToString());
                 Serilog.Log.Information("[DisplayWidgetCenter::CollectDeviceData] ModelName: " + DeviceInfo.ModelName[i]);
                 Serilog.Log.Information("[DisplayWidgetCenter::CollectDeviceData] SerialNumber: " + DeviceInfo.SerialNumber[i]);
-                Serilog.Log.Information("[DisplayWidgetCenter::CollectDeviceData] Displaytptr: " + DeviceInfo.Displaytptr[i].ToString());
+                Serilog.Log.Information("[DisplayWidgetCenter::CollectDeviceData] PhysicalMonitorHandles: " + DeviceInfo.PhysicalMonitorHandles[i].ToString());
 
                 // Displays and docks are queried through the monitor handle. The light bar and the
                 // glasses read cached or device-manager state instead.
                 if (DeviceInfo.DeviseType[i] == DeviseType.Display || DeviceInfo.DeviseType[i] == DeviseType.Dock)
                 {
-                    hMonitor = DeviceInfo.Displaytptr[i];
+                    hMonitor = DeviceInfo.PhysicalMonitorHandles[i];
                     hdrMode = GetHDRStatus(DeviceInfo.ModelName[i]);
                     ProductLine display = Utils.GetProductLine(DeviceInfo.ModelName[i]);
 

@@ -69,7 +69,7 @@ namespace DisplayWidgetCenter
         private void InitGlobalVariables()
         {
             DeviceInfo.DeviseType.Clear();
-            DeviceInfo.Displaytptr.Clear();
+            DeviceInfo.PhysicalMonitorHandles.Clear();
             DeviceInfo.ModelName.Clear();
             DeviceInfo.ScreenData.Clear();
             DeviceInfo.SerialNumber.Clear();
@@ -577,7 +577,7 @@ namespace DisplayWidgetCenter
                                     DeviceInfo.SerialNumber.Add(tempEdidSerialNumber);
                                     DeviceInfo.DeviseType.Add(DeviseType.Display);
                                     DeviceInfo.ScreenData.Add(Screen.AllScreens[screenGroup]);
-                                    DeviceInfo.Displaytptr.Add(temp.PhyMonitorIntptr);
+                                    DeviceInfo.PhysicalMonitorHandles.Add(temp.PhyMonitorIntptr);
                                     // Firmware placeholders; CheckDisplayHasNewFWVersion clears
                                     // and refills these four lists.
                                     DeviceInfo.HasNewFWVersion.Add(false);
@@ -671,7 +671,7 @@ namespace DisplayWidgetCenter
                             DeviceInfo.SerialNumber.Add(tempEdidSerialNumber);
                             DeviceInfo.DeviseType.Add(DeviseType.Display);
                             DeviceInfo.ScreenData.Add(Screen.AllScreens[screenGroup]);
-                            DeviceInfo.Displaytptr.Add(temp.PhyMonitorIntptr);
+                            DeviceInfo.PhysicalMonitorHandles.Add(temp.PhyMonitorIntptr);
                             DeviceInfo.HasNewFWVersion.Add(false);
                             DeviceInfo.UpgradeUrl.Add("");
                             DeviceInfo.NewFWVersion.Add("");
@@ -888,7 +888,7 @@ namespace DisplayWidgetCenter
                                         DeviceInfo.SerialNumber.Add(serialNumber);
                                         DeviceInfo.DeviseType.Add(DeviseType.Display);
                                         DeviceInfo.ScreenData.Add(Screen.AllScreens[screenGroup]);
-                                        DeviceInfo.Displaytptr.Add(temp.PhyMonitorIntptr);
+                                        DeviceInfo.PhysicalMonitorHandles.Add(temp.PhyMonitorIntptr);
                                         DeviceInfo.HasNewFWVersion.Add(false);
                                         DeviceInfo.UpgradeUrl.Add("");
                                         DeviceInfo.NewFWVersion.Add("");
@@ -973,7 +973,7 @@ namespace DisplayWidgetCenter
                                     DeviceInfo.SerialNumber.Add(serialNumber);
                                     DeviceInfo.DeviseType.Add(DeviseType.Display);
                                     DeviceInfo.ScreenData.Add(Screen.AllScreens[screenGroup]);
-                                    DeviceInfo.Displaytptr.Add(temp.PhyMonitorIntptr);
+                                    DeviceInfo.PhysicalMonitorHandles.Add(temp.PhyMonitorIntptr);
                                     DeviceInfo.HasNewFWVersion.Add(false);
                                     DeviceInfo.UpgradeUrl.Add("");
                                     DeviceInfo.NewFWVersion.Add("");
@@ -1271,7 +1271,7 @@ namespace DisplayWidgetCenter
 
                 for (int i = 0; i < DeviceInfo.ModelName.Count; i++)
                 {
-                    DeviceInfo.AddDevice(DeviceInfo.ModelName[i], DeviceInfo.SerialNumber[i], DeviceInfo.Displaytptr[i]);
+                    DeviceInfo.AddDevice(DeviceInfo.ModelName[i], DeviceInfo.SerialNumber[i], DeviceInfo.PhysicalMonitorHandles[i]);
                 }
 
                 foreach (var kvp in DeviceInfo.ModelNameToIntPtrs)

@@ -27,7 +27,7 @@ namespace DisplayWidgetCenter
         private void InitiGlobalVariables()
         {
             DeviceInfo.DeviseType.Clear();
-            DeviceInfo.Displaytptr.Clear();
+            DeviceInfo.PhysicalMonitorHandles.Clear();
             DeviceInfo.ModelName.Clear();
             DeviceInfo.ScreenIndex.Clear();
             MainWindow.PresentMonitor.DeviceList.Clear();
@@ -165,7 +165,7 @@ namespace DisplayWidgetCenter
                     DisplayVariables.DisplayCursorY.Add(p.y - 1);
 
                     DeviceInfo.DeviseType.Add(DeviseType.Display);
-                    DeviceInfo.Displaytptr.Add(DDCInfoTemp.PhyMonitorIntptr);
+                    DeviceInfo.PhysicalMonitorHandles.Add(DDCInfoTemp.PhyMonitorIntptr);
                     DeviceInfo.ModelName.Add(strDeviceString);
                     DeviceInfo.SerialNumber.Add(seriesNumber);
                     DeviceInfo.ScreenIndex.Add(Screen.AllScreens[displayCount]);
@@ -234,7 +234,7 @@ namespace DisplayWidgetCenter
                             DisplayVariables.DisplayCursorY.Add(p.y - 1);
 
                             DeviceInfo.DeviseType.Add(DeviseType.Display);
-                            DeviceInfo.Displaytptr.Add(DDCInfoTemp.PhyMonitorIntptr);
+                            DeviceInfo.PhysicalMonitorHandles.Add(DDCInfoTemp.PhyMonitorIntptr);
                             DeviceInfo.ModelName.Add(strDeviceString);
                             DeviceInfo.SerialNumber.Add(seriesNumber);
                             DeviceInfo.ScreenIndex.Add(Screen.AllScreens[displayCount]);
@@ -315,7 +315,7 @@ namespace DisplayWidgetCenter
                             DisplayVariables.DisplayCursorY.Add(p.y - 1);
 
                             DeviceInfo.DeviseType.Add(DeviseType.Display);
-                            DeviceInfo.Displaytptr.Add(DDCInfoTemp.PhyMonitorIntptr);
+                            DeviceInfo.PhysicalMonitorHandles.Add(DDCInfoTemp.PhyMonitorIntptr);
                             DeviceInfo.ModelName.Add(binding_item.DeviceFriendName);
                             DeviceInfo.SerialNumber.Add(seriesNumber);
                             DeviceInfo.ScreenIndex.Add(Screen.AllScreens[displayCount]);

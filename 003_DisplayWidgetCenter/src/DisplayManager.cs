@@ -92,7 +92,7 @@ namespace DisplayWidgetCenter
             try
             {
                 DeviceInfo.DeviseType.Clear();
-                DeviceInfo.Displaytptr.Clear();
+                DeviceInfo.PhysicalMonitorHandles.Clear();
                 DeviceInfo.ModelName.Clear();
                 DeviceInfo.ScreenData.Clear();
                 DeviceInfo.SerialNumber.Clear();
@@ -644,7 +644,7 @@ namespace DisplayWidgetCenter
                                     DeviceInfo.SerialNumber.Add(serialNumber);
                                     DeviceInfo.DeviseType.Add(deviseType);
                                     DeviceInfo.ScreenData.Add(Screen.AllScreens[screenIndex]);
-                                    DeviceInfo.Displaytptr.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
+                                    DeviceInfo.PhysicalMonitorHandles.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
                                     DeviceInfo.HasNewFWVersion.Add(false);
                                     DeviceInfo.UpgradeUrl.Add("");
                                     DeviceInfo.NewFWVersion.Add("");
@@ -746,7 +746,7 @@ namespace DisplayWidgetCenter
                             DeviceInfo.SerialNumber.Add(serialNumber);
                             DeviceInfo.DeviseType.Add(deviseType);
                             DeviceInfo.ScreenData.Add(Screen.AllScreens[screenIndex]);
-                            DeviceInfo.Displaytptr.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
+                            DeviceInfo.PhysicalMonitorHandles.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
                             DeviceInfo.HasNewFWVersion.Add(false);
                             DeviceInfo.UpgradeUrl.Add("");
                             DeviceInfo.NewFWVersion.Add("");
@@ -1004,7 +1004,7 @@ namespace DisplayWidgetCenter
                                         DeviceInfo.SerialNumber.Add(finalSerialNumber);
                                         DeviceInfo.DeviseType.Add(deviseType);
                                         DeviceInfo.ScreenData.Add(Screen.AllScreens[screenIndex]);
-                                        DeviceInfo.Displaytptr.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
+                                        DeviceInfo.PhysicalMonitorHandles.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
                                         DeviceInfo.HasNewFWVersion.Add(false);
                                         DeviceInfo.UpgradeUrl.Add("");
                                         DeviceInfo.NewFWVersion.Add("");
@@ -1098,7 +1098,7 @@ namespace DisplayWidgetCenter
                                 DeviceInfo.SerialNumber.Add(finalSerialNumber);
                                 DeviceInfo.DeviseType.Add(deviseType);
                                 DeviceInfo.ScreenData.Add(Screen.AllScreens[screenIndex]);
-                                DeviceInfo.Displaytptr.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
+                                DeviceInfo.PhysicalMonitorHandles.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
                                 DeviceInfo.HasNewFWVersion.Add(false);
                                 DeviceInfo.UpgradeUrl.Add("");
                                 DeviceInfo.NewFWVersion.Add("");
@@ -1405,7 +1405,7 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Registers each listed display's model, serial and physical handle. ModelName,
-        /// SerialNumber and Displaytptr must have the same length, which the shared append blocks
+        /// SerialNumber and PhysicalMonitorHandles must have the same length, which the shared append blocks
         /// in EnumDisplayDevice keep. An exception logs and skips the remaining devices.
         /// </summary>
         private void AddDevicesToIntPtrDictionary()
@@ -1415,7 +1415,7 @@ namespace DisplayWidgetCenter
                 Log.Information($"[DisplayWidgetCenter::AddDevicesToIntPtrDictionary] Add Devices To IntPtrDictionary Start");
                 for (int i = 0; i < DeviceInfo.ModelName.Count; i++)
                 {
-                    DeviceInfo.AddDevice(DeviceInfo.ModelName[i], DeviceInfo.SerialNumber[i], DeviceInfo.Displaytptr[i]);
+                    DeviceInfo.AddDevice(DeviceInfo.ModelName[i], DeviceInfo.SerialNumber[i], DeviceInfo.PhysicalMonitorHandles[i]);
                 }
                 foreach (var kvp in DeviceInfo.ModelNameToIntPtrs)
                 {
@@ -4157,7 +4157,7 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Destroys every handle in PresentMonitor.DeviceList in one call. The same handle values
-        /// remain in DisplayHandle and Displaytptr until the next enumeration clears them.
+        /// remain in DisplayHandle and PhysicalMonitorHandles until the next enumeration clears them.
         /// </summary>
         public void DestroyDisplayHandlerProcess()
         {

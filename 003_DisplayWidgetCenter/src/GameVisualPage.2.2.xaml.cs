@@ -382,7 +382,7 @@ namespace DisplayWidgetCenter
                 string tempInput  = null;
                 ProductLine tempSeries = ProductLine.NONE;
 
-                // ModelName and Displaytptr are read with the same index, so both lists must hold
+                // ModelName and PhysicalMonitorHandles are read with the same index, so both lists must hold
                 // the same displays in the same order.
                 for (int i = 0; i < DeviceInfo.ModelName.Count; i++)
                 {
@@ -407,7 +407,7 @@ namespace DisplayWidgetCenter
                                 {
                                     System.Threading.Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                                 }
-                                if (vcpAPI.GetInputSelect(DeviceInfo.Displaytptr[i], ref czCurrentMode, ref czState))
+                                if (vcpAPI.GetInputSelect(DeviceInfo.PhysicalMonitorHandles[i], ref czCurrentMode, ref czState))
                                 {
                                     tempInput = GetInputSourceByIndex(czCurrentMode);
                                     appEvent.SendCountEvent(DateType.Month, tempSeries.ToString(), DeviceInfo.ModelName[i], "Input Source", tempInput, "", 1);

@@ -541,7 +541,7 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Sends one monthly count event per supported monitor with its input source. ModelName and
-        /// Displaytptr are indexed together and must have the same order and length. The done flag
+        /// PhysicalMonitorHandles are indexed together and must have the same order and length. The done flag
         /// is set only when the loop ends without an exception. After a throw, the next
         /// SetSupportStatus call retries every monitor, and monitors already counted are sent
         /// again.
@@ -583,7 +583,7 @@ namespace DisplayWidgetCenter
                                 System.Threading.Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                             }
 
-                            if (vcpAPI.GetInputSource(DeviceInfo.Displaytptr[i], ref inputSourceValue, ref mh))
+                            if (vcpAPI.GetInputSource(DeviceInfo.PhysicalMonitorHandles[i], ref inputSourceValue, ref mh))
                             {
                                 // Codes not in the table, such as 0 or 0x19, map to null, and the
                                 // event is then sent with a null source.

@@ -149,12 +149,12 @@ namespace DisplayWidgetCenter
                     displayLabel = $"{model} ({tail})";
                 }
 
-                // Handle comes from Displaytptr at the same index as the model name.
+                // Handle comes from PhysicalMonitorHandles at the same index as the model name.
                 var vm = new ImportDestinationDeviceViewModel
                 {
                     ModelName = model,
                     SerialNumber = serial,
-                    Handle = DeviceInfo.Displaytptr[i],
+                    Handle = DeviceInfo.PhysicalMonitorHandles[i],
                     DisplayLabel = displayLabel
                 };
 

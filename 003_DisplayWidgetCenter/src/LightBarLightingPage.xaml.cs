@@ -124,7 +124,7 @@ namespace DisplayWidgetCenter
                 DisplayVariables.CrosshairTypeList.Add(false);
                 DisplayVariables.SRGBTypeList.Add(false);
                 DeviceInfo.DeviseType.Add(DeviseType.USB);
-                DeviceInfo.Displaytptr.Add(IntPtr.Zero);
+                DeviceInfo.PhysicalMonitorHandles.Add(IntPtr.Zero);
                 DeviceInfo.ModelName.Add(hidDevices[i].ModelName);
                 DeviceInfo.SerialNumber.Add(hidDevices[i].SerialNumber);
                 DeviceInfo.ScreenData.Add(null);

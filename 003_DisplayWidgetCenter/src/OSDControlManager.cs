@@ -293,9 +293,9 @@ namespace DisplayWidgetCenter
 
         private static string GetSerialNumberByPtr(IntPtr ptr)
         {
-            // Relies on Displaytptr and SerialNumber being parallel lists in the same order. A
+            // Relies on PhysicalMonitorHandles and SerialNumber being parallel lists in the same order. A
             // handle that is not found, or lies beyond the serial list, gives an empty string.
-            var index = DeviceInfo.Displaytptr.IndexOf(ptr);
+            var index = DeviceInfo.PhysicalMonitorHandles.IndexOf(ptr);
             if (index >= 0 && index < DeviceInfo.SerialNumber.Count)
             {
                 return DeviceInfo.SerialNumber[index];

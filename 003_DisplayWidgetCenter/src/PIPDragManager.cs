@@ -383,7 +383,7 @@ namespace DisplayWidgetCenter
             try
             {
                 // The physical-monitor handle and ScreenData are matched by the same list index.
-                int idx = DeviceInfo.Displaytptr.IndexOf(physicalMonitor);
+                int idx = DeviceInfo.PhysicalMonitorHandles.IndexOf(physicalMonitor);
                 if (idx < 0 || idx >= DeviceInfo.ScreenData.Count || DeviceInfo.ScreenData[idx] == null)
                     return Rect.Empty;
 
