@@ -19,20 +19,20 @@ namespace DisplayWidgetCenter
         /// Each model name maps to every handle registered under it, so several monitors of the
         /// same model share one key.
         /// </summary>
-        public static Dictionary<string, List<IntPtr>> ModelNameToIntPtrs = new Dictionary<string, List<IntPtr>>();
+        public static Dictionary<string, List<IntPtr>> ModelNameToMonitorHandles = new Dictionary<string, List<IntPtr>>();
 
         /// <summary>
-        /// Only ModelNameToIntPtrs is filled; the indexed lists above are left untouched. A
+        /// Only ModelNameToMonitorHandles is filled; the indexed lists above are left untouched. A
         /// repeated handle is stored again. A null modelName throws.
         /// </summary>
         public static void AddDevice(string modelName, string serialNumber, IntPtr displayPtr)
         {
-            if (!ModelNameToIntPtrs.ContainsKey(modelName))
+            if (!ModelNameToMonitorHandles.ContainsKey(modelName))
             {
-                ModelNameToIntPtrs[modelName] = new List<IntPtr>();
+                ModelNameToMonitorHandles[modelName] = new List<IntPtr>();
             }
 
-            ModelNameToIntPtrs[modelName].Add(displayPtr);
+            ModelNameToMonitorHandles[modelName].Add(displayPtr);
         }
 
         /// <summary>
@@ -41,9 +41,9 @@ namespace DisplayWidgetCenter
         /// </summary>
         public static IList<IntPtr> GetIntPtrsByModelName(string modelName)
         {
-            if (ModelNameToIntPtrs.ContainsKey(modelName))
+            if (ModelNameToMonitorHandles.ContainsKey(modelName))
             {
-                return ModelNameToIntPtrs[modelName];
+                return ModelNameToMonitorHandles[modelName];
             }
             return new List<IntPtr>(); // Return empty list if not found
         }

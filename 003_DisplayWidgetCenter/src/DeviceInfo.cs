@@ -19,17 +19,17 @@ namespace DisplayWidgetCenter
         public static IList<string> NewFWVersion = new List<string>();
         public static IList<string> NewMCUVersion = new List<string>();
 
-        public static Dictionary<string, List<IntPtr>> ModelNameToIntPtrs = new Dictionary<string, List<IntPtr>>();
+        public static Dictionary<string, List<IntPtr>> ModelNameToMonitorHandles = new Dictionary<string, List<IntPtr>>();
         /// <summary>
         /// A repeated pointer is stored twice. A null modelName throws from the dictionary.
         /// </summary>
         public static void AddDevice(string modelName, string serialNumber, IntPtr displayPtr)
         {
-            if (!ModelNameToIntPtrs.ContainsKey(modelName))
+            if (!ModelNameToMonitorHandles.ContainsKey(modelName))
             {
-                ModelNameToIntPtrs[modelName] = new List<IntPtr>();
+                ModelNameToMonitorHandles[modelName] = new List<IntPtr>();
             }
-            ModelNameToIntPtrs[modelName].Add(displayPtr);
+            ModelNameToMonitorHandles[modelName].Add(displayPtr);
         }
         /// <summary>
         /// Known models return the stored list itself, so changes made through it alter the map.
@@ -37,9 +37,9 @@ namespace DisplayWidgetCenter
         /// </summary>
         public static IList<IntPtr> GetIntPtrsByModelName(string modelName)
         {
-            if (ModelNameToIntPtrs.ContainsKey(modelName))
+            if (ModelNameToMonitorHandles.ContainsKey(modelName))
             {
-                return ModelNameToIntPtrs[modelName];
+                return ModelNameToMonitorHandles[modelName];
             }
             return new List<IntPtr>();
         }

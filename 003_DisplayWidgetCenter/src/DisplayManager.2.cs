@@ -77,7 +77,7 @@ namespace DisplayWidgetCenter
             DeviceInfo.UpgradeUrl.Clear();
             DeviceInfo.NewFWVersion.Clear();
             DeviceInfo.NewMCUVersion.Clear();
-            DeviceInfo.ModelNameToIntPtrs.Clear();
+            DeviceInfo.ModelNameToMonitorHandles.Clear();
 
             MainWindow.PresentMonitor.DeviceList.Clear();
             MainWindow.PresentMonitor.RotateList.Clear();
@@ -1274,7 +1274,7 @@ namespace DisplayWidgetCenter
                     DeviceInfo.AddDevice(DeviceInfo.ModelName[i], DeviceInfo.SerialNumber[i], DeviceInfo.PhysicalMonitorHandles[i]);
                 }
 
-                foreach (var kvp in DeviceInfo.ModelNameToIntPtrs)
+                foreach (var kvp in DeviceInfo.ModelNameToMonitorHandles)
                 {
                     Serilog.Log.Information("[DisplayWidgetCenter::AddDevicesToDictionary] ModelName: " + kvp.Key);
                     foreach (var ptr in kvp.Value)

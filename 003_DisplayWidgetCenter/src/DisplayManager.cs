@@ -100,7 +100,7 @@ namespace DisplayWidgetCenter
                 DeviceInfo.UpgradeUrl.Clear();
                 DeviceInfo.NewFWVersion.Clear();
                 DeviceInfo.NewMCUVersion.Clear();
-                DeviceInfo.ModelNameToIntPtrs.Clear();
+                DeviceInfo.ModelNameToMonitorHandles.Clear();
                 PresentMonitor.DeviceList.Clear();
                 PresentMonitor.RotateList.Clear();
                 DisplayVariables.IsBRIVERIADisplay = false;
@@ -1417,7 +1417,7 @@ namespace DisplayWidgetCenter
                 {
                     DeviceInfo.AddDevice(DeviceInfo.ModelName[i], DeviceInfo.SerialNumber[i], DeviceInfo.PhysicalMonitorHandles[i]);
                 }
-                foreach (var kvp in DeviceInfo.ModelNameToIntPtrs)
+                foreach (var kvp in DeviceInfo.ModelNameToMonitorHandles)
                 {
                     Log.Information($"[DisplayWidgetCenter::AddDevicesToDictionary] ModelName: {kvp.Key}");
                     foreach (var intPtr in kvp.Value)

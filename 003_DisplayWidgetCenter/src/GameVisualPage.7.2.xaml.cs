@@ -43,9 +43,9 @@ namespace DisplayWidgetCenter
         {
             bool isEnable = false;
 
-            if (DeviceInfo.ModelNameToIntPtrs.Count == 0)
+            if (DeviceInfo.ModelNameToMonitorHandles.Count == 0)
                 return isEnable;
-            foreach (KeyValuePair<string, List<IntPtr>> kvp in DeviceInfo.ModelNameToIntPtrs)
+            foreach (KeyValuePair<string, List<IntPtr>> kvp in DeviceInfo.ModelNameToMonitorHandles)
             {
                 Log.Information($"[DisplayWidgetCenter::IsSupportModeSync] ModelName: {kvp.Key}");
                 if (kvp.Key == modelName)

@@ -47,12 +47,12 @@ namespace DisplayWidgetCenter
         /// </summary>
         private bool CheckModeSyncSupportStatus(string modelName)
         {
-            if (DeviceInfo.ModelNameToIntPtrs.Count == 0)
+            if (DeviceInfo.ModelNameToMonitorHandles.Count == 0)
             {
                 return false;
             }
 
-            foreach (var item in DeviceInfo.ModelNameToIntPtrs)
+            foreach (var item in DeviceInfo.ModelNameToMonitorHandles)
             {
                 Log.Information("[DisplayWidgetCenter::IsSupportModeSync] ModelName: " + item.Key);
                 if (item.Key == modelName && item.Value.Count > 1)

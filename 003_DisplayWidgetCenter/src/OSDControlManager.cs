@@ -223,9 +223,9 @@ namespace DisplayWidgetCenter
             // True only when the model name matches exactly, case-sensitive, and more than one
             // handle is registered for it, so at least one other monitor can receive mirrored
             // commands.
-            if (DeviceInfo.ModelNameToIntPtrs.Count == 0) return false;
+            if (DeviceInfo.ModelNameToMonitorHandles.Count == 0) return false;
 
-            foreach (var pair in DeviceInfo.ModelNameToIntPtrs)
+            foreach (var pair in DeviceInfo.ModelNameToMonitorHandles)
             {
                 if (pair.Key == modelName && pair.Value.Count > 1) return true;
             }
