@@ -925,8 +925,8 @@ namespace DisplayWidgetCenter
             // Gamma can arrive in either byte of the 16-bit value. For example, cur 0x0003 with
             // max 0x0005 returns 3, and cur 0x0200 with max 0x0400 returns 0x0200 unchanged. The
             // raw packed value is what gets exported and later written back through SetGamma.
-            var highval = ((curValue & 0xFF00) >> 8);
-            var lowval = (curValue & 0x00FF);
+            var highCur = ((curValue & 0xFF00) >> 8);
+            var lowCur = (curValue & 0x00FF);
             var highMax = ((maxValue & 0xFF00) >> 8);
             var lowMax = (maxValue & 0x00FF);
 
@@ -940,9 +940,9 @@ namespace DisplayWidgetCenter
             }
             else
             {
-                if (highval == 0 && highMax == 0)
+                if (highCur == 0 && highMax == 0)
                 {
-                    if (lowval == 254 || lowMax == 254)
+                    if (lowCur == 254 || lowMax == 254)
                     {
                         return 254;
                     }
@@ -953,7 +953,7 @@ namespace DisplayWidgetCenter
                 }
                 else
                 {
-                    if (highval == 254 || highMax == 254)
+                    if (highCur == 254 || highMax == 254)
                     {
                         return 254;
                     }
