@@ -96,7 +96,7 @@ namespace DisplayWidgetCenter
     {
       // Awaiting an empty job at ContextIdle priority lets the dispatcher finish layout and the
       // first render before the device work below starts.
-      await this.Dispatcher.InvokeAsync((Action) (() => { }), DispatcherPriority.ContextIdle);
+      await this.Dispatcher.InvokeAsync(() => { }, DispatcherPriority.ContextIdle);
       this.ResetRegRecorder();
       this.aIEngineUpdater.DeleteAiEngineSetupFile();
       this.pageGameVisual.SetAutoPivotStatus(false);
@@ -129,7 +129,7 @@ namespace DisplayWidgetCenter
       this.WindowState = WindowState.Minimized;
       // The window is minimized at once, then hidden 500 ms later on the UI thread with a tray
       // balloon.
-      Task.Delay(500 /*0x01F4*/).ContinueWith((Action<Task>) (_ => this.Dispatcher.Invoke((Action) (() => this.HideMainWindow()))));
+      Task.Delay(500 /*0x01F4*/).ContinueWith(_ => this.Dispatcher.Invoke(() => this.HideMainWindow()));
     }
 
     private void HideMainWindow()
@@ -209,7 +209,7 @@ namespace DisplayWidgetCenter
         this._isMca02HidGateActive = true;
         this._isResumeGraceElapsed = false;
         // A re-enumeration registered under an earlier gate no longer counts.
-        this._resumeReEnumCts = (CancellationTokenSource) null;
+        this._resumeReEnumCts = null;
       }
       DispatcherTimer resumeGraceTimer = this._resumeHidGateTimer;
       // The previous timer is stopped before it is replaced, so it cannot tick again.
@@ -248,7 +248,7 @@ namespace DisplayWidgetCenter
       // finishes.
       if (!openGateNow)
         return;
-      this.OpenMca02HidGate(generation, (CancellationTokenSource) null);
+      this.OpenMca02HidGate(generation, null);
     }
 
     /// <summary>
@@ -266,7 +266,7 @@ namespace DisplayWidgetCenter
         {
           this._isMca02HidGateActive = false;
           this._isResumeGraceElapsed = false;
-          this._resumeReEnumCts = (CancellationTokenSource) null;
+          this._resumeReEnumCts = null;
         }
         DispatcherTimer resumeGraceTimer = this._resumeHidGateTimer;
         if (resumeGraceTimer == null)
@@ -303,13 +303,13 @@ namespace DisplayWidgetCenter
       {
         if (generation != this._resumeHidGateGeneration || !this._isMca02HidGateActive || this._resumeReEnumCts != cts)
           return;
-        this._resumeReEnumCts = (CancellationTokenSource) null;
+        this._resumeReEnumCts = null;
         openGateNow = this._isResumeGraceElapsed;
       }
       if (!openGateNow)
         return;
       // The registration is already cleared, so null skips the source match in OpenMca02HidGate.
-      this.OpenMca02HidGate(generation, (CancellationTokenSource) null);
+      this.OpenMca02HidGate(generation, null);
     }));
 
     /// <summary>
@@ -323,7 +323,7 @@ namespace DisplayWidgetCenter
         if (generation != this._resumeHidGateGeneration || !this._isMca02HidGateActive || cts != null && this._resumeReEnumCts != cts)
           return;
         this._isMca02HidGateActive = false;
-        this._resumeReEnumCts = (CancellationTokenSource) null;
+        this._resumeReEnumCts = null;
       }
       // Written after the lock is released; WndProc reads this flag without the lock.
       Volatile.Write(ref this._isHidEventProcessingEnabled, 1);
@@ -367,7 +367,7 @@ namespace DisplayWidgetCenter
     {
       try
       {
-        this.Dispatcher.Invoke((Action) (() =>
+        this.Dispatcher.Invoke(() =>
         {
           if (!this._isDisplayInitialized)
             return;
@@ -389,11 +389,11 @@ namespace DisplayWidgetCenter
               this.isReEnum = true;
               this.displayManager.DestroyDisplayHandlerProcess();
               // Not awaited; a later request cancels this one during its delay.
-              Task.Run<bool>((Func<Task<bool>>) (() => this.ReEnumDeviceList()));
+              Task.Run(() => this.ReEnumDeviceList());
               this._previousMonitorInfoList = monitorInfoList;
             }
           }
-        }));
+        });
       }
       catch (Exception ex)
       {
@@ -459,7 +459,7 @@ namespace DisplayWidgetCenter
           Monitor.Enter(lockObject, ref lockTaken);
           // Cleared only if no newer enumeration has taken over the field.
           if (this._cts == cts)
-            this._cts = (CancellationTokenSource) null;
+            this._cts = null;
           cts.Dispose();
         }
         finally
@@ -766,7 +766,7 @@ namespace DisplayWidgetCenter
         // successful enumeration.
         this.SetTimerStatus(false);
         // 關閉註冊與 PowerSaving 等彈出視窗
-        this.Dispatcher.Invoke((Action) (() =>
+        this.Dispatcher.Invoke(() =>
         {
           if (this.registerWindow != null)
           {
@@ -785,7 +785,7 @@ namespace DisplayWidgetCenter
           }
           this.SystemSettingsPageIfInitialized?.ClosePowerModePopup();
           this.pageOLEDSettings.CloseTargetMode();
-        }));
+        });
         // 重新設定初始狀態
         this.pageGameVisual.InitialCurrentSettings(true);
         this.pageAppSync.isCheckByTweaker = false;
@@ -794,27 +794,27 @@ namespace DisplayWidgetCenter
         UserVariables.UIsSettingsChanged = false;
         UserVariables.UIsPreviousOrNextMode = 1U;
         DisplayVariables.IsBriveriaVCP = false;
-        this.Dispatcher.Invoke((Action) (() =>
+        this.Dispatcher.Invoke(() =>
         {
           this.MainFrame.Navigate(this.pageGamePlus);
           this.pageGameVisual.SetLoadingStyle(true);
-        }));
+        });
         GameVisualPage.IsGetAllMonitorInputStatus = false;
-        this.Dispatcher.Invoke((Action) (() => this.SetDeviceListMask()));
+        this.Dispatcher.Invoke(() => this.SetDeviceListMask());
         // If the run is cancelled at these checkpoints, polling stays paused and IsFirstInit stays
         // set; the run that cancelled it restores both.
         cts.Token.ThrowIfCancellationRequested();
         await this.StartEnumProcess();
         cts.Token.ThrowIfCancellationRequested();
         this.pageGameVisual.InitialCurrentSettings(false);
-        this.Dispatcher.Invoke((Action) (() =>
+        this.Dispatcher.Invoke(() =>
         {
           this.SetTimerStatus(true);
           this.UpdateDisplayHandler();
           this.pageSystemSettings.LoadLanguage();
           this.pageMultiScreen.InitialMode(false);
           this.HotKeyPageIfInitialized?.ApplyHotKeyRuntimeState();
-        }));
+        });
         this.IsFirstInit = false;
         return true;
       }
@@ -838,7 +838,7 @@ namespace DisplayWidgetCenter
           Monitor.Enter(lockObject, ref lockTaken);
           // Cleared only if no newer call has replaced the source.
           if (this._reEnumCts == cts)
-            this._reEnumCts = (CancellationTokenSource) null;
+            this._reEnumCts = null;
           // The source is still passed on below, but only for reference comparison, so its
           // disposal does not matter.
           cts.Dispose();
@@ -1113,7 +1113,7 @@ namespace DisplayWidgetCenter
                 this.windowDeviceInfo.ResetSize(this.Width, this.Height);
                 this.windowDeviceInfo.SyncLoginUser(this._loginUser);
                 this.windowDeviceInfo.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                this.windowDeviceInfo.Owner = (Window) this;
+                this.windowDeviceInfo.Owner = this;
                 this.windowDeviceInfo.Show();
                 this.SyncUserCenterButtonString();
               }
@@ -1319,10 +1319,10 @@ namespace DisplayWidgetCenter
       }
       catch (Exception ex)
       {
-        global::Serilog.Log.Error<string>(ex, "[MainWindow::StopVirtualScreenForViewAsync] Failed to stop Virtual Screen for {View}.", targetViewName);
+        global::Serilog.Log.Error(ex, "[MainWindow::StopVirtualScreenForViewAsync] Failed to stop Virtual Screen for {View}.", targetViewName);
         new CompleteWindow(false, false, null, this.Height, this.Width, (string) DeviceStatus.DeviceLanguageDictionary["VirtualScreenStopFailed_String"], null)
         {
-          Owner = (Window) this,
+          Owner = this,
           WindowStartupLocation = WindowStartupLocation.CenterOwner,
           ButtonConfirm = {
             Content = (string) DeviceStatus.DeviceLanguageDictionary["Confirm_String"]
@@ -1411,7 +1411,7 @@ namespace DisplayWidgetCenter
           this.SetEnumDeviceToList(MainWindow.ListBehavior.Initial, displayDeviceList);
           this.SetEnumDeviceToList(MainWindow.ListBehavior.Add, lightBarDeviceList);
           this.displayManager.GetSetFirstDeviceTheme(displayDeviceList);
-          this.Dispatcher.Invoke((Action) (() => this.pageOSDControl.InitialHIDDevice()));
+          this.Dispatcher.Invoke(() => this.pageOSDControl.InitialHIDDevice());
           this.SetTabButtonEnable(true);
           this.CheckAppFirstTimeStartUp();
           // Checkpoint 2: by this point the device list and HID devices are already updated, so a
@@ -1739,7 +1739,7 @@ namespace DisplayWidgetCenter
     }
 
     //將遮罩置換前的 Device 框架 Lock 掉
-    private void SetTabButtonEnable(bool isEnable) => this.Dispatcher.Invoke((Action) (() => this.pageTab.LockDeviceList(isEnable)));
+    private void SetTabButtonEnable(bool isEnable) => this.Dispatcher.Invoke(() => this.pageTab.LockDeviceList(isEnable));
 
     //置換 Device 清單內容
     private void SetEnumDeviceToList(
@@ -1754,7 +1754,7 @@ namespace DisplayWidgetCenter
           return;
         if (behavior == MainWindow.ListBehavior.Initial)
         {
-          this.Dispatcher.Invoke((Action) (() => this.pageTab.SetEnumeratedDeviceList(deviceList)));
+          this.Dispatcher.Invoke(() => this.pageTab.SetEnumeratedDeviceList(deviceList));
         }
         else
         {
@@ -1768,14 +1768,14 @@ namespace DisplayWidgetCenter
           {
             for (int index = 0; index < deviceList.Count; ++index)
               deviceList[index] = $"{index + 1}.{deviceList[index]}";
-            this.Dispatcher.Invoke((Action) (() => this.pageTab.SetEnumeratedDeviceList(deviceList)));
+            this.Dispatcher.Invoke(() => this.pageTab.SetEnumeratedDeviceList(deviceList));
           }
           else
           {
             for (int index = 0; index < deviceList.Count; ++index)
               deviceList[index] = $"{listedNames.Count + index + 1}.{deviceList[index]}";
             IList<string> allNames = listedNames.Concat(deviceList).ToList();
-            this.Dispatcher.Invoke((Action) (() => this.pageTab.SetEnumeratedDeviceList(allNames)));
+            this.Dispatcher.Invoke(() => this.pageTab.SetEnumeratedDeviceList(allNames));
           }
         }
       }
@@ -1813,7 +1813,7 @@ namespace DisplayWidgetCenter
         DisplayVariables.IsBriveriaVCP = this.displayManager.CheckDisplaySupportStatus();
         if (DisplayVariables.IsBriveriaVCP)
         {
-          this.Dispatcher.Invoke((Action) (() =>
+          this.Dispatcher.Invoke(() =>
           {
             // Read on the UI thread, because it uses the selected list item.
             DisplayVariables.IsHDRNative = this.getHDRInfo.IsDeviceHDRSupport((string)this.pageTab.MonitorName.SelectedItem);
@@ -1821,13 +1821,13 @@ namespace DisplayWidgetCenter
             this.pageGameVisual.LoadStatus();
             // The HDR done flag starts out equal to the current HDR state.
             DisplayVariables.IsSetHDRDone = DisplayVariables.IsEnableHDR;
-          }));
+          });
         }
     
         //載入沉浸框Multi-Frame列表
         if (DeviceStatus.isBRIVERIADisplayExist)
         {
-          this.Dispatcher.Invoke((Action) (() => this.pageMultiScreen.GetSetMultiFrame()));
+          this.Dispatcher.Invoke(() => this.pageMultiScreen.GetSetMultiFrame());
         }
       }
 
@@ -1874,7 +1874,7 @@ namespace DisplayWidgetCenter
     //設定被支援的顯示器狀態
     private void SupportState()
     {
-      this.Dispatcher.Invoke((Action) (() =>
+      this.Dispatcher.Invoke(() =>
       {
         // Light-bar devices only get the tab page marked as supported.
         if (DeviceStatus.Series != ProductLine.LightBar)
@@ -1884,7 +1884,7 @@ namespace DisplayWidgetCenter
           this.pageSystemSettings.SetSupportStatus(true);
         }
         this.pageTab.SetSupportStatus(true);
-      }));
+      });
       if (DeviceStatus.Series != ProductLine.LightBar)
       {
         // Queued without awaiting, so the page modes below are set before the user answers the
@@ -1904,12 +1904,12 @@ namespace DisplayWidgetCenter
     //設定不支援的顯示器狀態
     private void NonSupportState()
     {
-      this.Dispatcher.Invoke((Action) (() =>
+      this.Dispatcher.Invoke(() =>
       {
         this.pageTab.SetSupportStatus(false);
         this.pageGameVisual.SetSupportStatus(false);
         this.pageSystemSettings.SetSupportStatus(false);
-      }));
+      });
     }
 
     private async Task CheckPowerSavingInitialStatus()
@@ -2011,29 +2011,29 @@ namespace DisplayWidgetCenter
       this.HLine.Visibility = Visibility.Hidden;
       if (DeviceStatus.DeviceTheme == ThemeStyle.RogDark)
       {
-        this.TitleName.Foreground = (Brush) new SolidColorBrush((Color) ColorConverter.ConvertFromString("#ffffff"));
-        this.TitleGrid.Background = (Brush) new SolidColorBrush((Color) ColorConverter.ConvertFromString("#000000"));
+        this.TitleName.Foreground = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#ffffff"));
+        this.TitleGrid.Background = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#000000"));
         ImageBrush imageBrush = new ImageBrush();
         BitmapFrame bitmapFrame = BitmapFrame.Create(System.Windows.Application.GetResourceStream(new Uri("UIContent/ROG/DWC_BG@3x.png", UriKind.Relative)).Stream);
         imageBrush.ImageSource = (ImageSource) bitmapFrame;
-        this.BackGroundGrid.Background = (Brush) imageBrush;
+        this.BackGroundGrid.Background = imageBrush;
         resourceDictionary.Source = new Uri("..\\Themes\\Theme_ROG.xaml", UriKind.Relative);
       }
       else if (DeviceStatus.DeviceTheme == ThemeStyle.Standard)
       {
-        this.BackGroundGrid.Background = (Brush) new SolidColorBrush((Color) ColorConverter.ConvertFromString("#f1f3f7"));
-        this.TitleName.Foreground = (Brush) new SolidColorBrush((Color) ColorConverter.ConvertFromString("#000000"));
-        this.TitleGrid.Background = (Brush) new SolidColorBrush((Color) ColorConverter.ConvertFromString("#ffffff"));
+        this.BackGroundGrid.Background = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#f1f3f7"));
+        this.TitleName.Foreground = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#000000"));
+        this.TitleGrid.Background = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#ffffff"));
         resourceDictionary.Source = new Uri("..\\Themes\\Theme_STD.xaml", UriKind.Relative);
       }
       else if (DeviceStatus.DeviceTheme == ThemeStyle.ProArt)
       {
         this.VLine.Visibility = Visibility.Visible;
         this.HLine.Visibility = Visibility.Visible;
-        this.TitleName.Foreground = (Brush) new SolidColorBrush((Color) ColorConverter.ConvertFromString("#ffffff"));
+        this.TitleName.Foreground = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#ffffff"));
         // ARGB: an alpha of 0x7D is 125 of 255, about 49 % opaque.
-        this.TitleGrid.Background = (Brush) new SolidColorBrush((Color) ColorConverter.ConvertFromString("#7D17191e"));
-        this.BackGroundGrid.Background = (Brush) new SolidColorBrush((Color) ColorConverter.ConvertFromString("#000000"));
+        this.TitleGrid.Background = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#7D17191e"));
+        this.BackGroundGrid.Background = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#000000"));
         resourceDictionary.Source = new Uri("..\\Themes\\Theme_ProArt.xaml", UriKind.Relative);
       }
       System.Windows.Application.Current.Resources.MergedDictionaries[0] = resourceDictionary;
@@ -2140,7 +2140,7 @@ namespace DisplayWidgetCenter
         {
           this.isReEnum = true;
           // Sets isReEnum but, unlike the monitor branch, leaves the display handler running.
-          Task.Run<bool>((Func<Task<bool>>) (() => this.ReEnumDeviceList()));
+          Task.Run(() => this.ReEnumDeviceList());
         }
       }
       else if (DeviceNotification.IsNetDevice(lParam))
@@ -2172,13 +2172,13 @@ namespace DisplayWidgetCenter
       if (wParam == 32768)
       {
         await Task.Delay(2000);
-        this.Dispatcher.Invoke((Action) (() => this.pageHotKeyPage.SetUSBGamePadConnectDisconnect(true)));
+        this.Dispatcher.Invoke(() => this.pageHotKeyPage.SetUSBGamePadConnectDisconnect(true));
       }
       else
       {
         if (wParam != 32772)
           return;
-        this.Dispatcher.Invoke((Action) (() => this.pageHotKeyPage.SetUSBGamePadConnectDisconnect(false)));
+        this.Dispatcher.Invoke(() => this.pageHotKeyPage.SetUSBGamePadConnectDisconnect(false));
       }
     }
     private async Task CheckBTGamePadDevice(int wParam)
@@ -2186,7 +2186,7 @@ namespace DisplayWidgetCenter
       if (wParam != 7)
         return;
       await Task.Delay(2000);
-      this.Dispatcher.Invoke((Action) (() => this.pageHotKeyPage.SetGamePadConnectDisconnect()));
+      this.Dispatcher.Invoke(() => this.pageHotKeyPage.SetGamePadConnectDisconnect());
     }
     /// <summary>
     /// Debounces HID events: each new event cancels the pending one, so only the last event within
@@ -2216,7 +2216,7 @@ namespace DisplayWidgetCenter
       lock (this._mca02HidDebounceLock)
       {
         hidDebounceCts = this._mca02HidDebounceCts;
-        this._mca02HidDebounceCts = (CancellationTokenSource) null;
+        this._mca02HidDebounceCts = null;
       }
       hidDebounceCts?.Cancel();
     }
@@ -2231,7 +2231,7 @@ namespace DisplayWidgetCenter
       {
         if (this._mca02HidDebounceCts != cts)
           return false;
-        this._mca02HidDebounceCts = (CancellationTokenSource) null;
+        this._mca02HidDebounceCts = null;
         return true;
       }
     }
@@ -2488,7 +2488,7 @@ namespace DisplayWidgetCenter
       if (this.Dispatcher.CheckAccess())
         await this.CloseMainWindowProcessAsync();
       else
-        await this.Dispatcher.Invoke<Task>((Func<Task>) (() => this.CloseMainWindowProcessAsync()));
+        await this.Dispatcher.Invoke(() => this.CloseMainWindowProcessAsync());
     }
 
     private async Task CloseMainWindowProcessAsync()
@@ -2538,7 +2538,7 @@ namespace DisplayWidgetCenter
         await R1DeviceManager.Instance.ShutdownAsync();
         // Set to null so the null-conditional in MainWindow_Closing skips a second dispose.
         this.gameAssistImuStartupCoordinator?.Dispose();
-        this.gameAssistImuStartupCoordinator = (GameAssistImuStartupCoordinator) null;
+        this.gameAssistImuStartupCoordinator = null;
         if (this.notifyIcon != null)
           this.notifyIcon.Dispose();
         if (this.windowDeviceInfo != null)
@@ -2612,7 +2612,7 @@ namespace DisplayWidgetCenter
       {
       }
       this.gameAssistImuStartupCoordinator?.Dispose();
-      this.gameAssistImuStartupCoordinator = (GameAssistImuStartupCoordinator) null;
+      this.gameAssistImuStartupCoordinator = null;
       AppEventManager.Instance.Shutdown();
     }
 
@@ -2680,7 +2680,7 @@ namespace DisplayWidgetCenter
           return true;
         // The async check runs inside Task.Run, so blocking on Result here does not wait for the
         // UI thread.
-        MainWindow.IsLocatedChina = Task.Run<bool>((Func<Task<bool>>) (() => this.CheckSetLocatedChinaFlagAsync())).Result;
+        MainWindow.IsLocatedChina = Task.Run(() => this.CheckSetLocatedChinaFlagAsync()).Result;
         global::Serilog.Log.Information("[DisplayWidgetCenter::UserLoginProcess] IsLocatedChina: " + MainWindow.IsLocatedChina.ToString());
         LoginBriveriaAccountDialog accountDialog = new LoginBriveriaAccountDialog(MainWindow.IsLocatedChina)
         {
