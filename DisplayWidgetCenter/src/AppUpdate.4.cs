@@ -25,8 +25,8 @@ namespace DisplayWidgetCenter
             MsiDownloadDone = 2,
             ExeDownloadReady = 3,
             ExeDownloadDone = 4,
-            ExeExcuteReady = 5,
-            ExeExcuteDone = 6,
+            ExeExecuteReady = 5,
+            ExeExecuteDone = 6,
         }
 
         public uint UpdateStatus; // 0:初始值(initial), 1:Msi即將更新(readyUpdateMsi), 2:Msi更新完成(doneUpdateMsi), 3:Exe即將更新(readyUpdateExe), 4:Exe更新完成(doneUpdateExe), 5:Exe正在解壓縮(readyExtract), 6:解壓完成(doneExtract)
@@ -317,7 +317,7 @@ namespace DisplayWidgetCenter
             string extractPath = null;
             try
             {
-                UpdateStatus = (uint)UpdateStep.ExeExcuteReady;
+                UpdateStatus = (uint)UpdateStep.ExeExecuteReady;
                 Log.Information("[DisplayWidgetCenter::ExtractApp] Start to ExtractZip");
                 bool ret = await System.Threading.Tasks.Task.Run(() =>
                 {
@@ -339,7 +339,7 @@ namespace DisplayWidgetCenter
                     {
                         Process.Start(System.IO.Path.Combine(extractPath, "setup.exe"));
                         Log.Information("[DisplayWidgetCenter::ExtractApp] Execute Setup File Done");
-                        UpdateStatus = (uint)UpdateStep.ExeExcuteDone;
+                        UpdateStatus = (uint)UpdateStep.ExeExecuteDone;
                     }
                     catch
                     {

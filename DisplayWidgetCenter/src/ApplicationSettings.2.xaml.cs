@@ -28,8 +28,8 @@ namespace DisplayWidgetCenter
             MsiDownloadDone,
             ExeDownloadReady,
             ExeDownloadDone,
-            ExeExcuteReady,
-            ExeExcuteDone
+            ExeExecuteReady,
+            ExeExecuteDone
         }
 
         private MainWindow mainWindow;
@@ -666,7 +666,7 @@ namespace DisplayWidgetCenter
 
         private void UpdateStatusChecker(object sender, EventArgs e)
         {
-            if (appUpdate.UpdateStatus == (uint)UpdateStep.ExeExcuteDone)
+            if (appUpdate.UpdateStatus == (uint)UpdateStep.ExeExecuteDone)
             {
                 Log.Information("[DisplayWidgetCenter::UpdateDone] Update process Done, Close App");
                 updateTimeOutCounter = 0;

@@ -2926,10 +2926,10 @@ namespace DisplayWidgetCenter
                     }
                 }
             }
-            catch(Exception excute)
+            catch(Exception ex)
             {
                 // Failures are only logged; the button gives the user no feedback.
-                Log.Error("[DisplayWidgetCenter::Download_Click] Error: " + excute.ToString());
+                Log.Error("[DisplayWidgetCenter::Download_Click] Error: " + ex.ToString());
             }
         }
 
@@ -2959,9 +2959,9 @@ namespace DisplayWidgetCenter
                 // that the device was not updated.
                 osdControlManager.VibrationValue = true;
             }
-            catch(Exception excute)
+            catch(Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::Vibration_Checked] Error: " + excute.ToString());
+                Log.Error("[DisplayWidgetCenter::Vibration_Checked] Error: " + ex.ToString());
             }
         }
 
@@ -2976,9 +2976,9 @@ namespace DisplayWidgetCenter
                 // device may still vibrate.
                 osdControlManager.VibrationValue = false;
             }
-            catch (Exception excute)
+            catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::Vibration_Unchecked] Error: " + excute.ToString());
+                Log.Error("[DisplayWidgetCenter::Vibration_Unchecked] Error: " + ex.ToString());
             }
         }
     }

@@ -64,7 +64,7 @@ namespace DisplayWidgetCenter
         private int backupRefreshRateSettings;
         private int systemBatteryRemaining;
         private PowerStatus.PowerLineStatus systemPowerLineStatus = PowerStatus.PowerLineStatus.Unknown;
-        private float systembBatteryLevel;
+        private float systemBatteryLevel;
         private uint privitoBatteryLevel = 0;
 
         #region Defined Parameters
@@ -1073,13 +1073,13 @@ namespace DisplayWidgetCenter
             PowerStatus powerStatus = new PowerStatus();
             var batteryChargeStatus = powerStatus.batteryChargeStatus;
             systemPowerLineStatus = powerStatus.powerLineStatus;
-            systembBatteryLevel = powerStatus.BatteryLifePercent;
+            systemBatteryLevel = powerStatus.BatteryLifePercent;
             systemBatteryRemaining = powerStatus.BatteryLifeRemaining;
             int batteryFullLifeTime = powerStatus.BatteryFullLifeTime;
 
             Log.Debug("[DisplayWidgetCenter::GetSystemBatteryStatus] Power Line Status: " + systemPowerLineStatus);
             Log.Debug("[DisplayWidgetCenter::GetSystemBatteryStatus] Battery Charge Status: " + batteryChargeStatus);
-            Log.Debug("[DisplayWidgetCenter::GetSystemBatteryStatus] Battery Life Percent: " + systembBatteryLevel);
+            Log.Debug("[DisplayWidgetCenter::GetSystemBatteryStatus] Battery Life Percent: " + systemBatteryLevel);
             Log.Debug("[DisplayWidgetCenter::GetSystemBatteryStatus] Battery Life Remaining: " + systemBatteryRemaining);
             Log.Debug("[DisplayWidgetCenter::GetSystemBatteryStatus] Battery Full Life Time: " + batteryFullLifeTime);
             return powerStatus.BatteryLifePercent;
@@ -1256,11 +1256,11 @@ namespace DisplayWidgetCenter
                 // System battery percent maps to three ranges: up to 30 gives 0, above 30 up to 50
                 // gives 1, above 50 gives 2. Example: 42.5 gives range 1, and 50.1 gives range 2.
                 var batteryLevelRange = 0;
-                if (systembBatteryLevel <= 30)
+                if (systemBatteryLevel <= 30)
                 {
                     batteryLevelRange = 0;
                 }
-                else if (systembBatteryLevel > 30 && systembBatteryLevel <= 50)
+                else if (systemBatteryLevel > 30 && systemBatteryLevel <= 50)
                 {
                     batteryLevelRange = 1;
                 }
@@ -1273,7 +1273,7 @@ namespace DisplayWidgetCenter
                 // leave the input setting alone.
                 if (batteryLevelRange != currentBatteryLevelRange)
                 {
-                    if (systembBatteryLevel <= 30)
+                    if (systemBatteryLevel <= 30)
                     {
                         // With the flag set, the input is set to 0. Without it, the smallest entry
                         // of at least 1280 is used, else the second entry, else the only one.
@@ -1307,9 +1307,9 @@ namespace DisplayWidgetCenter
                             }
                         }
 
-                        Log.Information("[DisplayWidgetCenter::ActivateBalancedLaptopBattery] BalancedLaptopBattery ON (Under 20%), System Battery: " + systembBatteryLevel);
+                        Log.Information("[DisplayWidgetCenter::ActivateBalancedLaptopBattery] BalancedLaptopBattery ON (Under 20%), System Battery: " + systemBatteryLevel);
                     }
-                    else if (systembBatteryLevel > 30 && systembBatteryLevel <= 50)
+                    else if (systemBatteryLevel > 30 && systemBatteryLevel <= 50)
                     {
                         // Without the flag nothing is written for this range, yet the range is
                         // still recorded below, so nothing is tried again until the range changes.
@@ -1333,7 +1333,7 @@ namespace DisplayWidgetCenter
                                 }
                             }
                         }
-                        Log.Information("[DisplayWidgetCenter::ActivateBalancedLaptopBattery] BalancedLaptopBattery ON (Under 40%), System Battery: " + systembBatteryLevel);
+                        Log.Information("[DisplayWidgetCenter::ActivateBalancedLaptopBattery] BalancedLaptopBattery ON (Under 40%), System Battery: " + systemBatteryLevel);
                     }
                     else
                     {
