@@ -2098,6 +2098,21 @@ namespace DisplayWidgetCenter
         }
 
         /// <summary>
+        /// A ProArt picture-mode reply carries the mode number in its high byte (0x05FF gives 5,
+        /// 0x16FF gives 22), except the HDR sub-mode codes, which are kept whole (0x1401 stays
+        /// 0x1401).
+        /// </summary>
+        private static uint ProArtModeValue(uint reply)
+        {
+            if (reply == 0x0F00 || reply == 0x0F01 || reply == 0x0F02 // HDR PQ DCI
+                    || reply == 0x1000 || reply == 0x1001 || reply == 0x1002 // HDR PQ BT.2020
+                    || reply == 0x1400 || reply == 0x1401 || reply == 0x1402 // HDR PQ
+                    || reply == 0x11FF || reply == 0x12FF || reply == 0x1303 || reply == 0x1304) // HDR Dolby Vision
+                return reply;
+            return (reply & 0xFF00) >> 8;
+        }
+
+        /// <summary>
         /// Turns a picture-mode reply into display text. Unknown values, and product lines with no
         /// case, return an empty string. Mode names come from DeviceStatus.DeviceLanguageDictionary
         /// where a key is used, and are fixed English strings otherwise.
@@ -2107,19 +2122,11 @@ namespace DisplayWidgetCenter
             string mode = "";
             uint currentLocalCorrectValue = 0;
 
-            // On ProArt the listed HDR values are matched whole, and every other reply is reduced
+            // On ProArt the HDR sub-mode codes are matched whole, and every other reply is reduced
             // to its high byte. Example: 0x05FF gives 5 (sRGB) and 0x16FF gives 22 (user mode 1),
             // while 0x1401 stays 0x1401. Other product lines use the low byte, so 0x0107 gives 7.
             if (deviceType == ProductLine.ProArt)
-            {
-                if (currentLocal == 0x0F00 || currentLocal == 0x0F01 || currentLocal == 0x0F02 // HDR PQ DCI
-                        || currentLocal == 0x1000 || currentLocal == 0x1001 || currentLocal == 0x1002 // HDR PQ BT.2020
-                        || currentLocal == 0x1400 || currentLocal == 0x1401 || currentLocal == 0x1402 // HDR PQ
-                        || currentLocal == 0x11FF || currentLocal == 0x12FF || currentLocal == 0x1303 || currentLocal == 0x1304) // HDR Dolby Vision
-                    currentLocalCorrectValue = currentLocal;
-                else
-                    currentLocalCorrectValue = (currentLocal & 0xFF00) >> 8;
-            }
+                currentLocalCorrectValue = ProArtModeValue(currentLocal);
             else
                 currentLocalCorrectValue = (currentLocal & 0xFF);
 
@@ -2835,13 +2842,7 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case ProductLine.ProArt:
-                    // As in GetSplendidModeFromTable, a reply that is not an HDR sub-mode code
-                    // carries the mode number in the high byte (0x05FF or 0x0500 gives 5).
-                    if (currentSplendid != 0x0F00 && currentSplendid != 0x0F01 && currentSplendid != 0x0F02
-                            && currentSplendid != 0x1000 && currentSplendid != 0x1001 && currentSplendid != 0x1002
-                            && currentSplendid != 0x1303 && currentSplendid != 0x1304
-                            && currentSplendid != 0x1400 && currentSplendid != 0x1401 && currentSplendid != 0x1402)
-                        currentSplendid = (currentSplendid & 0xFF00) >> 8;
+                    currentSplendid = ProArtModeValue(currentSplendid);
                     switch (currentSplendid)
                     {
                         case 0x1:
@@ -2865,9 +2866,11 @@ namespace DisplayWidgetCenter
                         case 0x0E:
                             mode = SplendidGroup.Rec709;
                             break;
+                        case 0x11FF:
                         case 0x11:
                             mode = SplendidGroup.HDRHLGBT2100;
                             break;
+                        case 0x12FF:
                         case 0x12:
                             mode = SplendidGroup.HDRHLGDCI;
                             break;
