@@ -2135,29 +2135,31 @@ namespace DisplayWidgetCenter
                         }
                         break;
                     case "colortemperature":
+                        // A null name still fails only in the cases that read it.
+                        string lowerModelName = modelName?.ToLower();
                         switch (current)
                         {
                             //Gaming
                             case 3: stringValue = "4000k"; break;
                             case 4: stringValue = "5000k"; break;
                             case 5:
-                                // These substring checks lowercase modelName first, so the case
+                                // These substring checks use the lower-cased name, so the case
                                 // of the name does not matter. For example, raw 5 with a
                                 // mainstream name gives "warm".
-                                if (modelName.ToLower().Contains("vx") || modelName.ToLower().Contains("vp") || modelName.ToLower().Contains("vy") || modelName.ToLower().Contains("vz") || modelName.ToLower().Contains("vu") || modelName.ToLower().Contains("va") || modelName.ToLower().Contains("vt") || modelName.ToLower().Contains("be") || modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq") || modelName.ToLower().Contains("vg"))
+                                if (lowerModelName.Contains("vx") || lowerModelName.Contains("vp") || lowerModelName.Contains("vy") || lowerModelName.Contains("vz") || lowerModelName.Contains("vu") || lowerModelName.Contains("va") || lowerModelName.Contains("vt") || lowerModelName.Contains("be") || lowerModelName.Contains("mb") || lowerModelName.Contains("mq") || lowerModelName.Contains("vg"))
                                     stringValue = "warm";
                                 else
                                     stringValue = "6500k";
                                 break;
                             case 6:
-                                if (modelName.ToLower().Contains("vx") || modelName.ToLower().Contains("vp") || modelName.ToLower().Contains("vy") || modelName.ToLower().Contains("vz") || modelName.ToLower().Contains("vu") || modelName.ToLower().Contains("va") || modelName.ToLower().Contains("vt") || modelName.ToLower().Contains("be") || modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq") || modelName.ToLower().Contains("vg"))
+                                if (lowerModelName.Contains("vx") || lowerModelName.Contains("vp") || lowerModelName.Contains("vy") || lowerModelName.Contains("vz") || lowerModelName.Contains("vu") || lowerModelName.Contains("va") || lowerModelName.Contains("vt") || lowerModelName.Contains("be") || lowerModelName.Contains("mb") || lowerModelName.Contains("mq") || lowerModelName.Contains("vg"))
                                     stringValue = "normal";
                                 else
                                     stringValue = "7500k";
                                 break;
                             case 7: stringValue = "8200k"; break;
                             case 8:
-                                if (modelName.ToLower().Contains("vx") || modelName.ToLower().Contains("vp") || modelName.ToLower().Contains("vy") || modelName.ToLower().Contains("vz") || modelName.ToLower().Contains("vu") || modelName.ToLower().Contains("va") || modelName.ToLower().Contains("vt") || modelName.ToLower().Contains("be") || modelName.ToLower().Contains("mb") || modelName.ToLower().Contains("mq") || modelName.ToLower().Contains("vg"))
+                                if (lowerModelName.Contains("vx") || lowerModelName.Contains("vp") || lowerModelName.Contains("vy") || lowerModelName.Contains("vz") || lowerModelName.Contains("vu") || lowerModelName.Contains("va") || lowerModelName.Contains("vt") || lowerModelName.Contains("be") || lowerModelName.Contains("mb") || lowerModelName.Contains("mq") || lowerModelName.Contains("vg"))
                                     stringValue = "cool";
                                 else
                                     stringValue = "9300k";
