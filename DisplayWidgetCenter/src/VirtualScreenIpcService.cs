@@ -1134,26 +1134,7 @@ namespace DisplayWidgetCenter
                     return Task.CompletedTask;
                 }
 
-                lock (_virtualScreenLifecycleSync)
-                {
-                    if (_launchedVirtualScreenRoute != null)
-                    {
-                        TryEndVirtualScreenRuntimeLifetime(
-                            $"Tracked VirtualScreen.exe exited. PID={trackedPid}",
-                            _launchedVirtualScreenRoute.Generation,
-                            _launchedVirtualScreenRoute.ConnectionId);
-                    }
-                }
-
-                ClearTrackedVirtualScreenProcess(trackedPid);
-                try
-                {
-                    VirtualScreenProcessExited?.Invoke();
-                }
-                catch (Exception ex)
-                {
-                    Serilog.Log.Error($"[DisplayWidgetCenter::CompleteTrackedVirtualScreenExitAsync] Error while notifying process exit subscribers: {ex?.ToString()}");
-                }
+                EndTrackedVirtualScreen(trackedPid, nameof(CompleteTrackedVirtualScreenExitAsync));
             }
 
             return ReturnDwcSdkOwnershipBestEffortAsync("VirtualScreen process exited");
@@ -1303,38 +1284,47 @@ namespace DisplayWidgetCenter
                 }
 
                 Serilog.Log.Information($"[DisplayWidgetCenter::OnTrackedVirtualScreenProcessExited] Tracked VirtualScreen.exe exited. PID={exitedPid}");
-                lock (_virtualScreenLifecycleSync)
-                {
-                    if (_launchedVirtualScreenRoute != null)
-                    {
-                        // Ends only the route this launch was bound to. If that generation or
-                        // connection is no longer current, the reset is a no-op.
-                        TryEndVirtualScreenRuntimeLifetime(
-                            $"Tracked VirtualScreen.exe exited. PID={exitedPid}",
-                            _launchedVirtualScreenRoute.Generation,
-                            _launchedVirtualScreenRoute.ConnectionId);
-                    }
-                    else
-                    {
-                        Serilog.Log.Warning($"[DisplayWidgetCenter::OnTrackedVirtualScreenProcessExited] Missing tracked Route generation; current Route was left unchanged. PID={exitedPid}");
-                    }
-                }
-
-                // Cleared by PID so a newer launch tracked meanwhile is kept.
-                ClearTrackedVirtualScreenProcess(exitedPid);
-                try
-                {
-                    VirtualScreenProcessExited?.Invoke();
-                }
-                catch (Exception ex)
-                {
-                    Serilog.Log.Error($"[DisplayWidgetCenter::OnTrackedVirtualScreenProcessExited] Error while notifying process exit subscribers: {ex?.ToString()}");
-                }
+                EndTrackedVirtualScreen(exitedPid, nameof(OnTrackedVirtualScreenProcessExited));
             }
 
             // Ownership is returned after the lease is released, and only for the tracked process.
             // Stale callbacks return early above.
             await ReturnDwcSdkOwnershipBestEffortAsync("VirtualScreen process exited");
+        }
+
+        /// <summary>
+        /// Under the serializer lease, for a tracked process that has exited: ends the route its
+        /// launch was bound to, clears tracking and tells the exit subscribers. caller tags the log.
+        /// </summary>
+        private void EndTrackedVirtualScreen(int exitedPid, string caller)
+        {
+            lock (_virtualScreenLifecycleSync)
+            {
+                if (_launchedVirtualScreenRoute != null)
+                {
+                    // Ends only the route this launch was bound to. If that generation or
+                    // connection is no longer current, the reset is a no-op.
+                    TryEndVirtualScreenRuntimeLifetime(
+                        $"Tracked VirtualScreen.exe exited. PID={exitedPid}",
+                        _launchedVirtualScreenRoute.Generation,
+                        _launchedVirtualScreenRoute.ConnectionId);
+                }
+                else
+                {
+                    Serilog.Log.Warning($"[DisplayWidgetCenter::{caller}] Missing tracked Route generation; current Route was left unchanged. PID={exitedPid}");
+                }
+            }
+
+            // Cleared by PID so a newer launch tracked meanwhile is kept.
+            ClearTrackedVirtualScreenProcess(exitedPid);
+            try
+            {
+                VirtualScreenProcessExited?.Invoke();
+            }
+            catch (Exception ex)
+            {
+                Serilog.Log.Error($"[DisplayWidgetCenter::{caller}] Error while notifying process exit subscribers: {ex?.ToString()}");
+            }
         }
 
         internal async Task EndVirtualScreenRuntimeLifetimeBeforeAsync(
