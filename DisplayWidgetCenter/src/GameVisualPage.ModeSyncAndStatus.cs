@@ -109,6 +109,30 @@ namespace DisplayWidgetCenter
                         Mode = CurrentSettings.PresentMode;
                     }
 
+                    // Both branches send this input range. Index -1 or any index beyond 4 falls
+                    // back to ExtremeBlack.
+                    switch (ProArtInputRangeCombo.SelectedIndex)
+                    {
+                        case 0:
+                            buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
+                            break;
+                        case 1:
+                            buf = (uint)ProductSeries.ProArt.InputRange.Highlight;
+                            break;
+                        case 2:
+                            buf = (uint)ProductSeries.ProArt.InputRange.DarkDetails;
+                            break;
+                        case 3:
+                            buf = (uint)ProductSeries.ProArt.InputRange.AllDetail;
+                            break;
+                        case 4:
+                            buf = (uint)ProductSeries.ProArt.InputRange.ExtremeWhite;
+                            break;
+                        default:
+                            buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
+                            break;
+                    }
+
                     // In these calibrated ProArt modes only sharpness, RGB gains, input range,
                     // black level signal and white backlight level are copied, and unlike the
                     // other branch no control's IsEnabled is consulted.
@@ -127,28 +151,6 @@ namespace DisplayWidgetCenter
 
                         retVal = vcpAPI.SetBlueGain(item, (uint)ProArtColorBSlider.Value);
                         Thread.Sleep(delayTime);
-
-                        switch (ProArtInputRangeCombo.SelectedIndex)
-                        {
-                            case 0:
-                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
-                                break;
-                            case 1:
-                                buf = (uint)ProductSeries.ProArt.InputRange.Highlight;
-                                break;
-                            case 2:
-                                buf = (uint)ProductSeries.ProArt.InputRange.DarkDetails;
-                                break;
-                            case 3:
-                                buf = (uint)ProductSeries.ProArt.InputRange.AllDetail;
-                                break;
-                            case 4:
-                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeWhite;
-                                break;
-                            default:
-                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
-                                break;
-                        }
 
                         retVal = vcpAPI.SetProArtInputRange(item, buf);
                         Thread.Sleep(delayTime);
@@ -192,29 +194,6 @@ namespace DisplayWidgetCenter
                         {
                             retVal = vcpAPI.SetOverDrive(item, (uint)ProArtODSlider.Value);
                             Thread.Sleep(delayTime);
-                        }
-
-                        // Index -1 or any index beyond 4 falls back to ExtremeBlack.
-                        switch (ProArtInputRangeCombo.SelectedIndex)
-                        {
-                            case 0:
-                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
-                                break;
-                            case 1:
-                                buf = (uint)ProductSeries.ProArt.InputRange.Highlight;
-                                break;
-                            case 2:
-                                buf = (uint)ProductSeries.ProArt.InputRange.DarkDetails;
-                                break;
-                            case 3:
-                                buf = (uint)ProductSeries.ProArt.InputRange.AllDetail;
-                                break;
-                            case 4:
-                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeWhite;
-                                break;
-                            default:
-                                buf = (uint)ProductSeries.ProArt.InputRange.ExtremeBlack;
-                                break;
                         }
 
                         if (ProArtInputRangeCombo.IsEnabled)
