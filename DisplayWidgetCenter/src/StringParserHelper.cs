@@ -46,18 +46,22 @@ namespace DisplayWidgetCenter
 
             int start = rawInputString.IndexOf('(');
             int end = rawInputString.LastIndexOf(')');
+            // A string without parentheses (the stored "02, 01, 0c" or this method's own " 02 01 0c ")
+            // is read whole.
+            string content = rawInputString;
 
             if (start != -1 && end != -1 && end > start)
             {
-                string content = rawInputString.Substring(start + 1, end - start - 1);
-                string[] codes = content.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                content = rawInputString.Substring(start + 1, end - start - 1);
+            }
 
-                foreach (var code in codes)
+            string[] codes = content.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+
+            foreach (var code in codes)
+            {
+                if (code.Length == 2 && Regex.IsMatch(code, "^[0-9a-fA-F]{2}$", RegexOptions.IgnoreCase))
                 {
-                    if (code.Length == 2 && Regex.IsMatch(code, "^[0-9a-fA-F]{2}$", RegexOptions.IgnoreCase))
-                    {
-                        twoCharCodes.Add(code.ToLower());
-                    }
+                    twoCharCodes.Add(code.ToLower());
                 }
             }
 

@@ -5,6 +5,8 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text;
 using System.Threading;
 using DisplayWidgetCenter.Tests.Monitor;
 using HidLibrary;
@@ -111,6 +113,25 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
                 manager.Deactivate();
                 HidDevices.Remove(dial);
             }
+        }
+
+        /// <summary>
+        /// The OSD tab's shortcut list: DisplayManager stores the capability's fb values as
+        /// GetShortcutStringFromDictionary joins them, and OSDControlPage reads that value, and on a
+        /// later sync its own written-back form, through ExtractTwoCharHexCodes.
+        /// </summary>
+        [Fact]
+        public void OsdShortcuts_StoredCapabilityCodesAreReadOnEverySync()
+        {
+            var displayManager = FormatterServices.GetUninitializedObject(typeof(DisplayManager));
+            object Call(string method, object argument) =>
+                typeof(DisplayManager).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(displayManager, new[] { argument });
+
+            var codes = Call("NewCapabilityParserMethod", new StringBuilder("(prot(monitor)model(VG27AQ3A)vcp(10 12 FB(02 01 03 06 0C))mccs_ver(2.2))"));
+            string extracted = StringParserHelper.ExtractTwoCharHexCodes((string)Call("GetShortcutStringFromDictionary", codes));
+            Assert.Contains("0c", extracted);
+            Assert.DoesNotContain("05", extracted);
+            Assert.Equal(extracted, StringParserHelper.ExtractTwoCharHexCodes(extracted));
         }
 
         [Fact]
