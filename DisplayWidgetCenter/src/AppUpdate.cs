@@ -238,10 +238,10 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                // Both DUrl and ChinaDUrl must respond before anything is deleted or downloaded,
+                // DUrl or ChinaDUrl must respond before anything is deleted or downloaded,
                 // yet the package itself comes from ZipUrl.
                 bool DUrlExist = await HttpFileExistAsync(DUrl);
-                if (DUrlExist)
+                if (!DUrlExist)
                     DUrlExist = await HttpFileExistAsync(ChinaDUrl);
 
                 if (DUrlExist)
