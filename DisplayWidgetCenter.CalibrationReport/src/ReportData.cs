@@ -64,17 +64,17 @@ namespace DisplayWidgetCenter.CalibrationReport
             List<Double> srgbBuf = new List<double>();
             // Unlike the SDR values, these casts are strict: a missing or non-numeric value throws
             // and stops construction.
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_11_X".ToLower()]);
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_11_Y".ToLower()]);
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_11_Z".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_11_X".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_11_Y".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_11_Z".ToLower()]);
 
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_15_X".ToLower()]);
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_15_Y".ToLower()]);
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_15_Z".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_15_X".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_15_Y".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_15_Z".ToLower()]);
 
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_19_X".ToLower()]);
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_19_Y".ToLower()]);
-            srgbBuf.Add((double)(double)json["SRGB_COLOR_19_Z".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_19_X".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_19_Y".ToLower()]);
+            srgbBuf.Add((double)json["SRGB_COLOR_19_Z".ToLower()]);
 
             sRGB_Gamut = new GamutVertices(srgbBuf.ToArray());
             sRGB_Gamut.Text = "sRGB Mode";
@@ -127,9 +127,9 @@ namespace DisplayWidgetCenter.CalibrationReport
             {
 
                 // Any missing or bad SDR_GRAY_0 value, or a failure in the calculator, yields 0.
-                SDR_ColorTemperature = ColorTemperatureCalculator.XYZtoCorColorTemp((double)((double)json["SDR_GRAY_0_X".ToLower()]),
-                                                                                    (double)((double)json["SDR_GRAY_0_Y".ToLower()]),
-                                                                                    (double)((double)json["SDR_GRAY_0_Z".ToLower()]));
+                SDR_ColorTemperature = ColorTemperatureCalculator.XYZtoCorColorTemp((double)json["SDR_GRAY_0_X".ToLower()],
+                                                                                    (double)json["SDR_GRAY_0_Y".ToLower()],
+                                                                                    (double)json["SDR_GRAY_0_Z".ToLower()]);
             }
             catch (Exception)
             {
