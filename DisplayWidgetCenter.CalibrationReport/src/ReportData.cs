@@ -141,14 +141,14 @@ namespace DisplayWidgetCenter.CalibrationReport
             #region parse CreateDate
             if (json["start_time"] != null)
             {
-                string dedStr = (string)json["start_time"];
+                string startTimeText = (string)json["start_time"];
                 try
                 {
 
                     // Expects exactly 14 digits, from year down to second. The text has no offset,
                     // so the local offset is applied. If the key is absent, the value stays
                     // MinValue.
-                    CreateDate = DateTimeOffset.ParseExact(dedStr, "yyyyMMddHHmmss", CultureInfo.InvariantCulture.DateTimeFormat);
+                    CreateDate = DateTimeOffset.ParseExact(startTimeText, "yyyyMMddHHmmss", CultureInfo.InvariantCulture.DateTimeFormat);
                 }
                 catch (Exception)
                 {
