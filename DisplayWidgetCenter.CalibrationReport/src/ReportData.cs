@@ -163,8 +163,7 @@ namespace DisplayWidgetCenter.CalibrationReport
             if (json["srgb_delta_e"] != null &&
                 !((string)json["srgb_delta_e"]).Equals(string.Empty))
             {
-                string dedStr = (string)json["srgb_delta_e"];
-                string[] delta_eAry = dedStr.Split(',');
+                string[] delta_eAry = ((string)json["srgb_delta_e"]).Split(',');
                 if (delta_eAry.Length > 0)
                 {
                     DeltaEList = new ObservableCollection<double>();
