@@ -54,12 +54,12 @@ namespace CustomActionUninstaller
 
                 // 2. 兼容固定的ProgramData路径
                 string programData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-                string laptopPath = Path.Combine(programData, "BRIVERIA", "DisplayWidgetCenter");
+                string programDataAppPath = Path.Combine(programData, "BRIVERIA", "DisplayWidgetCenter");
                 // A parent is deleted before its own subfolder entry (VirtualScreenSettings, then
                 // PresetWallpaper), so the later entry is found missing and skipped.
                 foreach (var relativePath in dirPaths)
                 {
-                    string fullPath = Path.Combine(laptopPath, relativePath);
+                    string fullPath = Path.Combine(programDataAppPath, relativePath);
                     TryDeleteDirectory(fullPath);
                 }
             }
