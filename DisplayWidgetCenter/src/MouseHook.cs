@@ -8,7 +8,7 @@ namespace DisplayWidgetCenter
 {
     /// <summary>
     /// Low-level mouse hook (user32 WH_MOUSE_LL): raises OnMouseActivity for every mouse message
-    /// and keeps the left button state. IsMouseDraging and foregroundWindowHandle are state the
+    /// and keeps the left button state. IsMouseDragging and foregroundWindowHandle are state the
     /// multi-frame window keeps here while it follows a window being dragged.
     /// </summary>
     public class MouseHook
@@ -45,7 +45,7 @@ namespace DisplayWidgetCenter
 
         public bool IsMouseLeftButtonDown { get; set; }
 
-        public bool IsMouseDraging { get; set; }
+        public bool IsMouseDragging { get; set; }
 
         /// <summary>The window under the cursor when the drag began.</summary>
         public IntPtr foregroundWindowHandle = IntPtr.Zero;
@@ -88,7 +88,7 @@ namespace DisplayWidgetCenter
 
             hookHandle = IntPtr.Zero;
             IsMouseLeftButtonDown = false;
-            IsMouseDraging = false;
+            IsMouseDragging = false;
         }
 
         private IntPtr HookCallback(int nCode, IntPtr wParam, IntPtr lParam)
@@ -116,7 +116,7 @@ namespace DisplayWidgetCenter
                     break;
                 case WM_LBUTTONUP:
                     IsMouseLeftButtonDown = false;
-                    IsMouseDraging = false;
+                    IsMouseDragging = false;
                     button = MouseButtons.Left;
                     break;
                 case WM_RBUTTONDOWN:

@@ -1087,7 +1087,7 @@ namespace DisplayWidgetCenter
                     Dispatcher.Invoke(actionUpFrameHU);
 
                     // stop dragging loop
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     // reset mask window
                     if (isMaskWindowShow == true)
@@ -1164,7 +1164,7 @@ namespace DisplayWidgetCenter
                     Dispatcher.Invoke(actionUpFrameHD);
 
                     // stop dragging loop
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     // reset mask window
                     if (isMaskWindowShow == true)
@@ -1238,7 +1238,7 @@ namespace DisplayWidgetCenter
                     Dispatcher.Invoke(actionUpFrameVL);
 
                     // stop dragging loop
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     // reset mask window
                     if (isMaskWindowShow == true)
@@ -1312,7 +1312,7 @@ namespace DisplayWidgetCenter
                     Dispatcher.Invoke(actionUpFrameVR);
 
                     // stop dragging loop
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     // reset mask window
                     if (isMaskWindowShow == true)

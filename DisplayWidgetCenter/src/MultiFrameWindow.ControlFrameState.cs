@@ -289,11 +289,11 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// 设置当前是否正在拖拽标志为Enable
         /// </summary>
-        public void SetMouseDragingFlagEnable(bool isEnable)
+        public void SetMouseDraggingFlagEnable(bool isEnable)
         {
-            // Only forwards the value to mouseHook.IsMouseDraging. This window keeps no drag state
+            // Only forwards the value to mouseHook.IsMouseDragging. This window keeps no drag state
             // of its own here.
-            mouseHook.IsMouseDraging = isEnable;
+            mouseHook.IsMouseDragging = isEnable;
         }
 
         /// <summary>

@@ -203,7 +203,7 @@ namespace DisplayWidgetCenter
                         // already ended when the cursor first lands on the frame, Enter and Up
                         // fire back to back. Up clears the flag, so another Up needs a fresh Enter
                         // first.
-                        if (isMainDragEnter && !this.mouseHook.IsMouseDraging)
+                        if (isMainDragEnter && !this.mouseHook.IsMouseDragging)
                         {
                             Mouse_Up(curb, null);
                             isMainDragEnter = false;
@@ -511,7 +511,7 @@ namespace DisplayWidgetCenter
                         isEnter = isDragEnter;
                         return ishover;
                     }
-                    else if (isDragEnter && !this.mouseHook.IsMouseDraging)
+                    else if (isDragEnter && !this.mouseHook.IsMouseDragging)
                     {
                         ControlFrame_Up(curb, null);
                         isDragEnter = false;
@@ -585,7 +585,7 @@ namespace DisplayWidgetCenter
                         isEnter = true;
                     }
                     // 悬浮、处于进入状态且未拖拽：触发松开事件
-                    if (isEnter && !this.mouseHook.IsMouseDraging)
+                    if (isEnter && !this.mouseHook.IsMouseDragging)
                     {
                         ControlFrame_Up(curb, null);
                         isEnter = false;

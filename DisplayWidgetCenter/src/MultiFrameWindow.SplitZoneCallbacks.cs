@@ -86,7 +86,7 @@ public partial class MultiFrameWindow : Window
                 };
                 Dispatcher.Invoke(action2);
                 // The drag flag is cleared before the window is placed below.
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -149,7 +149,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -209,7 +209,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -269,7 +269,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -329,7 +329,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -389,7 +389,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -449,7 +449,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -509,7 +509,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -569,7 +569,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -629,7 +629,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -689,7 +689,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -749,7 +749,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -809,7 +809,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -869,7 +869,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -929,7 +929,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -989,7 +989,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -1049,7 +1049,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();
@@ -1109,7 +1109,7 @@ public partial class MultiFrameWindow : Window
                     FramePageBorder.Visibility = Visibility.Hidden;
                 };
                 Dispatcher.Invoke(action2);
-                SetMouseDragingFlagEnable(false);
+                SetMouseDraggingFlagEnable(false);
                 if (isMaskWindowShow)
                 {
                     maskWindow.SetWindowHide();

@@ -86,7 +86,7 @@ namespace DisplayWidgetCenter
 
                         // The drag flag is cleared before the overlay is hidden and before
                         // SetControlFramePosition runs.
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -155,7 +155,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -221,7 +221,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -286,7 +286,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -351,7 +351,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -416,7 +416,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -481,7 +481,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -547,7 +547,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -612,7 +612,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -677,7 +677,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -742,7 +742,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)
@@ -807,7 +807,7 @@ namespace DisplayWidgetCenter
                             FramePageBorder.Visibility = Visibility.Collapsed;
                         });
 
-                        SetMouseDragingFlagEnable(false);
+                        SetMouseDraggingFlagEnable(false);
 
                         //隐藏
                         if (true == isMaskWindowShow)

@@ -121,7 +121,7 @@ namespace DisplayWidgetCenter
                 case Behavior.Up:
                     // Dragging is switched off first, so nothing that checks the drag flag acts on
                     // this release after the monitor is picked.
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     // A release over a main tile normally comes with the mask showing from Enter.
                     // It is hidden before the control panel is moved.
@@ -303,7 +303,7 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case Behavior.Up:
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     if (isMaskWindowShow == true)
                     {
@@ -457,7 +457,7 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case Behavior.Up:
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     if (isMaskWindowShow == true)
                     {
@@ -609,7 +609,7 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case Behavior.Up:
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     if (isMaskWindowShow == true)
                     {
@@ -758,7 +758,7 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case Behavior.Up:
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     if (isMaskWindowShow == true)
                     {
@@ -872,7 +872,7 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case Behavior.Up:
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     if (isMaskWindowShow == true)
                     {
@@ -983,7 +983,7 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case Behavior.Up:
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     if (isMaskWindowShow == true)
                     {
@@ -1094,7 +1094,7 @@ namespace DisplayWidgetCenter
                     }
                     break;
                 case Behavior.Up:
-                    SetMouseDragingFlagEnable(false);
+                    SetMouseDraggingFlagEnable(false);
 
                     if (isMaskWindowShow == true)
                     {

@@ -740,7 +740,7 @@ namespace DisplayWidgetCenter
                     _wasDragging = false;
                     _isFirstDragCheck = false;
                     _prePosInitialized = false;
-                    mouseHook.IsMouseDraging = false;
+                    mouseHook.IsMouseDragging = false;
                     _preWindowLeft = 0;
                     _preWindowTop = 0;
 
@@ -807,7 +807,7 @@ namespace DisplayWidgetCenter
                                 {
                                     string text = sb.ToString();
                                     // A drag of this program's own windows, matched by title,
-                                    // never sets IsMouseDraging, so the overlay stays hidden for
+                                    // never sets IsMouseDragging, so the overlay stays hidden for
                                     // them.
                                     if (!text.Contains("DisplayWidget Center")
                                         && !text.Contains("DeviceInfoWindow")
@@ -817,7 +817,7 @@ namespace DisplayWidgetCenter
                                         && !text.Contains("OkCancelWindow")
                                         && !text.Contains("Smart Voice Control"))
                                     {
-                                        mouseHook.IsMouseDraging = true;
+                                        mouseHook.IsMouseDragging = true;
                                     }
                                 }
                             }
@@ -833,7 +833,7 @@ namespace DisplayWidgetCenter
                     // Only set isCheckHover on the leading edge (first drag frame).
                     // Without this guard, every mouse-move frame while dragging would
                     // reposition and show the overlay again.
-                    if (mouseHook.IsMouseDraging && !isCheckHover)
+                    if (mouseHook.IsMouseDragging && !isCheckHover)
                     {
                         isCheckHover = true;
                         this.Dispatcher.BeginInvoke(new Action(() =>
@@ -922,7 +922,7 @@ namespace DisplayWidgetCenter
 
                 // Force reset mouse state
                 mouseHook.IsMouseLeftButtonDown = false;
-                mouseHook.IsMouseDraging = false;
+                mouseHook.IsMouseDragging = false;
                 isCheckHover = false;
                 _wasDragging = false;
                 _isFirstDragCheck = false;
