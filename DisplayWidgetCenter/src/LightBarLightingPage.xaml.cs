@@ -1492,7 +1492,7 @@ namespace DisplayWidgetCenter
                 ColorSliderB.Value = previousB;
             }
         }
-        private void DisableAllRebLine()
+        private void DisableAllRedLine()
         {
             StaticRedLine.Visibility = Visibility.Hidden;
             BreathingRedLine.Visibility = Visibility.Hidden;
@@ -1502,7 +1502,7 @@ namespace DisplayWidgetCenter
         }
         private void SyncRedLineByEffect()
         {
-            DisableAllRebLine();
+            DisableAllRedLine();
             if ((bool)AuraEffectStatic.IsChecked)
             {
                 StaticRedLine.Visibility = Visibility.Visible;
