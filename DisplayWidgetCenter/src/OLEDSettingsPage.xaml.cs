@@ -95,7 +95,7 @@ namespace DisplayWidgetCenter
             BuildScreenMoveOptions(screenMoveSelectedIndex);
 
             IList<string> protectionIntensityComboBoxList = new List<string>();
-            int protectionintensitySelectedIndex = ProtectionIntensityCombo.SelectedIndex;
+            int protectionIntensitySelectedIndex = ProtectionIntensityCombo.SelectedIndex;
             labelString = DeviceStatus.DeviceLanguageDictionary["Low_String"] as string;
             protectionIntensityComboBoxList.Add(labelString);
             labelString = DeviceStatus.DeviceLanguageDictionary["Middle_String"] as string;
@@ -109,7 +109,7 @@ namespace DisplayWidgetCenter
             ProtectionIntensityCombo.ItemsSource = protectionIntensityComboBoxList;
             // The combo index is the raw intensity value. Reassigning it raises
             // ProtectionIntensity_SelectionChanged.
-            ProtectionIntensityCombo.SelectedIndex = protectionintensitySelectedIndex;
+            ProtectionIntensityCombo.SelectedIndex = protectionIntensitySelectedIndex;
         }
 
         /// <summary>
