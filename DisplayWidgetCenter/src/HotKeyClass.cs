@@ -430,7 +430,7 @@ namespace DisplayWidgetCenter
                     if (item.PlusCtrlStatus == keyBoardHook.isCtrlPressed &&
                         item.PlusAltStatus == keyBoardHook.isAltPressed &&
                         item.PlusShiftStatus == keyBoardHook.isShiftPressed &&
-                        item.PlusKeyCode == (int)pressKeyCode && item.KeyEnable == true)
+                        item.PlusKeyCode == pressKeyCode && item.KeyEnable == true)
                     {
                         GetTargetPhysicalMonitors();
                         if (item.HotKeyId == HotKeyGroup.EZOSD)
@@ -445,7 +445,7 @@ namespace DisplayWidgetCenter
                     else if (item.MinusCtrlStatus == keyBoardHook.isCtrlPressed &&
                         item.MinusAltStatus == keyBoardHook.isAltPressed &&
                         item.MinusShiftStatus == keyBoardHook.isShiftPressed &&
-                        item.MinusKeyCode == (int)pressKeyCode && item.KeyEnable == true)
+                        item.MinusKeyCode == pressKeyCode && item.KeyEnable == true)
                     {
                         GetTargetPhysicalMonitors();
                         if (item.HotKeyId == HotKeyGroup.EZOSD)
@@ -1252,7 +1252,7 @@ namespace DisplayWidgetCenter
             bool isDSuffixModel = IsCurrentTargetDSuffixModel();
             // Applies to every stepped value except Brightness, which passes its own 1 or 10
             // below.
-            int? brightnessStepOverride = isDSuffixModel ? 1 : (int?)null;
+            int? brightnessStepOverride = isDSuffixModel ? 1 : null;
 
             switch (id)
             {
