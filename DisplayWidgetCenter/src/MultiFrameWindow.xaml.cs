@@ -538,14 +538,14 @@ namespace DisplayWidgetCenter
                 // ShowNumberWindows.
                 for (int i = 1; i < totalMonitorCount + 2; i++)
                 {
-                    CreateNumberWindow((int)i);
+                    CreateNumberWindow(i);
                 }
             }
             else
             {
                 for (int i = 1; i < totalMonitorCount + 1; i++)
                 {
-                    CreateNumberWindow((int)i);
+                    CreateNumberWindow(i);
                 }
             }
         }
