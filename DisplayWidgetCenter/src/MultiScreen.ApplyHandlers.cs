@@ -197,7 +197,7 @@ namespace DisplayWidgetCenter
 
             // The color value puts GVMode2 in the high byte and GVMode1 in the low byte, so 5 and
             // 3 give 0x0503. The source value packs PIPPBPSource2 and PIPPBPSource1 the same way.
-            PIPPBPColorTemp = (int)(GVMode2 << 8);
+            PIPPBPColorTemp = (GVMode2 << 8);
             PIPPBPColorTemp = (GVMode2 << 8) + GVMode1;
 
             PIPPBPSourceTemp = (PIPPBPSource2 << 8);
