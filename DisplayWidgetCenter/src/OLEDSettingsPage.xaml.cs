@@ -217,7 +217,7 @@ namespace DisplayWidgetCenter
             // maps to anything, so selection is restored by value, not by position.
             uint? selectedValue = selectedIndex >= 0 && selectedIndex < neoProximityDistanceOptionValues.Count
                 ? neoProximityDistanceOptionValues[selectedIndex]
-                : (uint?)null;
+                : null;
 
             neoProximityDistanceOptionValues.Clear();
             IList<string> labelList = new List<string>();
@@ -313,7 +313,7 @@ namespace DisplayWidgetCenter
             // the rebuild.
             uint? selectedValue = selectedIndex >= 0 && selectedIndex < screenMoveOptionValues.Count
                 ? screenMoveOptionValues[selectedIndex]
-                : (uint?)null;
+                : null;
 
             // Raised around the whole rebuild, because both the ItemsSource swap and the index
             // restore raise SelectionChanged, which would write to the monitor.
