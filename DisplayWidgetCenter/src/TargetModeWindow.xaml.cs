@@ -200,7 +200,7 @@ namespace DisplayWidgetCenter
         {
             IntPtr hwnd = new WindowInteropHelper(this).Handle;
             UInt32 extendedStyle = GetWindowLong(hwnd, GWL_EXSTYLE);
-            SetWindowLong(hwnd, GWL_EXSTYLE, (UInt32)(extendedStyle | WS_EX_TRANSPARENT ));
+            SetWindowLong(hwnd, GWL_EXSTYLE, (extendedStyle | WS_EX_TRANSPARENT ));
         }
     }
 }
