@@ -284,26 +284,21 @@ namespace DisplayWidgetCenter
                 StringDict.Source = new Uri("..\\Themes\\Theme_ROG.xaml", UriKind.Relative);
                 if (DeviceStatus.DeviceLanguageCode == 10)//Spanish
                 {
-                    var dicItem = StringDict["RadioButtonStyleDeviceInfo"] as Style;
-                    DeviceInfo.Style = dicItem;
+                    DeviceInfo.Style = StringDict["RadioButtonStyleDeviceInfo"] as Style;
 
-                    var dicItem3 = StringDict["RadioButtonStyleHelpSP"] as Style;
-                    Help.Style = dicItem3;
+                    Help.Style = StringDict["RadioButtonStyleHelpSP"] as Style;
                 }
                 else
                 {
-                    var dicItem = StringDict["RadioButtonStyleDeviceInfo"] as Style;
-                    DeviceInfo.Style = dicItem;
+                    DeviceInfo.Style = StringDict["RadioButtonStyleDeviceInfo"] as Style;
 
                     if (DeviceStatus.DeviceLanguageCode == 9)
                     {
-                        var dicItem2 = StringDict["RadioButtonStyleHelpRU"] as Style;
-                        Help.Style = dicItem2;
+                        Help.Style = StringDict["RadioButtonStyleHelpRU"] as Style;
                     }
                     else
                     {
-                        var dicItem2 = StringDict["RadioButtonStyleHelp"] as Style;
-                        Help.Style = dicItem2;
+                        Help.Style = StringDict["RadioButtonStyleHelp"] as Style;
                     }
                         
                 }
@@ -313,34 +308,27 @@ namespace DisplayWidgetCenter
                 StringDict.Source = new Uri("..\\Themes\\Theme_STD.xaml", UriKind.Relative);
                 if (DeviceStatus.DeviceLanguageCode == 10)//Spanish
                 {
-                    var dicItem = StringDict["RadioButtonStyleDeviceInfo"] as Style;
-                    DeviceInfo.Style = dicItem;
+                    DeviceInfo.Style = StringDict["RadioButtonStyleDeviceInfo"] as Style;
 
-                    var dicItem3 = StringDict["RadioButtonStyleHelpSP"] as Style;
-                    Help.Style = dicItem3;
+                    Help.Style = StringDict["RadioButtonStyleHelpSP"] as Style;
                 }
                 else if (DeviceStatus.DeviceLanguageCode == 4 || DeviceStatus.DeviceLanguageCode == 5 || DeviceStatus.DeviceLanguageCode == 9) //DE
                 {
-                    var dicItem = StringDict["RadioButtonStyleDeviceInfoDE"] as Style;
-                    DeviceInfo.Style = dicItem;
+                    DeviceInfo.Style = StringDict["RadioButtonStyleDeviceInfoDE"] as Style;
                     if(DeviceStatus.DeviceLanguageCode == 9)
                     {
-                        var dicItem2 = StringDict["RadioButtonStyleHelpRU"] as Style;
-                        Help.Style = dicItem2;
+                        Help.Style = StringDict["RadioButtonStyleHelpRU"] as Style;
                     }
                     else
                     {
-                        var dicItem2 = StringDict["RadioButtonStyleHelpDE"] as Style;
-                        Help.Style = dicItem2;
+                        Help.Style = StringDict["RadioButtonStyleHelpDE"] as Style;
                     }
                 }
                 else
                 {
-                    var dicItem = StringDict["RadioButtonStyleDeviceInfo"] as Style;
-                    DeviceInfo.Style = dicItem;
+                    DeviceInfo.Style = StringDict["RadioButtonStyleDeviceInfo"] as Style;
 
-                    var dicItem2 = StringDict["RadioButtonStyleHelp"] as Style;
-                    Help.Style = dicItem2;
+                    Help.Style = StringDict["RadioButtonStyleHelp"] as Style;
                 }
             }
             else if (DeviceStatus.DeviceTheme == ThemeStyle.ProArt)
@@ -348,34 +336,27 @@ namespace DisplayWidgetCenter
                 StringDict.Source = new Uri("..\\Themes\\Theme_ProArt.xaml", UriKind.Relative);
                 if (DeviceStatus.DeviceLanguageCode == 10)//Spanish
                 {
-                    var dicItem = StringDict["RadioButtonStyleDeviceInfo"] as Style;
-                    DeviceInfo.Style = dicItem;
+                    DeviceInfo.Style = StringDict["RadioButtonStyleDeviceInfo"] as Style;
 
-                    var dicItem3 = StringDict["RadioButtonStyleHelpSP"] as Style;
-                    Help.Style = dicItem3;
+                    Help.Style = StringDict["RadioButtonStyleHelpSP"] as Style;
                 }
                 else if (DeviceStatus.DeviceLanguageCode == 4 || DeviceStatus.DeviceLanguageCode == 5 || DeviceStatus.DeviceLanguageCode == 9) //DE
                 {
-                    var dicItem = StringDict["RadioButtonStyleDeviceInfoDE"] as Style;
-                    DeviceInfo.Style = dicItem;
+                    DeviceInfo.Style = StringDict["RadioButtonStyleDeviceInfoDE"] as Style;
                     if (DeviceStatus.DeviceLanguageCode == 9)
                     {
-                        var dicItem2 = StringDict["RadioButtonStyleHelpRU"] as Style;
-                        Help.Style = dicItem2;
+                        Help.Style = StringDict["RadioButtonStyleHelpRU"] as Style;
                     }
                     else
                     {
-                        var dicItem2 = StringDict["RadioButtonStyleHelpDE"] as Style;
-                        Help.Style = dicItem2;
+                        Help.Style = StringDict["RadioButtonStyleHelpDE"] as Style;
                     }
                 }
                 else
                 {
-                    var dicItem = StringDict["RadioButtonStyleDeviceInfo"] as Style;
-                    DeviceInfo.Style = dicItem;
+                    DeviceInfo.Style = StringDict["RadioButtonStyleDeviceInfo"] as Style;
 
-                    var dicItem2 = StringDict["RadioButtonStyleHelp"] as Style;
-                    Help.Style = dicItem2;
+                    Help.Style = StringDict["RadioButtonStyleHelp"] as Style;
                 }
             }
 
