@@ -96,46 +96,32 @@ namespace DisplayWidgetCenter
                 switch (number)
                 {
                     case 1:
-                        var gamingPipPbpLarge1 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_02_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge1;
-                        var gamingPipPbpSmall1 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_02_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall1;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_02_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_02_b@3x.png", UriKind.Relative));
                         break;
                     case 2:
-                        var gamingPipPbpLarge2 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_01_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge2;
-                        var gamingPipPbpSmall2 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_01_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall2;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_01_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_01_b@3x.png", UriKind.Relative));
                         break;
                     case 3:
-                        var gamingPipPbpLarge3 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_03_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge3;
-                        var gamingPipPbpSmall3 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_03_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall3;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_03_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_03_b@3x.png", UriKind.Relative));
                         break;
                     case 4:
-                        var gamingPipPbpLarge4 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_04_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge4;
-                        var gamingPipPbpSmall4 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_04_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall4;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_04_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pip_04_b@3x.png", UriKind.Relative));
                         break;
                     case 5:
-                        var gamingPipPbpLarge5 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_05_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge5;
-                        var gamingPipPbpSmall5 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_05_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall5;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_05_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_05_b@3x.png", UriKind.Relative));
                         break;
                     case 6:
-                        var gamingPipPbpLarge6 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_07_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge6;
-                        var gamingPipPbpSmall6 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_07_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall6;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_07_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_07_b@3x.png", UriKind.Relative));
                         break;
                     case 7:
-                        var gamingPipPbpLarge7 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_06_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge7;
-                        var gamingPipPbpSmall7 = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_06_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall7;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_06_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ROG/briveria_dwc_standard_mode_style_icon_pbp_06_b@3x.png", UriKind.Relative));
                         break;
                 }
             }
@@ -144,46 +130,32 @@ namespace DisplayWidgetCenter
                 switch (number)
                 {
                     case 1:
-                        var gamingPipPbpLarge1 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_02_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge1;
-                        var gamingPipPbpSmall1 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_02_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall1;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_02_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_02_b@3x.png", UriKind.Relative));
                         break;
                     case 2:
-                        var gamingPipPbpLarge2 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_01_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge2;
-                        var gamingPipPbpSmall2 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_01_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall2;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_01_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_01_b@3x.png", UriKind.Relative));
                         break;
                     case 3:
-                        var gamingPipPbpLarge3 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_03_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge3;
-                        var gamingPipPbpSmall3 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_03_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall3;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_03_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_03_b@3x.png", UriKind.Relative));
                         break;
                     case 4:
-                        var gamingPipPbpLarge4 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_04_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge4;
-                        var gamingPipPbpSmall4 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_04_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall4;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_04_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pip_04_b@3x.png", UriKind.Relative));
                         break;
                     case 5:
-                        var gamingPipPbpLarge5 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_05_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge5;
-                        var gamingPipPbpSmall5 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_05_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall5;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_05_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_05_b@3x.png", UriKind.Relative));
                         break;
                     case 6:
-                        var gamingPipPbpLarge6 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_07_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge6;
-                        var gamingPipPbpSmall6 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_07_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall6;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_07_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_07_b@3x.png", UriKind.Relative));
                         break;
                     case 7:
-                        var gamingPipPbpLarge7 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_06_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge7;
-                        var gamingPipPbpSmall7 = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_06_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall7;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_06_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/STD/briveria_dwc_standard_mode_style_icon_pbp_06_b@3x.png", UriKind.Relative));
                         break;
                 }
             }
@@ -192,46 +164,32 @@ namespace DisplayWidgetCenter
                 switch (number)
                 {
                     case 1:
-                        var gamingPipPbpLarge1 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_02_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge1;
-                        var gamingPipPbpSmall1 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_02_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall1;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_02_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_02_b@3x.png", UriKind.Relative));
                         break;
                     case 2:
-                        var gamingPipPbpLarge2 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_01_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge2;
-                        var gamingPipPbpSmall2 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_01_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall2;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_01_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_01_b@3x.png", UriKind.Relative));
                         break;
                     case 3:
-                        var gamingPipPbpLarge3 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_03_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge3;
-                        var gamingPipPbpSmall3 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_03_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall3;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_03_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_03_b@3x.png", UriKind.Relative));
                         break;
                     case 4:
-                        var gamingPipPbpLarge4 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_04_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge4;
-                        var gamingPipPbpSmall4 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_04_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall4;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_04_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pip_04_b@3x.png", UriKind.Relative));
                         break;
                     case 5:
-                        var gamingPipPbpLarge5 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_05_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge5;
-                        var gamingPipPbpSmall5 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_05_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall5;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_05_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_05_b@3x.png", UriKind.Relative));
                         break;
                     case 6:
-                        var gamingPipPbpLarge6 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_07_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge6;
-                        var gamingPipPbpSmall6 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_07_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall6;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_07_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_07_b@3x.png", UriKind.Relative));
                         break;
                     case 7:
-                        var gamingPipPbpLarge7 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_06_a@3x.png", UriKind.Relative));
-                        PIPPBPLarge.Source = gamingPipPbpLarge7;
-                        var gamingPipPbpSmall7 = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_06_b@3x.png", UriKind.Relative));
-                        PIPPBPSmall.Source = gamingPipPbpSmall7;
+                        PIPPBPLarge.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_06_a@3x.png", UriKind.Relative));
+                        PIPPBPSmall.Source = new BitmapImage(new Uri("../UIContent/ProArt/briveria_dwc_standard_mode_style_icon_pbp_06_b@3x.png", UriKind.Relative));
                         break;
                 }
             }
