@@ -60,8 +60,7 @@ namespace DisplayWidgetCenter
         {
             // Keeps the manager aimed at whichever display handle the main window reports,
             // including changes that happen between page navigations.
-            var hndPtr = e.Value;
-            osdControlManager.SyncMonitorPtr(hndPtr);
+            osdControlManager.SyncMonitorPtr(e.Value);
         }
 
         /// <summary>
