@@ -321,8 +321,7 @@ namespace DisplayWidgetCenter
             var syncTargets = ResolveSyncTargets();
             foreach (var syncTarget in syncTargets)
             {
-                var targetPtr = syncTarget;
-                Task.Run(() => vcpAPI.SetEzOSD(targetPtr, behavior));
+                Task.Run(() => vcpAPI.SetEzOSD(syncTarget, behavior));
             }
         }
 
