@@ -364,8 +364,7 @@ namespace DisplayWidgetCenter
         {
             int hours = time / 60;
             int minutes = time % 60;
-            string result = hours.ToString("00") + ":" + minutes.ToString("00");
-            return result;
+            return hours.ToString("00") + ":" + minutes.ToString("00");
         }
 
         /// <summary>
