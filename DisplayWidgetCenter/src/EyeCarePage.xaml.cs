@@ -76,8 +76,7 @@ namespace DisplayWidgetCenter
         /// <returns></returns>
         private IList<IntPtr> SyncModeSettingsToTheSameModel(string modelName)
         {
-            IList<IntPtr> allMonitorPtrs = DeviceInfo.GetIntPtrsByModelName(modelName);
-            return allMonitorPtrs;
+            return DeviceInfo.GetIntPtrsByModelName(modelName);
         }
 
         public void LoadStatus()
