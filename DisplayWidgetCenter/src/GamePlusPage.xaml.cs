@@ -199,17 +199,17 @@ namespace DisplayWidgetCenter
                 this.GamePlusLabel.FontFamily = new System.Windows.Media.FontFamily("SegoeUI");
                 this.GamePlusLabel.FontWeight = FontWeights.Bold;
 
-                this.GamePlusItmes_Border.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#212121"));
+                this.GamePlusItems_Border.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#212121"));
                 ImageBrush imgBrushCard = new ImageBrush();
                 // Only ROG paints the card with an image loaded from the application's resources;
                 // the other themes set a transparent background.
                 var CardbackgroundStream = App.GetResourceStream(new Uri("UIContent/ROG/Card Background@3x.png", UriKind.RelativeOrAbsolute)).Stream;
                 BitmapFrame CardStreamBitmap = BitmapFrame.Create(CardbackgroundStream);
                 imgBrushCard.ImageSource = CardStreamBitmap;
-                this.GamePlusItmesGrid.Background = imgBrushCard;
+                this.GamePlusItemsGrid.Background = imgBrushCard;
                 // ROG uses square card corners; Standard and ProArt use a 5 px radius, as in the
                 // XAML.
-                this.GamePlusItmes_Border.CornerRadius = new CornerRadius(0, 0, 0, 0);
+                this.GamePlusItems_Border.CornerRadius = new CornerRadius(0, 0, 0, 0);
 
                 this.GVGrid1.Visibility = Visibility.Visible;
                 this.GVGrid2.Visibility = Visibility.Visible;
@@ -247,9 +247,9 @@ namespace DisplayWidgetCenter
                 this.GamePlusLabel.FontFamily = new System.Windows.Media.FontFamily("SegoeUI");
                 this.GamePlusLabel.FontWeight = FontWeights.Bold;
 
-                this.GamePlusItmes_Border.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#dcdcdc"));
-                this.GamePlusItmesGrid.Background = new SolidColorBrush(Colors.Transparent);
-                this.GamePlusItmes_Border.CornerRadius = new CornerRadius(5, 5, 5, 5);
+                this.GamePlusItems_Border.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#dcdcdc"));
+                this.GamePlusItemsGrid.Background = new SolidColorBrush(Colors.Transparent);
+                this.GamePlusItems_Border.CornerRadius = new CornerRadius(5, 5, 5, 5);
 
                 this.GVGrid1.Visibility = Visibility.Hidden;
                 this.GVGrid2.Visibility = Visibility.Hidden;
@@ -286,9 +286,9 @@ namespace DisplayWidgetCenter
                 this.GamePlusLabel.FontFamily = new System.Windows.Media.FontFamily("CenturyGothicPro");
                 this.GamePlusLabel.FontWeight = FontWeights.Normal;
 
-                this.GamePlusItmes_Border.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#343842"));
-                this.GamePlusItmesGrid.Background = new SolidColorBrush(Colors.Transparent);
-                this.GamePlusItmes_Border.CornerRadius = new CornerRadius(5, 5, 5, 5);
+                this.GamePlusItems_Border.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#343842"));
+                this.GamePlusItemsGrid.Background = new SolidColorBrush(Colors.Transparent);
+                this.GamePlusItems_Border.CornerRadius = new CornerRadius(5, 5, 5, 5);
 
                 this.GVGrid1.Visibility = Visibility.Hidden;
                 this.GVGrid2.Visibility = Visibility.Hidden;
