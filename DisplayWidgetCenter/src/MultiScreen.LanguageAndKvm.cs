@@ -601,7 +601,7 @@ namespace DisplayWidgetCenter
                     // Worst case is 3 writes, each followed by up to 3 read-backs. That is 9
                     // sleeps of KVMReadBackIntervalMs, plus the reads in
                     // SyncProArtKVMUIFromFirmware.
-                    for (int attempt = 1; attempt <= 3; attempt++)
+                    for (int attempt = 1; attempt <= KVMWriteMaxAttempts; attempt++)
                     {
                         // A newer selection was made: stop writing/verifying this (superseded) value
                         if (sequence != Volatile.Read(ref kvmWriteSequence))
@@ -613,9 +613,9 @@ namespace DisplayWidgetCenter
                         // The return value is only logged. Success is decided by the read-back
                         // alone.
                         bool setSuccess = vcpAPI.SetKVMMode(monitor, expected);
-                        Log.Information("[DisplayWidgetCenter::WriteAndVerifyProArtKVM] Write 0xF3. Monitor: {Monitor}, Attempt: {Attempt}/{MaxAttempts}, Value: 0x{Value:X4}, Success: {Success}", monitor, attempt, 3, expected, setSuccess);
+                        Log.Information("[DisplayWidgetCenter::WriteAndVerifyProArtKVM] Write 0xF3. Monitor: {Monitor}, Attempt: {Attempt}/{MaxAttempts}, Value: 0x{Value:X4}, Success: {Success}", monitor, attempt, KVMWriteMaxAttempts, expected, setSuccess);
 
-                        for (int read = 1; read <= 3; read++)
+                        for (int read = 1; read <= KVMReadBackMaxReads; read++)
                         {
                             Thread.Sleep(KVMReadBackIntervalMs);
                             uint actual = 0u, maxValue = 0u;
@@ -630,7 +630,7 @@ namespace DisplayWidgetCenter
                             }
                         }
 
-                        Log.Warning("[DisplayWidgetCenter::WriteAndVerifyProArtKVM] Read-back does not match after write. Monitor: {Monitor}, Attempt: {Attempt}/{MaxAttempts}, Expected: 0x{Expected:X4}", monitor, attempt, 3, expected);
+                        Log.Warning("[DisplayWidgetCenter::WriteAndVerifyProArtKVM] Read-back does not match after write. Monitor: {Monitor}, Attempt: {Attempt}/{MaxAttempts}, Expected: 0x{Expected:X4}", monitor, attempt, KVMWriteMaxAttempts, expected);
                     }
 
                     // The monitor dropped our write. Pull its real firmware state into the
@@ -665,7 +665,7 @@ namespace DisplayWidgetCenter
                 if (readSuccess) break;
             }
 
-            Log.Warning("[DisplayWidgetCenter::SyncProArtKVMUIFromFirmware] 0xF3 write was not applied after {MaxAttempts} attempts. Monitor: {Monitor}, Expected: 0x{Expected:X4}, ReadSuccess: {ReadSuccess}, Actual: 0x{Actual:X4}, Max: 0x{Max:X4}", 3, monitor, expected, readSuccess, actual, maxValue);
+            Log.Warning("[DisplayWidgetCenter::SyncProArtKVMUIFromFirmware] 0xF3 write was not applied after {MaxAttempts} attempts. Monitor: {Monitor}, Expected: 0x{Expected:X4}, ReadSuccess: {ReadSuccess}, Actual: 0x{Actual:X4}, Max: 0x{Max:X4}", KVMWriteMaxAttempts, monitor, expected, readSuccess, actual, maxValue);
 
             // Without a reading, the dropdowns keep showing the value the monitor did not accept.
             if (!readSuccess)
