@@ -163,7 +163,7 @@ namespace DisplayWidgetCenter
         {
             IntPtr handle = new WindowInteropHelper(this).Handle;
             Screen nowScreen = System.Windows.Forms.Screen.FromHandle(handle);
-            double IScreenHeight = 0;
+            double screenHeight = 0;
 
             using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(handle))
             {
@@ -172,24 +172,24 @@ namespace DisplayWidgetCenter
                 double sizeRateX = (double)g.DpiX / DpiPercent;
                 double sizeRateY = (double)g.DpiY / DpiPercent;
 
-                IScreenHeight = nowScreen.WorkingArea.Height / sizeRateY;
-                double IScreenWidth = nowScreen.WorkingArea.Width / sizeRateX;
+                screenHeight = nowScreen.WorkingArea.Height / sizeRateY;
+                double screenWidth = nowScreen.WorkingArea.Width / sizeRateX;
 
-                double IscreenX = nowScreen.WorkingArea.Left / sizeRateX;
-                double IscreenY = nowScreen.WorkingArea.Top / sizeRateY;
+                double screenX = nowScreen.WorkingArea.Left / sizeRateX;
+                double screenY = nowScreen.WorkingArea.Top / sizeRateY;
 
-                this.Left = IscreenX;
-                this.Top = IscreenY;
+                this.Left = screenX;
+                this.Top = screenY;
 
-                this.Height = IScreenHeight;
-                this.Width = IScreenWidth;
+                this.Height = screenHeight;
+                this.Width = screenWidth;
 
-                GridBackground.Height = IScreenHeight;
-                GridBackground.Width = IScreenWidth;
+                GridBackground.Height = screenHeight;
+                GridBackground.Width = screenWidth;
  
             }
 
-            return IScreenHeight;
+            return screenHeight;
         }
 
         /// <summary>
