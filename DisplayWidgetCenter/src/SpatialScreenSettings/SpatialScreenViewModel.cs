@@ -48,7 +48,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             ScreenLevelingZ,
             IPDAdjustment,
             SpatialLock,
-            SpacialAnchor,
+            SpatialAnchor,
             Stabilizer,
             AutoTransparancy,
             ScreenCenter,
