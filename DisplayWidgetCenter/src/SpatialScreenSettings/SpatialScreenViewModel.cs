@@ -50,7 +50,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             SpatialLock,
             SpatialAnchor,
             Stabilizer,
-            AutoTransparancy,
+            AutoTransparency,
             ScreenCenter,
             InstantTransparent,
             ThreeDMode,
