@@ -1743,9 +1743,9 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                     }
 
                     // Read after the verify step and shown as, for example, "55 inch".
-                    var SimulatedScreenSizevalueInfo = await AirVisionDeviceManager.Instance.GetValueCMD(AirVisionVCPCode.SimulatedScreenSize);
-                    double simulatedSScreenSizew = Convert.ToDouble(SimulatedScreenSizevalueInfo.CurrentValue);
-                    ScreenSimSizeValue = simulatedSScreenSizew.ToString() + " inch";
+                    var simulatedScreenSizeValueInfo = await AirVisionDeviceManager.Instance.GetValueCMD(AirVisionVCPCode.SimulatedScreenSize);
+                    double simulatedScreenSize = Convert.ToDouble(simulatedScreenSizeValueInfo.CurrentValue);
+                    ScreenSimSizeValue = simulatedScreenSize.ToString() + " inch";
                     isValueChanged = false;
                     IsScreenSimSizeVisiable = true;
                 }
