@@ -628,11 +628,11 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             }
         }
 
-        private bool _isScreenSimSizeVisiable;
-        public bool IsScreenSimSizeVisiable
+        private bool _isScreenSimSizeVisible;
+        public bool IsScreenSimSizeVisible
         {
-            get { return _isScreenSimSizeVisiable; }
-            set { SetProperty(ref _isScreenSimSizeVisiable, value); }
+            get { return _isScreenSimSizeVisible; }
+            set { SetProperty(ref _isScreenSimSizeVisible, value); }
         }
 
         private bool _screenDistanceEnabled = true;
@@ -1725,7 +1725,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
         /// </summary>
         private async void ScreenSize_OnMouseDown(MouseEventArgs e)
         {
-            IsScreenSimSizeVisiable = false;
+            IsScreenSimSizeVisible = false;
         }
 
         private async void ScreenSize_OnMouseUp(MouseEventArgs e)
@@ -1747,7 +1747,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                     double simulatedScreenSize = Convert.ToDouble(simulatedScreenSizeValueInfo.CurrentValue);
                     ScreenSimSizeValue = simulatedScreenSize.ToString() + " inch";
                     isValueChanged = false;
-                    IsScreenSimSizeVisiable = true;
+                    IsScreenSimSizeVisible = true;
                 }
                 catch (Exception ex)
                 {
@@ -2896,7 +2896,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 }
                 double simulateValue = Convert.ToDouble(infoSimulate.CurrentValue);
                 ScreenSimSizeValue = simulateValue.ToString() + " inch";
-                IsScreenSimSizeVisiable = true;
+                IsScreenSimSizeVisible = true;
             }
         }
 
