@@ -338,16 +338,16 @@ namespace DisplayWidgetCenter
             SendCommandMessageToIPC(type, value, item);
         }
 
-        public void ReturnGetVCPError(uint erroeCode, string item)
+        public void ReturnGetVCPError(uint errorCode, string item)
         {
             MonitorCommandType type = MonitorCommandType.Error;
             // Code 1 is reported as "notsupport" and code 2 as "vcperror". Any other code sends no
             // reply.
-            if (erroeCode == 1)
+            if (errorCode == 1)
             {
                 SendCommandMessageToIPC(type, "notsupport", item);
             }
-            else if (erroeCode == 2)
+            else if (errorCode == 2)
             {
                 SendCommandMessageToIPC(type, "vcperror", item);
             }
@@ -359,16 +359,16 @@ namespace DisplayWidgetCenter
             SendCommandMessageToIPC(type, "success", item);
         }
 
-        public void ReturnSetVCPError(uint erroeCode, string item)
+        public void ReturnSetVCPError(uint errorCode, string item)
         {
             // Same mapping as for get errors: 1 is "notsupport", 2 is "vcperror", and other codes
             // send nothing.
             MonitorCommandType type = MonitorCommandType.Error;
-            if (erroeCode == 1)
+            if (errorCode == 1)
             {
                 SendCommandMessageToIPC(type, "notsupport", item);
             }
-            else if (erroeCode == 2)
+            else if (errorCode == 2)
             {
                 SendCommandMessageToIPC(type, "vcperror", item);
             }
