@@ -470,9 +470,9 @@ namespace DisplayWidgetCenter
             }
         }
 
-        private void SendUserMessageToIPC(string messsage, string receiver = "AIAgent")
+        private void SendUserMessageToIPC(string message, string receiver = "AIAgent")
         {
-            aIAdvisorIPCManager.SendUserMessage(messsage, receiver);
+            aIAdvisorIPCManager.SendUserMessage(message, receiver);
         }
 
         private void SendEventToIPC(EventMessageType type, EventName name, string data)
