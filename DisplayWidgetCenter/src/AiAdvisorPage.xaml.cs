@@ -67,7 +67,7 @@ namespace DisplayWidgetCenter
             // events.
             AiBubble = mainWindow.AIBubbleWindowInstance;
 
-            AiBubble.EnterPressed += new AIBubbleWindow.EnterPressedEventHandler(AiBubbleWidowOnEnterPressed);
+            AiBubble.EnterPressed += new AIBubbleWindow.EnterPressedEventHandler(AiBubbleWindowOnEnterPressed);
             AiBubble.MouseReleased += new AIBubbleWindow.MouseReleasedEventHandler(AiBubble_MouseReleased);
             AiBubble.ButtonClicked += new AIBubbleWindow.ButtonClickedEventHandler(AiBubble_OnButtonClicked);
 
@@ -288,7 +288,7 @@ namespace DisplayWidgetCenter
             SendMonitorConfigToIPC();
         }
 
-        private void AiBubbleWidowOnEnterPressed(string text)
+        private void AiBubbleWindowOnEnterPressed(string text)
         {
             SendUserMessageToIPC(text);
             // Marks the bubble busy until a reply or idle state arrives.
