@@ -210,23 +210,23 @@ namespace DisplayWidgetCenter
             catch { }
         }
 
-        public void SetCaptureMonitorIndex(int index, string fulldDeviceName)
+        public void SetCaptureMonitorIndex(int index, string fullDeviceName)
         {
             captureMonitorIndex = index;
-            captureMonitorName = GetCaptureMonitorName(fulldDeviceName);
+            captureMonitorName = GetCaptureMonitorName(fullDeviceName);
         }
 
         /// <summary>
         /// Returns the first "DISPLAY" plus digits in the name, for example \\.\DISPLAY2 gives
         /// DISPLAY2. No match or a null input gives an empty string.
         /// </summary>
-        private string GetCaptureMonitorName(string fulldDeviceName)
+        private string GetCaptureMonitorName(string fullDeviceName)
         {
             try
             {
                 string pattern = @"DISPLAY\d+";
                 Regex regex = new Regex(pattern);
-                Match lastMatch = regex.Match(fulldDeviceName);
+                Match lastMatch = regex.Match(fullDeviceName);
                 if (lastMatch.Success)
                 {
                     string findMatch = lastMatch.Value;
