@@ -41,7 +41,7 @@ namespace DisplayWidgetCenter
         private bool isShowOpacity = true;
 
         private bool isMaskShow = false;
-        private bool isInitialed = false;
+        private bool isInitialized = false;
         private bool isSetDefault = false;
         private bool isSyncScenery = false;
         private double confidenceValue = 0.0;
@@ -79,7 +79,7 @@ namespace DisplayWidgetCenter
 
             // Set last so the opacity handler ignores events raised while the window is being
             // built.
-            isInitialed = true;
+            isInitialized = true;
         }
 
         /// <summary>
@@ -931,8 +931,8 @@ namespace DisplayWidgetCenter
         private void Opacity_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             // The slider's XAML value can raise this during InitializeComponent, before the
-            // constructor sets isInitialed, and that call must not touch Opacity.
-            if (isInitialed == false)
+            // constructor sets isInitialized, and that call must not touch Opacity.
+            if (isInitialized == false)
             {
                 return;
             }
