@@ -50,7 +50,7 @@ namespace DisplayWidgetCenter
         private string previousModelName = "";
         private IntPtr targetHandle = IntPtr.Zero;
 
-        private bool isWelComeString = true;
+        private bool isWelcomeString = true;
         private string aiVisualMode = "";
 
         private bool isWindowIdle = false;
@@ -325,8 +325,8 @@ namespace DisplayWidgetCenter
         public void SetImageToInitial()
         {
             // This touches controls without the dispatcher, so it must be called on the UI thread.
-            // Resetting isWelComeString sends the next response to AIDialogBorder.
-            isWelComeString = true;
+            // Resetting isWelcomeString sends the next response to AIDialogBorder.
+            isWelcomeString = true;
             isUserInputShow = false;
             isWaitForAgentReply = false;
 
@@ -1097,7 +1097,7 @@ namespace DisplayWidgetCenter
                 }
 
                 //Processing welcome string and Response Message
-                if (isWelComeString)
+                if (isWelcomeString)
                 {
                     AIDialogTextBlock.Text = "";
                     UserMessageBlock2.Text = "";
@@ -1109,7 +1109,7 @@ namespace DisplayWidgetCenter
 
                     AIDialogTextBlock.Text = text;
                     ResetAgentMessageHeightByMessageLength(text);
-                    isWelComeString = false;
+                    isWelcomeString = false;
                 }
 
                 WinForms.Screen screen = WinForms.Screen.FromHandle(WindowHandle);
