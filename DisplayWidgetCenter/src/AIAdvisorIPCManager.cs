@@ -47,7 +47,7 @@ namespace DisplayWidgetCenter
         public bool IsTrustedConnectionState { get; private set; } = false;
         
 
-        Thread? MHthread;
+        Thread? ipcThread;
         private static string svcAppPath = string.Empty;
         private int _connectedCount;
 
@@ -219,7 +219,7 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                if (MHthread != null) MHthread.Abort();
+                if (ipcThread != null) ipcThread.Abort();
                 AIAgentTerminate();
                 Log.Information($"[DisplayWidgetCenter::AiAdvisorClose] IPC Thread Stop !!");
             }
