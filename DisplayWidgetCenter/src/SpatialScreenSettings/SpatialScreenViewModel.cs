@@ -658,7 +658,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                     screenDistancePreValue = (uint)ScreenDistanceValue;
                     SetScreenDistance((uint)ScreenDistanceValue);
                     // The device value is in tenths: 25 shows "2.5".
-                    ScreenDistanceString = Convert.ToString((double)(ScreenDistanceValue / 10.0));
+                    ScreenDistanceString = Convert.ToString(ScreenDistanceValue / 10.0);
                 }
             }
         }
@@ -2909,7 +2909,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 screenDistancePreValue = (uint)ScreenDistanceValue;
                 // Replaces the device max read above with the fixed range.
                 UpdateScreenDistanceRange();
-                ScreenDistanceString = Convert.ToString((double)(ScreenDistanceValue / 10.0));
+                ScreenDistanceString = Convert.ToString(ScreenDistanceValue / 10.0);
             }
         }
 
