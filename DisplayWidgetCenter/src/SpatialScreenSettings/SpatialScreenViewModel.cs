@@ -933,25 +933,25 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             }
         }
 
-        private bool _autoTransparancyEnabled = true;
-        public bool AutoTransparancyEnabled
+        private bool _autoTransparencyEnabled = true;
+        public bool AutoTransparencyEnabled
         {
-            get { return _autoTransparancyEnabled; }
-            set { SetProperty(ref _autoTransparancyEnabled, value); }
+            get { return _autoTransparencyEnabled; }
+            set { SetProperty(ref _autoTransparencyEnabled, value); }
         }
 
-        private bool _autoTransparancyChecked;
-        public bool AutoTransparancyChecked
+        private bool _autoTransparencyChecked;
+        public bool AutoTransparencyChecked
         {
-            get { return _autoTransparancyChecked; }
+            get { return _autoTransparencyChecked; }
             set
             {
-                if (SetProperty(ref _autoTransparancyChecked, value))
+                if (SetProperty(ref _autoTransparencyChecked, value))
                 {
                     if ((_isInitializing == true) || (_isInteractiveBehavior == true))
                         return;
 
-                    SetAutoTransparancy(AutoTransparancyChecked);
+                    SetAutoTransparency(AutoTransparencyChecked);
                 }
             }
         }
@@ -2465,7 +2465,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                                                     CloudEventName.CloudEventModelName, "Stabilizer", "OFF", "");
         }
 
-        private void SetAutoTransparancy(bool enabled)
+        private void SetAutoTransparency(bool enabled)
         {
             uint Cfg = 0;
             if (enabled == true) Cfg = 0x0001;
@@ -3021,7 +3021,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
                 }
 
                 InstantTransparentChecked = (((toggleValue >> 4) & 0x0001) == 0x0001);
-                AutoTransparancyChecked = (((toggleValue >> 5) & 0x0001) == 0x0001);
+                AutoTransparencyChecked = (((toggleValue >> 5) & 0x0001) == 0x0001);
                 OverclockingChecked = (((toggleValue >> 6) & 0x0001) == 0x0001);
 
                 StabilizerChecked = (((toggleValue >> 7) & 0x0001) == 0x0001);
