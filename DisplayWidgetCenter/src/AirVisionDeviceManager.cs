@@ -288,8 +288,7 @@ namespace DisplayWidgetCenter
                 throw new InvalidOperationException("Device is not connected or protocol not active.");
             }
 
-            var flag = await _currentProtocol.GetToggleValue(parameter, item);
-            return flag;
+            return await _currentProtocol.GetToggleValue(parameter, item);
         }
 
         public async Task SetToggleValueCMD(AirVisionVCPCode parameter, VCPAPI.ToggleSettings2 item, object value)
