@@ -3385,7 +3385,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
             }
         }
 
-        private void ExampleforGenericFileUpdater()
+        private void ExampleForGenericFileUpdater()
         {
             var updater1 = new GenericFileUpdater(
                 "DisplayWidgetCenterSetup.exe",
