@@ -3861,19 +3861,19 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             int displayId = primaryScreen.DisplayId + 1;
             // Integer division applies here. For a 16:9 primary, (16 + 16) / 2 = 16, so the sides
             // sit at X 51 and 83 around 67. For 21:9, (21 + 16) / 2 = 18, giving 49 and 85.
-            int rightX = 67 + (primaryScreen.RatioWidth + 16) / 2;
-            int leftX = 67 - ((primaryScreen.RatioWidth + 16) / 2);
+            int rightX = WorkMainAnchorX + (primaryScreen.RatioWidth + 16) / 2;
+            int leftX = WorkMainAnchorX - ((primaryScreen.RatioWidth + 16) / 2);
 
             List<VirtualScreenLayoutEntry> displays = new List<VirtualScreenLayoutEntry>();
             // In pixels the left side ends at the primary's left edge (Left - 1920), and the right
             // side starts at its right edge (Left + HRes). Both share the primary's Top.
-            displays.Add(primaryScreen.ToPhysicalDisplay(67, 27));
+            displays.Add(primaryScreen.ToPhysicalDisplay(WorkMainAnchorX, WorkMainAnchorY));
 
             // WorkMode sides are fixed at 1920x1080.
             displays.Add(CreateSyntheticDisplay(
                 16,
                 9,
-                leftX, 27,
+                leftX, WorkMainAnchorY,
                 primaryScreen.Left - Synthetic16v9Width,
                 primaryScreen.Top,
                 Synthetic16v9Width,
@@ -3883,7 +3883,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             displays.Add(CreateSyntheticDisplay(
                 16,
                 9,
-                rightX, 27,
+                rightX, WorkMainAnchorY,
                 primaryScreen.Left + primaryScreen.HRes,
                 primaryScreen.Top,
                 Synthetic16v9Width,
@@ -3969,14 +3969,14 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             int displayIdCounter = primaryScreen.DisplayId + 1;
 
             // The synthetic screen keeps the top row; the primary screen is placed below it.
-            int mainScreenCanvasY = 27;
+            int mainScreenCanvasY = GameTopAnchorY;
 
             int syntheticHeight = syntheticRatioH;
             // With a 16:9 primary and any 9-high synthetic this gives 27 + (9 + 9 + 1) / 2 = 36.
             // With a 16:10 primary it gives 27 + (9 + 10 + 1) / 2 = 37.
             int desiredCanvasY = mainScreenCanvasY + (syntheticHeight + primaryScreen.RatioHeight + 1) / 2;
 
-            int mainScreenLogicalX = 67;
+            int mainScreenLogicalX = GameMainAnchorX;
             int syntheticLogicalX = mainScreenLogicalX;
 
             // The synthetic screen is centred over the primary in pixels. A 1920-wide primary
