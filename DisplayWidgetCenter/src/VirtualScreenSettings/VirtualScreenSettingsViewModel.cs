@@ -429,13 +429,13 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
         /// lands at (43 - 27) * 15 = 240.
         /// </summary>
         internal static double ToCustomCanvasLeft(double logicalLeft) =>
-            (logicalLeft - 27d) * MainScreenPixelsPerRatioUnit;
+            (logicalLeft - CustomLayoutGeometry.GridLeft) * MainScreenPixelsPerRatioUnit;
 
         /// <summary>
         /// A logical top of 12.5 lands at canvas 0, and 20 lands at (20 - 12.5) * 15 = 112.5.
         /// </summary>
         internal static double ToCustomCanvasTop(double logicalTop) =>
-            (logicalTop - 12.5d) * MainScreenPixelsPerRatioUnit;
+            (logicalTop - CustomLayoutGeometry.GridTop) * MainScreenPixelsPerRatioUnit;
 
         private void EnsureCustomAnchorRatioResolved()
         {
@@ -3020,7 +3020,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             // The out value is preset so that it is defined on every early return; callers use it
             // only when true is returned. The widget is a fixed 16 by 7.5 logical units. Only
             // screens count as occupied, since a mode holds at most one widget.
-            placement = new CustomLayoutCenter(67d, 27.5d);
+            placement = new CustomLayoutCenter(CustomLayoutGeometry.LayoutCenterX, CustomLayoutGeometry.LayoutCenterY);
             ObservableCollection<CustomLayoutScreenItem> screens = GetCustomScreensForMode(NormalizeCustomMode(mode));
             if (screens == null || (host != null && !screens.Contains(host)))
             {
@@ -3071,12 +3071,12 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             CustomLayoutScreenItem host, CustomLayoutSide side, string ratio, out CustomLayoutCenter placement)
         {
             placement = new CustomLayoutCenter(
-                67d,
-                27.5d);
+                CustomLayoutGeometry.LayoutCenterX,
+                CustomLayoutGeometry.LayoutCenterY);
             ObservableCollection<CustomLayoutScreenItem> targetScreens = GetCustomScreensForMode(NormalizeCustomMode(mode));
             // Each custom mode holds at most four extra screens. At four, every side and ratio
             // probe fails, and the add options report nothing available.
-            if (targetScreens == null || targetScreens.Count >= 4)
+            if (targetScreens == null || targetScreens.Count >= CustomLayoutGeometry.MaxVirtualScreens)
             {
                 return false;
             }
@@ -3831,7 +3831,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
                 CustomLayoutPixelProjector.Project(primaryScreen, geometry);
 
             List<VirtualScreenLayoutEntry> displays = new List<VirtualScreenLayoutEntry>();
-            displays.Add(primaryScreen.ToPhysicalDisplay(67d, 27.5d));
+            displays.Add(primaryScreen.ToPhysicalDisplay(CustomLayoutGeometry.LayoutCenterX, CustomLayoutGeometry.LayoutCenterY));
 
             // The primary screen is always the first entry. Synthetic displays take ids counting
             // up from the primary's id plus one, for example 2, 3 and 4 after DISPLAY1.
