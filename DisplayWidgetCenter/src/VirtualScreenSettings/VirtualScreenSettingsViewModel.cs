@@ -282,13 +282,13 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             SaveGameModeRatio();
         }
 
-        private int _mainScreenVisualWidth = 240;
-        private int _mainScreenVisualHeight = 135;
+        private int _mainScreenVisualWidth = MainScreenDefaultVisualWidth;
+        private int _mainScreenVisualHeight = MainScreenDefaultVisualHeight;
         private int _mainScreenCanvasLeft = 364;
         private int _mainScreenCanvasTop = 144;
         private int _gameScreen2VisualWidth = 480;
         private int _gameScreen2CanvasLeft = 244;
-        private int _gameMainScreenCanvasTop = 254;
+        private int _gameMainScreenCanvasTop = GameModeMainScreenCanvasTop;
         private int _customAnchorRatioWidth = 16;
         private int _customAnchorRatioHeight = 9;
         private bool _isCustomAnchorRatioResolved;
