@@ -76,12 +76,12 @@ namespace DisplayWidgetCenter
             // keeps running.
             try
             {
-                Process[] pname = Process.GetProcessesByName("AIEngine");
-                if( pname.Length == 0 ){
+                Process[] aiEngineProcesses = Process.GetProcessesByName("AIEngine");
+                if( aiEngineProcesses.Length == 0 ){
                     Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] No AiEngie Process Exist");
                 } else {
                     Log.Information("[DisplayWidgetCenter::KillAiEngineProcess] Kill AiEngie Process !!");
-                    pname[0].Kill();
+                    aiEngineProcesses[0].Kill();
                 }
             }
             catch (Exception e)
