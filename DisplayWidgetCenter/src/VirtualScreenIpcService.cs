@@ -516,8 +516,8 @@ namespace DisplayWidgetCenter
         {
             try
             {
-                Process[] runningXRealSDKPro = Process.GetProcessesByName("XRealSDK");
-                foreach (Process process in runningXRealSDKPro)
+                Process[] runningXRealSDKProcesses = Process.GetProcessesByName("XRealSDK");
+                foreach (Process process in runningXRealSDKProcesses)
                 {
                     process.Kill();
                 }
