@@ -1292,10 +1292,10 @@ namespace DisplayWidgetCenter
                 }
 
                 var directClient = new AirVisionTCPIPProtocol();
-                var getfwInfo = await directClient.GetValueAsync(AirVisionVCPCode.GetVCPVersion);
+                var fwVersionInfo = await directClient.GetValueAsync(AirVisionVCPCode.GetVCPVersion);
                 // A missing `MaxValue` gives an empty string. `SdkFwVersion` stays null until a
                 // check gets this far.
-                SdkFwVersion = getfwInfo.MaxValue?.ToString() ?? string.Empty;
+                SdkFwVersion = fwVersionInfo.MaxValue?.ToString() ?? string.Empty;
                 Serilog.Log.Information("[R1DeviceManager] CheckSdkFwVersionOnceAsync: direct-SDK R1 FWVersion={FwVersion}", SdkFwVersion);
             }
             catch (Exception ex)
