@@ -1927,8 +1927,8 @@ namespace DisplayWidgetCenter
                 return GetToggleSettingsItem(hMonitor, 0xFD, ToggleSettings2.ASCR, ref statusValue);
             else
             {
-                uint maxVAlue = 0;
-                return GetVCPFeatureInternal(hMonitor, 0xE1, ref statusValue, ref maxVAlue);
+                uint maxValue = 0;
+                return GetVCPFeatureInternal(hMonitor, 0xE1, ref statusValue, ref maxValue);
             }
         }
 
