@@ -769,7 +769,7 @@ namespace DisplayWidgetCenter
                         // shares the same DeviceIndex.
                         deviceRotateInfo.DeviceFriendName = deviceCount + "." + modelName;
                         deviceRotateInfo.SeriesNumber = serialNumber;
-                        deviceRotateInfo.DeviceIndex = (int)screenIndex;
+                        deviceRotateInfo.DeviceIndex = screenIndex;
                         PresentMonitor.RotateList.Add(deviceRotateInfo);
                     }
 
@@ -1117,7 +1117,7 @@ namespace DisplayWidgetCenter
                             }
                             deviceRotateInfo.DeviceFriendName = deviceCount + "." + tempEdidModelName;
                             deviceRotateInfo.SeriesNumber = serialNumber;
-                            deviceRotateInfo.DeviceIndex = (int)screenIndex;
+                            deviceRotateInfo.DeviceIndex = screenIndex;
                             PresentMonitor.RotateList.Add(deviceRotateInfo);
                         }
                     }
