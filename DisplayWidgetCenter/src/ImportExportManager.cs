@@ -470,7 +470,7 @@ namespace DisplayWidgetCenter
                     // Ace: 依偏移量調整 R/G/B Gain
                     if (!shouldSkip && productLine == ProductLine.Ace && (code == 0x16 || code == 0x18 || code == 0x1a))
                     {
-                        uint SlaveBytes = ((uint)value >> 8) & 0xFF;
+                        uint SlaveBytes = (value >> 8) & 0xFF;
                         if (SlaveBytes != 0)
                         {
                             int offset = ((int)value & 0xFF) - (int)SlaveBytes;
@@ -494,8 +494,8 @@ namespace DisplayWidgetCenter
                         if (VCPAPI.IsSplitByteVCPCode(code))
                         {
                             vcpWritten = true;
-                            uint SlaveBytes = ((uint)value >> 8) & 0xFF;
-                            uint MasterBytes = (uint)value & 0xFF;
+                            uint SlaveBytes = (value >> 8) & 0xFF;
+                            uint MasterBytes = value & 0xFF;
                             
                             if (SlaveBytes != 0)
                             {
@@ -554,7 +554,7 @@ namespace DisplayWidgetCenter
                     else if (vcpWritten)
                     {
                         bool isSplitByteCode = VCPAPI.IsSplitByteVCPCode(code);
-                        uint splitBytePhysical = ((uint)value >> 8) & 0xFF;
+                        uint splitBytePhysical = (value >> 8) & 0xFF;
                         // Split-byte codes compare only the byte that was written. A stored 0x1E28
                         // gives mask 0xFF00 and compares 0x1E00; a stored 0x0028 gives mask 0x00FF
                         // and compares 0x28. All other codes must match in full.
