@@ -1514,18 +1514,18 @@ namespace DisplayWidgetCenter
               if (this._isPromptingRegistration) { global::Serilog.Log.Information("[DisplayWidgetCenter::PromptUserForProductRegistration] OneProduct delegate skipped (already prompting)."); return; }
               // Any older prompt is closed as Cancel first.
               if (this.registerWindow != null){this.registerWindow.Result=OkCancelWindow.ButtonId.Cancel;this.registerWindow.Close();}
-              string title = (string)DeviceStatus.DeviceLanguageDictionary[(object)"RegisterTip_String"];
-              string confirm = (string)DeviceStatus.DeviceLanguageDictionary[(object)"Confirm_String"];
+              string title = (string)DeviceStatus.DeviceLanguageDictionary["RegisterTip_String"];
+              string confirm = (string)DeviceStatus.DeviceLanguageDictionary["Confirm_String"];
               // Precondition: UnregisteredProductList has an entry whenever
               // IsProductNeedRegistration is true; index 0 is the product offered.
-              string modelName = $"{(string)DeviceStatus.DeviceLanguageDictionary[(object)"ShowModelName_String"]} {DisplayManager.UnregisteredProductList[0].Product.model}";
-              string serialNumber = $"{(string)DeviceStatus.DeviceLanguageDictionary[(object)"ShowSerialNumber_String"]} {DisplayManager.UnregisteredProductList[0].Product.serial_no}";
-              string askForRegisterword = (string)DeviceStatus.DeviceLanguageDictionary[(object)"AskForRegProduct_String"];
+              string modelName = $"{(string)DeviceStatus.DeviceLanguageDictionary["ShowModelName_String"]} {DisplayManager.UnregisteredProductList[0].Product.model}";
+              string serialNumber = $"{(string)DeviceStatus.DeviceLanguageDictionary["ShowSerialNumber_String"]} {DisplayManager.UnregisteredProductList[0].Product.serial_no}";
+              string askForRegisterword = (string)DeviceStatus.DeviceLanguageDictionary["AskForRegProduct_String"];
               string message = $"{modelName}\n{serialNumber}\n\n{askForRegisterword}";
               this.registerWindow=new OkCancelWindow(this.Height,this.Width,OkCancelWindow.WindowId.RegisterWindow,title,message,false,30);
               if(Utils.IsMainWindowPositionValid()){this.registerWindow.WindowStartupLocation=WindowStartupLocation.CenterOwner;this.registerWindow.Owner=Application.Current.MainWindow;}
               else{this.registerWindow.WindowStartupLocation=WindowStartupLocation.CenterScreen;}
-              this.registerWindow.ButtonOk.Content=(object)confirm;
+              this.registerWindow.ButtonOk.Content=confirm;
               // Set only after the window is built, and cleared in the finally once the window
               // closes. A new prompt can therefore open while this one's registration is still
               // running.
@@ -1594,12 +1594,12 @@ namespace DisplayWidgetCenter
               foreach (ProductViewModel unregisteredProduct in DisplayManager.UnregisteredProductList)
                 str2=$"{str2}{unregisteredProduct.Product.model}({unregisteredProduct.Product.serial_no}), ";
               string str3=$"You device: {str2} have not registered yet, do you want to register them?";
-              string str4=(string)DeviceStatus.DeviceLanguageDictionary[(object)"RegisterTip_String"];
-              string str5=(string)DeviceStatus.DeviceLanguageDictionary[(object)"Confirm_String"];
+              string str4=(string)DeviceStatus.DeviceLanguageDictionary["RegisterTip_String"];
+              string str5=(string)DeviceStatus.DeviceLanguageDictionary["Confirm_String"];
               this.registerWindow=new OkCancelWindow(this.Height,this.Width,OkCancelWindow.WindowId.MultipleRegisterWindow,str4,str3,false,0);
               if(Utils.IsMainWindowPositionValid()){this.registerWindow.WindowStartupLocation=WindowStartupLocation.CenterOwner;this.registerWindow.Owner=Application.Current.MainWindow;}
               else{this.registerWindow.WindowStartupLocation=WindowStartupLocation.CenterScreen;}
-              this.registerWindow.ButtonOk.Content=(object)str5;
+              this.registerWindow.ButtonOk.Content=str5;
               this._isPromptingRegistration=true;
               TaskCompletionSource<bool> _tcs=new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
               this.registerWindow.Closed+=delegate(object? s,EventArgs e){_tcs.TrySetResult(true);};
