@@ -15,7 +15,7 @@ namespace DisplayWidgetCenter
 {
     public class PriviToPowerSavingManager
     {
-        private IntPtr intptr;
+        private IntPtr hMonitor;
         private string modelName;
         private bool isSetTimer = false;
         private bool isFirstEnableCounter = false;
@@ -206,7 +206,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         public void SyncDisplayIntptr(IntPtr ptr, string model)
         {
-            intptr = ptr;
+            hMonitor = ptr;
             modelName = model;
         }
 
@@ -714,7 +714,7 @@ namespace DisplayWidgetCenter
                     Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                 }
 
-                if (vcpAPI.GetBrightness(intptr, ref currentValue, ref maximumValue))
+                if (vcpAPI.GetBrightness(hMonitor, ref currentValue, ref maximumValue))
                 {
                     Log.Information("[DisplayWidgetCenter::CheckForegroundWindowStatus] Get Brightness : " + currentValue);
                     break;
@@ -735,7 +735,7 @@ namespace DisplayWidgetCenter
                     Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                 }
 
-                if (vcpAPI.SetBrightness(intptr, value))
+                if (vcpAPI.SetBrightness(hMonitor, value))
                 {
                     break;
                 }
@@ -786,7 +786,7 @@ namespace DisplayWidgetCenter
 
                     // The result of each write is not checked. The loop ends on the computed
                     // value, not on a reading.
-                    vcpAPI.SetBrightness(intptr, tempValue);
+                    vcpAPI.SetBrightness(hMonitor, tempValue);
 
                     currentNumber = tempValue;
 
@@ -972,7 +972,7 @@ namespace DisplayWidgetCenter
                     Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                 }
 
-                if (vcpAPI.GetPowerSaving(intptr, ref currentValue, ref maximumValue, DisplayVariables.IsNewVCP))
+                if (vcpAPI.GetPowerSaving(hMonitor, ref currentValue, ref maximumValue, DisplayVariables.IsNewVCP))
                 {
                     Log.Information("[DisplayWidgetCenter::GetPowerSavingStatus] Get Brightness : " + currentValue);
                     break;
@@ -984,7 +984,7 @@ namespace DisplayWidgetCenter
 
         private bool SetPowerSaving(uint value)
         {
-            return vcpAPI.SetPowerSaving(intptr, value, DisplayVariables.IsNewVCP);
+            return vcpAPI.SetPowerSaving(hMonitor, value, DisplayVariables.IsNewVCP);
         }
 
 
@@ -1000,7 +1000,7 @@ namespace DisplayWidgetCenter
                     Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                 }
 
-                if (vcpAPI.GetPowerDeliveryInput(intptr, ref currentValue, ref maximumValue))
+                if (vcpAPI.GetPowerDeliveryInput(hMonitor, ref currentValue, ref maximumValue))
                 {
                     Log.Information("[DisplayWidgetCenter::GetPowerDeliveryInStatus] Get Brightness : " + currentValue);
                     break;
@@ -1012,7 +1012,7 @@ namespace DisplayWidgetCenter
 
         private bool SetPowerDeliveryIn(uint value)
         {
-            return vcpAPI.SetPowerDeliveryInput(intptr, value);
+            return vcpAPI.SetPowerDeliveryInput(hMonitor, value);
         }
 
         private uint GetPowerDeliveryOutputStatus()
@@ -1027,7 +1027,7 @@ namespace DisplayWidgetCenter
                     Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                 }
 
-                if (vcpAPI.GetPowerDeliveryOutput(intptr, ref currentValue, ref maximumValue))
+                if (vcpAPI.GetPowerDeliveryOutput(hMonitor, ref currentValue, ref maximumValue))
                 {
                     Log.Information("[DisplayWidgetCenter::GetPowerDeliveryOutputStatus] Get Brightness : " + currentValue);
                     break;
@@ -1039,7 +1039,7 @@ namespace DisplayWidgetCenter
 
         private bool SetPowerDeliveryOutput(uint value)
         {
-            return vcpAPI.SetPowerDeliveryOutput(intptr, value);
+            return vcpAPI.SetPowerDeliveryOutput(hMonitor, value);
         }
 
         private uint GetPriviToBatteryLevel()
@@ -1054,7 +1054,7 @@ namespace DisplayWidgetCenter
                     Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                 }
 
-                if (vcpAPI.GetBatteryLevel(intptr, ref currentValue, ref maximumValue))
+                if (vcpAPI.GetBatteryLevel(hMonitor, ref currentValue, ref maximumValue))
                 {
                     Log.Debug("[DisplayWidgetCenter::GetPriviToBatteryLevel] Get Brightness : " + currentValue);
                     break;
@@ -1212,15 +1212,15 @@ namespace DisplayWidgetCenter
 
                     // The chosen entry is written first, then after 200 ms the input is set to 0.
                     // That 0 stays in place until a reading below 81 writes the backup back.
-                    vcpAPI.SetPowerDeliveryInput(intptr, optimizedPDInValue.Value);
+                    vcpAPI.SetPowerDeliveryInput(hMonitor, optimizedPDInValue.Value);
                     Thread.Sleep(200);
-                    vcpAPI.SetPowerDeliveryInput(intptr, 0);
+                    vcpAPI.SetPowerDeliveryInput(hMonitor, 0);
                     isExecutedOptimizedBatteryCharging = true;
                     Log.Information("[DisplayWidgetCenter::ActivateOptimizedBatteryCharging] OptimizedBatteryCharging ON, Battery: " + privitoBatteryLevel);
                 }
                 else if (!needToActivateOptimizedBatteryCharging && isExecutedOptimizedBatteryCharging)
                 {
-                    vcpAPI.SetPowerDeliveryInput(intptr, backupPowerDeliveryInSettings);
+                    vcpAPI.SetPowerDeliveryInput(hMonitor, backupPowerDeliveryInSettings);
                     isExecutedOptimizedBatteryCharging = false;
                     Log.Information("[DisplayWidgetCenter::ActivateOptimizedBatteryCharging] OptimizedBatteryCharging OFF");
                 }
@@ -1244,7 +1244,7 @@ namespace DisplayWidgetCenter
                     {
                         if (pdInSubKey.Count > 0)
                         {
-                            vcpAPI.SetPowerDeliveryInput(intptr, pdInSubKey[pdInSubKey.Count - 1]);
+                            vcpAPI.SetPowerDeliveryInput(hMonitor, pdInSubKey[pdInSubKey.Count - 1]);
                         }
                     }
 
@@ -1279,7 +1279,7 @@ namespace DisplayWidgetCenter
                         // of at least 1280 is used, else the second entry, else the only one.
                         if (DisplayVariables.IsSupportPriviToBatteryLevel)
                         {
-                            vcpAPI.SetPowerDeliveryInput(intptr, 0);
+                            vcpAPI.SetPowerDeliveryInput(hMonitor, 0);
                         }
                         else
                         {
@@ -1287,7 +1287,7 @@ namespace DisplayWidgetCenter
                             if (optimizedPDInValue.HasValue)
                             {
                                 Log.Information("[DisplayWidgetCenter::ActivateBalancedLaptopBattery] The cloest Watt > 5W for < 30%: " + optimizedPDInValue.Value);
-                                vcpAPI.SetPowerDeliveryInput(intptr, optimizedPDInValue.Value);
+                                vcpAPI.SetPowerDeliveryInput(hMonitor, optimizedPDInValue.Value);
                             }
                             else
                             {
@@ -1297,11 +1297,11 @@ namespace DisplayWidgetCenter
                                     if (pdInSubKey.Count >= 2)
                                     {
                                         
-                                        vcpAPI.SetPowerDeliveryInput(intptr, pdInSubKey[1]);
+                                        vcpAPI.SetPowerDeliveryInput(hMonitor, pdInSubKey[1]);
                                     }
                                     else
                                     {
-                                        vcpAPI.SetPowerDeliveryInput(intptr, pdInSubKey[0]);
+                                        vcpAPI.SetPowerDeliveryInput(hMonitor, pdInSubKey[0]);
                                     }
                                 }
                             }
@@ -1319,7 +1319,7 @@ namespace DisplayWidgetCenter
                             if (optimizedPDInValue.HasValue)
                             {
                                 Log.Information("[DisplayWidgetCenter::ActivateBalancedLaptopBattery] The cloest Watt for 30~50%: " + optimizedPDInValue.Value);
-                                vcpAPI.SetPowerDeliveryInput(intptr, optimizedPDInValue.Value);
+                                vcpAPI.SetPowerDeliveryInput(hMonitor, optimizedPDInValue.Value);
                             }
                             else
                             {
@@ -1328,7 +1328,7 @@ namespace DisplayWidgetCenter
                                 {
                                     if (pdInSubKey.Count >= 2)
                                     {
-                                        vcpAPI.SetPowerDeliveryInput(intptr, pdInSubKey[1]);
+                                        vcpAPI.SetPowerDeliveryInput(hMonitor, pdInSubKey[1]);
                                     }       
                                 }
                             }
@@ -1343,7 +1343,7 @@ namespace DisplayWidgetCenter
                         {
                             if (pdInSubKey.Count > 0)
                             {
-                                vcpAPI.SetPowerDeliveryInput(intptr, pdInSubKey[pdInSubKey.Count - 1]);
+                                vcpAPI.SetPowerDeliveryInput(hMonitor, pdInSubKey[pdInSubKey.Count - 1]);
                             }
                         }
 
@@ -1395,13 +1395,13 @@ namespace DisplayWidgetCenter
 
                 if (needToActivateStopPowerDelivery && !isExecutedStopPowerDelivery)
                 {
-                    vcpAPI.SetPowerDeliveryOutput(intptr, 0);
+                    vcpAPI.SetPowerDeliveryOutput(hMonitor, 0);
                     isExecutedStopPowerDelivery = true;
                     Log.Information("[DisplayWidgetCenter::ActivateStopPowerDelivery] StopPowerDelivery ON, Battery: " + privitoBatteryLevel);
                 }
                 else if (!needToActivateStopPowerDelivery && isExecutedStopPowerDelivery)
                 {
-                    vcpAPI.SetPowerDeliveryOutput(intptr, backupPowerDeliveryOutSettings);
+                    vcpAPI.SetPowerDeliveryOutput(hMonitor, backupPowerDeliveryOutSettings);
                     isExecutedStopPowerDelivery = false;
                     Log.Information("[DisplayWidgetCenter::ActivateStopPowerDelivery] StopPowerDelivery OFF");
                 }
