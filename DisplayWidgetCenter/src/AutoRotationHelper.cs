@@ -81,7 +81,7 @@ namespace DisplayWidgetCenter
         public static bool Rotate(UInt32 DisplayNumber, Orientations Orientation)
         {
             Log.Information("[DisplayWidgetCenter::Rotate] Rotate Start ");
-            bool ro = false;
+            bool rotated = false;
             ScreenRotate.DISPLAY_DEVICE device = new ScreenRotate.DISPLAY_DEVICE();
             ScreenRotate.DEVMODE dm = new ScreenRotate.DEVMODE();
 
@@ -117,14 +117,14 @@ namespace DisplayWidgetCenter
                         dm.dmDisplayOrientation = 3;
                         break;
                 }
-                ro = (ScreenRotate.APIWrapper.ChangeDisplaySettingsEx(device.DeviceName, ref dm, IntPtr.Zero,
+                rotated = (ScreenRotate.APIWrapper.ChangeDisplaySettingsEx(device.DeviceName, ref dm, IntPtr.Zero,
                     ScreenRotate.DisplaySettingsFlags.CDS_UPDATEREGISTRY, IntPtr.Zero) == ScreenRotate.DISP_CHANGE.Successful);
             }
             else
             {
                 Log.Information("[DisplayWidgetCenter::Rotate] Get dm Fail");
             }
-            return ro;
+            return rotated;
         }
         /// <summary>
         /// DisplayNumber only feeds the first lookup, whose failure is just logged. The target is
@@ -132,7 +132,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         public static bool Rotate_DL(UInt32 DisplayNumber, Orientations Orientation)
         {
-            bool ro = false;
+            bool rotated = false;
             ScreenRotate.DISPLAY_DEVICE device = new ScreenRotate.DISPLAY_DEVICE();
             ScreenRotate.DEVMODE dm = new ScreenRotate.DEVMODE();
 
@@ -187,10 +187,10 @@ namespace DisplayWidgetCenter
                         dm.dmDisplayOrientation = 3;
                         break;
                 }
-                ro = (ScreenRotate.APIWrapper.ChangeDisplaySettingsEx(device.DeviceName, ref dm, IntPtr.Zero,
+                rotated = (ScreenRotate.APIWrapper.ChangeDisplaySettingsEx(device.DeviceName, ref dm, IntPtr.Zero,
                     ScreenRotate.DisplaySettingsFlags.CDS_UPDATEREGISTRY, IntPtr.Zero) == ScreenRotate.DISP_CHANGE.Successful);
             }
-            return ro;
+            return rotated;
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         public static bool Rotate_Mira(UInt32 DisplayNumber, Orientations Orientation)
         {
-            bool ro = false;
+            bool rotated = false;
             ScreenRotate.DISPLAY_DEVICE device = new ScreenRotate.DISPLAY_DEVICE();
             ScreenRotate.DEVMODE dm = new ScreenRotate.DEVMODE();
 
@@ -252,10 +252,10 @@ namespace DisplayWidgetCenter
                         dm.dmDisplayOrientation = 3;
                         break;
                 }
-                ro = (ScreenRotate.APIWrapper.ChangeDisplaySettingsEx(device.DeviceName, ref dm, IntPtr.Zero,
+                rotated = (ScreenRotate.APIWrapper.ChangeDisplaySettingsEx(device.DeviceName, ref dm, IntPtr.Zero,
                     ScreenRotate.DisplaySettingsFlags.CDS_UPDATEREGISTRY, IntPtr.Zero) == ScreenRotate.DISP_CHANGE.Successful);
             }
-            return ro;
+            return rotated;
         }
 
     }
