@@ -1272,7 +1272,7 @@ namespace DisplayWidgetCenter
             }
         }
 
-        private void UpdateWidowsUI()
+        private void UpdateWindowsUI()
         {
             // Syncs the user before UpdateLayout so that UserName's ActualWidth reflects the new
             // name when the header margins are recomputed.
@@ -1294,7 +1294,7 @@ namespace DisplayWidgetCenter
                 mainWindow.UserLogoutProcess();
                 GlobalLogInOutBtn.Content = DeviceStatus.DeviceLanguageDictionary["Login_String"] as string;
             }
-            UpdateWidowsUI();
+            UpdateWindowsUI();
         }
         /// <summary>
         /// Looks first in ColorReport under the current directory, then in ColorReport under
