@@ -154,14 +154,14 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Privacy Policy Agreentments
         /// </summary>
-        /// <param name="IsAggree">  IsAggree  \b True for handshake, conversely lift the handshake </param>
+        /// <param name="IsAgree">  IsAgree  \b True for handshake, conversely lift the handshake </param>
         /// <returns> Return  True for OK. conversely false</returns>
-        public static async Task<bool> PrivacyAgreentments(bool IsAggree)
+        public static async Task<bool> PrivacyAgreements(bool IsAgree)
         {
             HttpClient client = new HttpClient();
             string privacyPolicyURL = "https://device-api.displaywidget.example/client/v1/client_agreements";
 
-            if (IsAggree)
+            if (IsAgree)
             {
                 if (RegistryHelper.PrivacyPolicyAgreement)
                 {
