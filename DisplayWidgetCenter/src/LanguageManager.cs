@@ -41,87 +41,87 @@ namespace DisplayWidgetCenter
         /// </summary>
         public void GetResourceDictionary()
         {
-            ResourceDictionary tempMutiLangPath = new ResourceDictionary();
+            ResourceDictionary tempLanguageDictionary = new ResourceDictionary();
 
             switch (DeviceStatus.DeviceLanguageCode)
             {
                 case 1:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_ZHTW.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_ZHTW.xaml", UriKind.Relative);
                     break;
                 case 2:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_EN.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_EN.xaml", UriKind.Relative);
                     break;
                 case 3:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_FR.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_FR.xaml", UriKind.Relative);
                     break;
                 case 4:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_GE.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_GE.xaml", UriKind.Relative);
                     break;
                 case 5:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_IT.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_IT.xaml", UriKind.Relative);
                     break;
                 case 6:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_JP.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_JP.xaml", UriKind.Relative);
                     break;
                 case 7:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_KO.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_KO.xaml", UriKind.Relative);
                     break;
                 case 8:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_POT.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_POT.xaml", UriKind.Relative);
                     break;
                 case 9:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_RU.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_RU.xaml", UriKind.Relative);
                     break;
                 case 10:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_SP.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_SP.xaml", UriKind.Relative);
                     break;
                 case 12:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_TU.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_TU.xaml", UriKind.Relative);
                     break;
                 case 13:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_ZHCN.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_ZHCN.xaml", UriKind.Relative);
                     break;
                 case 17:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_CR.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_CR.xaml", UriKind.Relative);
                     break;
                 case 18:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_CZ.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_CZ.xaml", UriKind.Relative);
                     break;
                 case 20:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_NE.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_NE.xaml", UriKind.Relative);
                     break;
                 case 26:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_HU.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_HU.xaml", UriKind.Relative);
                     break;
                 case 30:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_POL.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_POL.xaml", UriKind.Relative);
                     break;
                 case 31:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_RO.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_RO.xaml", UriKind.Relative);
                     break;
                 case 35:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_TH.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_TH.xaml", UriKind.Relative);
                     break;
                 case 36:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_UA.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_UA.xaml", UriKind.Relative);
                     break;
                 case 37:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_VN.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_VN.xaml", UriKind.Relative);
                     break;
                 case 38:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_PE.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_PE.xaml", UriKind.Relative);
                     break;
                 case 39:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_INDO.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_INDO.xaml", UriKind.Relative);
                     break;
                 // Unlisted codes load the English texts but leave DeviceStatus.DeviceLanguageCode
                 // as it was read.
                 default:
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_EN.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_EN.xaml", UriKind.Relative);
                     break;
             }
 
-            DeviceStatus.DeviceLanguageDictionary = tempMutiLangPath;
+            DeviceStatus.DeviceLanguageDictionary = tempLanguageDictionary;
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         public ResourceDictionary GetResourceDictionaryByComBoBoxIndex(int index)
         {
-            ResourceDictionary tempMutiLangPath = new ResourceDictionary();
+            ResourceDictionary tempLanguageDictionary = new ResourceDictionary();
 
             switch (index)
             {
@@ -141,131 +141,131 @@ namespace DisplayWidgetCenter
                     // The code is written to the monitor before the dictionary is built. The
                     // write's result is not inspected, so the texts switch either way.
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_EN.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_EN.xaml", UriKind.Relative);
                     break;
                 case 1: // FR
                     DeviceStatus.DeviceLanguageCode = 3;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_FR.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_FR.xaml", UriKind.Relative);
                     break;
                 case 2: // DE
                     DeviceStatus.DeviceLanguageCode = 4;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_GE.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_GE.xaml", UriKind.Relative);
                     break;
                 case 3: // ES
                     DeviceStatus.DeviceLanguageCode = 10;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_SP.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_SP.xaml", UriKind.Relative);
                     break;
                 case 4: // IT
                     DeviceStatus.DeviceLanguageCode = 5;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_IT.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_IT.xaml", UriKind.Relative);
                     break;
                 case 5: // NL
                     DeviceStatus.DeviceLanguageCode = 20;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_NE.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_NE.xaml", UriKind.Relative);
                     break;
                 case 6: // RU
                     DeviceStatus.DeviceLanguageCode = 9;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_RU.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_RU.xaml", UriKind.Relative);
                     break;
                 case 7: // PL
                     DeviceStatus.DeviceLanguageCode = 30;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_POL.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_POL.xaml", UriKind.Relative);
                     break;
                 case 8: // CS
                     DeviceStatus.DeviceLanguageCode = 18;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_CZ.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_CZ.xaml", UriKind.Relative);
                     break;
                 case 9: // HR
                     DeviceStatus.DeviceLanguageCode = 17;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_CR.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_CR.xaml", UriKind.Relative);
                     break;
                 case 10: // HU
                     DeviceStatus.DeviceLanguageCode = 26;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_HU.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_HU.xaml", UriKind.Relative);
                     break;
                 case 11: // RO
                     DeviceStatus.DeviceLanguageCode = 31;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_RO.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_RO.xaml", UriKind.Relative);
                     break;
                 case 12: // PT
                     DeviceStatus.DeviceLanguageCode = 8;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_POT.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_POT.xaml", UriKind.Relative);
                     break;
                 case 13: // TR
                     DeviceStatus.DeviceLanguageCode = 12;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_TU.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_TU.xaml", UriKind.Relative);
                     break;
                 case 14: // ZH-CN
                     DeviceStatus.DeviceLanguageCode = 13;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_ZHCN.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_ZHCN.xaml", UriKind.Relative);
                     break;
                 case 15: // ZH-TW
                     DeviceStatus.DeviceLanguageCode = 1;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_ZHTW.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_ZHTW.xaml", UriKind.Relative);
                     break;
                 case 16: // JA
                     DeviceStatus.DeviceLanguageCode = 6;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_JP.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_JP.xaml", UriKind.Relative);
                     break;
                 case 17: // KO
                     DeviceStatus.DeviceLanguageCode = 7;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_KO.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_KO.xaml", UriKind.Relative);
                     break;
                 case 18: // PE
                     DeviceStatus.DeviceLanguageCode = 38;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_PE.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_PE.xaml", UriKind.Relative);
                     break;
                 case 19: // TH
                     DeviceStatus.DeviceLanguageCode = 35;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_TH.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_TH.xaml", UriKind.Relative);
                     break;
                 case 20: // UK
                     DeviceStatus.DeviceLanguageCode = 36;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_UA.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_UA.xaml", UriKind.Relative);
                     break;
                 case 21: // INDO
                     DeviceStatus.DeviceLanguageCode = 39;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_INDO.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_INDO.xaml", UriKind.Relative);
                     break;
                 case 22: // VI
                     DeviceStatus.DeviceLanguageCode = 37;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_VN.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_VN.xaml", UriKind.Relative);
                     break;
                 // Any index outside 0 to 22 resets both the monitor and the texts to English (code
                 // 2). This includes -1, which a WPF ComboBox reports when nothing is selected.
                 default:
                     DeviceStatus.DeviceLanguageCode = 2;
                     vcpAPI.SetLanguage(MainWindow.PresentMonitor.ptr, DeviceStatus.DeviceLanguageCode);
-                    tempMutiLangPath.Source = new Uri(@"..\MutiLang\Dictionary_EN.xaml", UriKind.Relative);
+                    tempLanguageDictionary.Source = new Uri(@"..\MutiLang\Dictionary_EN.xaml", UriKind.Relative);
                     break;
             }
 
             // The same instance is stored globally and also returned.
-            DeviceStatus.DeviceLanguageDictionary = tempMutiLangPath;
+            DeviceStatus.DeviceLanguageDictionary = tempLanguageDictionary;
 
-            return tempMutiLangPath;
+            return tempLanguageDictionary;
         }
 
         /// <summary>
