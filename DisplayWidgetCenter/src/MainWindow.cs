@@ -1589,17 +1589,17 @@ namespace DisplayWidgetCenter
             {
               if (this._isPromptingRegistration) { global::Serilog.Log.Information("[DisplayWidgetCenter::PromptUserForProductRegistration] MultipleProduct delegate skipped (already prompting)."); return; }
               if (this.registerWindow != null){this.registerWindow.Result=OkCancelWindow.ButtonId.Cancel;this.registerWindow.Close();}
-              string str2="";
+              string productList="";
               // Example: two products give "A(1), B(2), ", and the trailing separator is kept.
               foreach (ProductViewModel unregisteredProduct in DisplayManager.UnregisteredProductList)
-                str2=$"{str2}{unregisteredProduct.Product.model}({unregisteredProduct.Product.serial_no}), ";
-              string str3=$"You device: {str2} have not registered yet, do you want to register them?";
-              string str4=(string)DeviceStatus.DeviceLanguageDictionary["RegisterTip_String"];
-              string str5=(string)DeviceStatus.DeviceLanguageDictionary["Confirm_String"];
-              this.registerWindow=new OkCancelWindow(this.Height,this.Width,OkCancelWindow.WindowId.MultipleRegisterWindow,str4,str3,false,0);
+                productList=$"{productList}{unregisteredProduct.Product.model}({unregisteredProduct.Product.serial_no}), ";
+              string message=$"You device: {productList} have not registered yet, do you want to register them?";
+              string title=(string)DeviceStatus.DeviceLanguageDictionary["RegisterTip_String"];
+              string confirm=(string)DeviceStatus.DeviceLanguageDictionary["Confirm_String"];
+              this.registerWindow=new OkCancelWindow(this.Height,this.Width,OkCancelWindow.WindowId.MultipleRegisterWindow,title,message,false,0);
               if(Utils.IsMainWindowPositionValid()){this.registerWindow.WindowStartupLocation=WindowStartupLocation.CenterOwner;this.registerWindow.Owner=Application.Current.MainWindow;}
               else{this.registerWindow.WindowStartupLocation=WindowStartupLocation.CenterScreen;}
-              this.registerWindow.ButtonOk.Content=str5;
+              this.registerWindow.ButtonOk.Content=confirm;
               this._isPromptingRegistration=true;
               TaskCompletionSource<bool> _tcs=new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
               this.registerWindow.Closed+=delegate(object? s,EventArgs e){_tcs.TrySetResult(true);};
