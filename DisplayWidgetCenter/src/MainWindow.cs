@@ -1573,8 +1573,8 @@ namespace DisplayWidgetCenter
                     AppEventManager.Instance.SendCountEvent(DateType.Month, productLine, model, "MainWindow-Register_CN", "", "", 1);
                   else
                     AppEventManager.Instance.SendCountEvent(DateType.Month, productLine, model, "MainWindow-Register", "", "", 1);
-                  int num = await Task.Run<int>((Func<Task<int>>) (async () => await DisplayManager.UnregisteredProductList[0].RegisterOneProduct()));
-                  if (num == 1 || num == 2 || num == 3)
+                  int regResult = await Task.Run<int>((Func<Task<int>>) (async () => await DisplayManager.UnregisteredProductList[0].RegisterOneProduct()));
+                  if (regResult == 1 || regResult == 2 || regResult == 3)
                     this.displayManager.UpdateRegistrationList(DisplayManager.UnregisteredProductList[0].Product.model, DisplayManager.UnregisteredProductList[0].Product.serial_no, "True", "True");
                 }
               }
