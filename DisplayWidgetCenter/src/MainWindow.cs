@@ -2095,9 +2095,9 @@ namespace DisplayWidgetCenter
       }
       if (msg != 537)
         return IntPtr.Zero;
-      int num = (int) wParam;
+      int eventType = (int) wParam;
       // Only DBT_DEVICEARRIVAL (0x8000) and DBT_DEVICEREMOVECOMPLETE (0x8004) are handled.
-      if (num != 32768 && num != 32772)
+      if (eventType != 32768 && eventType != 32772)
         return IntPtr.Zero;
       // The branches are checked in this order and are exclusive, so a monitor notification never
       // reaches the USB, network or HID branches.
@@ -2111,7 +2111,7 @@ namespace DisplayWidgetCenter
         {
           global::Serilog.Log.Information("[DisplayWidgetCenter::WndProc] Skip ReEnum for glasses monitor during VirtualScreen session, Notification Status: " + wParam.ToString() + ",  Device Name: " + DeviceNotification.GetDeviceName(lParam));
         }
-        else if (!DisplayVariables.IsSetPBP || num != 32772)
+        else if (!DisplayVariables.IsSetPBP || eventType != 32772)
         {
           // Monitor changes are ignored while the system is suspended. While PBP is set, a monitor
           // removal is also ignored, but arrivals still re-enumerate.
@@ -2135,7 +2135,7 @@ namespace DisplayWidgetCenter
       {
         // Every USB arrival or removal updates the gamepad state; only one VID and PID pair also
         // triggers a re-enumeration.
-        Task.Run((Func<Task>) (() => this.CheckUSBGamePadDevice(num)));
+        Task.Run((Func<Task>) (() => this.CheckUSBGamePadDevice(eventType)));
         if (this.IsBriveriaUSBDevice(lParam))
         {
           this.isReEnum = true;
@@ -2148,11 +2148,11 @@ namespace DisplayWidgetCenter
         // R1 網路介面到達或移除時通知 R1DeviceManager
         if (this.IsR1UsbDevice(lParam))
         {
-          if (num == 32768)
+          if (eventType == 32768)
           {
             R1DeviceManager.Instance.OnR1HardwareArrivalAsync("R1", "net interface arrival");
           }
-          else if (num == 32772)
+          else if (eventType == 32772)
           {
             R1DeviceManager.Instance.OnR1HardwareRemovalAsync("net interface removal");
           }
@@ -2161,7 +2161,7 @@ namespace DisplayWidgetCenter
       else if (DeviceNotification.IsHidDeviceWithVidPid(lParam, "0B05", "1CE0") && Volatile.Read(ref this._isHidEventProcessingEnabled) != 0)
       {
         // Only for one HID VID and PID pair, and only while the resume gate allows HID events.
-        this.CheckHIDDevice(num);
+        this.CheckHIDDevice(eventType);
       }
       return IntPtr.Zero;
     }
