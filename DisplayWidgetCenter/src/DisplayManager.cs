@@ -387,7 +387,7 @@ namespace DisplayWidgetCenter
                     // monitor instead of a null handle when the point lies outside every monitor.
                     point.x = Screen.AllScreens[screenIndex].WorkingArea.X + Screen.AllScreens[screenIndex].WorkingArea.Width / 2;
                     point.y = Screen.AllScreens[screenIndex].WorkingArea.Y + Screen.AllScreens[screenIndex].WorkingArea.Height / 2;
-                    IntPtr tempPtr = MonitorFromPoint(point, 2u);
+                    IntPtr tempPtr = MonitorFromPoint(point, DDCConstants.MONITOR_DEFAULTTONEAREST);
                     // cnt is the number of physical monitors behind this HMONITOR. It is above 1
                     // for a clone group, and members after the first are handled in the loop
                     // below.
@@ -1765,7 +1765,7 @@ namespace DisplayWidgetCenter
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
 
-            IntPtr primaryMonitor = MonitorFromPoint(cursorPoint, 0u);
+            IntPtr primaryMonitor = MonitorFromPoint(cursorPoint, DDCConstants.MONITOR_DEFAULTTONULL);
             return primaryMonitor;
         }
 
