@@ -41,8 +41,7 @@ namespace DisplayWidgetCenter
     /// </summary>
     private const int WM_POWERBROADCAST = 536;
     /// <summary>
-    /// Post-resume grace window. BeginMca02HidResumeGate and ReEnumDeviceList use the literal 8000
-    /// instead of this constant, so change all three together.
+    /// Post-resume grace window, used by BeginMca02HidResumeGate and ReEnumDeviceList.
     /// </summary>
     private const int ResumeGraceMs = 8000;
     /// <summary>
@@ -217,7 +216,7 @@ namespace DisplayWidgetCenter
         resumeGraceTimer.Stop();
       this._resumeHidGateTimer = new DispatcherTimer()
       {
-        Interval = TimeSpan.FromMilliseconds(8000.0)
+        Interval = TimeSpan.FromMilliseconds(ResumeGraceMs)
       };
       // The tick carries the generation the timer was created for, not the current one.
       this._resumeHidGateTimer.Tick += new EventHandler((_, __) => this.OnMca02HidResumeGraceElapsed(generation));
@@ -740,7 +739,7 @@ namespace DisplayWidgetCenter
         // Waits at least 3000 ms, or longer when SystemPowerGuard reports more of the 8000 ms
         // resume grace left. Example: a report of 6000 waits 6000 ms; a report of 1000 waits 3000
         // ms.
-        int resumeRemainingMs = Math.Max(3000, SystemPowerGuard.ResumeGraceRemainingMs(8000));
+        int resumeRemainingMs = Math.Max(3000, SystemPowerGuard.ResumeGraceRemainingMs(ResumeGraceMs));
         global::Serilog.Log.Information("[DisplayWidgetCenter::ReEnumDeviceList] Debounce delay: " + resumeRemainingMs.ToString() + "ms");
         await Task.Delay(resumeRemainingMs);
         cts.Token.ThrowIfCancellationRequested();
