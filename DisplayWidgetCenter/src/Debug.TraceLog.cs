@@ -10,9 +10,9 @@ namespace DisplayWidgetCenter
         {
             StackTrace stackTrace = new StackTrace();
             StackFrame frame = stackTrace.GetFrame(1);
-            MethodBase s = frame.GetMethod();
+            MethodBase method = frame.GetMethod();
 
-            string methodName = s.Name;
+            string methodName = method.Name;
             
             Trace.WriteLine(string.Format("[DisplayWidgetCenter::{0}] {1}", methodName, log));
         }
