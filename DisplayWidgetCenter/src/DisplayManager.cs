@@ -1765,8 +1765,7 @@ namespace DisplayWidgetCenter
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
 
-            IntPtr primaryMonitor = MonitorFromPoint(cursorPoint, DDCConstants.MONITOR_DEFAULTTONULL);
-            return primaryMonitor;
+            return MonitorFromPoint(cursorPoint, DDCConstants.MONITOR_DEFAULTTONULL);
         }
 
         /// <summary>
