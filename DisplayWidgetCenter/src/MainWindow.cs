@@ -2014,7 +2014,7 @@ namespace DisplayWidgetCenter
         this.TitleGrid.Background = new SolidColorBrush((Color) ColorConverter.ConvertFromString("#000000"));
         ImageBrush imageBrush = new ImageBrush();
         BitmapFrame bitmapFrame = BitmapFrame.Create(System.Windows.Application.GetResourceStream(new Uri("UIContent/ROG/DWC_BG@3x.png", UriKind.Relative)).Stream);
-        imageBrush.ImageSource = (ImageSource) bitmapFrame;
+        imageBrush.ImageSource = bitmapFrame;
         this.BackGroundGrid.Background = imageBrush;
         resourceDictionary.Source = new Uri("..\\Themes\\Theme_ROG.xaml", UriKind.Relative);
       }
