@@ -267,8 +267,7 @@ public partial class OkCancelWindow : Window
         // Date drops the time of day, so the stored day is seven calendar days after today
         // whatever the hour. The invariant culture keeps the stored format independent of the
         // user's locale.
-        var num = dt.Date.AddDays(7);
-        UserVariables.UDontRemindRegisterDate = num.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        UserVariables.UDontRemindRegisterDate = dt.Date.AddDays(7).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
     }
 
     private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
