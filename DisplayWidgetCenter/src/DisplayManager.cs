@@ -1775,11 +1775,11 @@ namespace DisplayWidgetCenter
         /// </summary>
         public PHYSICAL_MONITOR[] GetTargetDisplayPhysicalMonitorsArray()
         {
-            IntPtr primaryMonitor = GetCurrentMonitor();
+            IntPtr currentMonitor = GetCurrentMonitor();
             uint pdwNumberOfPhysicalMonitors = 0;
-            GetNumberOfPhysicalMonitorsFromHMONITOR(primaryMonitor, ref pdwNumberOfPhysicalMonitors);
+            GetNumberOfPhysicalMonitorsFromHMONITOR(currentMonitor, ref pdwNumberOfPhysicalMonitors);
             PHYSICAL_MONITOR[] pPhysicalMonitorArray = new PHYSICAL_MONITOR[pdwNumberOfPhysicalMonitors];
-            if (!GetPhysicalMonitorsFromHMONITOR(primaryMonitor, pdwNumberOfPhysicalMonitors, pPhysicalMonitorArray))
+            if (!GetPhysicalMonitorsFromHMONITOR(currentMonitor, pdwNumberOfPhysicalMonitors, pPhysicalMonitorArray))
             {
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
