@@ -1862,14 +1862,14 @@ namespace DisplayWidgetCenter
                     int strLength = 0;
                     bool getVcpStatus = false;
                     string thisModelName = "";
-                    string fwVersionEdgio = "";
+                    string fwVersionVcp = "";
                     string fwVersionList = "";
                     fwVersionList = CapabilityManager.GetFWVersionFromList(capabilityList, modelName, serialNumber);
                     getVcpStatus = vcpAPI.GetFWVersion(ptr, ref vcpCode, ref vcpMaxValue);
-                    fwVersionEdgio = vcpCode.ToString();
+                    fwVersionVcp = vcpCode.ToString();
 
-                    Log.Information($"[DisplayWidgetCenter::UpdateCapabiityList] FWVersion From List: {fwVersionList} ,FWVersion From VCP: {fwVersionEdgio} ,SerialNumber: {serialNumber}");
-                    if (fwVersionEdgio != fwVersionList && getVcpStatus)
+                    Log.Information($"[DisplayWidgetCenter::UpdateCapabiityList] FWVersion From List: {fwVersionList} ,FWVersion From VCP: {fwVersionVcp} ,SerialNumber: {serialNumber}");
+                    if (fwVersionVcp != fwVersionList && getVcpStatus)
                     {
                         strLength = 0;
                         bool getCapabilityStringLengthStatus = false;
@@ -1898,7 +1898,7 @@ namespace DisplayWidgetCenter
                             thisModelName = GetModelNameFormCapability(capability).Trim();
                             // The cache entry is updated under the model name parsed from the
                             // fresh capability, not under the name passed in.
-                            capabilityManager.UpdateDeviceFWVersionAndCapabilityToList(capabilityList, thisModelName, fwVersionEdgio, serialNumber, capability.ToString());
+                            capabilityManager.UpdateDeviceFWVersionAndCapabilityToList(capabilityList, thisModelName, fwVersionVcp, serialNumber, capability.ToString());
                         }
                     }
                     else
