@@ -649,10 +649,10 @@ namespace DisplayWidgetCenter
       try
       {
         string path = Path.Combine(CommonPathProvider.DWCInProgramDataFolderPath, "AirVisionXrealSDK");
-        string path1 = Path.Combine(path, "AirVisionService.exe");
-        if (!File.Exists(path1))
+        string exePath = Path.Combine(path, "AirVisionService.exe");
+        if (!File.Exists(exePath))
           return;
-        string fileVersion = FileVersionInfo.GetVersionInfo(path1).FileVersion ?? "0.0.0.0";
+        string fileVersion = FileVersionInfo.GetVersionInfo(exePath).FileVersion ?? "0.0.0.0";
         // A malformed version string makes Version throw; the catch below logs it and the folder
         // stays in place.
         if (new Version(fileVersion) != new Version("1.0.0.0"))
