@@ -1284,11 +1284,11 @@ namespace DisplayWidgetCenter
       this._isVirtualScreenStopPromptShowing = true;
       try
       {
-        string str = "SpatialScreen_String";
+        string titleKey = "SpatialScreen_String";
         if (targetViewName == "GameAssistSettings")
-          str = "GameAssist_Title";
+          titleKey = "GameAssist_Title";
 
-        OkCancelWindow okCancelWindow = new OkCancelWindow(this.Height, this.Width, OkCancelWindow.WindowId.VirtualScreenStopWindow, (string) DeviceStatus.DeviceLanguageDictionary[str], (string) DeviceStatus.DeviceLanguageDictionary["VirtualScreenStopConfirmation_String"], false, 0);
+        OkCancelWindow okCancelWindow = new OkCancelWindow(this.Height, this.Width, OkCancelWindow.WindowId.VirtualScreenStopWindow, (string) DeviceStatus.DeviceLanguageDictionary[titleKey], (string) DeviceStatus.DeviceLanguageDictionary["VirtualScreenStopConfirmation_String"], false, 0);
         // Modal; the prompt flag stays set until the dialog closes.
         okCancelWindow.ShowDialog();
         if (okCancelWindow.Result != OkCancelWindow.ButtonId.OK)
