@@ -2292,11 +2292,11 @@ namespace DisplayWidgetCenter
           Match match = Regex.Match(dbccName, "VID_([0-9A-F]{4})&PID_([0-9A-F]{4})", RegexOptions.IgnoreCase);
           if (match.Success)
           {
-            string upper1 = match.Groups[1].Value;
-            string upper2 = match.Groups[2].Value;
-            if (upper1.ToUpper() != "0B05")
+            string vid = match.Groups[1].Value;
+            string pid = match.Groups[2].Value;
+            if (vid.ToUpper() != "0B05")
               return false;
-            if (upper2.ToUpper() != "1AC8")
+            if (pid.ToUpper() != "1AC8")
               return false;
             return true;
           }
