@@ -2595,12 +2595,12 @@ namespace DisplayWidgetCenter
       // open. The helper tool is started hidden if present, and any failure is ignored.
       try
       {
-        string str = Path.Combine(Directory.GetCurrentDirectory(), "BriveriaDisplayVcpTool.exe");
-        if (File.Exists(str))
+        string toolPath = Path.Combine(Directory.GetCurrentDirectory(), "BriveriaDisplayVcpTool.exe");
+        if (File.Exists(toolPath))
         {
-          global::Serilog.Log.Information("Strat process: " + str);
+          global::Serilog.Log.Information("Strat process: " + toolPath);
           ProcessStartInfo startInfo = new ProcessStartInfo();
-          startInfo.FileName = str;
+          startInfo.FileName = toolPath;
           startInfo.WindowStyle = ProcessWindowStyle.Hidden;
           startInfo.CreateNoWindow = true;
           new Process() { StartInfo = startInfo }.Start();
