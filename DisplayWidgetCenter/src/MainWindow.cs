@@ -28,8 +28,7 @@ namespace DisplayWidgetCenter
   public partial class MainWindow : Window
   {
     /// <summary>
-    /// dbch_devicetype codes of the DEV_BROADCAST_HDR header. The checks in this file compare
-    /// against the literal 5 instead of DBT_DEVTYP_DEVICEINTERFACE, so keep the two in step.
+    /// dbch_devicetype codes of the DEV_BROADCAST_HDR header.
     /// </summary>
     public const int DBT_DEVTYP_DEVICEINTERFACE = 5;
     public const int DBT_DEVTYP_VOLUME = 2;
@@ -2284,7 +2283,7 @@ namespace DisplayWidgetCenter
     {
       // The header is read first, so the larger struct is read only for interface broadcasts.
       MainWindow.DEV_BROADCAST_HDR structure = (MainWindow.DEV_BROADCAST_HDR) Marshal.PtrToStructure(lParam, typeof (MainWindow.DEV_BROADCAST_HDR));
-      if (structure.dbch_devicetype == 5U)
+      if (structure.dbch_devicetype == DBT_DEVTYP_DEVICEINTERFACE)
       {
         string dbccName = ((MainWindow.DEV_BROADCAST_DEVICEINTERFACE) Marshal.PtrToStructure(lParam, typeof (MainWindow.DEV_BROADCAST_DEVICEINTERFACE))).dbcc_name;
         if (!string.IsNullOrEmpty(dbccName))
@@ -2312,7 +2311,7 @@ namespace DisplayWidgetCenter
     {
       // Same header check as above; the path test is left to R1UsbDeviceIdentity.
       MainWindow.DEV_BROADCAST_HDR structure = (MainWindow.DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(MainWindow.DEV_BROADCAST_HDR));
-      if (structure.dbch_devicetype != 5U)
+      if (structure.dbch_devicetype != DBT_DEVTYP_DEVICEINTERFACE)
         return false;
 
       string dbccName = ((MainWindow.DEV_BROADCAST_DEVICEINTERFACE)Marshal.PtrToStructure(lParam, typeof(MainWindow.DEV_BROADCAST_DEVICEINTERFACE))).dbcc_name;
