@@ -2548,8 +2548,7 @@ namespace DisplayWidgetCenter
         }
         this.checkDailyUsageTimer.Stop();
         GameVisualPage.IsGetAllMonitorInputStatus = false;
-        string str = DateTime.Now.ToString();
-        global::Serilog.Log.Information("[DisplayWidgetCenter::BtnConfirm_Click] -------------- App Close: " + str + "---------------");
+        global::Serilog.Log.Information("[DisplayWidgetCenter::BtnConfirm_Click] -------------- App Close: " + DateTime.Now.ToString() + "---------------");
       }
       catch (Exception ex)
       {
