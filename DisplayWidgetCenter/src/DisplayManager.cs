@@ -348,7 +348,7 @@ namespace DisplayWidgetCenter
                 string inputSource = "";
                 string friendName = "";
                 bool isARDevice = false;
-                DeviseType deviseType = DeviseType.None;
+                DeviseType deviceType = DeviseType.None;
                 StringBuilder capabilityStr = null;
                 IList<string> tempDisplayList = new List<string>();
                 DeviceInfoToDDC currentDeviceInfoToDDC = new DeviceInfoToDDC();
@@ -378,7 +378,7 @@ namespace DisplayWidgetCenter
                     serialNumber = "";
                     manufactureId = "";
                     isARDevice = false;
-                    deviseType = DeviseType.None;
+                    deviceType = DeviseType.None;
                     uint cnt = 0;
                     PHYSICAL_MONITOR[] pPhysicalMonitorArray = null;
 
@@ -493,7 +493,7 @@ namespace DisplayWidgetCenter
                                 {
                                     isARDevice = true;
                                     friendName = modelName;
-                                    deviseType = DeviseType.Glasses;
+                                    deviceType = DeviseType.Glasses;
                                     // ARGlassIndex stores the screen group index, not the 1-based
                                     // entry number shown in the list.
                                     DeviceStatus.ARGlassIndex = (uint)screenIndex;
@@ -506,19 +506,19 @@ namespace DisplayWidgetCenter
 
                                     isARDevice = true;
                                     friendName = modelName;
-                                    deviseType = DeviseType.Glasses;
+                                    deviceType = DeviseType.Glasses;
                                     DisplayVariables.IsBriveriaVCP = true;
                                 }
                                 else if (modelName.ToLower().Contains("mb166b") || modelName.ToLower().Contains("mb165b"))
                                 {
                                     isARDevice = true;
-                                    deviseType = DeviseType.Display;
+                                    deviceType = DeviseType.Display;
                                     DisplayVariables.IsBriveriaVCP = true;
                                 }
                                 else
                                 /*Glasses & Display*/
                                 {
-                                    deviseType = DeviseType.Display;
+                                    deviceType = DeviseType.Display;
                                     // A display that fails the vendor register check gets no
                                     // capability read. Unless isARDevice is set, it is dropped
                                     // below and its handle released.
@@ -642,7 +642,7 @@ namespace DisplayWidgetCenter
 
                                     DeviceInfo.ModelName.Add(modelName);
                                     DeviceInfo.SerialNumber.Add(serialNumber);
-                                    DeviceInfo.DeviseType.Add(deviseType);
+                                    DeviceInfo.DeviseType.Add(deviceType);
                                     DeviceInfo.ScreenData.Add(Screen.AllScreens[screenIndex]);
                                     DeviceInfo.PhysicalMonitorHandles.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
                                     DeviceInfo.HasNewFWVersion.Add(false);
@@ -679,7 +679,7 @@ namespace DisplayWidgetCenter
                             // A display that passes the EDID test but has no working DDC/CI is
                             // still listed. IsBriveriaVCP is false and every feature flag is
                             // reset, so the entry offers no controls.
-                            deviseType = DeviseType.Display;
+                            deviceType = DeviseType.Display;
                             deviceCount += 1;
                             tempDisplayList.Add($"{deviceCount}." + modelName);
                             SetDWCSupportStatusToDefault();
@@ -744,7 +744,7 @@ namespace DisplayWidgetCenter
 
                             DeviceInfo.ModelName.Add(modelName);
                             DeviceInfo.SerialNumber.Add(serialNumber);
-                            DeviceInfo.DeviseType.Add(deviseType);
+                            DeviceInfo.DeviseType.Add(deviceType);
                             DeviceInfo.ScreenData.Add(Screen.AllScreens[screenIndex]);
                             DeviceInfo.PhysicalMonitorHandles.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
                             DeviceInfo.HasNewFWVersion.Add(false);
@@ -784,7 +784,7 @@ namespace DisplayWidgetCenter
                             friendName = "";
                             inputSource = "";
                             isARDevice = false;
-                            deviseType = DeviseType.None;
+                            deviceType = DeviseType.None;
 
                             string tempEdidModelName = "";
                             string tempEdidSerialNumber = "";
@@ -860,7 +860,7 @@ namespace DisplayWidgetCenter
                                         isARDevice = true;
                                         friendName = tempEdidModelName;
                                         DeviceStatus.ARGlassIndex = (uint)screenIndex;
-                                        deviseType = DeviseType.Glasses;
+                                        deviceType = DeviseType.Glasses;
                                     }
                                     else if (tempEdidModelName.ToLower().Contains("r1") && !tempEdidModelName.ToLower().Contains("_d"))
                                     {
@@ -870,19 +870,19 @@ namespace DisplayWidgetCenter
                                         // This branch takes friendName from the member's own EDID
                                         // model name.
                                         friendName = tempEdidModelName;
-                                        deviseType = DeviseType.Glasses;
+                                        deviceType = DeviseType.Glasses;
                                         DisplayVariables.IsBriveriaVCP = true;
                                     }
                                     else if (tempEdidModelName.ToLower().Contains("mb166") || tempEdidModelName.ToLower().Contains("mb165"))
                                     {
                                         isARDevice = true;
                                         DisplayVariables.IsBriveriaVCP = true;
-                                        deviseType = DeviseType.Display;
+                                        deviceType = DeviseType.Display;
                                     }
                                     else
                                     /*Glasses & Display*/
                                     {
-                                        deviseType = DeviseType.Display;
+                                        deviceType = DeviseType.Display;
                                         DisplayVariables.IsBriveriaVCP = CheckIsBRIVERIAVendor(true, currentDeviceInfoToDDC.PhyMonitorIntptr);
                                         if (DisplayVariables.IsBriveriaVCP)
                                         {
@@ -1002,7 +1002,7 @@ namespace DisplayWidgetCenter
 
                                         DeviceInfo.ModelName.Add(friendName);
                                         DeviceInfo.SerialNumber.Add(finalSerialNumber);
-                                        DeviceInfo.DeviseType.Add(deviseType);
+                                        DeviceInfo.DeviseType.Add(deviceType);
                                         DeviceInfo.ScreenData.Add(Screen.AllScreens[screenIndex]);
                                         DeviceInfo.PhysicalMonitorHandles.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
                                         DeviceInfo.HasNewFWVersion.Add(false);
@@ -1029,7 +1029,7 @@ namespace DisplayWidgetCenter
                             {
                                 /* not support DDCCI */
                                 DisplayVariables.IsBriveriaVCP = false;
-                                deviseType = DeviseType.Display;
+                                deviceType = DeviseType.Display;
                                 deviceCount += 1;
                                 tempDisplayList.Add($"{deviceCount}." + tempEdidModelName);
                                 string finalSerialNumber = FindSerialNumber(tempEdidModelName, screenIndex);
@@ -1096,7 +1096,7 @@ namespace DisplayWidgetCenter
 
                                 DeviceInfo.ModelName.Add(tempEdidModelName);
                                 DeviceInfo.SerialNumber.Add(finalSerialNumber);
-                                DeviceInfo.DeviseType.Add(deviseType);
+                                DeviceInfo.DeviseType.Add(deviceType);
                                 DeviceInfo.ScreenData.Add(Screen.AllScreens[screenIndex]);
                                 DeviceInfo.PhysicalMonitorHandles.Add(currentDeviceInfoToDDC.PhyMonitorIntptr);
                                 DeviceInfo.HasNewFWVersion.Add(false);
