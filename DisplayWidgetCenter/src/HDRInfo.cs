@@ -115,7 +115,7 @@ namespace DisplayWidgetCenter
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
             public string monitorFriendlyDeviceName;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-            public string monitorDevicePat;
+            public string monitorDevicePath;
         }
 
         private struct DISPLAYCONFIG_SET_ADVANCED_COLOR_STATE
