@@ -139,11 +139,11 @@ namespace DisplayWidgetCenter
             try
             {
                 currentDirectory = Directory.GetCurrentDirectory();
-                string path1 = Path.Combine(Path.Combine(currentDirectory, "ProArtCaliContrO"), @"ProArtCaliContrO.exe");
-                if(File.Exists(path1))
+                string localToolPath = Path.Combine(Path.Combine(currentDirectory, "ProArtCaliContrO"), @"ProArtCaliContrO.exe");
+                if(File.Exists(localToolPath))
                 {
-                    GetCalibrationToolFileVersion(path1);
-                    ExePath = path1;
+                    GetCalibrationToolFileVersion(localToolPath);
+                    ExePath = localToolPath;
                     return true;
                 }
                 else
