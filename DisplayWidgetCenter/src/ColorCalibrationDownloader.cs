@@ -148,11 +148,11 @@ namespace DisplayWidgetCenter
                 }
                 else
                 {
-                    string calibrationToolProgramDataFolder = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), @"BRIVERIA"), @"ProArtCaliContrO"), @"ProArtCaliContrO.exe");
-                    if(File.Exists(calibrationToolProgramDataFolder))
+                    string programFilesToolPath = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), @"BRIVERIA"), @"ProArtCaliContrO"), @"ProArtCaliContrO.exe");
+                    if(File.Exists(programFilesToolPath))
                     {
-                        GetCalibrationToolFileVersion(calibrationToolProgramDataFolder);
-                        ExePath = calibrationToolProgramDataFolder;
+                        GetCalibrationToolFileVersion(programFilesToolPath);
+                        ExePath = programFilesToolPath;
                         return true;
                     }
                 }
