@@ -2073,7 +2073,7 @@ namespace DisplayWidgetCenter
       // The window handle exists from this point, so the message hook and device notifications are
       // registered here. The hook goes in first so no notification is missed.
       base.OnSourceInitialized(e);
-      if (!(PresentationSource.FromVisual((Visual) this) is HwndSource hwndSource))
+      if (!(PresentationSource.FromVisual(this) is HwndSource hwndSource))
         return;
       hwndSource.AddHook(new HwndSourceHook(this.WndProc));
       DeviceNotification.RegisterMonitorDeviceNotification(hwndSource.Handle);
