@@ -37,10 +37,10 @@ namespace DisplayWidgetCenter
             // The tolerance stops a tick that drifted just below maximum from being added next to
             // it. For 0 to 1 in steps of 0.1, the sum reaches 0.9999999999999999, which is above 1
             // - 0.00001. The ticks are 0 to 0.9 plus the appended 1, giving 11.
-            double escap = increaseValue / 10000;
+            double tolerance = increaseValue / 10000;
 
             //Add until the number before maximum
-            for (double i = minimum; i < maximum - escap; i += increaseValue)
+            for (double i = minimum; i < maximum - tolerance; i += increaseValue)
             {
                 resultRange.Add(i);
             }
