@@ -742,8 +742,8 @@ namespace DisplayWidgetCenter
             if (this.Dispatcher.Invoke(() => Loading.Visibility == Visibility.Hidden && STDLoading.Visibility == Visibility.Hidden && ProArtLoading.Visibility == Visibility.Hidden))
             {
                 uint cmd = 0;
-                uint msk = 0;
-                var success = vcpAPI.GetPowerSaving(hMonitor, ref cmd, ref msk, DisplayVariables.IsNewVCP);
+                uint maxValue = 0;
+                var success = vcpAPI.GetPowerSaving(hMonitor, ref cmd, ref maxValue, DisplayVariables.IsNewVCP);
                 bool check = (cmd == (uint)PowerSaving.On);
                 // CheckPowerSaving runs only when the state differs from the stored one, so an
                 // unchanged state does no work each minute.
