@@ -551,7 +551,7 @@ namespace DisplayWidgetCenter
             try
             {
                 uint inputSourceValue = 0;
-                uint mh = 0;
+                uint maxValue = 0;
                 string inputSource = null;
                 ProductLine tempSeries = ProductLine.NONE;
                 for (int i = 0; i < DeviceInfo.ModelName.Count; i++)
@@ -583,7 +583,7 @@ namespace DisplayWidgetCenter
                                 System.Threading.Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
                             }
 
-                            if (vcpAPI.GetInputSource(DeviceInfo.PhysicalMonitorHandles[i], ref inputSourceValue, ref mh))
+                            if (vcpAPI.GetInputSource(DeviceInfo.PhysicalMonitorHandles[i], ref inputSourceValue, ref maxValue))
                             {
                                 // Codes not in the table, such as 0 or 0x19, map to null, and the
                                 // event is then sent with a null source.
