@@ -135,12 +135,12 @@ namespace DisplayWidgetCenter
 
                 var importModelMessage = DeviceStatus.DeviceLanguageDictionary["ShowImportModel_String"] as String;
                 var targetModelMessage = DeviceStatus.DeviceLanguageDictionary["ShowTargetModel_String"] as String;
-                var modelWaringMessage = DeviceStatus.DeviceLanguageDictionary["ShowModelWaringMessage_String"] as String;
+                var modelWarningMessage = DeviceStatus.DeviceLanguageDictionary["ShowModelWaringMessage_String"] as String;
 
                 var importModel = importModelMessage + " " + modeSettings.ModelName;
                 var targetModel = targetModelMessage + " " + Utils.ExtractAndCleanString(DeviceStatus.DeviceName);
 
-                var message = importModel + "\n" + targetModel + "\n\n" + modelWaringMessage;
+                var message = importModel + "\n" + targetModel + "\n\n" + modelWarningMessage;
 
                 // This window is informational only. It is shown non-modally and returns no choice
                 // to the caller.
@@ -190,9 +190,9 @@ namespace DisplayWidgetCenter
                 var targetModeMessage = DeviceStatus.DeviceLanguageDictionary["ShowTargetMode_String"] as String;
                 var targetMode = targetModeMessage + " " + GetModeNameByPresentModeIndex(DeviceStatus.Series, CurrentSettings.PresentMode);
 
-                var modeWaringMessage = DeviceStatus.DeviceLanguageDictionary["ShowModeWaringMessage_String"] as String;
+                var modeWarningMessage = DeviceStatus.DeviceLanguageDictionary["ShowModeWaringMessage_String"] as String;
 
-                var message = importMode + "\n" + targetMode + "\n\n" + modeWaringMessage;
+                var message = importMode + "\n" + targetMode + "\n\n" + modeWarningMessage;
 
                 OkCancelWindow shutdownWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring, title, message, true, 0)
                 { WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow, ButtonOk = { Content = okMessage } };
