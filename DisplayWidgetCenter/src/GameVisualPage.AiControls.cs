@@ -508,20 +508,20 @@ namespace DisplayWidgetCenter
 				switch (DeviceStatus.DeviceTheme)
 				{
 				case ThemeStyle.Default:
-					DefaultModeCombo.Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
+					DefaultModeCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
 					break;
 				case ThemeStyle.Standard:
-					DefaultModeCombo.Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString("#000000"));
+					DefaultModeCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#000000"));
 					break;
 				case ThemeStyle.ProArt:
-					DefaultModeCombo.Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ebebeb"));
+					DefaultModeCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ebebeb"));
 					break;
 				}
 			}
 			else
 			{
 				DefaultModeCombo.IsEnabled = false;
-				DefaultModeCombo.Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString("#5e5e5e"));
+				DefaultModeCombo.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#5e5e5e"));
 			}
 		}
 
