@@ -530,7 +530,7 @@ namespace DisplayWidgetCenter
                     if (list.BlueFilter != 0)
                     {
                         ProArtBlueFilterSlider.Value = 0;
-                        vcpAPI.SetBlueLightFilter(hMonitor, (uint)0);
+                        vcpAPI.SetBlueLightFilter(hMonitor, 0);
                         await Task.Delay(delayTime);
                     }
 
@@ -648,7 +648,7 @@ namespace DisplayWidgetCenter
                     //PP4.3.03 Order issue [Satisfy intel DP & kVM] Modify Order BlightFilter>Brightness>Contrast>OD>Hue>ASCP>ShadowBoost>Sat>ColorTemp>Gamma>ColorGain>Rotation [已確認2019-03-26]
                     if (list.BlueFilter != 0)
                     {
-                        vcpAPI.SetBlueLightFilter(hMonitor, (uint)0);
+                        vcpAPI.SetBlueLightFilter(hMonitor, 0);
                         await Task.Delay(delayTime);
                     }
 
