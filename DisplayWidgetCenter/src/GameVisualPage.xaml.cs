@@ -228,8 +228,8 @@ namespace DisplayWidgetCenter
             if (DisplayVariables.BrightnessInNitsString != string.Empty)
             {
                 isBrightnessInNits = true;
-                minBrightnessNits = (double)(10);
-                divBrightnessNits = (double)(350);
+                minBrightnessNits = 10;
+                divBrightnessNits = 350;
 
                 // The parse result is ignored: on failure the defaults stay, and the step count is
                 // still recomputed from them.
@@ -274,8 +274,8 @@ namespace DisplayWidgetCenter
                 return false;
             }
 
-            minBrightnessNits = (double)val1;
-            divBrightnessNits = (double)val2;
+            minBrightnessNits = val1;
+            divBrightnessNits = val2;
             return true;
         }
 
