@@ -30,7 +30,7 @@ namespace DisplayWidgetCenter
             Log.Information("[DisplayWidgetCenter::ModeHandler] Set ModeHandler Start !!");
             // The series is compared as integers here and as enum values in the other branches.
             // Both forms give the same result for the same enum.
-            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming)
+            if (DeviceStatus.Series == ProductLine.Gaming)
             {
                 LoadFrameRateBoost();
                 SetGamingColorPresetComboBoxStatusByCapability();
@@ -56,7 +56,7 @@ namespace DisplayWidgetCenter
                         // Inside the Gaming branch the series test is always true, so only
                         // the name decides. Any device name containing "VG" in any case skips the
                         // six-colour saturation and gamma combo loads.
-                        if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                        if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                         {
                             LoadAceSixColorSaturation();
                             LoadGammaComboForGaming();
@@ -84,7 +84,7 @@ namespace DisplayWidgetCenter
                             // This must match the test used before the loads. Enabling the
                             // six-colour or gamma groups for a "VG" device would show sliders
                             // whose values were never loaded.
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 SetAceSixColorSaturationGroup(true);
                                 SetGammaComboGroup(true);
@@ -109,7 +109,7 @@ namespace DisplayWidgetCenter
                         CurrentSettings.BlueFilter = 0;
                         CurrentSettings.Hue = 0;
 
-                        if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                        if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                         {
                             LoadAceSixColorSaturation();
                             LoadGammaComboForGaming();
@@ -130,7 +130,7 @@ namespace DisplayWidgetCenter
                             SetShadowBoostGroup(true);
                             SetVividPixelGroup(true);
                             SetColorTempGroup(true);
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 SetAceSixColorSaturationGroup(true);
                                 SetGammaComboGroup(true);
@@ -169,7 +169,7 @@ namespace DisplayWidgetCenter
                             SetShadowBoostGroup(false);
                             SetVividPixelGroup(true);
                             SetColorTempGroup(false);
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 SetAceSixColorSaturationGroup(false);
                                 SetGammaComboGroup(false);
@@ -193,7 +193,7 @@ namespace DisplayWidgetCenter
                         LoadGreen();
                         LoadBlue();
 
-                        if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                        if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                         {
                             LoadAceSixColorSaturation();
                             LoadGammaComboForGaming();
@@ -214,7 +214,7 @@ namespace DisplayWidgetCenter
                             SetShadowBoostGroup(true);
                             SetVividPixelGroup(true);
                             SetColorTempGroup(true);
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 SetAceSixColorSaturationGroup(true);
                                 SetGammaComboGroup(true);
@@ -254,7 +254,7 @@ namespace DisplayWidgetCenter
                             {
                                 LoadSaturation();
                             }
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 LoadAceSixColorSaturation();
                                 LoadGammaComboForGaming();
@@ -289,7 +289,7 @@ namespace DisplayWidgetCenter
                                 {
                                     SetSaturationGroup(true);
                                 }
-                                if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                                if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                                 {
                                     SetAceSixColorSaturationGroup(true);
                                     SetGammaComboGroup(true);
@@ -306,7 +306,7 @@ namespace DisplayWidgetCenter
                             // below.
                             LoadBrightness();
                             LoadContrast();
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 LoadGammaComboForGaming();
                             }
@@ -326,7 +326,7 @@ namespace DisplayWidgetCenter
                                 SetShadowBoostGroup(false);
                                 SetVividPixelGroup(false);
                                 SetColorTempGroup(false);
-                                if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                                if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                                 {
                                     SetAceSixColorSaturationGroup(false);
                                     SetGammaComboGroup(true);
@@ -394,7 +394,7 @@ namespace DisplayWidgetCenter
                             // instead.
                             CurrentSettings.Contrast = 0;
 
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 LoadAceSixColorSaturation();
                                 LoadGammaComboForGaming();
@@ -417,7 +417,7 @@ namespace DisplayWidgetCenter
                                 SetShadowBoostGroup(false);
                                 SetVividPixelGroup(false);
                                 SetColorTempGroup(true);
-                                if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                                if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                                 {
                                     SetAceSixColorSaturationGroup(true);
                                     SetGammaComboGroup(true);
@@ -441,7 +441,7 @@ namespace DisplayWidgetCenter
                         CurrentSettings.BlueFilter = 0;
                         CurrentSettings.Hue = 0;
 
-                        if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                        if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                         {
                             LoadAceSixColorSaturation();
                             LoadGammaComboForGaming();
@@ -462,7 +462,7 @@ namespace DisplayWidgetCenter
                             SetShadowBoostGroup(true);
                             SetVividPixelGroup(true);
                             SetColorTempGroup(true);
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 SetAceSixColorSaturationGroup(true);
                                 SetGammaComboGroup(true);
@@ -484,7 +484,7 @@ namespace DisplayWidgetCenter
                         CurrentSettings.BlueFilter = 0;
                         CurrentSettings.Hue = 0;
 
-                        if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                        if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                         {
                             LoadAceSixColorSaturation();
                             LoadGammaComboForGaming();
@@ -505,7 +505,7 @@ namespace DisplayWidgetCenter
                             SetShadowBoostGroup(true);
                             SetVividPixelGroup(true);
                             SetColorTempGroup(true);
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 SetAceSixColorSaturationGroup(true);
                                 SetGammaComboGroup(true);
@@ -529,7 +529,7 @@ namespace DisplayWidgetCenter
                         CurrentSettings.Hue = 0;
                         CurrentSettings.Sharpness = 0;
 
-                        if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                        if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                         {
                             LoadGammaComboForGaming();
                         }
@@ -549,7 +549,7 @@ namespace DisplayWidgetCenter
                             SetShadowBoostGroup(false);
                             SetVividPixelGroup(false);
                             SetColorTempGroup(true);
-                            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
+                            if (DeviceStatus.Series == ProductLine.Gaming && DeviceStatus.DeviceName.ToUpper().Contains("VG") == false)
                             {
                                 SetAceSixColorSaturationGroup(false);
                                 SetGammaComboGroup(true);
@@ -2419,7 +2419,7 @@ namespace DisplayWidgetCenter
 
             // The richness combo is set again for both Gaming and Ace, including modes whose
             // actions never set it.
-            if ((int)DeviceStatus.Series == (int)ProductLine.Gaming || DeviceStatus.Series == ProductLine.Ace)
+            if (DeviceStatus.Series == ProductLine.Gaming || DeviceStatus.Series == ProductLine.Ace)
             {
                 System.Action Action_Ace = new Action(() => { AceColorRichnessCombo.SelectedIndex = (int)CurrentSettings.ColorRichness; });
                 this.Dispatcher.Invoke(Action_Ace);
