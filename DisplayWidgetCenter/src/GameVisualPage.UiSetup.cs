@@ -325,43 +325,35 @@ namespace DisplayWidgetCenter
             // accessible name from the language dictionary.
             if (DeviceStatus.Series == ProductLine.Entry)
             {
-                var RTSStyle = resourceDictionary["RadioButtonStyleRTS"] as Style;
-                this.RTS.Style = RTSStyle;
+                this.RTS.Style = resourceDictionary["RadioButtonStyleRTS"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["RTSMode_String"] as string;
                 AutomationProperties.SetName(RTS, language);
 
-                var FPSStyle = resourceDictionary["RadioButtonStyleFPS"] as Style;
-                this.FPS.Style = FPSStyle;
+                this.FPS.Style = resourceDictionary["RadioButtonStyleFPS"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["FPSMode_String"] as string;
                 AutomationProperties.SetName(FPS, language);
 
-                var CinemaStyle = resourceDictionary["RadioButtonStyleCinema"] as Style;
-                this.Cinema.Style = CinemaStyle;
+                this.Cinema.Style = resourceDictionary["RadioButtonStyleCinema"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["CinemaMode_String"] as string;
                 AutomationProperties.SetName(Cinema, language);
 
-                var SceneryStyle = resourceDictionary["RadioButtonStyleScenery"] as Style;
-                this.Scenery.Style = SceneryStyle;
+                this.Scenery.Style = resourceDictionary["RadioButtonStyleScenery"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["SceneryMode_String"] as string;
                 AutomationProperties.SetName(Scenery, language);
 
-                var RacingStyle = resourceDictionary["RadioButtonStyleRacing"] as Style;
-                this.Racing.Style = RacingStyle;
+                this.Racing.Style = resourceDictionary["RadioButtonStyleRacing"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["RACING_String"] as string;
                 AutomationProperties.SetName(Racing, language);
 
-                var SRGBStyle = resourceDictionary["RadioButtonStyleSRGB"] as Style;
-                this.SRGB.Style = SRGBStyle;
+                this.SRGB.Style = resourceDictionary["RadioButtonStyleSRGB"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["sRGB_String"] as string;
                 AutomationProperties.SetName(SRGB, language);
 
-                var MOBAStyle = resourceDictionary["RadioButtonStyleMOBA"] as Style;
-                this.MOBA.Style = MOBAStyle;
+                this.MOBA.Style = resourceDictionary["RadioButtonStyleMOBA"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["MOBAMode_String"] as string;
                 AutomationProperties.SetName(MOBA, language);
 
-                var UserStyle = resourceDictionary["RadioButtonStyleUser"] as Style;
-                this.User.Style = UserStyle;
+                this.User.Style = resourceDictionary["RadioButtonStyleUser"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["USERMode_String"] as string;
                 AutomationProperties.SetName(User, language);
 
@@ -375,41 +367,33 @@ namespace DisplayWidgetCenter
                 this.Scenery.Visibility = Visibility.Hidden;
                 this.Racing.Visibility = Visibility.Hidden;
 
-                var SRGBCalStyle = resourceDictionary["RadioButtonStyleSRGBCal"] as Style;
-                this.SRGB.Style = SRGBCalStyle;
+                this.SRGB.Style = resourceDictionary["RadioButtonStyleSRGBCal"] as Style;
                 // The sRGB Cal. and FPS 1-3 names are fixed strings and are not taken from the
                 // language dictionary.
                 AutomationProperties.SetName(SRGB, "sRGB Cal.");
 
-                var MOBAStyle = resourceDictionary["RadioButtonStyleMOBA"] as Style;
-                this.MOBA.Style = MOBAStyle;
+                this.MOBA.Style = resourceDictionary["RadioButtonStyleMOBA"] as Style;
                 AutomationProperties.SetName(MOBA, DeviceStatus.DeviceLanguageDictionary["MOBAMode_String"] as string);
 
-                var UserStyle = resourceDictionary["RadioButtonStyleUser1"] as Style;
-                this.User.Style = UserStyle;
+                this.User.Style = resourceDictionary["RadioButtonStyleUser1"] as Style;
                 AutomationProperties.SetName(User, DeviceStatus.DeviceLanguageDictionary["User1Mode_String"] as string);
 
-                var User2Style = resourceDictionary["RadioButtonStyleUser2"] as Style;
-                this.User2.Style = User2Style;
+                this.User2.Style = resourceDictionary["RadioButtonStyleUser2"] as Style;
                 AutomationProperties.SetName(User2, DeviceStatus.DeviceLanguageDictionary["User2Mode_String"] as string);
 
-                var User3Style = resourceDictionary["RadioButtonStyleUser3"] as Style;
-                this.User3.Style = User3Style;
+                this.User3.Style = resourceDictionary["RadioButtonStyleUser3"] as Style;
                 AutomationProperties.SetName(User3, DeviceStatus.DeviceLanguageDictionary["User3Mode_String"] as string);
 
                 User2.Visibility = Visibility.Visible;
                 User3.Visibility = Visibility.Visible;
 
-                var FPS1Style = resourceDictionary["RadioButtonStyleFPS1"] as Style;
-                this.FPS1.Style = FPS1Style;
+                this.FPS1.Style = resourceDictionary["RadioButtonStyleFPS1"] as Style;
                 AutomationProperties.SetName(FPS1, "FPS 1");
 
-                var FPS2Style = resourceDictionary["RadioButtonStyleFPS2"] as Style;
-                this.FPS2.Style = FPS2Style;
+                this.FPS2.Style = resourceDictionary["RadioButtonStyleFPS2"] as Style;
                 AutomationProperties.SetName(FPS2, "FPS 2");
 
-                var FPS3Style = resourceDictionary["RadioButtonStyleFPS3"] as Style;
-                this.FPS3.Style = FPS3Style;
+                this.FPS3.Style = resourceDictionary["RadioButtonStyleFPS3"] as Style;
                 AutomationProperties.SetName(FPS3, "FPS 3");
 
                 this.FPS1.Visibility = Visibility.Visible;
@@ -441,53 +425,43 @@ namespace DisplayWidgetCenter
                 // ProArt maps the same controls to colour-space presets: RTS to Native, FPS to
                 // sRGB, Cinema to ARGB, Scenery to Rec2020, Racing to DCI-P3, SRGB to DICOM, and
                 // MOBA to Rec709.
-                var NativeStyle = resourceDictionary["RadioButtonStyleNative"] as Style;
-                this.RTS.Style = NativeStyle;
+                this.RTS.Style = resourceDictionary["RadioButtonStyleNative"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["NativeMode_String"] as string;
                 AutomationProperties.SetName(RTS, language);
 
-                var SRGBStyle = resourceDictionary["RadioButtonStyleProArtsRGB"] as Style;
-                this.FPS.Style = SRGBStyle;
+                this.FPS.Style = resourceDictionary["RadioButtonStyleProArtsRGB"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["sRGB_String"] as string;
                 AutomationProperties.SetName(FPS, language);
 
-                var ARGBStyle = resourceDictionary["RadioButtonStyleARGB"] as Style;
-                this.Cinema.Style = ARGBStyle;
+                this.Cinema.Style = resourceDictionary["RadioButtonStyleARGB"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["ARGBMode_String"] as string;
                 AutomationProperties.SetName(Cinema, language);
 
-                var Rec2020Style = resourceDictionary["RadioButtonStyleRec2020"] as Style;
-                this.Scenery.Style = Rec2020Style;
+                this.Scenery.Style = resourceDictionary["RadioButtonStyleRec2020"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["Rec2020Mode_String"] as string;
                 AutomationProperties.SetName(Scenery, language);
 
-                var DCIP3Style = resourceDictionary["RadioButtonStyleDCIP3"] as Style;
-                this.Racing.Style = DCIP3Style;
+                this.Racing.Style = resourceDictionary["RadioButtonStyleDCIP3"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["DCIP3Mode_String"] as string;
                 AutomationProperties.SetName(Racing, language);
 
-                var DICOMStyle = resourceDictionary["RadioButtonStyleDICOM"] as Style;
-                this.SRGB.Style = DICOMStyle;
+                this.SRGB.Style = resourceDictionary["RadioButtonStyleDICOM"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["DICOMMode_String"] as string;
                 AutomationProperties.SetName(SRGB, language);
 
-                var Rec709Style = resourceDictionary["RadioButtonStyleRec709"] as Style;
-                this.MOBA.Style = Rec709Style;
+                this.MOBA.Style = resourceDictionary["RadioButtonStyleRec709"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["Rec709Mode_String"] as string;
                 AutomationProperties.SetName(MOBA, language);
 
-                var UserStyle = resourceDictionary["RadioButtonStyleUser1"] as Style;
-                this.User.Style = UserStyle;
+                this.User.Style = resourceDictionary["RadioButtonStyleUser1"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["User1Mode_String"] as string;
                 AutomationProperties.SetName(User, language);
 
-                var User2Style = resourceDictionary["RadioButtonStyleUser2"] as Style;
-                this.User2.Style = User2Style;
+                this.User2.Style = resourceDictionary["RadioButtonStyleUser2"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["User2Mode_String"] as string;
                 AutomationProperties.SetName(User2, language);
 
-                var User3Style = resourceDictionary["RadioButtonStyleUser3"] as Style;
-                this.User3.Style = User3Style;
+                this.User3.Style = resourceDictionary["RadioButtonStyleUser3"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["User3Mode_String"] as string;
                 AutomationProperties.SetName(User3, language);
             }
@@ -495,38 +469,31 @@ namespace DisplayWidgetCenter
             {
                 // Every other series (MainStream, Portable and the rest) maps the controls to the
                 // standard, reading, theater, scenery, game, sRGB and dark-room presets.
-                var STDStyle = resourceDictionary["RadioButtonStyleStandard"] as Style;
-                this.RTS.Style = STDStyle;
+                this.RTS.Style = resourceDictionary["RadioButtonStyleStandard"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["STDMode_String"] as string;
                 AutomationProperties.SetName(RTS, language);
 
-                var ReadingStyle = resourceDictionary["RadioButtonStyleReading"] as Style;
-                this.FPS.Style = ReadingStyle;
+                this.FPS.Style = resourceDictionary["RadioButtonStyleReading"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["ReadingMode_String"] as string;
                 AutomationProperties.SetName(FPS, language);
 
-                var TheaterStyle = resourceDictionary["RadioButtonStyleTheater"] as Style;
-                this.Cinema.Style = TheaterStyle;
+                this.Cinema.Style = resourceDictionary["RadioButtonStyleTheater"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["TheaterMode_String"] as string;
                 AutomationProperties.SetName(Cinema, language);
                 
-                var SceneryMBStyle = resourceDictionary["RadioButtonStyleSceneryMB"] as Style;
-                this.Scenery.Style = SceneryMBStyle;
+                this.Scenery.Style = resourceDictionary["RadioButtonStyleSceneryMB"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["SceneryMBMode_String"] as string;
                 AutomationProperties.SetName(Scenery, language);
 
-                var SGameStyle = resourceDictionary["RadioButtonStyleGame"] as Style;
-                this.Racing.Style = SGameStyle;
+                this.Racing.Style = resourceDictionary["RadioButtonStyleGame"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["GameMode_String"] as string;
                 AutomationProperties.SetName(Racing, language);
 
-                var SRGBStyle = resourceDictionary["RadioButtonStyleSRGBMB"] as Style;
-                this.SRGB.Style = SRGBStyle;
+                this.SRGB.Style = resourceDictionary["RadioButtonStyleSRGBMB"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["sRGB_String"] as string;
                 AutomationProperties.SetName(SRGB, language);
 
-                var DarkStyle = resourceDictionary["RadioButtonStyleDarkroom"] as Style;
-                this.MOBA.Style = DarkStyle;
+                this.MOBA.Style = resourceDictionary["RadioButtonStyleDarkroom"] as Style;
                 language = DeviceStatus.DeviceLanguageDictionary["DarkMode_String"] as string;
                 AutomationProperties.SetName(MOBA, language);
 
@@ -535,15 +502,13 @@ namespace DisplayWidgetCenter
                 // clear show User1 in the User slot. All others show Night View there.
                 if (DeviceStatus.Series == ProductLine.Portable && DisplayVariables.SplendidMode != null && !DisplayVariables.SplendidMode.Index06 && DisplayVariables.SplendidMode.Index09)
                 {
-                    var UserStyle = resourceDictionary["RadioButtonStyleUser"] as Style;
-                    this.User.Style = UserStyle;
+                    this.User.Style = resourceDictionary["RadioButtonStyleUser"] as Style;
                     language = DeviceStatus.DeviceLanguageDictionary["User1Mode_String"] as string;
                     AutomationProperties.SetName(User, language);
                 }
                 else
                 {
-                    var UserStyle = resourceDictionary["RadioButtonStyleNightView"] as Style;
-                    this.User.Style = UserStyle;
+                    this.User.Style = resourceDictionary["RadioButtonStyleNightView"] as Style;
                     language = DeviceStatus.DeviceLanguageDictionary["NightMode_String"] as string;
                     AutomationProperties.SetName(User, language);
                 }
