@@ -747,8 +747,7 @@ namespace DisplayWidgetCenter
                             // later action does not touch it again. Moving this line into that
                             // action keeps the result the same, but removing it leaves the group
                             // in its previous state.
-                            System.Action SetBlueFilterGroupTrue = new System.Action(() => { SetBlueFilterGroup(true); });
-                            this.Dispatcher.Invoke(SetBlueFilterGroupTrue);
+                            this.Dispatcher.Invoke(new System.Action(() => { SetBlueFilterGroup(true); }));
                             LoadBrightness();
                             LoadContrast();
                             LoadBLFilter();
@@ -2421,8 +2420,7 @@ namespace DisplayWidgetCenter
             // actions never set it.
             if (DeviceStatus.Series == ProductLine.Gaming || DeviceStatus.Series == ProductLine.Ace)
             {
-                System.Action Action_Ace = new Action(() => { AceColorRichnessCombo.SelectedIndex = (int)CurrentSettings.ColorRichness; });
-                this.Dispatcher.Invoke(Action_Ace);
+                this.Dispatcher.Invoke(new Action(() => { AceColorRichnessCombo.SelectedIndex = (int)CurrentSettings.ColorRichness; }));
             }
 
             System.Action ShowControls = new System.Action(() =>
