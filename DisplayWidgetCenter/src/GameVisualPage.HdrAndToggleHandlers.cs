@@ -652,8 +652,7 @@ namespace DisplayWidgetCenter
         {
             // The label follows the checkbox before the InitialFlag check. It therefore stays
             // correct while settings are being loaded, without any VCP command being sent.
-            string ascrOnString = DeviceStatus.DeviceLanguageDictionary["ON_String"] as string;
-            ASCRStatus.Text = ascrOnString;
+            ASCRStatus.Text = DeviceStatus.DeviceLanguageDictionary["ON_String"] as string;
 
             if (CurrentSettings.InitialFlag)
             {
@@ -686,8 +685,7 @@ namespace DisplayWidgetCenter
 
         private void ASCR_Unchecked(object sender, RoutedEventArgs e)
         {
-            string ascrOffString = DeviceStatus.DeviceLanguageDictionary["OFF_String"] as string;
-            ASCRStatus.Text = ascrOffString;
+            ASCRStatus.Text = DeviceStatus.DeviceLanguageDictionary["OFF_String"] as string;
 
             if (CurrentSettings.InitialFlag)
             {
