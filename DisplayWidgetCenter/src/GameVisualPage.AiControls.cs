@@ -790,13 +790,13 @@ namespace DisplayWidgetCenter
 		private bool IsDeactivatePowerSaving(IntPtr ptr, string modelName, string item, uint value)
 		{
 			bool result = true;
-			uint result2 = 0u;
-			uint result3 = 0u;
-			// Up to six reads of the power-saving state. If all fail, result2 stays 0 and nothing
+			uint currentValue = 0u;
+			uint maxValue = 0u;
+			// Up to six reads of the power-saving state. If all fail, currentValue stays 0 and nothing
 			// is written.
 			for (int i = 0; i <= 5; i++)
 			{
-				if (vcpAPI.GetPowerSaving(hMonitor, ref result2, ref result3, DisplayVariables.IsNewVCP))
+				if (vcpAPI.GetPowerSaving(hMonitor, ref currentValue, ref maxValue, DisplayVariables.IsNewVCP))
 				{
 					break;
 				}
@@ -804,7 +804,7 @@ namespace DisplayWidgetCenter
 			}
 			// A reading of 1 is written back as 0, with the monitor delay before and after the
 			// write. The method returns true whatever happens.
-			if (result2 == 1)
+			if (currentValue == 1)
 			{
 				Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
 				vcpAPI.SetPowerSaving(hMonitor, 0u, DisplayVariables.IsNewVCP);
