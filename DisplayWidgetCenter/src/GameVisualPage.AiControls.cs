@@ -817,13 +817,13 @@ namespace DisplayWidgetCenter
 		{
 			bool flag = false;
 			uint result = 0u;
-			uint result2 = 0u;
+			uint maxValue = 0u;
 			ProductLine productLine = Utils.GetProductLine(modelName);
 			// Tries the read up to six times (i = 0..5), sleeping between failures. If every try
 			// fails, result stays 0 and is looked up as mode 0.
 			for (int i = 0; i <= 5; i++)
 			{
-				if (vcpAPI.GetDisplayModeByProduct(productLine, ptr, ref result, ref result2))
+				if (vcpAPI.GetDisplayModeByProduct(productLine, ptr, ref result, ref maxValue))
 				{
 					break;
 				}
