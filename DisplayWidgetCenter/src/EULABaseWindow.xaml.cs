@@ -262,10 +262,10 @@ namespace DisplayWidgetCenter
                 this.ButtonConfirm.Width = 136;
                 this.ButtonConfirm.Height = 32;
 
-                this.ConerUL.Visibility = Visibility.Visible;
-                this.ConerUR.Visibility = Visibility.Visible;
-                this.ConerDL.Visibility = Visibility.Visible;
-                this.ConerDR.Visibility = Visibility.Visible;
+                this.CornerUL.Visibility = Visibility.Visible;
+                this.CornerUR.Visibility = Visibility.Visible;
+                this.CornerDL.Visibility = Visibility.Visible;
+                this.CornerDR.Visibility = Visibility.Visible;
             }
             else if (DeviceStatus.DeviceTheme == ThemeStyle.Standard)
             {
@@ -286,10 +286,10 @@ namespace DisplayWidgetCenter
                 this.ButtonConfirm.Width = 132;
                 this.ButtonConfirm.Height = 36;
 
-                this.ConerUL.Visibility = Visibility.Hidden;
-                this.ConerUR.Visibility = Visibility.Hidden;
-                this.ConerDL.Visibility = Visibility.Hidden;
-                this.ConerDR.Visibility = Visibility.Hidden;
+                this.CornerUL.Visibility = Visibility.Hidden;
+                this.CornerUR.Visibility = Visibility.Hidden;
+                this.CornerDL.Visibility = Visibility.Hidden;
+                this.CornerDR.Visibility = Visibility.Hidden;
             }
             else if (DeviceStatus.DeviceTheme == ThemeStyle.ProArt)
             {
@@ -310,10 +310,10 @@ namespace DisplayWidgetCenter
                 this.ButtonConfirm.Width = 132;
                 this.ButtonConfirm.Height = 36;
 
-                this.ConerUL.Visibility = Visibility.Hidden;
-                this.ConerUR.Visibility = Visibility.Hidden;
-                this.ConerDL.Visibility = Visibility.Hidden;
-                this.ConerDR.Visibility = Visibility.Hidden;
+                this.CornerUL.Visibility = Visibility.Hidden;
+                this.CornerUR.Visibility = Visibility.Hidden;
+                this.CornerDL.Visibility = Visibility.Hidden;
+                this.CornerDR.Visibility = Visibility.Hidden;
             }
         }
 

@@ -148,10 +148,10 @@ public partial class OkCancelWindow : Window
             ButtonCancel.Height = 32;
             ButtonOk.Width = 136;
             ButtonOk.Height = 32;
-            ConerUL.Visibility = Visibility.Visible;
-            ConerUR.Visibility = Visibility.Visible;
-            ConerDL.Visibility = Visibility.Visible;
-            ConerDR.Visibility = Visibility.Visible;
+            CornerUL.Visibility = Visibility.Visible;
+            CornerUR.Visibility = Visibility.Visible;
+            CornerDL.Visibility = Visibility.Visible;
+            CornerDR.Visibility = Visibility.Visible;
 
         }
         else if (DeviceStatus.DeviceTheme == ThemeStyle.Standard)
@@ -173,10 +173,10 @@ public partial class OkCancelWindow : Window
             ButtonCancel.Height = 36;
             ButtonOk.Width = 132;
             ButtonOk.Height = 36;
-            ConerUL.Visibility = Visibility.Hidden;
-            ConerUR.Visibility = Visibility.Hidden;
-            ConerDL.Visibility = Visibility.Hidden;
-            ConerDR.Visibility = Visibility.Hidden;
+            CornerUL.Visibility = Visibility.Hidden;
+            CornerUR.Visibility = Visibility.Hidden;
+            CornerDL.Visibility = Visibility.Hidden;
+            CornerDR.Visibility = Visibility.Hidden;
         }
         else if (DeviceStatus.DeviceTheme == ThemeStyle.ProArt)
         {
@@ -199,10 +199,10 @@ public partial class OkCancelWindow : Window
             ButtonCancel.Height = 36;
             ButtonOk.Width = 132;
             ButtonOk.Height = 36;
-            ConerUL.Visibility = Visibility.Hidden;
-            ConerUR.Visibility = Visibility.Hidden;
-            ConerDL.Visibility = Visibility.Hidden;
-            ConerDR.Visibility = Visibility.Hidden;
+            CornerUL.Visibility = Visibility.Hidden;
+            CornerUR.Visibility = Visibility.Hidden;
+            CornerDL.Visibility = Visibility.Hidden;
+            CornerDR.Visibility = Visibility.Hidden;
             // Only ProArt dims the main window. The overlay lives exactly as long as this popup:
             // it is created when the popup gets its handle and closed when the popup closes.
             this.SourceInitialized += OkCancelWindow_SourceInitialized;

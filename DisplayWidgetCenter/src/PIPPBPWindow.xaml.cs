@@ -252,10 +252,10 @@ namespace DisplayWidgetCenter
                 SourceCombo2.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#ffffff"));
 
                 // The corner images are shown for Gaming and ProArt and hidden for Standard.
-                ConerUL.Visibility = Visibility.Visible;
-                ConerUR.Visibility = Visibility.Visible;
-                ConerDL.Visibility = Visibility.Visible;
-                ConerDR.Visibility = Visibility.Visible;
+                CornerUL.Visibility = Visibility.Visible;
+                CornerUR.Visibility = Visibility.Visible;
+                CornerDL.Visibility = Visibility.Visible;
+                CornerDR.Visibility = Visibility.Visible;
             }
             else if (DeviceStatus.DeviceTheme == ThemeStyle.Standard)
             {
@@ -282,10 +282,10 @@ namespace DisplayWidgetCenter
                 SourceCombo1.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#000000"));
                 SourceCombo2.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#000000"));
 
-                ConerUL.Visibility = Visibility.Hidden;
-                ConerUR.Visibility = Visibility.Hidden;
-                ConerDL.Visibility = Visibility.Hidden;
-                ConerDR.Visibility = Visibility.Hidden;
+                CornerUL.Visibility = Visibility.Hidden;
+                CornerUR.Visibility = Visibility.Hidden;
+                CornerDL.Visibility = Visibility.Hidden;
+                CornerDR.Visibility = Visibility.Hidden;
             }
             else if (DeviceStatus.DeviceTheme == ThemeStyle.ProArt)
             {
@@ -311,10 +311,10 @@ namespace DisplayWidgetCenter
                 SourceCombo1.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#ebebeb"));
                 SourceCombo2.Foreground = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString("#ebebeb"));
 
-                ConerUL.Visibility = Visibility.Visible;
-                ConerUR.Visibility = Visibility.Visible;
-                ConerDL.Visibility = Visibility.Visible;
-                ConerDR.Visibility = Visibility.Visible;
+                CornerUL.Visibility = Visibility.Visible;
+                CornerUR.Visibility = Visibility.Visible;
+                CornerDL.Visibility = Visibility.Visible;
+                CornerDR.Visibility = Visibility.Visible;
             }
         }
         #endregion
