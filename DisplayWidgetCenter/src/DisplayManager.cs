@@ -142,7 +142,7 @@ namespace DisplayWidgetCenter
                 DisplayVariables.IsBRIVERIADisplayList.Clear();
                 DisplayVariables.IsDDCCIValidList.Clear();
                 DisplayVariables.CrosshairTypeList.Clear();
-                DisplayVariables.TargetmodeEnableList.Clear();
+                DisplayVariables.TargetModeEnableList.Clear();
                 DisplayVariables.GamePlusControlList.Clear();
                 DisplayVariables.GamePlusPosControlList.Clear();
                 DisplayVariables.KVMList.Clear();
@@ -194,7 +194,7 @@ namespace DisplayWidgetCenter
                 DisplayVariables.KVMList.Add(false);
                 DisplayVariables.AutoKVMList.Add(false);
                 DisplayVariables.SmartKVMList.Add(false);
-                DisplayVariables.TargetmodeEnableList.Add(false);
+                DisplayVariables.TargetModeEnableList.Add(false);
             }
             return tempDisplayList;
         }
@@ -609,7 +609,7 @@ namespace DisplayWidgetCenter
                                     DisplayVariables.OuterDimmingControlList.Add(DisplayVariables.IsSupportOuterDimmingControl);
                                     DisplayVariables.GlobalDimmingControlList.Add(DisplayVariables.IsSupportGlobalDimmingControl);
                                     AddCapabilityStateSnapshot();
-                                    DisplayVariables.TargetmodeEnableList.Add(false);
+                                    DisplayVariables.TargetModeEnableList.Add(false);
                                     // The stored cursor position is one pixel up and to the left
                                     // of the working-area centre: a centre of (3200, 720) is
                                     // stored as (3199, 719).
@@ -714,7 +714,7 @@ namespace DisplayWidgetCenter
                             DisplayVariables.OuterDimmingControlList.Add(DisplayVariables.IsSupportOuterDimmingControl);
                             DisplayVariables.GlobalDimmingControlList.Add(DisplayVariables.IsSupportGlobalDimmingControl);
                             AddCapabilityStateSnapshot();
-                            DisplayVariables.TargetmodeEnableList.Add(false);
+                            DisplayVariables.TargetModeEnableList.Add(false);
                             DisplayVariables.DisplayCursorX.Add(point.x - 1);
                             DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
@@ -972,7 +972,7 @@ namespace DisplayWidgetCenter
                                         DisplayVariables.OuterDimmingControlList.Add(DisplayVariables.IsSupportOuterDimmingControl);
                                         DisplayVariables.GlobalDimmingControlList.Add(DisplayVariables.IsSupportGlobalDimmingControl);
                                         AddCapabilityStateSnapshot();
-                                        DisplayVariables.TargetmodeEnableList.Add(false);
+                                        DisplayVariables.TargetModeEnableList.Add(false);
                                         DisplayVariables.DisplayCursorX.Add(point.x - 1);
                                         DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
@@ -1066,7 +1066,7 @@ namespace DisplayWidgetCenter
                                 DisplayVariables.OuterDimmingControlList.Add(DisplayVariables.IsSupportOuterDimmingControl);
                                 DisplayVariables.GlobalDimmingControlList.Add(DisplayVariables.IsSupportGlobalDimmingControl);
                                 AddCapabilityStateSnapshot();
-                                DisplayVariables.TargetmodeEnableList.Add(false);
+                                DisplayVariables.TargetModeEnableList.Add(false);
                                 DisplayVariables.DisplayCursorX.Add(point.x - 1);
                                 DisplayVariables.DisplayCursorY.Add(point.y - 1);
 
@@ -1176,7 +1176,7 @@ namespace DisplayWidgetCenter
                     DisplayVariables.BrightnessInNitsStringList.Add(DisplayVariables.BrightnessInNitsString);
                     DisplayVariables.OSDShortcutStringList.Add(DisplayVariables.OSDShortcutString);
                     DisplayVariables.OSDShortcutList.Add(DisplayVariables.IsSupportOSDShortcut);
-                    DisplayVariables.TargetmodeEnableList.Add(false);
+                    DisplayVariables.TargetModeEnableList.Add(false);
                 }
                 else
                 {

@@ -163,7 +163,7 @@ namespace DisplayWidgetCenter
         public static IList<string> InputSourceList = new List<string>();
         public static IList<string> KVMInputSourceList = new List<string>();
         public static IList<IntPtr> DisplayHandle = new List<IntPtr>();
-        public static IList<bool> TargetmodeEnableList = new List<bool>();
+        public static IList<bool> TargetModeEnableList = new List<bool>();
         /// <summary>
         /// Filled once, when the class is first used. Displays attached or removed later are
         /// missing for the life of the process. readonly only stops reassignment, not edits to the

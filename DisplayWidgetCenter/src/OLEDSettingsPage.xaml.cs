@@ -1192,7 +1192,7 @@ namespace DisplayWidgetCenter
                 TargetCB.IsEnabled = true;
                 // selectIndex comes from TargetModeInitial, which must run before this to index
                 // the right device's flag.
-                if (DisplayVariables.TargetmodeEnableList[selectIndex])
+                if (DisplayVariables.TargetModeEnableList[selectIndex])
                 {
                     TargetCB.IsChecked = true;
                 }
@@ -1598,7 +1598,7 @@ namespace DisplayWidgetCenter
                 targetWindow = new TargetModeWindow(width_X, height_Y);
                 // The enabled flag is kept per device index, so LoadOLEDSettings can restore the
                 // checkbox when this monitor is shown again.
-                DisplayVariables.TargetmodeEnableList[selectIndex] = true;
+                DisplayVariables.TargetModeEnableList[selectIndex] = true;
                 targetWindow.SetTargetModeTimer(true);
                 targetWindow.Show();
                 TargetCB.IsChecked = true;
@@ -1612,7 +1612,7 @@ namespace DisplayWidgetCenter
             if (mainWindow.IsLoadAndSet)
             {
                 targetWindow?.SetTargetModeTimer(false);
-                DisplayVariables.TargetmodeEnableList[selectIndex] = false;
+                DisplayVariables.TargetModeEnableList[selectIndex] = false;
                 TargetCB.IsChecked = false;
                 targetWindow?.Close();
                 Serilog.Log.Information("[DisplayWidgetCenter::Target_Checked] Target Mode OFF !");
