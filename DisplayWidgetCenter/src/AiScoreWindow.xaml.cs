@@ -1006,7 +1006,7 @@ namespace DisplayWidgetCenter
         /// </summary>
         /// <param name="sender">Rectangle with a Name ending in 'SizeGrip'</param>
         /// <param name="e">MouseEventArgs</param>
-        private void Resizeing_Form(object sender, MouseEventArgs e)
+        private void Resizing_Form(object sender, MouseEventArgs e)
         {
             // Only do this if we are actively draging
             if (ResizeInProcess)

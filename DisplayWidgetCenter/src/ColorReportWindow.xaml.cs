@@ -188,7 +188,7 @@ namespace DisplayWidgetCenter
             }
         }
 
-        private void Resizeing_Form(object sender, MouseEventArgs e)
+        private void Resizing_Form(object sender, MouseEventArgs e)
         {
             if (ResizeInProcess)
             {

@@ -1716,7 +1716,7 @@ namespace DisplayWidgetCenter
         /// Resizes the window held in the grip's Tag. The 5 units correct for the pointer sitting
         /// in the middle of the 10-unit grip.
         /// </summary>
-        private void Resizeing_Form(object sender, System.Windows.Input.MouseEventArgs e)
+        private void Resizing_Form(object sender, System.Windows.Input.MouseEventArgs e)
         {
             if (ResizeInProcess)
             {

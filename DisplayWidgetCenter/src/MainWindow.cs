@@ -44,7 +44,7 @@ namespace DisplayWidgetCenter
     /// </summary>
     private const int ResumeGraceMs = 8000;
     /// <summary>
-    /// True from mouse down on a size grip until mouse up; Resizeing_Form ignores moves at all
+    /// True from mouse down on a size grip until mouse up; Resizing_Form ignores moves at all
     /// other times.
     /// </summary>
     private bool ResizeInProcess;
@@ -2352,7 +2352,7 @@ namespace DisplayWidgetCenter
     /// Stretch Fill therefore scales the fixed 1280×818 content without distortion. The opposite
     /// corner stays in place.
     /// </summary>
-    private void Resizeing_Form(object sender, MouseEventArgs e)
+    private void Resizing_Form(object sender, MouseEventArgs e)
     {
       if (!this.ResizeInProcess)
         return;
