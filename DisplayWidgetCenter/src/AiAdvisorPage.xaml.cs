@@ -916,7 +916,7 @@ namespace DisplayWidgetCenter
 
             String String3 = DeviceStatus.DeviceLanguageDictionary["Confirm_String"] as String;
 
-            OkCancelWindow ShowDownloadWin = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring,
+            OkCancelWindow ShowDownloadWin = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWarning,
                 settingString, settingString1, false)
             {
                 ButtonOk = { Content = String3 }

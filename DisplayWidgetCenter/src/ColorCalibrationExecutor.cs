@@ -105,7 +105,7 @@ namespace DisplayWidgetCenter
             }
             var confirmString = DeviceStatus.DeviceLanguageDictionary["Confirm_String"] as string;
 
-            OkCancelWindow okCancelWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring, title, content, false)
+            OkCancelWindow okCancelWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWarning, title, content, false)
             {
                 ButtonOk =
                 {

@@ -1377,7 +1377,7 @@ namespace DisplayWidgetCenter
                 }
                 buttonConfirm = DeviceStatus.DeviceLanguageDictionary["Confirm_String"] as string;
 
-                OkCancelWindow applyWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring, applyTitle, applyComment, false)
+                OkCancelWindow applyWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWarning, applyTitle, applyComment, false)
                 {
                     ButtonOk = { Content = buttonConfirm }
                 };

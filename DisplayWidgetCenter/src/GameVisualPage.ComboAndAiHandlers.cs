@@ -803,7 +803,7 @@ namespace DisplayWidgetCenter
             }
             string confirm_String = DeviceStatus.DeviceLanguageDictionary["Confirm_String"] as string;
 
-            OkCancelWindow AIconfirmWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring, window_String, window_Message, false, 0);
+            OkCancelWindow AIconfirmWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWarning, window_String, window_Message, false, 0);
             AIconfirmWindow.ButtonOk.Content = confirm_String;
             AIconfirmWindow.ShowDialog();
             if (AIconfirmWindow.Result == OkCancelWindow.ButtonId.OK)

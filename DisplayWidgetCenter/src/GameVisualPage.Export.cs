@@ -194,7 +194,7 @@ namespace DisplayWidgetCenter
 
                 var message = importMode + "\n" + targetMode + "\n\n" + modeWarningMessage;
 
-                OkCancelWindow shutdownWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring, title, message, true, 0)
+                OkCancelWindow shutdownWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWarning, title, message, true, 0)
                 { WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow, ButtonOk = { Content = okMessage } };
                 // Modal, so the result below is available once the user closes the window.
                 shutdownWindow.ShowDialog();

@@ -1071,7 +1071,7 @@ namespace DisplayWidgetCenter
             String title = resources["Warning_String"] as String;
             String warning = resources["ApplySettings_String"] as String;
             String confirmed = resources["Confirm_String"] as String;
-            OkCancelWindow debugWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWaring, title, warning, false);
+            OkCancelWindow debugWindow = new OkCancelWindow(mainWindow.Height, mainWindow.Width, OkCancelWindow.WindowId.ApplyWarning, title, warning, false);
             debugWindow.ButtonOk.Content = confirmed;
             debugWindow.ShowDialog();
             if (debugWindow.Result == OkCancelWindow.ButtonId.OK)

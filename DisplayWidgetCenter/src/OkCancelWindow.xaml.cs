@@ -16,7 +16,7 @@ public partial class OkCancelWindow : Window
 {
     public enum WindowId
     {
-        ApplyWaring,
+        ApplyWarning,
         CompleteWindow,
         PowerSavingWindow,
         PowerSettingWindow,

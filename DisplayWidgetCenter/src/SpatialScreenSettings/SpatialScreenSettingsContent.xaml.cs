@@ -425,7 +425,7 @@ namespace DisplayWidgetCenter.SpatialScreenSettings
 
             string confirmString = DeviceStatus.DeviceLanguageDictionary["Confirm_String"] as string;
 
-            OkCancelWindow okCancelWindow = new OkCancelWindow(this.Height, this.Width, OkCancelWindow.WindowId.ApplyWaring, titleString, messageString, false, 0);
+            OkCancelWindow okCancelWindow = new OkCancelWindow(this.Height, this.Width, OkCancelWindow.WindowId.ApplyWarning, titleString, messageString, false, 0);
             okCancelWindow.ButtonOk.Content = confirmString;
             okCancelWindow.ShowDialog();
 

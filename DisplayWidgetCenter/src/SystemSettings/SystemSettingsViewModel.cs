@@ -2171,7 +2171,7 @@ namespace DisplayWidgetCenter.SystemSettings
             string titleStr = GetLocalizedString("FactoryReset_String");
             string contentStr = GetLocalizedString("ResetSettingsConfirm_String");
             var resetWindow = new OkCancelWindow(_mainWindow.Height, _mainWindow.Width,
-                OkCancelWindow.WindowId.ApplyWaring, titleStr, contentStr, false, 0);
+                OkCancelWindow.WindowId.ApplyWarning, titleStr, contentStr, false, 0);
             resetWindow.ShowDialog();
             if (resetWindow.Result == OkCancelWindow.ButtonId.OK)
             {
@@ -2267,7 +2267,7 @@ namespace DisplayWidgetCenter.SystemSettings
             string confirmStr = GetLocalizedString("Confirm_String");
 
             var window = new OkCancelWindow(_mainWindow.Height, _mainWindow.Width,
-                OkCancelWindow.WindowId.ApplyWaring, titleStr, contentStr, false, 0)
+                OkCancelWindow.WindowId.ApplyWarning, titleStr, contentStr, false, 0)
             {
                 ButtonOk = { Content = confirmStr }
             };

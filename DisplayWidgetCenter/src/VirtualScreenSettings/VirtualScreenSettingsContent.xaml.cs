@@ -215,7 +215,7 @@ namespace DisplayWidgetCenter.VirtualScreenSettings
             // The button text comes from DeviceStatus.DeviceLanguageDictionary, while title and
             // message come from LocalizeDictionary.
             string buttonContent = (DeviceStatus.DeviceLanguageDictionary[ "Confirm_String" ] as string);
-            OkCancelWindow okCancelWindow = new OkCancelWindow(Height, Width, OkCancelWindow.WindowId.ApplyWaring, title, message);
+            OkCancelWindow okCancelWindow = new OkCancelWindow(Height, Width, OkCancelWindow.WindowId.ApplyWarning, title, message);
             okCancelWindow.ButtonOk.Content = buttonContent;
             // ShowDialog blocks until the dialog closes, so Result is final when read.
             okCancelWindow.ShowDialog();
