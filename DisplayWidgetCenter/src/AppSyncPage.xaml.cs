@@ -20,7 +20,7 @@ namespace DisplayWidgetCenter
     /// AppSyncChecker's timer (foreground program → picture mode or saved profile), creates the AI
     /// engine (AIEngineManager), asks it for a result every second while AI visual is on and passes
     /// each result to AISwitchHelper, which switches the mode, and shows AiScoreWindow. GameVisualPage
-    /// drives it through MainWindow.CallFromPage (GetTaskFormMainWindow).
+    /// drives it through MainWindow.CallFromPage (GetTaskFromMainWindow).
     /// </summary>
     public partial class AppSyncPage : BasePage
     {
@@ -140,7 +140,7 @@ namespace DisplayWidgetCenter
         /// (a line without AI visual) stops everything. "SetAIScoreWindowSettings" shows or hides
         /// the score window; "SyncAiModeSettings" reloads the modes the user let AI choose.
         /// </summary>
-        public void GetTaskFormMainWindow(uint uData1, string sData1, bool bData1)
+        public void GetTaskFromMainWindow(uint uData1, string sData1, bool bData1)
         {
             try
             {
@@ -184,7 +184,7 @@ namespace DisplayWidgetCenter
             }
             catch (Exception ex)
             {
-                Log.Error("[DisplayWidgetCenter::AppSyncPage.GetTaskFormMainWindow] Error: " + ex.ToString());
+                Log.Error("[DisplayWidgetCenter::AppSyncPage.GetTaskFromMainWindow] Error: " + ex.ToString());
             }
         }
 

@@ -934,7 +934,7 @@ namespace DisplayWidgetCenter
         else if (targetPage == MainWindow.ControlBehavior.AppSync)
         {
           this.pageAppSync.SyncHandler(MainWindow.PresentMonitor.ptr);
-          this.pageAppSync.GetTaskFormMainWindow(uData1, sData1, bData1);
+          this.pageAppSync.GetTaskFromMainWindow(uData1, sData1, bData1);
         }
         else if (targetPage == MainWindow.ControlBehavior.EyeCare)
           this.pageEyeCare.SyncModeEnable(bData1);
