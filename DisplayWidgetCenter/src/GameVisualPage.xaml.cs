@@ -218,9 +218,9 @@ namespace DisplayWidgetCenter
             SetInputRangeComboBoxStatus();
             DiscoverMCA02Device();
             SetLanguageFontWeight();
-            GetBrightnesssInfo();
+            GetBrightnessInfo();
         }
-        private void GetBrightnesssInfo()
+        private void GetBrightnessInfo()
         {
             // Any non-empty string switches the slider to nits. The values 10 and 350 are restored
             // first, so a failed parse leaves those defaults rather than the previous monitor's
