@@ -611,7 +611,7 @@ namespace DisplayWidgetCenter
             }
         }
 
-        private void SetProArtPresSetModeByCap()
+        private void SetProArtPresetModeByCap()
         {
             if (DeviceStatus.Series != ProductLine.ProArt)
             {
@@ -640,7 +640,7 @@ namespace DisplayWidgetCenter
             }
         }
 
-        private void SetGamingPresSetModeByCap()
+        private void SetGamingPresetModeByCap()
         {
             if (DeviceStatus.Series != ProductLine.Gaming)
             {

@@ -101,7 +101,7 @@ namespace DisplayWidgetCenter
                         SetIconVisibilityByPAType(DisplayVariables.IsProArtWithoutVSeries);
                         SetProArtDCIP3SubModeStatus(false);
                         SetProArtDCIP3SubModeVisibilityByCap();
-                        SetProArtPresSetModeByCap();
+                        SetProArtPresetModeByCap();
 
                         if (DisplayVariables.IsHDRNative)
                         {
