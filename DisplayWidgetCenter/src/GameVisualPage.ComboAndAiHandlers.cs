@@ -916,7 +916,7 @@ namespace DisplayWidgetCenter
             }
             else
             {
-                this.DafaultMode.IsChecked = true;
+                this.DefaultMode.IsChecked = true;
             }
             // The default-mode group is enabled only when keep mode is off.
             SetDefaultModeGroup(!UserVariables.UIsKeepMode);
