@@ -273,7 +273,7 @@ namespace DisplayWidgetCenter
                 string nowDateString = Utils.GetNowDateString();
                 ProductLine productLine = ProductLine.NONE;
                 // deviceType is "NB" on laptops and "PC" otherwise.
-                string deviceType = HardwareDetctor.IsLaptop() ? "NB" : "PC";
+                string deviceType = HardwareDetector.IsLaptop() ? "NB" : "PC";
                 string osVersion = RuntimeInformation.OSDescription;
                 Log.Information($"[DisplayWidgetCenter::SendDailyUsedCloudEvent] Send Daily Usage Start Type: {deviceType}, OSVersion: {osVersion}");
                 // Returns without saving and without the ambient and rapid-rendering events when

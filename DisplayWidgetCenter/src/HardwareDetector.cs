@@ -6,7 +6,7 @@ namespace DisplayWidgetCenter {
   /// <summary>
   /// 用於檢測硬體配置的類別。
   /// </summary>
-  public static class HardwareDetctor {
+  public static class HardwareDetector {
     /// <summary>
     /// 判斷是否為筆記型電腦。
     /// </summary>
