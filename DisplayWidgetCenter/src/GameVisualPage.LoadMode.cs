@@ -193,7 +193,7 @@ namespace DisplayWidgetCenter
                         UInt32 modeIndex = (data & 0xFF00) >> 8;
                         if (modeIndex == 1 || modeIndex == 5 || modeIndex == 8 ||
                             modeIndex == 9 || modeIndex == 10 || modeIndex == 31 ||
-                            modeIndex == 32 || modeIndex == 11 || modeIndex == 14 ||
+                            modeIndex == AspectSquareRatioValue || modeIndex == 11 || modeIndex == 14 ||
                             modeIndex == 22 || modeIndex == 23 || modeIndex == 30 ||
                             modeIndex == 17 || modeIndex == 18)
                             CurrentSettings.PresentMode = (CurrentSettings.PresentMode & 0xFF00) >> 8;

@@ -742,7 +742,7 @@ namespace DisplayWidgetCenter
 
                     //Set HDR sub mode status
                     if (mode == 1 || mode == 5 || mode == 8 || mode == 9 || mode == 10 || mode == 31 ||
-                        mode == 32 || mode == 11 || mode == 14 || mode == 22 ||
+                        mode == AspectSquareRatioValue || mode == 11 || mode == 14 || mode == 22 ||
                         mode == 279 || mode == 30 || mode == 4607 || mode == 4863)
                     {
 
