@@ -75,8 +75,8 @@ namespace ICCProfileInstaller
             // the resources will be named like: ICCProfileInstaller.ICC_Profile.FileName
             string resourceBasePath = "ICC_Profile"; // This is the folder name within your project
 
-            // Cleared by any copy or registration failure. It drives only the closing log message,
-            // not the exit code.
+            // Cleared by any copy or registration failure. It drives the closing log message and
+            // the exit code.
             bool allProcessedSuccessfully = true;
 
             foreach (string profileName in profilesToInstall)
@@ -158,9 +158,8 @@ namespace ICCProfileInstaller
                 Logger.Log("One or more ICC profiles failed to process.", true);
             }
 
-            // Returns 0 even when profiles fail, so callers can only detect failures through the
-            // log.
-            return 0;
+            // Non-zero when any profile failed, so callers can detect a failed installation.
+            return allProcessedSuccessfully ? 0 : 1;
         }
     }
 }

@@ -17,16 +17,16 @@ namespace DisplayWidgetCenter.Tests.ICCProfileInstaller
 
         static readonly string[] Spaces = { "AdobeRGB", "DCIP3", "DisplayP3", "Rec2020", "Rec709", "sRGB" };
 
-        void Run(string file, string args)
+        void Run(string file, string args, int exitCode = 0)
         {
             var psi = new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false };
             psi.EnvironmentVariables["TMPDIR"] = dir;
-            using (var p = Process.Start(psi)) { Assert.True(p.WaitForExit(60000)); Assert.Equal(0, p.ExitCode); }
+            using (var p = Process.Start(psi)) { Assert.True(p.WaitForExit(60000)); Assert.Equal(exitCode, p.ExitCode); }
         }
 
-        string Install()
+        string Install(int exitCode = 0)
         {
-            Run("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ICCProfileInstaller.exe") + "\" /S");
+            Run("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ICCProfileInstaller.exe") + "\" /S", exitCode);
             return File.ReadAllText(Directory.GetFiles(dir, "ICCProfileInstaller_Log_*.txt").Single());
         }
 
@@ -47,10 +47,11 @@ namespace DisplayWidgetCenter.Tests.ICCProfileInstaller
         [Fact]
         public void FailedRegistrationIsLoggedAndTheRestGoOn()
         {
-            // The DCI-P3 copy lands on the null device, so what gets registered holds no profile.
+            // The DCI-P3 copy lands on the null device, so what gets registered holds no profile;
+            // the run then exits with 1, not success.
             Directory.CreateDirectory(Color);
             Run("ln", "-s /dev/null spool/drivers/color/BRIVERIA_Display_DCIP3.icm");
-            string log = Install();
+            string log = Install(1);
             Assert.Contains("[ERROR] Error registering ICC profile BRIVERIA_Display_DCIP3.icm", log);
             Assert.Contains("Successfully registered ICC profile: BRIVERIA_Display_sRGB.icm", log);
             Assert.Contains("One or more ICC profiles failed to process.", log);
