@@ -39,8 +39,8 @@ namespace DisplayIpc
         }
 
         /// <summary>
-        /// Enums travel as their names, not numbers, so both ends must agree on member names.
-        /// Renaming an enum member breaks compatibility.
+        /// Enums travel as their names, not numbers (UIOperation as the wire names declared on its
+        /// members), so both ends must agree on those names; renaming one breaks compatibility.
         /// </summary>
         private static JsonSerializerOptions GetJsonSerializerOptions()
         {

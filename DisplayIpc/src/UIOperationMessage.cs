@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -14,6 +16,7 @@ namespace DisplayIpc
         /// <summary>
         /// UI operation to execute.
         /// </summary>
+        [JsonConverter(typeof(UIOperationConverter))]
         public UIOperation UIOperation { get; set; }
 
         /// <summary>
@@ -57,6 +60,34 @@ namespace DisplayIpc
                 Converters = { new JsonStringEnumConverter() }
             };
             return options;
+        }
+    }
+
+    /// <summary>
+    /// Writes a UIOperation as the wire name declared by its EnumMember attribute, which
+    /// JsonStringEnumConverter ignores; reads that name, or anything that converter reads.
+    /// </summary>
+    public sealed class UIOperationConverter : JsonConverter<UIOperation>
+    {
+        private static readonly JsonConverter<UIOperation> Names =
+            (JsonConverter<UIOperation>)new JsonStringEnumConverter().CreateConverter(typeof(UIOperation), JsonSerializerOptions.Default);
+
+        public override UIOperation Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+        {
+            if (reader.TokenType == JsonTokenType.String)
+                foreach (FieldInfo field in typeof(UIOperation).GetFields(BindingFlags.Public | BindingFlags.Static))
+                    if (field.GetCustomAttribute<EnumMemberAttribute>()?.Value == reader.GetString())
+                        return (UIOperation)field.GetValue(null);
+            return Names.Read(ref reader, typeToConvert, options);
+        }
+
+        public override void Write(Utf8JsonWriter writer, UIOperation value, JsonSerializerOptions options)
+        {
+            string wireName = typeof(UIOperation).GetField(value.ToString())?.GetCustomAttribute<EnumMemberAttribute>()?.Value;
+            if (wireName != null)
+                writer.WriteStringValue(wireName);
+            else
+                Names.Write(writer, value, options);
         }
     }
 }

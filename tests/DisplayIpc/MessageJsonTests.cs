@@ -28,5 +28,15 @@ namespace DisplayWidgetCenter.Tests.DisplayIpc
                 Assert.Equal(sent.ToString(), received.ToString());
             }
         }
+
+        // A peer names the operation by the wire name declared on the enum member.
+        [Fact]
+        public void UIOperationTravelsByItsDeclaredWireName()
+        {
+            var received = IPCMessage.FromJsonString("{\"messageType\":\"UIOperation\",\"content\":{\"UIOperation\":\"show_ai_message\",\"Parameters\":\"{}\"},\"sender\":\"AIAgent\"}");
+
+            Assert.Equal(UIOperation.ShowAIMessage, ((UIOperationMessage)received.Content).UIOperation);
+            Assert.Contains("\"UIOperation\": \"show_ai_message\"", received.ToString());
+        }
     }
 }
