@@ -9,6 +9,10 @@ namespace DisplayIpc
     public sealed class ClientConnectedEventArgs : EventArgs
     {
         public string ClientId { get; set; }
+        /// <summary>
+        /// Process id of the connected client, 0 when it could not be read.
+        /// </summary>
+        public int ClientProcessId { get; set; }
         public DateTime Timestamp { get; }
 
         public ClientConnectedEventArgs()

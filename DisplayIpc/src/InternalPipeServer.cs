@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO.Pipes;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -44,6 +45,10 @@ namespace DisplayIpc
             // from the client's registered ID.
             _Id = Guid.NewGuid().ToString();
         }
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool GetNamedPipeClientProcessId(SafeHandle pipe, out int clientProcessId);
 
         string IPipeServer.ServerId => _Id;
 
@@ -349,8 +354,11 @@ namespace DisplayIpc
         /// </summary>
         private void OnConnected()
         {
-            // Reports the instance ID, because no client ID is known until registration arrives.
-            ClientConnectedEvent?.Invoke(this, new ClientConnectedEventArgs { ClientId = this._Id });
+            // Reports the instance ID, because no client ID is known until registration arrives,
+            // and the client's process id, 0 when the pipe can't tell it.
+            if (!GetNamedPipeClientProcessId(_pipeServer.SafePipeHandle, out int clientProcessId))
+                clientProcessId = 0;
+            ClientConnectedEvent?.Invoke(this, new ClientConnectedEventArgs { ClientId = this._Id, ClientProcessId = clientProcessId });
             Log.Information($"[DisplayIpc::{nameof(InternalPipeServer)}::{nameof(OnConnected)}] Client connected with ID: {this._Id}");
         }
 

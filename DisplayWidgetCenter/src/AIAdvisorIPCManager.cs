@@ -10,6 +10,7 @@ using static System.Net.Mime.MediaTypeNames;
 using System.Windows;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Xml.Schema;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
@@ -239,6 +240,9 @@ namespace DisplayWidgetCenter
                 // missed.
                 _pipeServer.ClientConnectedEvent += (sender, args) =>
                 {
+                    // Identified before the count changes: the check takes a while, and a disconnect
+                    // handled meanwhile must not be undone by the trust set below.
+                    bool isAIAgent = IsAIAgentClient(args.ClientProcessId);
                     int newCount;
                     // The counter is read and changed only under _countLock; the flags below are
                     // set from the value taken inside the lock.
@@ -248,9 +252,10 @@ namespace DisplayWidgetCenter
                         newCount = _connectedCount;
                     }
                     _isClientConnected = true;
-                    // A second concurrent connection clears trust. That connection is then logged
-                    // as a warning and the normal log line is skipped.
-                    IsTrustedConnectionState = (newCount == 1);
+                    // Only a sole connection from the agent itself is trusted; a second concurrent
+                    // connection clears trust. That connection is then logged as a warning and the
+                    // normal log line is skipped.
+                    IsTrustedConnectionState = (newCount == 1) && isAIAgent;
                     if (newCount > 1)
                     {
                         Log.Warning(
@@ -285,6 +290,35 @@ namespace DisplayWidgetCenter
             catch (Exception ex)
             {
                 Log.Error($"[DisplayWidgetCenter::StartIPCServices] Error: {ex.ToString()}");
+            }
+        }
+
+        /// <summary>
+        /// True only when the client process runs svcAppPath and that file passes the signature
+        /// check; a client that can't be identified is not the agent.
+        /// </summary>
+        private static bool IsAIAgentClient(int processId)
+        {
+            IntPtr hProcess = IntPtr.Zero;
+            IntPtr buffer = Marshal.AllocHGlobal(1024 * sizeof(char));
+            try
+            {
+                int size = 1024;
+                hProcess = WindowController.OpenProcess(WindowController.PROCESS_QUERY_LIMITED_INFORMATION, false, processId);
+                if (hProcess == IntPtr.Zero || !WindowController.QueryFullProcessImageName(hProcess, 0, buffer, ref size)
+                    || !string.Equals(Marshal.PtrToStringUni(buffer, size), svcAppPath, StringComparison.OrdinalIgnoreCase))
+                    return false;
+                return ExecutableCertificateValidator.ValidateBriveriaExecutable(svcAppPath, out _) == ExecutableValidationResult.Success;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+                if (hProcess != IntPtr.Zero)
+                    WindowController.CloseHandle(hProcess);
             }
         }
 
