@@ -1,3 +1,4 @@
+using DisplayWidgetCenter.Security;
 using Serilog;
 using System;
 using System.Diagnostics;
@@ -292,12 +293,20 @@ namespace DisplayWidgetCenter
                     return;
                 }
 
-                var process = new Process
-                {
-                    StartInfo = { FileName = setupPath, UseShellExecute = true, Verb = "runas" }
-                };
+                using (ExecutableCertificateValidator.LockForExclusiveAccess(setupPath)) {
+                    var validationResult = ExecutableCertificateValidator.ValidateBriveriaExecutable(setupPath, out _);
+                    if (validationResult != ExecutableValidationResult.Success) {
+                        Log.Warning($"[{nameof(DisplayWidgetCenter)}::{nameof(InstallDisplayWidgetCenter)}] Blocked launch of '{setupPath}': {validationResult}");
+                        return;
+                    }
 
-                process.Start();
+                    var process = new Process
+                    {
+                        StartInfo = { FileName = setupPath, UseShellExecute = true, Verb = "runas" }
+                    };
+
+                    process.Start();
+                }
             } catch (Exception e) {
                 Log.Error($"[{nameof(DisplayWidgetCenter)}::{nameof(ExtractZipAsync)}] Error: " + e.ToString());
             }

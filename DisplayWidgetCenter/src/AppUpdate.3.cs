@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Xml;
+using DisplayWidgetCenter.Security;
 using Serilog;
 
 namespace DisplayWidgetCenter
@@ -390,17 +391,27 @@ namespace DisplayWidgetCenter
                     return;
                 }
 
-                Process processInstall = new Process()
+                using (ExecutableCertificateValidator.LockForExclusiveAccess(setupPath))
                 {
-                    StartInfo = new ProcessStartInfo
+                    var validationResult = ExecutableCertificateValidator.ValidateBriveriaExecutable(setupPath, out _);
+                    if (validationResult != ExecutableValidationResult.Success)
                     {
-                        FileName = setupPath,
-                        UseShellExecute = true,
-                        Verb = "runas",
+                        Log.Warning("[DisplayWidgetCenter::InstallDisplayWidgetCenter] Blocked launch of '" + setupPath + "': " + validationResult);
+                        return;
                     }
-                };
 
-                processInstall.Start();
+                    Process processInstall = new Process()
+                    {
+                        StartInfo = new ProcessStartInfo
+                        {
+                            FileName = setupPath,
+                            UseShellExecute = true,
+                            Verb = "runas",
+                        }
+                    };
+
+                    processInstall.Start();
+                }
             }
             catch (Exception e)
             {
