@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Xml;
 using System.Xml.Linq;
+using DisplayWidgetCenter.Security;
 using Microsoft.Win32;
 using Serilog;
 
@@ -510,21 +511,31 @@ namespace DisplayWidgetCenter
                     return;
                 }
 
-                Process proc = new Process();
-                proc.StartInfo.FileName = installerPath;
-                proc.StartInfo.CreateNoWindow = true;
-                proc.StartInfo.UseShellExecute = true;
-                proc.StartInfo.Verb = "runas";
-                proc.Start();
-                proc.WaitForExit();
+                using(ExecutableCertificateValidator.LockForExclusiveAccess(installerPath))
+                {
+                    var validationResult = ExecutableCertificateValidator.ValidateBriveriaExecutable(installerPath, out _);
+                    if(validationResult != ExecutableValidationResult.Success)
+                    {
+                        Log.Warning($"[{nameof(DisplayWidgetCenter)}::{nameof(InstallProcess)}] Blocked launch of '{installerPath}': {validationResult}");
+                        return;
+                    }
 
-                if(proc.ExitCode == 0)
-                {
-                    Log.Information($"[{nameof(DisplayWidgetCenter)}::{nameof(InstallProcess)}] Installation completed successfully !");
-                }
-                else
-                {
-                    Log.Information($"[{nameof(DisplayWidgetCenter)}::{nameof(InstallProcess)}] Installation failed with exit code: " + proc.ExitCode.ToString());
+                    Process proc = new Process();
+                    proc.StartInfo.FileName = installerPath;
+                    proc.StartInfo.CreateNoWindow = true;
+                    proc.StartInfo.UseShellExecute = true;
+                    proc.StartInfo.Verb = "runas";
+                    proc.Start();
+                    proc.WaitForExit();
+
+                    if(proc.ExitCode == 0)
+                    {
+                        Log.Information($"[{nameof(DisplayWidgetCenter)}::{nameof(InstallProcess)}] Installation completed successfully !");
+                    }
+                    else
+                    {
+                        Log.Information($"[{nameof(DisplayWidgetCenter)}::{nameof(InstallProcess)}] Installation failed with exit code: " + proc.ExitCode.ToString());
+                    }
                 }
             }
             catch(Exception e)
