@@ -9,6 +9,7 @@ using System.Net.NetworkInformation;
 using System.Runtime;
 using System.Threading.Tasks;
 using System.Xml;
+using DisplayWidgetCenter.Security;
 using Microsoft.Web.WebView2.Core;
 using static DisplayWidgetCenter.CabAssist;
 using static DisplayWidgetCenter.OverdriveValueAPI;
@@ -417,23 +418,33 @@ namespace DisplayWidgetCenter
                     return;
                 }
 
-                // 啟動安裝程序
-                Process process = new Process();
-                process.StartInfo.FileName = installerPath;
-                process.StartInfo.CreateNoWindow = true;
-                process.StartInfo.UseShellExecute = true;
-                process.StartInfo.Verb = "runas";
-                process.Start();
-                process.WaitForExit();
+                using (ExecutableCertificateValidator.LockForExclusiveAccess(installerPath))
+                {
+                    var validationResult = ExecutableCertificateValidator.ValidateBriveriaExecutable(installerPath, out _);
+                    if (validationResult != ExecutableValidationResult.Success)
+                    {
+                        Serilog.Log.Warning("[DisplayWidgetCenter::InstallProcess] Blocked launch of '" + installerPath + "': " + validationResult);
+                        return;
+                    }
 
-                // 檢查安裝是否成功
-                if (process.ExitCode == 0)
-                {
-                    Serilog.Log.Information("[DisplayWidgetCenter::InstallProcess] Installation completed successfully !");
-                }
-                else
-                {
-                    Serilog.Log.Information("[DisplayWidgetCenter::InstallProcess] Installation failed with exit code: " + process.ExitCode.ToString());
+                    // 啟動安裝程序
+                    Process process = new Process();
+                    process.StartInfo.FileName = installerPath;
+                    process.StartInfo.CreateNoWindow = true;
+                    process.StartInfo.UseShellExecute = true;
+                    process.StartInfo.Verb = "runas";
+                    process.Start();
+                    process.WaitForExit();
+
+                    // 檢查安裝是否成功
+                    if (process.ExitCode == 0)
+                    {
+                        Serilog.Log.Information("[DisplayWidgetCenter::InstallProcess] Installation completed successfully !");
+                    }
+                    else
+                    {
+                        Serilog.Log.Information("[DisplayWidgetCenter::InstallProcess] Installation failed with exit code: " + process.ExitCode.ToString());
+                    }
                 }
             }
             catch (Exception ex)
