@@ -1,3 +1,4 @@
+using DisplayWidgetCenter.Security;
 using Serilog;
 using System;
 using System.Diagnostics;
@@ -337,9 +338,20 @@ namespace DisplayWidgetCenter
                 {
                     try
                     {
-                        Process.Start(System.IO.Path.Combine(extractPath, "setup.exe"));
-                        Log.Information("[DisplayWidgetCenter::ExtractApp] Execute Setup File Done");
-                        UpdateStatus = (uint)UpdateStep.ExeExecuteDone;
+                        string setupPath = System.IO.Path.Combine(extractPath, "setup.exe");
+                        using (ExecutableCertificateValidator.LockForExclusiveAccess(setupPath))
+                        {
+                            var validationResult = ExecutableCertificateValidator.ValidateBriveriaExecutable(setupPath, out _);
+                            if (validationResult != ExecutableValidationResult.Success)
+                            {
+                                Log.Warning("[DisplayWidgetCenter::ExtractApp] Blocked launch of '" + setupPath + "': " + validationResult);
+                                return;
+                            }
+
+                            Process.Start(setupPath);
+                            Log.Information("[DisplayWidgetCenter::ExtractApp] Execute Setup File Done");
+                            UpdateStatus = (uint)UpdateStep.ExeExecuteDone;
+                        }
                     }
                     catch
                     {
