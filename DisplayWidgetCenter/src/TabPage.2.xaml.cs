@@ -646,10 +646,10 @@ namespace DisplayWidgetCenter
             foreach (DeviceInfoToDDC did in PresentMonitor.DeviceList)
             {
                 // modelName was upper-cased by the caller and Contains is case-sensitive, so
-                // DeviceFriendName must be upper case to match. The first entry whose name occurs
+                // DeviceFriendName is upper-cased to match. The first entry whose name occurs
                 // in modelName wins, so list order decides when one friendly name is part of
                 // another. With no match, ptr stays IntPtr.Zero from InitialDisplayVariables.
-                if (modelName.Contains(did.DeviceFriendName))
+                if (modelName.Contains(did.DeviceFriendName.ToUpper()))
                 {
                     PresentMonitor.ptr = did.PhyMonitorIntptr;
                     PresentMonitor.devicename = did.DeviceFriendName;

@@ -370,9 +370,10 @@ namespace DisplayWidgetCenter
         {
             foreach (var item in MainWindow.PresentMonitor.DeviceList)
             {
-                // The first entry whose friendly name is contained in the model name wins, so the
-                // order of DeviceList decides ties.
-                if (modelName.Contains(item.DeviceFriendName))
+                // modelName is upper-cased, so the friendly name is too. The first entry whose
+                // friendly name is contained in the model name wins, so the order of DeviceList
+                // decides ties.
+                if (modelName.Contains(item.DeviceFriendName.ToUpper()))
                 {
                     MainWindow.PresentMonitor.ptr = item.PhyMonitorIntptr;
                     break;

@@ -748,9 +748,9 @@ namespace DisplayWidgetCenter
             foreach (var device in PresentMonitor.DeviceList)
             {
                 // string.Contains is ordinal and case-sensitive, and modelName arrives
-                // upper-cased. The first entry whose name is contained wins, so list order decides
-                // when one name contains another.
-                if (modelName.Contains(device.DeviceFriendName))
+                // upper-cased, so the friendly name is upper-cased too. The first entry whose name
+                // is contained wins, so list order decides when one name contains another.
+                if (modelName.Contains(device.DeviceFriendName.ToUpper()))
                 {   
                     PresentMonitor.ptr = device.PhyMonitorIntptr;
                     PresentMonitor.devicename = device.DeviceFriendName;
