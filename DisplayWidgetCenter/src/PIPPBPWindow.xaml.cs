@@ -61,7 +61,12 @@ namespace DisplayWidgetCenter
             // colour reply. The colour values must be split out before it runs.
             uint mVcpValue = 0;
             uint mVcpMax = 0;
-            vcpAPI.GetPIPPBPColorSetting(hMonitor, ref mVcpValue, ref mVcpMax);
+            // ProArt keeps both presets in 0xF8, the register its apply path writes; 0xF6 holds
+            // its second input source there.
+            if (DeviceStatus.Series == ProductLine.ProArt)
+                vcpAPI.GetProArtPIPPBPColorSetting(hMonitor, ref mVcpValue, ref mVcpMax);
+            else
+                vcpAPI.GetPIPPBPColorSetting(hMonitor, ref mVcpValue, ref mVcpMax);
             // The low byte belongs to the large picture (mSize 0 below).
             LargeMode = (mVcpValue & 0xff);
             // The shift keeps every bit above the low byte, not just the second byte. A reply with
@@ -645,60 +650,60 @@ namespace DisplayWidgetCenter
             }
             else if (DeviceStatus.Series == ProductLine.ProArt)//ProArt
             {
-                // ProArt cases are whole multiples of 0x100, meaning their low byte is zero. The
-                // index follows the same order as the ProArt list, so 0x100 selects Native at
-                // index 0 and 0x1700 selects User2 at index 8.
+                // ProArt cases are the preset codes CheckGameVisualMode writes, one byte each. The
+                // index follows the same order as the ProArt list, so 0x1 selects Native at index 0
+                // and 0x17 selects User2 at index 8.
                 switch (value)
                 {
-                    case 0x100:
+                    case 0x1:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 0;
                         else if (mSize == 1)
                             GameVisualCombo2.SelectedIndex = 0;
                         break;
-                    case 0x500:
+                    case 0x5:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 1;
                         else if (mSize == 1)
                             GameVisualCombo2.SelectedIndex = 1;
                         break;
-                    case 0x800:
+                    case 0x8:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 2;
                         else if (mSize == 1)
                             GameVisualCombo2.SelectedIndex = 2;
                         break;
-                    case 0x900:
+                    case 0x9:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 3;
                         else if (mSize == 1)
                             GameVisualCombo2.SelectedIndex = 3;
                         break;
-                    case 0xA00:
+                    case 0xA:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 4;
                         else if (mSize == 1)
                             GameVisualCombo2.SelectedIndex = 4;
                         break;
-                    case 0xB00:
+                    case 0xB:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 5;
                         else if (mSize == 1)
                             GameVisualCombo2.SelectedIndex = 5;
                         break;
-                    case 0xE00:
+                    case 0xE:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 6;
                         else if (mSize == 1)
                             GameVisualCombo2.SelectedIndex = 6;
                         break;
-                    case 0x1600:
+                    case 0x16:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 7;
                         else if (mSize == 1)
                             GameVisualCombo2.SelectedIndex = 7;
                         break;
-                    case 0x1700:
+                    case 0x17:
                         if (mSize == 0)
                             GameVisualCombo1.SelectedIndex = 8;
                         else if (mSize == 1)
@@ -784,10 +789,9 @@ namespace DisplayWidgetCenter
             }
             else if (DeviceStatus.Series == ProductLine.ProArt)//ProArt
             {
-                // For ProArt the returned code equals the value read from the monitor divided by
-                // 0x100. For example, index 1 gives 5, which matches 0x500, and index 7 gives 22,
-                // which matches 0x1600. The written code therefore does not use the same scale as
-                // the value that was read.
+                // For ProArt the returned code is the preset byte read back from the monitor. For
+                // example, index 1 gives 5, which matches 0x5, and index 7 gives 22, which matches
+                // 0x16.
                 switch (GVMode)
                 {
                     case 0:
