@@ -2226,9 +2226,9 @@ namespace DisplayWidgetCenter
                         switch (current)
                         {
                             case 0: stringValue = "0"; break;
-                            case 2: stringValue = "90"; break;
-                            case 3: stringValue = "180"; break;
-                            case 4: stringValue = "270"; break;
+                            case 3: stringValue = "90"; break;
+                            case 2: stringValue = "180"; break;
+                            case 1: stringValue = "270"; break;
                         }
                         break;
                     case "inputrange":

@@ -25,5 +25,16 @@ namespace DisplayWidgetCenter.Tests.AiAdvisor
                 CapabilityConfigManager.AllCapConfigList.Remove(entry);
             }
         }
+
+        [Fact]
+        public void Rotation_ReadsBackAsTheAngleItWasSetTo()
+        {
+            var entry = new CapabilityConfigManager();
+            foreach (string angle in new[] { "0", "90", "180", "270" })
+            {
+                uint raw = entry.ParseStringValueToVCPUint("XG27AQ", "Rotation", angle);
+                Assert.Equal(angle, entry.ParseVCPUintToStringValue("XG27AQ", "Rotation", raw, 0));
+            }
+        }
     }
 }
