@@ -563,6 +563,9 @@ namespace DisplayWidgetCenter
                 case "blacksignal":
                     success = vcpAPI.SetBlackLevelSignal(ptr, value);
                     break;
+                case "blackbacklight":
+                    success = vcpAPI.SetBacklight(ptr, value);
+                    break;
                 case "aivisual":
                     // Value 0 restores the preset that was active before AI mode, as recorded in
                     // CurrentSettings.PresentMode. Values 1 to 8 map to their buttons, and

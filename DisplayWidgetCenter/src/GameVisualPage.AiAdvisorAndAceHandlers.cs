@@ -170,6 +170,12 @@ namespace DisplayWidgetCenter
                 case "blacksignal":
                     success = vcpAPI.SetBlackLevelSignal(ptr, value);
                     break;
+                case "blackbacklight":
+                    success = vcpAPI.SetBacklightLevelWhite(ptr, value);
+                    break;
+                case "volume":
+                    success = vcpAPI.SetAudioVolume(ptr, value);
+                    break;
                 case "aivisual":
                     if (value == 0)
                     {
