@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
@@ -60,8 +61,7 @@ namespace DisplayWidgetCenter
         /// <summary>
         /// Runs on a thread-pool thread (queued by ModeSync_Checked). Each target monitor's writes
         /// are marshalled to the UI thread with Dispatcher.Invoke because they read WPF slider and
-        /// combo values. As a result, every Thread.Sleep inside the action blocks the UI thread for
-        /// that monitor's whole sequence.
+        /// combo values. The pauses between them are awaited, so they leave the UI thread free.
         /// </summary>
         private void SyncUserModeSettings()
         {
@@ -72,7 +72,7 @@ namespace DisplayWidgetCenter
             uint data = 0;
             bool success = false;
             // This is the pause between consecutive VCP writes to the same monitor. With n writes,
-            // each monitor holds the UI thread for roughly 1000 + n × 200 ms.
+            // each monitor's sequence takes roughly 1000 + n × 200 ms.
             int delayTime = 200;
 
             foreach (IntPtr monitor in allModelPtrList.ToList())
@@ -83,12 +83,12 @@ namespace DisplayWidgetCenter
                     continue;
                 }
 
-                Action action = () =>
+                Func<Task> action = async () =>
                 {
                     // The picture mode is written first and followed by a one-second pause, so the
                     // adjustments below are sent after the mode change rather than before it.
                     success = vcpAPI.SetDisplayMode(monitor, CurrentSettings.PresentMode, DeviceStatus.Series, DisplayVariables.IsSRGBCalibration);
-                    Thread.Sleep(1000);
+                    await Task.Delay(1000);
 
                     if (DeviceStatus.Series == ProductLine.ProArt)
                     {
@@ -107,18 +107,18 @@ namespace DisplayWidgetCenter
                             modeIndex == 0x12 || modeIndex == 0x13 || modeIndex == 0x14)
                         {
                             success = vcpAPI.SetSharpness(monitor, (uint)ProArtSharpnessSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                             success = vcpAPI.SetRed(monitor, (uint)ProArtColorRSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                             success = vcpAPI.SetGreen(monitor, (uint)ProArtColorGSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                             success = vcpAPI.SetBlue(monitor, (uint)ProArtColorBSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                             // Input range is sent from the combo as in the full set below: index 0
                             // to 4 as the value itself, any other index as 0.
                             data = (ProArtInputRangeCombo.SelectedIndex >= 0 && ProArtInputRangeCombo.SelectedIndex <= 4) ? (uint)ProArtInputRangeCombo.SelectedIndex : 0;
                             success = vcpAPI.SetProArtInputRange(monitor, data);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                             success = vcpAPI.SetBlackLevelSignal(monitor, (uint)ProArtSignalSlider.Value);
 
                             // Index 1 turns the backlight setting off (0). Index 0, no selection,
@@ -144,17 +144,17 @@ namespace DisplayWidgetCenter
                             if ((uint)ProArtBlueFilterSlider.Value != 0 && ProArtBlueFilterSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetBlueLightFilter(monitor, (uint)ProArtBlueFilterSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtSharpnessSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetSharpness(monitor, (uint)ProArtSharpnessSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtODSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetOD(monitor, (uint)ProArtODSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             // Combo index 0 to 4 is sent as the value itself. Any other index,
                             // including -1, sends 0. The value is written only when the combo is
@@ -183,26 +183,26 @@ namespace DisplayWidgetCenter
                             if (ProArtInputRangeCombo.IsEnabled)
                             {
                                 success = vcpAPI.SetProArtInputRange(monitor, data);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             // Brightness is always written in this branch, unlike the other
                             // adjustments, which depend on IsEnabled.
                             success = vcpAPI.SetBrightness(monitor, (uint)ProArtBrightnessSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                             if (ProArtContrastSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetContrast(monitor, (uint)ProArtContrastSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtSaturationSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetSaturation(monitor, (uint)ProArtSaturationSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtHueSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetHue(monitor, (uint)ProArtHueSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             // Combo positions do not map to consecutive preset codes, so this
                             // table is needed. Reordering the combo items means reordering these
@@ -237,7 +237,7 @@ namespace DisplayWidgetCenter
                             if (ProArtColorTempCombo.IsEnabled)
                             {
                                 success = vcpAPI.SetColorPreset(monitor, data);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             // The gamma code is sent in the high byte. For example, index 0 gives
                             // 0x50 << 8 = 0x5000. Any index outside 0 to 4, including -1 when
@@ -267,42 +267,42 @@ namespace DisplayWidgetCenter
                             if (ProArtGammaCombo.IsEnabled)
                             {
                                 success = vcpAPI.SetGamma(monitor, data);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtColorRSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetRed(monitor, (uint)ProArtColorRSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtColorGSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetGreen(monitor, (uint)ProArtColorGSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtColorBSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetBlue(monitor, (uint)ProArtColorBSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtOffsetRSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetBlackLevelRed(monitor, (uint)ProArtOffsetRSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtOffsetGSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetBlackLevelGreen(monitor, (uint)ProArtOffsetGSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtOffsetBSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetBlackLevelBlue(monitor, (uint)ProArtOffsetBSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ProArtSignalSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetBlackLevelSignal(monitor, (uint)ProArtSignalSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
 
                             // This uses the same mapping as the short-set branch: index 1 sends 0
@@ -336,7 +336,7 @@ namespace DisplayWidgetCenter
                         {
                             // only apply brightness and contrast slider for PowerSaving
                             success = vcpAPI.SetBrightness(monitor, (uint)BrightnessSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                             success = vcpAPI.SetContrast(monitor, (uint)ContrastSlider.Value);
                         }
                         // all other cases
@@ -346,20 +346,20 @@ namespace DisplayWidgetCenter
                             if ((uint)BlueFilterSlider.Value != 0 && BlueFilterSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetBlueLightFilter(monitor, (uint)BlueFilterSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             // Brightness is written unconditionally here as well.
                             success = vcpAPI.SetBrightness(monitor, (uint)BrightnessSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                             if (ContrastSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetContrast(monitor, (uint)ContrastSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (ODSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetOD(monitor, (uint)ODSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             // Index 0 to 3 is sent as the value itself, and anything else sends 0.
                             switch (ShadowBoostCombo.SelectedIndex)
@@ -383,17 +383,17 @@ namespace DisplayWidgetCenter
                             if (ShadowBoostCombo.IsEnabled)
                             {
                                 success = vcpAPI.SetShadowBoost(monitor, data);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (SaturationSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetSaturation(monitor, (uint)SaturationSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (HueSlider.IsEnabled)
                             {
                                 success = vcpAPI.SetHue(monitor, (uint)HueSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             // The ASCR state comes from CurrentSettings, not from the checkbox
                             // value. The checkbox only decides whether it is written (1 = on, 0 =
@@ -404,7 +404,7 @@ namespace DisplayWidgetCenter
                                     success = vcpAPI.SetASCR(monitor, 1, DisplayVariables.IsNewVCP);
                                 else
                                     success = vcpAPI.SetASCR(monitor, 0, DisplayVariables.IsNewVCP);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
                             if (DeviceStatus.Series == ProductLine.MainStream)
                             {
@@ -435,7 +435,7 @@ namespace DisplayWidgetCenter
                                     if (ColorTempCombo.IsEnabled)
                                     {
                                         success = vcpAPI.SetColorPreset(monitor, data);
-                                        Thread.Sleep(delayTime);
+                                        await Task.Delay(delayTime);
                                     }
                                 }
                                 else
@@ -472,7 +472,7 @@ namespace DisplayWidgetCenter
                                     if (GamingColorTempCombo.IsEnabled)
                                     {
                                         success = vcpAPI.SetColorPreset(monitor, data);
-                                        Thread.Sleep(delayTime);
+                                        await Task.Delay(delayTime);
                                     }
                                 }
                             }
@@ -497,26 +497,26 @@ namespace DisplayWidgetCenter
                                 if (ColorTempCombo.IsEnabled)
                                 {
                                     success = vcpAPI.SetColorPreset(monitor, data);
-                                    Thread.Sleep(delayTime);
+                                    await Task.Delay(delayTime);
                                 }
                             }
 
                             if (data == 11)
                             {
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                                 success = vcpAPI.SetRed(monitor, (uint)ColorRSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                                 success = vcpAPI.SetGreen(monitor, (uint)ColorGSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                                 success = vcpAPI.SetBlue(monitor, (uint)ColorBSlider.Value);
                             }
                         }
                     }
                 };
-                // Invoke is synchronous, so this worker waits for one monitor's full write
-                // sequence before starting the next monitor. Monitors are therefore updated one
+                // Wait() holds this worker until one monitor's full write sequence has ended
+                // before starting the next monitor. Monitors are therefore updated one
                 // after another, never in parallel.
-                Dispatcher.Invoke(action);
+                Dispatcher.Invoke(action).Wait();
             }
         }
 

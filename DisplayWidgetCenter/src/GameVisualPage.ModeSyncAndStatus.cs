@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
@@ -66,8 +67,8 @@ namespace DisplayWidgetCenter
 
         /// <summary>
         /// Copies the current page's settings to every other monitor in allModelPtrList. It is
-        /// meant to run on a thread-pool thread, as ModeSync_Checked queues it, because each write
-        /// is followed by a sleep.
+        /// meant to run on a thread-pool thread, as ModeSync_Checked queues it, because it waits
+        /// for each monitor's writes, which run on the UI thread.
         /// </summary>
         private void SyncUserModeSettings()
         {
@@ -87,12 +88,12 @@ namespace DisplayWidgetCenter
                 // The current monitor is the source of the values, so it is skipped.
                 if (item != hMonitor)
                 {
-                    Action action = new Action((() =>
+                    Func<Task> action = new Func<Task>((async () =>
                     {
                 // The display mode is written first and followed by a longer 1 s pause, so every
                 // per-setting write below reaches the target after its mode change.
                 retVal = vcpAPI.SetDisplayMode(item, CurrentSettings.PresentMode, DeviceStatus.Series, DisplayVariables.IsSRGBCalibration);
-                        Thread.Sleep(1000);
+                        await Task.Delay(1000);
 
                 if (DeviceStatus.Series == ProductLine.ProArt)
                 {
@@ -141,19 +142,19 @@ namespace DisplayWidgetCenter
                     Mode == (uint)DisplayWidgetCenter.CalibratedMode.PROART_DICOM || Mode == (uint)DisplayWidgetCenter.CalibratedMode.PROART_HDR10)
                     {
                         retVal = vcpAPI.SetSharpness(item, (uint)ProArtSharpnessSlider.Value);
-                        Thread.Sleep(delayTime);
+                        await Task.Delay(delayTime);
 
                         retVal = vcpAPI.SetRedGain(item, (uint)ProArtColorRSlider.Value);
-                        Thread.Sleep(delayTime);
+                        await Task.Delay(delayTime);
 
                         retVal = vcpAPI.SetGreenGain(item, (uint)ProArtColorGSlider.Value);
-                        Thread.Sleep(delayTime);
+                        await Task.Delay(delayTime);
 
                         retVal = vcpAPI.SetBlueGain(item, (uint)ProArtColorBSlider.Value);
-                        Thread.Sleep(delayTime);
+                        await Task.Delay(delayTime);
 
                         retVal = vcpAPI.SetProArtInputRange(item, buf);
-                        Thread.Sleep(delayTime);
+                        await Task.Delay(delayTime);
 
                         retVal = vcpAPI.SetBlackLevelSignal(item, (uint)ProArtSignalSlider.Value);
 
@@ -181,48 +182,48 @@ namespace DisplayWidgetCenter
                         if (((uint)ProArtBlueFilterSlider.Value != 0) && ProArtBlueFilterSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetBlueLightFilter(item, (uint)ProArtBlueFilterSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtSharpnessSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetSharpness(item, (uint)ProArtSharpnessSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtODSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetOverDrive(item, (uint)ProArtODSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtInputRangeCombo.IsEnabled)
                         {
                             retVal = vcpAPI.SetProArtInputRange(item, buf);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         // Brightness is written whatever the slider's enabled state, unlike the
                         // gated settings around it.
                         retVal = vcpAPI.SetBrightness(item, (uint)ProArtBrightnessSlider.Value);
-                        Thread.Sleep(delayTime);
+                        await Task.Delay(delayTime);
 
                         if (ProArtContrastSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetContrast(item, (uint)ProArtContrastSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtSaturationSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetSaturation(item, (uint)ProArtSaturationSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtHueSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetHue(item, (uint)ProArtHueSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         // Index-to-code tables map the combo's item order to raw preset codes, so
@@ -260,7 +261,7 @@ namespace DisplayWidgetCenter
                         if (ProArtColorTempCombo.IsEnabled)
                         {
                             retVal = vcpAPI.SetColorPreset(item, buf);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         // Unknown or missing selection falls back to gamma 2.2.
@@ -288,7 +289,7 @@ namespace DisplayWidgetCenter
                         if (ProArtGammaCombo.IsEnabled)
                         {
                             retVal = vcpAPI.SetGamma(item, buf);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         // Gains, offsets, black level and backlight follow the preset and gamma
@@ -296,43 +297,43 @@ namespace DisplayWidgetCenter
                         if (ProArtColorRSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetRedGain(item, (uint)ProArtColorRSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtColorGSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetGreenGain(item, (uint)ProArtColorGSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtColorBSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetBlueGain(item, (uint)ProArtColorBSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtOffsetRSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetRedOffset(item, (uint)ProArtOffsetRSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtOffsetGSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetGreenOffset(item, (uint)ProArtOffsetGSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtOffsetBSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetBlueOffset(item, (uint)ProArtOffsetBSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         if (ProArtSignalSlider.IsEnabled)
                         {
                             retVal = vcpAPI.SetBlackLevelSignal(item, (uint)ProArtSignalSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
                         }
 
                         switch (ProArtBacklightCombo.SelectedIndex)
@@ -365,7 +366,7 @@ namespace DisplayWidgetCenter
                                 if (!DisplayVariables.IsEnableHDR && DisplayVariables.IsPowerSavingMode)
                                 {
                                     retVal = vcpAPI.SetBrightness(item, (uint)BrightnessSlider.Value);
-                                    Thread.Sleep(delayTime);
+                                    await Task.Delay(delayTime);
 
                             retVal = vcpAPI.SetContrast(item, (uint)ContrastSlider.Value);
                                 }
@@ -374,40 +375,40 @@ namespace DisplayWidgetCenter
                             if ((uint)BlueFilterSlider.Value != 0 && BlueFilterSlider.IsEnabled)
                             {
                                 retVal = vcpAPI.SetBlueLightFilter(item, (uint)BlueFilterSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
 
                             retVal = vcpAPI.SetBrightness(item, (uint)BrightnessSlider.Value);
-                            Thread.Sleep(delayTime);
+                            await Task.Delay(delayTime);
 
                             if (ContrastSlider.IsEnabled)
                             {
                                 retVal = vcpAPI.SetContrast(item, (uint)ContrastSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
 
                             if (ODSlider.IsEnabled)
                             {
                                 retVal = vcpAPI.SetOverDrive(item, (uint)ODSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
 
                             if (ShadowBoostDynamicCB.IsEnabled)
                             {
                                 retVal = vcpAPI.SetShadowBoost(item, GetShadowBoostUIValue());
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
 
                             if (SaturationSlider.IsEnabled)
                             {
                                 retVal = vcpAPI.SetSaturation(item, (uint)SaturationSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
 
                             if (HueSlider.IsEnabled)
                             {
                                 retVal = vcpAPI.SetHue(item, (uint)HueSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
 
                             // ASCR is sent as 1 or 0 from CurrentSettings.ASCR; IsNewVCP selects
@@ -423,7 +424,7 @@ namespace DisplayWidgetCenter
                                     retVal = vcpAPI.SetASCR(item, 0, DisplayVariables.IsNewVCP);
                                 }
 
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
                             }
 
                             //Color Temp For VG monitors
@@ -457,7 +458,7 @@ namespace DisplayWidgetCenter
                                     if (ColorTempCombo.IsEnabled)
                                     {
                                         retVal = vcpAPI.SetColorPreset(item, buf);
-                                        Thread.Sleep(delayTime);
+                                        await Task.Delay(delayTime);
                                     }
                                 }
                                 else
@@ -494,7 +495,7 @@ namespace DisplayWidgetCenter
                                     if (GamingColorTempCombo.IsEnabled)
                                     {
                                         retVal = vcpAPI.SetColorPreset(item, buf);
-                                        Thread.Sleep(delayTime);
+                                        await Task.Delay(delayTime);
                                     }
                                 }
 
@@ -520,18 +521,18 @@ namespace DisplayWidgetCenter
                                 if (ColorTempCombo.IsEnabled)
                                 {
                                     retVal = vcpAPI.SetColorPreset(item, buf);
-                                    Thread.Sleep(delayTime);
+                                    await Task.Delay(delayTime);
                                 }
                             }
 
                             if (buf == 11)
                             {
-                                Thread.Sleep(200);
+                                await Task.Delay(200);
                                 retVal = vcpAPI.SetRedGain(item, (uint)ColorRSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
 
                                 retVal = vcpAPI.SetGreenGain(item, (uint)ColorGSlider.Value);
-                                Thread.Sleep(delayTime);
+                                await Task.Delay(delayTime);
 
                                 retVal = vcpAPI.SetBlueGain(item, (uint)ColorBSlider.Value);
                             }
@@ -541,10 +542,10 @@ namespace DisplayWidgetCenter
                 }
                     }));
                     // Reading the WPF sliders and combos needs the dispatcher thread, so each
-                    // monitor's whole write sequence runs inside Invoke, and its sleeps run on the
-                    // UI thread too. Invoke is synchronous, so monitors are written one after
-                    // another, never in parallel.
-                    this.Dispatcher.Invoke(action);
+                    // monitor's write sequence runs inside Invoke; its pauses are awaited and leave
+                    // the UI thread free. Wait() holds this worker until the sequence has ended, so
+                    // monitors are written one after another, never in parallel.
+                    this.Dispatcher.Invoke(action).Wait();
                 }
             }
         }
