@@ -54,9 +54,9 @@ namespace DisplayWidgetCenter
                 // 如果已經是相同的，可以不用重新建立，直接返回
                 if (_currentConfigType == configType && _currentProtocol != null)
                 {
-                    // With the same type and an existing protocol, the protocol is reused and
-                    // never rebuilt. A dock VCP protocol that is not ready skips the readiness
-                    // checks and reports true.
+                    // With the same type and an existing protocol, the protocol is reused. A dock
+                    // VCP protocol that is not ready is not reused: it falls through to the
+                    // rebuild below.
                     var dockProtocol = _currentProtocol as AirVisionDockVCPProtocol;
                     if (dockProtocol == null || dockProtocol.IsReady)
                     {
@@ -69,8 +69,8 @@ namespace DisplayWidgetCenter
                         {
                             return statusProtocol.IsReady;
                         }
+                        return true; // 不需要重新創建
                     }
-                    return true; // 不需要重新創建
                 }
 
                 // Detach the monitor handler from the outgoing protocol before dropping the
