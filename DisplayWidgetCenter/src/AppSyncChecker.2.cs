@@ -439,7 +439,7 @@ namespace DisplayWidgetCenter
                     { return; }
                     bool hdrOnDevice = getHDRInfo.CheckDeviceHDRStatus(DeviceStatus.DeviceName);
 
-                    // For the three HDR groups, only OS HDR is switched on in this branch.
+                    // For the three HDR groups, OS HDR is switched on before the mode is written.
                     if (AppSet.ModeName == SplendidGroup.HDRPQOptimized || AppSet.ModeName == SplendidGroup.HDRPQDCIBasic || AppSet.ModeName == SplendidGroup.HDRPQClip)
                     {
                         if (!hdrOnDevice)
@@ -447,6 +447,9 @@ namespace DisplayWidgetCenter
                             // App HDR content set OS HDR display ON
                             getHDRInfo.SetDeviceHDRStatus(1, DeviceStatus.DeviceName);
                         }
+                        System.Threading.Thread.Sleep(1000);
+
+                        vcpAPI.SetGameVisualByGroup(hMonitor, AppSet.ModeName, DeviceType, DisplayVariables.IsSRGBCalibration, false);
                     }
                     else
                     {

@@ -732,9 +732,9 @@ namespace DisplayWidgetCenter
             {
                 if (!DisplayVariables.IsProArtWithoutVSeries)
                 {
-                    // HDR PQ modes only turn HDR on and write no mode over VCP. Every other mode
-                    // turns HDR off first, then waits 1 s before the VCP write. The wait happens
-                    // even when HDR was already off and blocks the calling thread.
+                    // HDR PQ modes turn HDR on first and every other mode turns it off; each then
+                    // waits 1 s before the VCP write. The wait happens even when HDR was already
+                    // in that state and blocks the calling thread.
                     bool isHdr_bak = getHDRInfo.CheckDeviceHDRStatus(DeviceStatus.DeviceName);
 
                     switch (mode)
@@ -746,6 +746,9 @@ namespace DisplayWidgetCenter
                             {
                                 getHDRInfo.SetDeviceHDRStatus(1, DeviceStatus.DeviceName);
                             }
+
+                            Thread.Sleep(1000);
+                            vcpAPI.SetGameVisualByGroup(hMonitor, mode, DeviceType, DisplayVariables.IsSRGBCalibration);
                             break;
                         default:
                             if (isHdr_bak)
@@ -763,7 +766,6 @@ namespace DisplayWidgetCenter
                     vcpAPI.SetGameVisualByGroup(hMonitor, mode, DeviceType, DisplayVariables.IsSRGBCalibration);
                 }
             }
-            // Records the requested mode even when only HDR was switched.
             preMode = mode;
         }
 
