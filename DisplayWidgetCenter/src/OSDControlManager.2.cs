@@ -13,7 +13,7 @@ namespace DisplayWidgetCenter
     /// </summary>
     public class OSDControlManager
     {
-        private int interval;
+        private int interval = 200; // ms between repeats, the slowest repeat step
         private IntPtr hMonitor = IntPtr.Zero;
         private VCPAPI vcpAPI;
         private BRIVERIADialHelper _briveriaDialHelper;

@@ -18,9 +18,9 @@ namespace DisplayWidgetCenter
         public static ProductLine CurrentProductLine = ProductLine.NONE;
         /// <summary>
         /// Volatile because the repeat loop reads it after every delay while
-        /// SetContinuousInputSpeed writes it. It is 0 until a speed is set.
+        /// SetContinuousInputSpeed writes it. It holds the slowest step until a speed is set.
         /// </summary>
-        private volatile int interval;
+        private volatile int interval = GetContinuousInputInterval(MCA02DialPreferenceStore.MinAdjustmentSpeed);
         /// <summary>
         /// Handle of the monitor that receives every primary command and shortcut read or write. It
         /// is IntPtr.Zero until SyncMonitorPtr is called.

@@ -89,6 +89,50 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
         }
 
         [Fact]
+        public void Dial_HeldKeyRepeatsAtTheSlowestStepBeforeASpeedIsSet()
+        {
+            // The second monitor: managers of earlier tests stay subscribed to the dial and drive the first.
+            IntPtr monitor = StandInMonitor.Open(2, "(vcp(EB))")[1];
+            var dial = new HidDevice("mca02", 0xB05, 0x1CE0, unchecked((short)65472), 14);
+            HidDevices.Add(dial);
+            var manager = new OSDControlManager();
+            var keys = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            BRIVERIADialHelper.DialKeyEventHandler onKey = (sender, e) => keys.Enqueue(e.KeyInfo);
+            BRIVERIADialHelper.Instance.DialKeyReceived += onKey;
+            int repeats = 0;
+            try
+            {
+                manager.SyncMonitorPtr(monitor);
+                manager.Initial();
+
+                dial.QueueInputReport(11, new byte[] { 0x02, 0x00, 0x00, 0x00 });   // five-way Up held
+                Assert.True(WaitForVcp(monitor, EzOsdCode, (uint)VCPAPI.OSDOperate.Up));
+                Thread.Sleep(600);   // past the 400 ms hold: repeating
+                // Each Up the monitor receives in one second is counted and taken back.
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (clock.ElapsedMilliseconds < 1000)
+                {
+                    uint current = 0, maximum = 0;
+                    DDCMethods.GetVCPFeatureAndVCPFeatureReply(monitor, EzOsdCode, IntPtr.Zero, ref current, ref maximum);
+                    if (current == (uint)VCPAPI.OSDOperate.Up)
+                    {
+                        repeats++;
+                        StandInMonitor.StubSetVCPFeature(1, EzOsdCode, 99, 99);
+                    }
+                }
+                dial.QueueInputReport(11, new byte[] { 0x00, 0x00, 0x00, 0x00 });   // release
+                Assert.True(SpinWait.SpinUntil(() => keys.Contains("fivewayKeyUpReleased"), 3000));
+            }
+            finally
+            {
+                BRIVERIADialHelper.Instance.DialKeyReceived -= onKey;
+                manager.Deactivate();
+                HidDevices.Remove(dial);
+            }
+            Assert.InRange(repeats, 3, 7);   // one Up every 200 ms
+        }
+
+        [Fact]
         public void Dial_PreferencesAreWrittenToTheDialAndReadBack()
         {
             var dial = new HidDevice("mca02", 0xB05, 0x1CE0, unchecked((short)65472), 14);
