@@ -410,9 +410,11 @@ namespace DisplayWidgetCenter
                         lightoffBackupB = ColorSliderB.Value;
                         ScreenLightCB.IsChecked = false;
                         AuraEffectDark.IsChecked = true;
-                        break;
+                        // Light-off is only applied and shown: the stored preset keeps its
+                        // effect and colour, so they survive a restart.
+                        return;
                 }
-                // Whatever the device changed is written into the current preset and persisted
+                // A synced preset or light-on is written into the current preset and persisted
                 // immediately.
                 SyncUISettingsToModeSettings();
                 PresetMode.SavePresetModes(modeList, serialNum);

@@ -321,10 +321,12 @@ namespace DisplayWidgetCenter
                         this.ScreenLightCB.IsChecked = false;
                         this.AuraEffectDark.IsChecked = true;
                         SetOtherDeviceLightEffect(false);
-                        break;
+                        // Light-off is only applied and shown: the stored mode keeps its effect
+                        // and colour, so they survive a restart.
+                        return;
                 }
-                // A synced change is persisted straight away, both to the device file and to the
-                // user config. Checking a mode radio above also runs PresetMode_Checked.
+                // A synced mode or light-on is persisted straight away, both to the device file
+                // and to the user config. Checking a mode radio above also runs PresetMode_Checked.
                 SyncUISettingsToModeSettings();
                 PresetMode.SaveDeviceSettings(deviceList, serialNumber);
                 userConfigClass.SaveUserVariablesToUserConfig();
