@@ -50,7 +50,7 @@ namespace DisplayWidgetCenter
         private double previousG;
         private double previousB;
 
-        private AuraEffectId lightoffBackupId;
+        private AuraEffectId? lightoffBackupId;
         private AuraEffectId auraOffEffectId;
         private double lightoffBackupR;
         private double lightoffBackupG;
@@ -399,7 +399,11 @@ namespace DisplayWidgetCenter
                         break;
                     case 31: // sw light on
                         ScreenLightCB.IsChecked = true;
-                        SetBackToPreAuraMode(lightoffBackupId);
+                        // Only a light-off seen in this run left a backup; it is used once, so the stored
+                        // effect and colour stand otherwise (e.g. after a restart).
+                        if (lightoffBackupId.HasValue)
+                            SetBackToPreAuraMode(lightoffBackupId.Value);
+                        lightoffBackupId = null;
                         break;
                     case 32: // sw light off
                         // The current effect and colour are stored before forcing Dark, so that a

@@ -76,7 +76,7 @@ namespace DisplayWidgetCenter
             Cycle,
             Dark
         }
-        private AuraEffectId lightoffBackupId;
+        private AuraEffectId? lightoffBackupId;
         private AuraEffectId auraOffEffectId;
         private double lightoffBackupR;
         private double lightoffBackupG;
@@ -308,7 +308,11 @@ namespace DisplayWidgetCenter
                         break;
                     case 0x2C:
                         this.ScreenLightCB.IsChecked = true;
-                        SetBackToPreAuraMode(lightoffBackupId);
+                        // Only a light-off seen in this run left a backup; it is used once, so the stored
+                        // effect and colour stand otherwise (e.g. after a restart).
+                        if (lightoffBackupId.HasValue)
+                            SetBackToPreAuraMode(lightoffBackupId.Value);
+                        lightoffBackupId = null;
                         SetOtherDeviceLightEffect(true);
                         break;
                     case 0x2D:
