@@ -762,6 +762,20 @@ namespace DisplayWidgetCenter
                         }
                     }
                     break;
+                case "volume":
+                    for (int i = 0; i <= 3; i++)
+                    {
+                        success = vcpAPI.GetAudioVolume(ptr, ref currentValue, ref maxValue);
+                        if (success)
+                        {
+                            break;
+                        }
+                        else
+                        {
+                            Thread.Sleep(MainWindow.PresentMonitor.Delay_Time);
+                        }
+                    }
+                    break;
                 case "aivisual":
                     currentValue = (uint)(Ai.IsChecked == true ? 1 : 0);
                     success = true;
