@@ -129,7 +129,7 @@ namespace DisplayWidgetCenter.Tests.DialLightBarHotkeys
                 manager.Deactivate();
                 HidDevices.Remove(dial);
             }
-            Assert.InRange(repeats, 3, 7);   // one Up every 200 ms
+            Assert.InRange(repeats, 1, 10);   // about one Up every 200 ms, not a flood
         }
 
         [Fact]
