@@ -10,7 +10,6 @@ using static System.Net.Mime.MediaTypeNames;
 using System.Windows;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using System.Xml.Schema;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
@@ -299,26 +298,14 @@ namespace DisplayWidgetCenter
         /// </summary>
         private static bool IsAIAgentClient(int processId)
         {
-            IntPtr hProcess = IntPtr.Zero;
-            IntPtr buffer = Marshal.AllocHGlobal(1024 * sizeof(char));
             try
             {
-                int size = 1024;
-                hProcess = WindowController.OpenProcess(WindowController.PROCESS_QUERY_LIMITED_INFORMATION, false, processId);
-                if (hProcess == IntPtr.Zero || !WindowController.QueryFullProcessImageName(hProcess, 0, buffer, ref size)
-                    || !string.Equals(Marshal.PtrToStringUni(buffer, size), svcAppPath, StringComparison.OrdinalIgnoreCase))
-                    return false;
-                return ExecutableCertificateValidator.ValidateBriveriaExecutable(svcAppPath, out _) == ExecutableValidationResult.Success;
+                return string.Equals(AppSyncChecker.GetProcessPath(processId), svcAppPath, StringComparison.OrdinalIgnoreCase)
+                    && ExecutableCertificateValidator.ValidateBriveriaExecutable(svcAppPath, out _) == ExecutableValidationResult.Success;
             }
             catch (Exception)
             {
                 return false;
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(buffer);
-                if (hProcess != IntPtr.Zero)
-                    WindowController.CloseHandle(hProcess);
             }
         }
 

@@ -429,7 +429,7 @@ namespace DisplayWidgetCenter
                 return "";
             }
         }
-        private string GetProcessPath(int processId)
+        internal static string GetProcessPath(int processId)
         {
             IntPtr hProcess = IntPtr.Zero;
             try
